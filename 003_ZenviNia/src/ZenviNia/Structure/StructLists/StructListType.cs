@@ -1,0 +1,20 @@
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.StructLoads;
+
+namespace ZenviNia.Structure.StructLists
+{
+    /// <summary>
+    /// NODE is the zero value, so an unset list type reads as NODE.
+    /// </summary>
+    public enum StructListType
+    {
+        NODE,
+        ELEMENT,
+        MEMBER,
+        CASE,
+        LINE,
+        AREA,
+        REGION
+    }
+
+}

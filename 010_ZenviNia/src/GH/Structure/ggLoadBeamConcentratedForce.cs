@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+
+using Rhino.Geometry;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+
+using ggRhinoRobot;
+using ZenviNia.Structure;
+using ZenviNia.Structure.StructLists;
+using ZenviNia.GGRhino;
+using ZenviNia.Properties;
+
+namespace ZenviNia.GH.Structure
+{
+    /// <summary>
+    /// Grasshopper Component Load Beam Concentrated Force
+    /// </summary>
+    public class ggLoadBeamConcentratedForce : ggGHComp
+    {
+        /// <summary>
+        /// Grasshopper component that builds a point force load on beam elements and tracks the
+        /// created load IDs so they are released when the component clears.
+        /// </summary>
+        public ggLoadBeamConcentratedForce() : base(ggGH.mPref + "LoadCrvCF", "ggCCF", "Create Concentrated Force Load for Curve Elements", ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
+        public override GH_Exposure Exposure { get { return GH_Exposure.quinary; } }
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddGenericParameter("LoadCase", "C", "Load case or load case ID", GH_ParamAccess.item);
+            pManager.AddGenericParameter("Loaded Elements", "E", "Loaded Element or List of Elements", GH_ParamAccess.item);
+            pManager.AddVectorParameter("Force", "F", "Force", GH_ParamAccess.item);
+            pManager.AddNumberParameter("Position", "P", "Position on beam either positive absolute length or ratio (negative magnitude)", GH_ParamAccess.item);
+            pManager.AddBooleanParameter("Local Axis", "A", "Local Axis", GH_ParamAccess.item, false);
+            string[] units = Enum.GetNames(typeof(Units.Force));
+            pManager.AddIntegerParameter("Units", "U", "Units " + ggGHBasic.summarizeEnum(units), GH_ParamAccess.item, (int)Units.Force.kN);
+            // Index 5 is the Units input registered just above; the index must change if inputs
+            // are inserted before it.
+            ggGHBasic.setIntParameterWithEnum(pManager[5] as Grasshopper.Kernel.Parameters.Param_Integer, units);
+        }
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager) { pManager.AddGenericParameter("CurveElementConcentratedLoad", "L", "Curve Element Concentrated Load", GH_ParamAccess.list); }
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            IGH_Goo q0 = null;
+            GH_LoadCase lc = null;
+            // Load case and loaded elements are required; without either, no load is created and
+            // nothing is output.
+            if (!DA.GetData(0, ref lc))
+                return;
+            if (!DA.GetData(1, ref q0))
+                return;
+            // The force defaults to the global Z unit vector when the F input has no data.
+            Vector3d F = Vector3d.ZAxis;
+            DA.GetData(2, ref F);
+            bool local = false;
+            double pos = 0;
+            DA.GetData(3, ref pos);
+            DA.GetData(4, ref local);
+            Units.Force ustart = Units.Force.kN;
+            int u = 0;
+            // An integer with no matching enum name still casts without throwing, so an unknown
+            // unit code passes through to the factor lookup.
+            if (DA.GetData(5, ref u))
+            {
+                try
+                {
+                    ustart = (Units.Force)u;
+                }
+                catch (Exception) { }
+            }
+            double usf = 1;
+            // The default enum member keeps a factor of 1, so the force is passed on unscaled; any
+            // other unit divides by its unit factor to convert into the stored units.
+            if (ustart != default(Units.Force))
+                usf = 1 / Units.getForceUnitFactor(ustart);
+            if (q0 is GH_List)
+            {
+                StructList fArr0 = ((q0 as GH_List).Value as StructList);
+                if (fArr0 != null)
+                {
+                    if (fArr0.Type != StructListType.Element)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "List must comprise of elements");
+                        return;
+                    }
+                    // A positive position is an absolute length and is scaled from model units;
+                    // zero or negative passes through unchanged as a ratio. For example, with
+                    // mScaleFromCAD of 0.001, a position of 2500 becomes 2.5, while -0.5 stays
+                    // -0.5.
+                    ZenviNia.Structure.StructLoads.StructLoad l = ggGHUtil.allocateLoadBeamPointForce(fArr0, lc.Value as ZenviNia.Structure.StructLoads.StructLoadCase, local, pos > 0 ? pos * ZenviNia.GGRhino.GGRhino.mScaleFromCAD : pos, F * usf);
+                    // Recording the ID lets ClearData release this load on the next solve or
+                    // reset.
+                    mExistData.Add(l.ID);
+                    GH_StructLoad a = new GH_StructLoad(l);
+                    DA.SetData(0, a);
+                    return;
+                }
+            }
+            if (q0 is GH_Beam)
+            {
+                if ((q0 as GH_Beam).IsValid)
+                {
+                    // A single valid beam is handled like a list, with the same position and unit
+                    // scaling.
+                    ZenviNia.Structure.StructLoads.StructLoad l = ggGHUtil.allocateLoadBeamPointForce((q0 as GH_Beam).Value, lc.Value as ZenviNia.Structure.StructLoads.StructLoadCase, local, pos > 0 ? pos * ZenviNia.GGRhino.GGRhino.mScaleFromCAD : pos, F * usf);
+                    GH_StructLoad a = new GH_StructLoad(l);
+                    mExistData.Add(l.ID);
+                    DA.SetData(0, a);
+                    return;
+                }
+            }
+            // Reached for wrong input types, lists that are not StructList, and invalid beams.
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input E  must be of type Element List or Element");
+        }
+        public override void ClearData()
+        {
+            // Loads must be released before the ID list is emptied, or they could no longer be
+            // found.
+            ggGHUtil.clearLoads(mExistData);
+            mExistData.Clear();
+            base.ClearData();
+        }
+        public override Guid ComponentGuid { get { return new Guid("{6C26758A-F058-4270-B433-C471A072A32A}"); } }
+        protected override System.Drawing.Bitmap Icon { get { return Resources.TributoryLoad; } }
+    }
+}
