@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Autodesk.SMX.Core;
 using Autodesk.SMX.Core.Schema;
-using REX.ContentGeneratorLT;
 using RobotOM;
 
 namespace Autodesk.SMX.RSA.ElementUtils
@@ -1927,7 +1926,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
 
             // Every bar is grouped under key -1, so there is one group, and the id == -1 test
             // sends the whole filtered set through the branch that builds bars from Robot nodes.
-            foreach (var barGroup in RobotBaseUtil.RobotCollection2Enumerable<RobotBar>(rsaBars).Where(barRsa => Export.Settings.SelectionMode == ExportSettings.ElementFilterMode.AllElements || Export.Settings.ObjectsSelection.Contains(barRsa.Number)).GroupBy(barRsa => -1))
+            foreach (var barGroup in RobotBaseUtil.RobotCollection2Enumerable<RobotBar>(rsaBars).Where(barRsa => Export.Settings.SelectionMode == ExportSettings.ExportSelectionMode.ExportAll || Export.Settings.ObjectsSelection.Contains(barRsa.Number)).GroupBy(barRsa => -1))
             {
                 int id = barGroup.Key;
                 IEnumerable<RobotBar> barVisit;

@@ -5,7 +5,6 @@ namespace Autodesk.SMX.RSA.ElementUtils
     using System.Linq;
     using System.Text.RegularExpressions;
     using Autodesk.SMX.Core.Schema;
-    using Autodesk.SMX.Core.Util;
     using RobotOM;
 
     class RobotLabels : RobotBaseUtil

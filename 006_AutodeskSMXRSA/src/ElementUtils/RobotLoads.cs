@@ -1910,7 +1910,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
                             {
                                 skipMessageFlag = true;
                                 // warning. load type is not supported
-                                _strategy.Observer.Message(new ExportMessage() { Type = Message.MessageType.WARNING, ExportMessageContent = ExportMessage.ExportMessageType.LOAD_DATA_NOT_SUPPORTED, Table = ETable.LOADS });
+                                _strategy.Observer.Message(new ExportMessage() { Type = Message.MessageType.Warning, ExportMessageContent = ExportMessage.ExportMessageType.LOAD_DATA_NOT_SUPPORTED, Table = ETable.Load });
                             }
 
                         }
@@ -1930,7 +1930,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
         {
             SessionData sessionData = Import.SessionData;
 
-            var xxx = plan.Actions.Where(a => a.AffectedTable == ETable.LOAD_CASES);
+            var xxx = plan.Actions.Where(a => a.AffectedTable == ETable.LoadCase);
 
             // Actions are ordered by Kind, so all actions of one kind run together in the enum's
             // order of TransferAction.ActionKind.
@@ -1949,18 +1949,18 @@ namespace Autodesk.SMX.RSA.ElementUtils
                 {
                     switch (action.Kind)
                     {
-                        case TransferAction.ActionKind.INSERT:
+                        case TransferAction.ActionKind.Insert:
                             LoadCase loadCase = (LoadCase)plan.getIncomingEntity(action);
                             CreateRsaLoadCase(sessionData, loadCase);                            
                             break;
 
-                        case TransferAction.ActionKind.MODIFY:                          
+                        case TransferAction.ActionKind.Update:                          
                             // Value throws when the stored id does not decode to a case number.
                             // The exception is handled per action below.
                             UpdateRsaLoadCase(sessionData, DecodeCaseNumberFromRobotId(plan.getBaseEntityNativeId(action)).Value, (LoadCase)plan.getIncomingEntity(action));
                             break;
 
-                        case TransferAction.ActionKind.DELETE:
+                        case TransferAction.ActionKind.Delete:
                             int lcNumber = DecodeCaseNumberFromRobotId(plan.getBaseEntityNativeId(action)).Value;
                             Import.Structure.Cases.Delete(lcNumber);
                             sessionData.LoadCasesIdMap.RemovElementOfNativeId(lcNumber);
@@ -1980,7 +1980,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
         {
             SessionData sessionData = Import.SessionData;
 
-            var xxx = plan.Actions.Where(a => a.AffectedTable == ETable.LOAD_COMBINATIONS);
+            var xxx = plan.Actions.Where(a => a.AffectedTable == ETable.LoadCombination);
             var yyy = xxx.OrderBy(c => c.Kind);
             var combActions = yyy.ToList();
 
@@ -1993,7 +1993,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
                 {
                     switch (action.Kind)
                     {
-                        case TransferAction.ActionKind.INSERT:
+                        case TransferAction.ActionKind.Insert:
                             LoadCombination loadCase = (LoadCombination)plan.getIncomingEntity(action);
                             //
                             // Some load combinations might have been exported from Robot code combinations.
@@ -2007,10 +2007,10 @@ namespace Autodesk.SMX.RSA.ElementUtils
                                 FillRsaLoadCombination(sessionData, loadCase);
                             }
                             break;
-                        case TransferAction.ActionKind.MODIFY:
+                        case TransferAction.ActionKind.Update:
                             UpdateRsaLoadComb(sessionData, DecodeCaseCombNumberFromRobotId(plan.getBaseEntityNativeId(action)).Value, (LoadCombination)plan.getIncomingEntity(action));
                             break;
-                        case TransferAction.ActionKind.DELETE:
+                        case TransferAction.ActionKind.Delete:
                             string robtId = plan.getBaseEntityNativeId(action);
                             if (!String.IsNullOrEmpty(robtId))
                             {
@@ -2127,9 +2127,9 @@ namespace Autodesk.SMX.RSA.ElementUtils
 
             // Each action kind is materialized into its own list. This lets the three passes run
             // in a fixed order regardless of how the plan orders its actions.
-            List<TransferAction> loadInserts = new List<TransferAction>(plan.Actions.Where(a => a.AffectedTable == ETable.LOADS && a.Kind == TransferAction.ActionKind.INSERT));
-            List<TransferAction> loadUpdates = new List<TransferAction>(plan.Actions.Where(a => a.AffectedTable == ETable.LOADS && a.Kind == TransferAction.ActionKind.MODIFY));
-            List<TransferAction> loadDeletes = new List<TransferAction>(plan.Actions.Where(a => a.AffectedTable == ETable.LOADS && a.Kind == TransferAction.ActionKind.DELETE));
+            List<TransferAction> loadInserts = new List<TransferAction>(plan.Actions.Where(a => a.AffectedTable == ETable.Load && a.Kind == TransferAction.ActionKind.Insert));
+            List<TransferAction> loadUpdates = new List<TransferAction>(plan.Actions.Where(a => a.AffectedTable == ETable.Load && a.Kind == TransferAction.ActionKind.Update));
+            List<TransferAction> loadDeletes = new List<TransferAction>(plan.Actions.Where(a => a.AffectedTable == ETable.Load && a.Kind == TransferAction.ActionKind.Delete));
 
             MessageStartElementsProcess(typeof(Load), loadInserts.Count + loadUpdates.Count + loadDeletes.Count);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.SMX.Core;
 using Autodesk.SMX.Core.Schema;
 using RobotOM;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.SMX.Core;
 using Autodesk.SMX.Core.Schema;
 using RobotOM;
 
@@ -59,13 +60,13 @@ namespace Autodesk.SMX.RSA.ElementUtils
         { //similar elements processing afterwards, all should have been imported
             SMXModel smx = Import.SmxInput.Data;
 
-            IEnumerable<TransferAction> actions = plan.Actions.Where(a => a.Kind != TransferAction.ActionKind.Remove);
+            IEnumerable<TransferAction> actions = plan.Actions.Where(a => a.Kind != TransferAction.ActionKind.Delete);
 
-            var ptsActions = actions.Where(a => a.AffectedTable == ETable.Table_Points).ToList();
-            var linesActions = actions.Where(a => a.AffectedTable == ETable.Table_Lines).ToList();
-            var areasActions = actions.Where(a => a.AffectedTable == ETable.Table_Surfaces).ToList();
-            var rigidLinksActions = actions.Where(a => a.AffectedTable == ETable.Table_RigidLinks).ToList();
-            var barsActions = plan.Actions.Where(a => a.AffectedTable == ETable.Table_Bars && a.Kind == TransferAction.ActionKind.Add).ToList();
+            var ptsActions = actions.Where(a => a.AffectedTable == ETable.PointSupport).ToList();
+            var linesActions = actions.Where(a => a.AffectedTable == ETable.LineSupport).ToList();
+            var areasActions = actions.Where(a => a.AffectedTable == ETable.AreaSupport).ToList();
+            var rigidLinksActions = actions.Where(a => a.AffectedTable == ETable.RigidLink).ToList();
+            var barsActions = plan.Actions.Where(a => a.AffectedTable == ETable.Bar && a.Kind == TransferAction.ActionKind.Insert).ToList();
 
             //What do we have to work with, RSA cache will throw all exceptions
             {
@@ -255,7 +256,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
             // In Root selection mode every Robot node is exported. Otherwise only node numbers in
             // NodesSelection are exported.
             List<RobotNode> rsaNodes = RobotCollection2Enumerable<RobotOM.RobotNode>(Export.Structure.Nodes.GetAll()).Where(nodeRsa =>
-                (Export.Settings.SelectionMode == DimUploadSelMode.Root || Export.Settings.NodesSelection.Contains(nodeRsa.Number))
+                (Export.Settings.SelectionMode == ExportSettings.ExportSelectionMode.ExportAll || Export.Settings.NodesSelection.Contains(nodeRsa.Number))
             ).ToList();
             MessageStartElementsProcess(typeof(Node), rsaNodes.Count);
 

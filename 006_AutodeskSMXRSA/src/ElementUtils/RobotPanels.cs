@@ -12,7 +12,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
   {
     private const string _curtainWallCalcModelLabelName = @"Curtain wall";
 
-    public RobotPanels(Autodesk.SMX.Core.SMXStrategy strategy) : base(strategy) { }
+    public RobotPanels(SMXStrategy strategy) : base(strategy) { }
 
     internal void ImportPanelsFromSmx(IdMap1ToN userBarsId, IdMap1ToN userObjsId)
     {
@@ -995,7 +995,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
 
       var exportedRsaPanels = rsaPanels
         .Values
-        .Where(panelRsa => Export.Settings.SelectionMode == Import.ObjectsSelectionMode.all
+        .Where(panelRsa => Export.Settings.SelectionMode == ExportSettings.ExportSelectionMode.ExportAll
           || Export.Settings.ObjectsSelection.Contains(panelRsa.Number))
         .GroupBy(panelRsa => -panelRsa.Number);
 

@@ -4,8 +4,6 @@ using System.Linq;
 using Autodesk.SMX.Core;
 using Autodesk.SMX.Core.Schema;
 using RobotOM;
-using Autodesk.SMX.RSACore;
-using Autodesk.SMX.RSACore.Attributes;
 
 namespace Autodesk.SMX.RSA.ElementUtils
 {
@@ -211,7 +209,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
                 }
             }
 
-            var incomingNode2basenode = plan.Actions.Where(a => a.AffectedTable == ETable.NODES && a.Kind == TransferAction.ActionKind.ByUniqueId && a.BaseSmxIds.Count == 1 && a.IncomingSmxIds.Count == 1).ToDictionary(a => a.BaseSmxIds.Single(), a => a.IncomingSmxIds.Single()).ToDictionary(kv => kv.Value, kv => kv.Key);
+            var incomingNode2basenode = plan.Actions.Where(a => a.AffectedTable == ETable.Node && a.Kind == TransferAction.ActionKind.ByUniqueId && a.BaseSmxIds.Count == 1 && a.IncomingSmxIds.Count == 1).ToDictionary(a => a.BaseSmxIds.Single(), a => a.IncomingSmxIds.Single()).ToDictionary(kv => kv.Value, kv => kv.Key);
 
             string rigidLinkLabel = "";
             if (incomingComponents.Count() > 0)

@@ -120,7 +120,7 @@ namespace Autodesk.SMX.Tools.Validation
                                     bool secPTapered = secP is Schema.SectionParamTapered;
                                     switch (secP.SectionType)
                                     {
-                                        case Schema.SectionType.I:
+                                        case Schema.SectionType.I_SECTION:
                                             if (secP.MaterialType == Schema.MaterialType.Steel)
                                             {
                                                 RSAWarning = true;
@@ -132,7 +132,7 @@ namespace Autodesk.SMX.Tools.Validation
                                                 RSAWarning = true;
                                             }
                                             break;
-                                        case Schema.SectionType.TPROFIL:
+                                        case Schema.SectionType.ST_TEE_SHAPE:
                                             if (secP.MaterialType == Schema.MaterialType.Steel)
                                             {
                                                 RSAWarning = true;
@@ -235,7 +235,7 @@ namespace Autodesk.SMX.Tools.Validation
                                                 RSAWarning = true;
                                             }
                                             break;
-                                        case Schema.SectionType.TUBE:
+                                        case Schema.SectionType.Tube:
                                             if (secP.MaterialType == Schema.MaterialType.Metal)
                                             {
                                                 if (secPTapered) warning = true;
@@ -1113,7 +1113,7 @@ namespace Autodesk.SMX.Tools.Validation
                                 {
                                     if (barsToSearch.BinarySearch(bar.Id) >= 0)
                                     {
-                                        List<Point3D> intersectionPoints = Geometry.GetIntersectionsWithContour3D(nodes, bar.GetAllNodesWithTessallation(), false, false, model.Data);
+                                        var intersectionPoints = Geometry.GetIntersectionsWithContour3D(nodes, bar.GetAllNodesWithTessallation(), false, false, model.Data);
 
                                         if (intersectionPoints.Count > 0)
                                         {
@@ -1141,7 +1141,7 @@ namespace Autodesk.SMX.Tools.Validation
                                     if (panelsToSearch.BinarySearch(curFaceInfo) >= 0)
                                     {
                                         PanelGeometry curPanelGeometry = GetPanelGeometry(model.Data.PanelsById[curFaceInfo.panel], model.Data);
-                                        List<Point3D> intersectionPoints = panelThis.GetIntersectionWithPanel(curPanelGeometry);
+                                        var intersectionPoints = panelThis.GetIntersectionWithPanel(curPanelGeometry);
 
                                         if (intersectionPoints.Count > 0)
                                         {

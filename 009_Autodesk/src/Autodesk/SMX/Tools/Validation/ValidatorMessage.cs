@@ -35,6 +35,10 @@ namespace Autodesk.SMX.Tools.Validation
             IncorrectPanelArea,
             TaperedSectionTransferedAsNonTapered,
             NonSupportedSectionAssignedForBar,
+            UnsupportedBackgroundCalculationSection,
+            UnsupportedSection,
+            UnsupportedSectionFineResults,
+            NoMaterialAssignedForPanel,
         }
 
         public List<Element> SmxElements { get; private set; }
