@@ -32,7 +32,7 @@ internal class FrameTopologyBuilder
   internal bool UseCurveGuide = false;
   internal bool EnableMerge;
   internal double MaxLoopLength;
-  internal double ScaleToCad = 1.0*ZenviNia.SolviFen.SolviFen.mScaleToCAD;
+  internal double ScaleToCad = 1.0*ZenviNia.GGRhino.GGRhino.mScaleToCAD;
   internal FrameTopologyBuilder(StructureAnalysisModel d, bool e, bool f, bool g, int h)
   { Model = d;
     IncludeAllBars = e;
@@ -87,7 +87,7 @@ internal class FrameTopologyBuilder
       go1.SetCommandPrompt(StringTable.qtp(20809));
       go1.GeometryFilter = ObjectType.Curve;
       go1.Get();
-      if(go1.CommandResult() == Result.Success)
+      if(go1.CommandResult() == Rhino.Commands.Result.Success)
         GuideCurve = go1.Object(0).Curve();
     }
 

@@ -13,8 +13,9 @@ using RobotOM;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
+using RobotBar = ZenviNia.Structure.ROBOT.RobotBar;
 
-internal class ModelData {
+internal partial class ModelData {
     internal BindListStructProp<RobotSect> Sections;
     internal StructureArrayAdvanced<Struct2DProp> Profiles;
     internal List<IStructureArray> StructureArrays = new List<IStructureArray>();
@@ -26,7 +27,7 @@ internal class ModelData {
     /// The tolerance is the document's absolute tolerance scaled from CAD units into model units.
     /// For example, 0.01 with a scale of 1000 gives 10. With no document open, 0.001 is used.
     /// </summary>
-    internal double PointTolerance = (RhinoDoc.ActiveDoc == null ? 0.001 : RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * ZenviNia.SolviFen.SolviFen.mScaleFromCAD);
+    internal double PointTolerance = (RhinoDoc.ActiveDoc == null ? 0.001 : RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * ZenviNia.GGRhino.GGRhino.mScaleFromCAD);
     internal BindingList<string> NodeListItems = new BindingList<string>(), ElementListItems = new BindingList<string>(), ListTypeItems = new BindingList<string>();
     internal List<string> Warnings = new List<string>();
     internal ZenviNia.Units ModelUnits = new ZenviNia.Units();
@@ -548,7 +549,7 @@ internal class ModelData {
             if (a != null) {
                 Plane p = a.Plane;
                 RhinoDoc rh = RhinoDoc.ActiveDoc;
-                rh?.NamedConstructionPlanes.Add(s.Name, new Plane(p.Origin * ZenviNia.SolviFen.SolviFen.mScaleToCAD, p.XAxis, p.YAxis));
+                rh?.NamedConstructionPlanes.Add(s.Name, new Plane(p.Origin * ZenviNia.GGRhino.GGRhino.mScaleToCAD, p.XAxis, p.YAxis));
             }
         }
         return true;
@@ -589,7 +590,7 @@ internal class ModelData {
         Plane p = axis.Plane;
         // The plane is transformed into CAD space before it is added as a named construction plane
         // in the active document, if there is one.
-        p.Transform(ZenviNia.SolviFen.SolviFen.mXformToCAD);
+        p.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
         RhinoDoc rh = RhinoDoc.ActiveDoc;
         rh?.NamedConstructionPlanes.Add(axis.Name, p);
         return true;
@@ -641,7 +642,7 @@ internal class ModelData {
             if (typeName.Contains("FEM")) {
                 RhinoDoc rh = RhinoDoc.ActiveDoc;
                 if (rh != null)
-                    ZenviNia.SolviFen.SolviFen.findLayer(rh, typeName, StructureModel.Defaults.ListLayerColor, true);
+                    ZenviNia.GGRhino.GGRhino.findLayer(rh, typeName, StructureModel.Defaults.ListLayerColor, true);
             }
         }
         return true;

@@ -14,7 +14,7 @@ using Rhino.DocObjects;
 using Rhino.DocObjects.Tables;
 
 using ZenviNia;
-using ZenviNia.SolviFen;
+using SolviFen = ZenviNia.GGRhino.GGRhino;
 using ZenviNia.Structure;
 using ZenviNia.Structure.ROBOT;
 using ZenviNia.Ifc;
@@ -112,7 +112,7 @@ internal class RobotExporter
 		}
 		// Document event handling is paused while nodes and bars are added, and resumed at the
 		// end. If the method exits early after this point, the watcher stays suspended.
-		SolviFenUtil.Instance.eventWatcher.Suspend();
+		GGRhinoUtil.Instance.eventWatcher.Suspend();
 		// The curves and points were moved into model space with xformFromCAD. The tolerance is
 		// scaled the same way so distances are compared in the same units.
 		TolLen = TolLen * FromCAD;
@@ -311,7 +311,7 @@ internal class RobotExporter
 		Clipboard.SetText(sLog);
 		ggBasic.printMessage("Log of changes written to system clipboard");
 		doc.Views.Redraw();
-		SolviFenUtil.Instance.eventWatcher.Resume(false);
+		GGRhinoUtil.Instance.eventWatcher.Resume(false);
 		return (int)Rhino.Commands.Result.Success;
 	}
 
@@ -648,7 +648,7 @@ internal class RobotExporter
 		Clipboard.SetText(sLog);
 		ggBasic.printMessage("Log of changes written to system clipboard");
 		doc.Views.Redraw();
-		SolviFenUtil.Instance.eventWatcher.Resume(false);
+		GGRhinoUtil.Instance.eventWatcher.Resume(false);
 		ggBasic.ni = ni;
 		return (int)Rhino.Commands.Result.Success;
 	}

@@ -18,6 +18,7 @@ using Karamba.Models;
 using Karamba;
 using System.Reflection;
 using Karamba.GHopper.Models;
+using ZenviNia.STEP;
 
 namespace ZenviNia
 {

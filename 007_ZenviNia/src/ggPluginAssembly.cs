@@ -50,8 +50,8 @@ namespace ZenviNia
             {
                 // The singleton is created here; every command and OnShutdown depend on it being
                 // set.
-                GGRhinoUtil.Instance = new GGRhinoUtil(this);
-                return GGRhinoUtil.Instance.init(ref errorMessage);
+                new GGRhinoUtil(this);
+                return GGRhinoUtil.Instance.Initialize(ref errorMessage);
             }
             catch (Exception e)
             {

@@ -5,6 +5,7 @@ using System.Drawing;              // just for Color
 using System.Windows.Forms;        // just for error messages in GUI application
 using Rhino;
 using Rhino.Geometry;
+using Rhino.Collections;
 using ZenviNia.Structure;
 using ZenviNia.Structure.ROBOT;
 using ZenviNia.Structure.Elements;

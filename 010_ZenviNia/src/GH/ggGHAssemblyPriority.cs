@@ -54,7 +54,7 @@ namespace ZenviNia.GH
                         if (isHeadless)
                         {
                             string errorMessage = "";
-                            bool isInitialised = (new GGRhinoUtil(null).init(ref errorMessage) == LoadReturnCode.Success);
+                            bool isInitialised = (new GGRhinoUtil(null).Initialize(ref errorMessage) == LoadReturnCode.Success);
                             if (!isInitialised)
                             {
                                 Console.WriteLine("XX Error initializing " + ggAssemblyInfo.mName+ " " + errorMessage);

@@ -349,7 +349,7 @@ namespace ZenviNia.GH
             if (Rhino.RhinoApp.IsRunningHeadless)
             {
                 ggGHSettingsDocObject gso = ggGHSettingsDocObject.FindSettings(doc);
-                if (gso != null && gso.DocumentUnits != DocumentUnitSystem.None)
+                if (gso != null && gso.DocumentUnits != UnitSystem.None)
                 {
                     GGRhino.GGRhino.setScales(gso.DocumentUnits);
                 }

@@ -50,7 +50,7 @@ public class IfcCompositeCurve : IfcBoundedCurve
 			createArray(obj, IfcJson.Segments, Segments, this, options);
 			obj[IfcJson.SelfIntersect] = mSelfIntersect.ToString();
 		}
-		protected override string BuildStringSTEP(ReleaseVersion release) { return "(" + string.Join(",", Segments.ConvertAll(x => "#" + x.StepId.ToString())) + ", " + ParserIfc.LogicalToString(mSelfIntersect); }
+		protected override string BuildStringSTEP(ReleaseVersion release) { return "(" + string.Join(",", Segments.ConvertAll(x => "#" + x.StepId.ToString())) + "), " + ParserIfc.LogicalToString(mSelfIntersect); }
 		internal override void ParseStepArguments(string p, ref int pos, ReleaseVersion release, int n, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
 			// Under IFC4X3 these two subtypes do not read a segment list here, so parsing goes

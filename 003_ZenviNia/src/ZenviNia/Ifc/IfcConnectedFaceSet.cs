@@ -14,7 +14,7 @@ namespace ZenviNia.Ifc
 	/// END_ENTITY;
     /// </summary>
     [global::System.Serializable]
-    public class IfcConnectedFaceSet : IfcTopologicalRepresentationItem
+    public partial class IfcConnectedFaceSet : IfcTopologicalRepresentationItem
     {
         /// <summary>
         /// mOriginalBrep and mOriginalFaces are set on the first optimization only. mOptimized
@@ -595,7 +595,7 @@ namespace ZenviNia.Ifc
                         continue;
                     }
                     Rhino.Geometry.Polyline plOut = openLoop.Polyline;
-                    Rhino.Geometry.Plane pl = CurveUtilities.GetPolylinePlane(plOut, tol);
+                    Rhino.Geometry.Plane pl = CurveApproximation.GetPolylinePlane(plOut, tol);
                     if (pl.IsValid)
                     {
                         double ang = ZenviNia.Geometry.BasicOpenNurbs.calcAngleBetweenVectors(pl.Normal, bfPlane.Normal);
@@ -779,11 +779,11 @@ namespace ZenviNia.Ifc
             // polyline within deviation. For a plain face only, a best-fit plane follows, and it
             // is used only if the face is thin against it.
             if (!plane.IsValid)
-                plane = CurveUtilities.GetPolylinePlane(polyline, deviation);
+                plane = CurveApproximation.GetPolylinePlane(polyline, deviation);
             Rhino.Geometry.Polyline planar = null;
             if (!plane.IsValid && nature == IfcTessellatedFaceSet.TessellationContext.TessVertex.Nature.None)
             {
-                plane = CurveUtilities.FindPolylinePlane(polyline, deviation, -1);
+                plane = CurveApproximation.FindPolylinePlane(polyline, deviation, -1);
                 Rhino.Geometry.BoundingBox box = face.GetBoundingBox(plane);
                 double height = Math.Max(box.Max.Z, box.Min.Z);
                 Rhino.Geometry.Vector2d extent = new Rhino.Geometry.Vector2d(box.Max.X - box.Min.X, box.Max.Y - box.Min.Y);
@@ -822,7 +822,7 @@ namespace ZenviNia.Ifc
                 if (planar != null)
                 {
                     planar.Add(planar[0]);
-                    if (CurveUtilities.HasSelfIntersection(planar, tol))
+                    if (CurveApproximation.HasSelfIntersection(planar, tol))
                         usePlane = false;
                 }
                 if (usePlane)
@@ -988,14 +988,14 @@ namespace ZenviNia.Ifc
             Rhino.Geometry.Curve crv = edge;
             if (crv == null)
                 return null;
-            double divisionLength = CurveUtilities.GetLength(crv, totalTol);
+            double divisionLength = CurveApproximation.GetLength(crv, totalTol);
             if (divisionLength < options.Tolerance)
                 return null;
             Rhino.Geometry.Polyline ptsPolyline = null;
             Rhino.Geometry.PolylineCurve pline = crv as Rhino.Geometry.PolylineCurve;
             if (pline != null)
                 ptsPolyline = pline.ToPolyline();
-            else if (CurveUtilities.IsNearlyLinear(crv, options.DeviationTolerance))
+            else if (CurveApproximation.IsNearlyLinear(crv, options.DeviationTolerance))
             {
                 Rhino.Geometry.Polyline p = new Rhino.Geometry.Polyline();
                 p.Add(crv.PointAtStart);
@@ -1003,7 +1003,7 @@ namespace ZenviNia.Ifc
                 ptsPolyline = p;
             }
             else
-                ptsPolyline = CurveUtilities.DivideCurve(crv, tol / 2, totalTol, options.ShortLineLength, conversion, options.AngleTolerance);
+                ptsPolyline = CurveApproximation.DivideCurve(crv, tol / 2, totalTol, options.ShortLineLength, conversion, options.AngleTolerance);
             if (ptsPolyline == null)
                 return null;
             CacheVertex start = cpVertices[iStart];
@@ -1060,7 +1060,7 @@ namespace ZenviNia.Ifc
                 if (trims.Count > 1 && !firstEdge.IsLinear(totalTol))
                 {
                     Rhino.Geometry.Arc arc = Rhino.Geometry.Arc.Unset, otherArc = Rhino.Geometry.Arc.Unset;
-                    if (firstEdge.TryGetArc(out arc, tol) || CurveUtilities.TryFitArc(firstEdge.ToNurbsCurve(), tol, totalTol, angTol, out arc))
+                    if (firstEdge.TryGetArc(out arc, tol) || CurveApproximation.TryFitArc(firstEdge.ToNurbsCurve(), tol, totalTol, angTol, out arc))
                     {
                         int[] adjacentFaces = firstEdge.AdjacentFaces();
                         if (adjacentFaces.Length == 2)
@@ -1072,7 +1072,7 @@ namespace ZenviNia.Ifc
                             {
                                 if (edge == null)
                                     continue;
-                                if (!(edge.TryGetArc(out otherArc, tol) || CurveUtilities.TryFitArc(edge, tol, totalTol, angTol, out otherArc)))
+                                if (!(edge.TryGetArc(out otherArc, tol) || CurveApproximation.TryFitArc(edge, tol, totalTol, angTol, out otherArc)))
                                 {
                                     isCircle = false;
                                     break;
@@ -1155,7 +1155,7 @@ namespace ZenviNia.Ifc
                                     bool atStart = seam.PointAtStart.DistanceTo(arc.Center) < seam.PointAtEnd.DistanceTo(arc.Center);
                                     Rhino.Geometry.Vector3d xAxis = (atStart ? seam.PointAtStart : seam.PointAtEnd) - arc.Center;
                                     Rhino.Geometry.Plane arcPlane = new Rhino.Geometry.Plane(arc.Center, xAxis, Rhino.Geometry.Vector3d.CrossProduct(arc.Plane.Normal, xAxis));
-                                    circle = CurveUtilities.ArcToPolyline(new Rhino.Geometry.Arc(new Rhino.Geometry.Circle(arcPlane, arc.Radius), ggBasic.TWOPI), 1, tol / 2);
+                                    circle = CurveApproximation.ArcToPolyline(new Rhino.Geometry.Arc(new Rhino.Geometry.Circle(arcPlane, arc.Radius), ggBasic.TWOPI), 1, tol / 2);
                                     int startIndex = atStart ? seam.StartVertex.VertexIndex : seam.EndVertex.VertexIndex;
                                     CacheVertex previous = cache.Vertices[startIndex];
                                     circleIndices.Add(startIndex);
@@ -1317,7 +1317,7 @@ namespace ZenviNia.Ifc
                 Rhino.Geometry.Polyline loop = face.Bounds.First().Bound.Polyline(tol);
                 if (loop != null)
                 {
-                    Rhino.Geometry.Plane pl = CurveUtilities.GetPolylinePlane(loop, tol);
+                    Rhino.Geometry.Plane pl = CurveApproximation.GetPolylinePlane(loop, tol);
                     // Any face without a plane through its outer loop aborts the whole
                     // optimization.
                     if ( !pl.IsValid)

@@ -47,7 +47,7 @@ namespace ZenviNia.Ifc
             // Arguments are written in a fixed order: base attributes, then the curve reference,
             // then the sense flag. ParseStepArguments reads them back in that order, so the two
             // must change together.
-            return base.BuildStringSTEP(release) + "," + mEdgeGeometry.StepId.ToString() + "," + ParserSTEP.BoolToString(mSameSense);
+            return base.BuildStringSTEP(release) + ",#" + mEdgeGeometry.StepId.ToString() + "," + ParserSTEP.BoolToString(mSameSense);
         }
         internal override void ParseStepArguments(string strDef, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
         {

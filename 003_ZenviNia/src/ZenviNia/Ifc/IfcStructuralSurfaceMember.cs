@@ -15,7 +15,7 @@ namespace ZenviNia.Ifc
 
     /// <summary>IfcStructuralSurfaceMember Class.</summary>
     [Serializable]
-    public class IfcStructuralSurfaceMember : IfcStructuralMember
+    public partial class IfcStructuralSurfaceMember : IfcStructuralMember
     {
         private IfcStructuralSurfaceMemberTypeEnum mPredefinedType;
         public IfcStructuralSurfaceMemberTypeEnum PredefinedType

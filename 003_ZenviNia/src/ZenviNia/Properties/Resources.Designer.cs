@@ -141,5 +141,23 @@ namespace ZenviNia.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        internal static string Magnitude {
+            get {
+                return ResourceManager.GetString("Magnitude", resourceCulture);
+            }
+        }
+        
+        internal static string Vector3 {
+            get {
+                return ResourceManager.GetString("Vector3", resourceCulture);
+            }
+        }
+        
+        internal static string NoResultsElement {
+            get {
+                return ResourceManager.GetString("NoResultsElement", resourceCulture);
+            }
+        }
     }
 }

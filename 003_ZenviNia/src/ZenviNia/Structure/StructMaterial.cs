@@ -11,7 +11,7 @@ namespace ZenviNia.Structure
     /// <summary>
     /// Class that defines physical characteristics of <see cref="StructMaterial"/>.  Class has tailored properties that are used depdending on the <see cref="StructMaterial.mMaterialType"/>.
     /// </summary>
-    public class StructMaterial : StructObj
+    public partial class StructMaterial : StructObj
     {
         #region Properties
         public enum MaterialTypes
@@ -21,7 +21,8 @@ namespace ZenviNia.Structure
             CONCRETE = 2,
             ALUMINIUM = 3,
             TIMBER = 4,
-            OTHER = 5
+            OTHER = 5,
+            Default = ALL, Generic = OTHER, Steel = STEEL, Concrete = CONCRETE, I_E_MAT_GENERIC_STEEL = STEEL, I_E_MAT_STEEL_EN1993 = STEEL, TimberString = TIMBER, GG_Timber = TIMBER, TE_ROBOT_MAT_NONE = ALL, CUSTOM = OTHER
         }
         /// <summary>
         /// Standard <see cref="StructMaterial"/>s
@@ -32,7 +33,8 @@ namespace ZenviNia.Structure
             CONC_SHORT = 1,
             CONC_LONG = 2,
             ALUMINIUM = 3,
-            GLASS = 4
+            GLASS = 4,
+            Unset = -1
         }
         /// <summary>
         /// New materials are OTHER unless a constructor or the catalogue type says otherwise.

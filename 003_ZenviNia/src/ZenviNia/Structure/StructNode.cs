@@ -19,7 +19,7 @@ namespace ZenviNia.Structure
         /// <summary>
         /// Coordinate of <see cref="StructNode"/>.
         /// </summary>
-        public Point3d Point { get { return ModelPoint * SolviFen.SolviFen.mScaleToCAD; } set { ModelPoint = value * SolviFen.SolviFen.mScaleFromCAD; } }
+        public Point3d Point { get { return ModelPoint * GGRhino.GGRhino.mScaleToCAD; } set { ModelPoint = value * GGRhino.GGRhino.mScaleFromCAD; } }
         protected Point3d mPt;
         /// <summary>
         /// ModelPoint is held in model units; the setter also moves the drawing's point object, if
@@ -40,11 +40,11 @@ namespace ZenviNia.Structure
                     Point3d p = ppo.PointGeometry.Location;
                     // Brings the drawing location back into model space so it can be compared with
                     // the new model point.
-                    p.Transform(SolviFen.SolviFen.mXformFromCAD);
+                    p.Transform(GGRhino.GGRhino.mXformFromCAD);
                     // The move is worked out in model units and scaled back to CAD units. Example:
                     // with a model move of 0.5 and a scale to CAD of 1000, the object moves by
                     // 500.
-                    Transform xform = Rhino.Geometry.Transform.Translation((ModelPoint - p) * SolviFen.SolviFen.mScaleToCAD);
+                    Transform xform = Rhino.Geometry.Transform.Translation((ModelPoint - p) * GGRhino.GGRhino.mScaleToCAD);
                     // The final true replaces the original object rather than adding a moved copy,
                     // so Guid keeps naming the same node point.
                     Rhino.RhinoDoc.ActiveDoc.Objects.Transform(Guid, xform, true);
@@ -256,7 +256,7 @@ namespace ZenviNia.Structure
                 doc.Objects.Delete(ro.Id, true);
             Point3d pt = ModelPoint;
             // Stored in model units, so it is transformed to CAD space before being added.
-            pt.Transform(SolviFen.SolviFen.mXformToCAD);
+            pt.Transform(GGRhino.GGRhino.mXformToCAD);
             ObjectAttributes oa = doc.CreateDefaultAttributes();
             oa.LayerIndex = StructureModel.Current.NodeLayer.LayerIndex;
             // Keeps the layer colour unless the node has its own colour.

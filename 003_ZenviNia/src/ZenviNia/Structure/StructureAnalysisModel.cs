@@ -82,7 +82,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     ggBasic.warningsOLE(false);
     bool flag = true;
     Model model1 = (Model) null;
-    IRobotProjectType enumerator = a_options.ProjectType;
+    IRobotProjectType enumerator = (IRobotProjectType) a_options.ProjectType;
     if (a_app != null)
     {
       // The host application is hidden and made non-interactive while it is built. The success
@@ -363,7 +363,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                   // host's default stays.
                   if (Math.Abs(cms.YieldStrength) > 1E-06)
                     data.RE = cms.YieldStrength;
-                  IRobotMaterialType mMaterialType = cms.mMaterialType;
+                  IRobotMaterialType mMaterialType = (IRobotMaterialType) cms.mMaterialType;
                   data.Type = mMaterialType;
                   if (cms.mMaterialType == StructMaterial.MaterialTypes.TIMBER)
                   {
@@ -1477,7 +1477,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         {
           IRobotMaterialData data2 = (IRobotMaterialData) robotLabel.Data;
           // RO / 9.806 turns unit weight back into density, which reverses BakeMaterials.
-          StructMaterial structMaterial = new StructMaterial(this.chb.Materials.byq(1), data2.Name, data2.E, data2.NU, data2.GMean, data2.RO / 9.806, data2.LX, data2.DumpCoef, data2.Type);
+          StructMaterial structMaterial = new StructMaterial(this.chb.Materials.byq(1), data2.Name, data2.E, data2.NU, data2.GMean, data2.RO / 9.806, data2.LX, data2.DumpCoef, (StructMaterial.MaterialTypes) data2.Type);
           this.chb.Materials.Add(structMaterial);
         }
         else if (robotLabel.Type == (IRobotLabelType) 21)
@@ -1605,13 +1605,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               intList.Add(factor.CaseNumber);
             }
           }
-          StructLoadCaseCombination loadCaseCombination = new StructLoadCaseCombination(robotCaseCombination.Number, robotCaseCombination.Name, robotCaseCombination.CombinationType, intList, doubleList);
+          StructLoadCaseCombination loadCaseCombination = new StructLoadCaseCombination(robotCaseCombination.Number, robotCaseCombination.Name, (StructLoadCaseCombination.Type) robotCaseCombination.CombinationType, intList, doubleList);
           this.chb.LoadCaseCombinations.Add(loadCaseCombination);
         }
       }
       else if (caseObject is IRobotSimpleCase irobotSimpleCase)
       {
-        this.chb.LoadCases.Add(new StructLoadCase(irobotSimpleCase.Number, irobotSimpleCase.Name, irobotSimpleCase.Type, irobotSimpleCase.Nature));
+        this.chb.LoadCases.Add(new StructLoadCase(irobotSimpleCase.Number, irobotSimpleCase.Name, (StructLoadCase.TYPE) irobotSimpleCase.Type, (StructLoadCase.NATURE) irobotSimpleCase.Nature));
         int count = irobotSimpleCase.Records.Count;
         for (int index4 = 1; index4 <= count; ++index4)
         {
@@ -1841,7 +1841,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   {
     // The point tolerance of the replaced options is kept in cgu before cgz is reset to defaults.
     if (StructureModel.cgz != null)
-      StructureModel.cgu = StructureModel.cgz.pointTol;
+      this.cgu = StructureModel.cgz.pointTol;
     // The angle 0.0010471975511965976 rad is 0.06 degrees, so cgt ≈ 0.99999945. It is a cosine
     // threshold for near-parallel tests.
     StructureModel.cgt = Math.Cos(0.0010471975511965976);
@@ -3329,10 +3329,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         cml?.ToIfc(sourceStructuralAnalysisModel, options, new List<int>());
       }
     }
-    List<IfcStructuralSurfaceMember.acx> list1 = pxBuildingStoreys.ConvertAll<IfcStructuralSurfaceMember.acx>(x => new IfcStructuralSurfaceMember.acx(x));
+    List<IfcStructuralSurfaceMember.StructSurfaceEntities> list1 = pxBuildingStoreys.ConvertAll<IfcStructuralSurfaceMember.StructSurfaceEntities>(x => new IfcStructuralSurfaceMember.StructSurfaceEntities(x));
     // With no storey, elements go into a placeholder storey at elevation 0.
     if (pxBuildingStoreys.Count == 0)
-      list1.Add(new IfcStructuralSurfaceMember.acx(new IfcBuildingStorey((IfcFacility) building, StringTable.qtp(11713), 0.0)));
+      list1.Add(new IfcStructuralSurfaceMember.StructSurfaceEntities(new IfcBuildingStorey((IfcFacility) building, StringTable.qtp(11713), 0.0)));
     int last7 = this.chb.Bars.Last + 1;
     List<StructElem> structElemList = new List<StructElem>();
     for (int num = 1; num < last7; ++num)
@@ -3363,7 +3363,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         surface.ConvertToIfc(building, options, construction, list1);
       }
     }
-    foreach (IfcStructuralSurfaceMember.acx acx in list1)
+    foreach (IfcStructuralSurfaceMember.StructSurfaceEntities acx in list1)
     {
       IfcSpatialElement containerObject = acx.iyk;
       // With exactly one storey, slabs are placed directly in the building.

@@ -308,7 +308,7 @@ namespace ZenviNia.GH.Structure
                         }
                         // Element and node numbering start from the lowest ids in the options.
                         StructElem.StructFiniteElemAtts att = new StructElem.StructFiniteElemAtts(options.mLowElem, "", i, Color.Empty, false, options.mLowNode, null, null, tolerance);
-                        List<IStructFiniteElement> structElements = ggGHUtil.MeshFacetedBrep(prop.Value.ID, brep, att, pts,targetSize, ref newNodes, true);
+                        List<IStructFiniteElement> structElements = ggGHUtil.MeshFacetedBrep(prop.Value.ID, brep, att, pts,targetSize, out newNodes, true);
                         List<GH_FiniteElem > elements = new List<GH_FiniteElem >(structElements.Count);
                         // Null entries from the mesher are dropped. Only real elements are tracked
                         // and output.
@@ -434,7 +434,7 @@ namespace ZenviNia.GH.Structure
                     // The quad correction flag from the options decides whether non-compliant
                     // quads are handled. meshIssues collects the faces that breach the shape
                     // checks.
-                    List<IStructFiniteElement> structElements = ggGHUtil.MeshGenFE(eids, mesh, att, ref newNodes, options.mCorrection, o, a,null, ref meshIssues);
+                    List<IStructFiniteElement> structElements = ggGHUtil.MeshGenFE(eids, mesh, att, out newNodes, options.mCorrection, o, a,null, out meshIssues);
                     List<GH_FiniteElem> elements = new List<GH_FiniteElem>(structElements.Count);
                     for (int i = 0; i < structElements.Count; i++)
                     {

@@ -142,7 +142,7 @@ namespace ZenviNia.GH.Structure
                             // as a point (with its ID left at its negative default). An element is
                             // only allocated once inputs 0 to 3 have all resolved, so at least
                             // three corners are present. N4 may be absent.
-                            IStructFiniteElement SS = ggGHUtil.allocateFE(iProp, iNode1, iNode2, iNode3, iNode4, P1, P2, P3, P4, null, Vector3d.Unset, GHAngle.Value, out SS2_Extra, attExtra, true);
+                            IStructFiniteElement SS = ggGHUtil.allocateFE(iProp, iNode1, iNode2, iNode3, iNode4, P1, P2, P3, P4, null, Vector3d.Unset, GHAngle.Value, ref SS2_Extra, attExtra, true);
                             if (SS != null)
                             {
                                 DA.SetData(0, new GH_FiniteElem(SS));

@@ -8,6 +8,9 @@ using ZenviNia.Structure.Props;
 using Grasshopper.Kernel.Types;
 using System.Drawing;
 using System.Windows.Forms;
+using StructLoads = ZenviNia.Structure.StructLoads;
+using ROBOT = ZenviNia.Structure.ROBOT;
+using Results = ZenviNia.Structure.Results;
 
 namespace ZenviNia.GH.Structure
 {
@@ -517,7 +520,7 @@ namespace ZenviNia.GH.Structure
                     // A stored value of "EXPLOTATION" (any case) is read as SERVICELOAD; any other
                     // string must match a TYPE member name exactly, since Enum.Parse is called
                     // without ignoring case.
-                    Value = (String.Compare("EXPLOTATION", s, true) == 0 ? StructLoads.StructLoadCase.TYPE.SERVICELOAD : (StructLoads.StructLoadCase.TYPE)Enum.Parse(typeof(StructLoads.StructLoadCase.TYPE), s));
+                    Value = (String.Compare("EXPLOTATION", s, true) == 0 ? StructLoads.StructLoadCase.TYPE.LIVE : (StructLoads.StructLoadCase.TYPE)Enum.Parse(typeof(StructLoads.StructLoadCase.TYPE), s));
                 }
             }
             catch (Exception) { }
@@ -527,18 +530,18 @@ namespace ZenviNia.GH.Structure
     }
     public class GH_LoadCaseNature : GH_BRASATECEnum<StructLoads.StructLoadCase.NATURE>
     {
-        public GH_LoadCaseNature() : base(StructLoads.StructLoadCase.NATURE.STATIC) { }
+        public GH_LoadCaseNature() : base(StructLoads.StructLoadCase.NATURE.LINEAR) { }
         public GH_LoadCaseNature(StructLoads.StructLoadCase.NATURE a) : base(a) { }
     }
     public class GH_LoadComboType : GH_BRASATECEnum<StructLoads.StructLoadCaseCombination.Type>
     {
-        public GH_LoadComboType() : base(StructLoads.StructLoadCaseCombination.Type.ADD) { }
+        public GH_LoadComboType() : base(StructLoads.StructLoadCaseCombination.Type.ULTIMATE) { }
         public GH_LoadComboType(StructLoads.StructLoadCaseCombination.Type a) : base(a) { }
     }
 
     public class GH_CableAssemType : GH_BRASATECEnum<ROBOT.RobotCableAssembling>
     {
-        public GH_CableAssemType() : base(ROBOT.RobotCableAssembling.SAG_ELEMENT) { }
+        public GH_CableAssemType() : base(ROBOT.RobotCableAssembling.I_E_CABLE_ASSEMBLING_FORCE) { }
         public GH_CableAssemType(ROBOT.RobotCableAssembling a) : base(a) { }
     }
     public class GH_MeshingParameters : GH_Goo<ROBOT.RobotMeshing>
@@ -588,12 +591,12 @@ namespace ZenviNia.GH.Structure
     }
     public class GH_CladdingLoadDistType : GH_BRASATECEnum<ROBOT.RobotPanel.CladdingLoadDist>
     {
-        public GH_CladdingLoadDistType() : base(ROBOT.RobotPanel.CladdingLoadDist.SELF_WEIGHT) { }
+        public GH_CladdingLoadDistType() : base(ROBOT.RobotPanel.CladdingLoadDist.Single) { }
         public GH_CladdingLoadDistType(ROBOT.RobotPanel.CladdingLoadDist a) : base(a) { }
     }
     public class GH_StructPanelType : GH_BRASATECEnum<ROBOT.RobotPanel.Type>
     {
-        public GH_StructPanelType() : base(ROBOT.RobotPanel.Type.DRY) { }
+        public GH_StructPanelType() : base(ROBOT.RobotPanel.Type.UNDEFINED) { }
         public GH_StructPanelType(ROBOT.RobotPanel.Type a) : base(a) { }
     }
     internal class GH_RobotPanel : GH_GeometricGoo<ROBOT.RobotPanel>, IGH_BakeAwareData, IGH_PreviewData

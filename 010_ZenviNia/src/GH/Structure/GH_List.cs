@@ -7,6 +7,7 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using ZenviNia.Structure;
 using System.Drawing;
+using StructLists = ZenviNia.Structure.StructLists;
 
 namespace ZenviNia.GH.Structure
 {
@@ -30,8 +31,8 @@ namespace ZenviNia.GH.Structure
         internal void setList(String name, int loID, List<String> ids, Color col)
         {
             if (!(Value is null))
-                Utilities.ggGHUtil.releaseList(Value.ID);
-            Value = Utilities.ggGHUtil.allocateList(mType, loID, name, ids, col);
+                ggGHUtil.releaseList(Value.ID);
+            Value = ggGHUtil.allocateList(mType, loID, name, ids, col);
         }
 
         public override string ToString()

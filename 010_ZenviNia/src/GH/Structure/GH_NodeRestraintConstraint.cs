@@ -3,6 +3,7 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using GH_IO.Serialization;
 using ZenviNia.Structure;
+using StructLoads = ZenviNia.Structure.StructLoads;
 
 namespace ZenviNia.GH.Structure
 {

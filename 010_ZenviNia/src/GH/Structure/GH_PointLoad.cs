@@ -3,6 +3,7 @@ using Grasshopper.Kernel;
 using ZenviNia.Structure;
 using Grasshopper.Kernel.Types;
 using ZenviNia.Ifc;
+using StructLoads = ZenviNia.Structure.StructLoads;
 
 namespace ZenviNia.GH.Structure
 {

@@ -6,6 +6,7 @@ using Rhino.Geometry;
 using ZenviNia.Ifc;
 using ZenviNia.Structure.Results;
 using ZenviNia.Structure.StructLoads;
+using Result = ZenviNia.Structure.StructLoads.Result;
 
 namespace ZenviNia.GH.Structure
 {

@@ -6,6 +6,8 @@ using Rhino;
 using Rhino.Geometry;
 using Rhino.DocObjects;
 using ZenviNia.Structure;
+using ROBOT = ZenviNia.Structure.ROBOT;
+using Elements = ZenviNia.Structure.Elements;
 
 namespace ZenviNia.GH.Structure
 {
@@ -900,7 +902,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class GH_BarType : GH_BRASATECEnum<ROBOT.RobotBar.BARTYPE>
     {
-        public GH_BarType() : base(ROBOT.RobotBar.BARTYPE.IT_NONE) { }
+        public GH_BarType() : base(ROBOT.RobotBar.BARTYPE.Default) { }
         public GH_BarType(ROBOT.RobotBar.BARTYPE a) : base(a) { }
     }
     /// <summary>

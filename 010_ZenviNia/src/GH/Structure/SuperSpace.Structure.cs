@@ -62,7 +62,7 @@ namespace ZenviNia.GH.Structure
                         // The opening list is always empty here, so panels from this component
                         // never have openings.
                         List<Polyline> openings = new List<Polyline>();
-                        RobotPanel panel = ggGHUtil.allocatePanel(pl, ghp.Value, openings, RobotPanel.Type.CLADDING);
+                        RobotPanel panel = ggGHUtil.allocatePanel(pl, ghp.Value, openings, RobotPanel.Type.CLADDING, null, null, null, Vector3d.Unset, null);
                         // A null result from the allocator leaves the output empty and records no
                         // ID, so ClearData never releases it.
                         if (panel != null)
@@ -368,7 +368,7 @@ namespace ZenviNia.GH.Structure
 
                             // Thickness is converted from model units with the CAD scale factor;
                             // for example, 200 at a factor of 0.001 gives 0.2.
-                            ZenviNia.Structure.Props.Struct2DProp spropNew = new Robot2dPropOrthotropic(0, name, matname, thick * SolviFen.SolviFen.mScaleFromCAD, rm, vdir);
+                            ZenviNia.Structure.Props.Struct2DProp spropNew = new Robot2dPropOrthotropic(0, name, matname, thick * GGRhino.GGRhino.mScaleFromCAD, rm, vdir);
 
                             // The allocated ID is stored so that ClearData can release this
                             // property later.
@@ -456,7 +456,7 @@ namespace ZenviNia.GH.Structure
                                 mat = new StructMaterial(0, matname);
                             }
 
-                            double mScaleFromCAD = SolviFen.SolviFen.mScaleFromCAD;
+                            double mScaleFromCAD = GGRhino.GGRhino.mScaleFromCAD;
 
                             // Dimensions are passed as height, spacing, core height, offset and
                             // then core width, which is not the input order; offset (c) comes

@@ -85,7 +85,7 @@ namespace ZenviNia.GH.Structure
 
                     topology.Transform(GGRhino.GGRhino.mXformFromCAD);
                     Brep b = null;
-                    ZenviNia.Structure.ROBOT.RobotPanel sPanel = ggGHUtil.allocateCladding(topology, ghp, gLoad.Value, localX, out b);
+                    ZenviNia.Structure.ROBOT.RobotPanel sPanel = ggGHUtil.allocateCladding(topology, ghp, gLoad.Value, localX, ref b);
                     // The panel ID is recorded even when no Brep results, so it is still released;
                     // output is set only when a Brep was produced.
                     mExistData.Add(sPanel.ID);

@@ -80,7 +80,7 @@ namespace ZenviNia.GH.Structure
                     DA.GetData(2, ref gLoad);
                     topology.Transform(ZenviNia.GGRhino.GGRhino.mXformFromCAD);
                     Brep b = null;
-                    ZenviNia.Structure.ROBOT.RobotPanel sPanel = ggGHUtil.allocateCladding(topology, ghp, gLoad.Value, Vector3d.Unset, out b);
+                    ZenviNia.Structure.ROBOT.RobotPanel sPanel = ggGHUtil.allocateCladding(topology, ghp, gLoad.Value, Vector3d.Unset, ref b);
                     // The ID is tracked whether or not a Brep came back, so release still happens.
                     mExistData.Add(sPanel.ID);
                     if(b != null)

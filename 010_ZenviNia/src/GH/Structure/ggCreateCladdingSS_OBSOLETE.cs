@@ -48,7 +48,7 @@ namespace ZenviNia.GH.Structure
                     topology.Transform(ZenviNia.GGRhino.GGRhino.mXformFromCAD);
                     Brep b = null;
                     // Null is passed for openings rather than an empty list.
-                    ZenviNia.Structure.ROBOT.RobotPanel sPanel = ggGHUtil.allocateCladding(topology, (List<Polyline>)null, RobotPanel.CladdingLoadDist.Single, Vector3d.Unset, out b);
+                    ZenviNia.Structure.ROBOT.RobotPanel sPanel = ggGHUtil.allocateCladding(topology, (List<Polyline>)null, RobotPanel.CladdingLoadDist.Single, Vector3d.Unset, ref b);
                     // Tracked for release even if no Brep results.
                     mExistData.Add(sPanel.ID);
                     if(b != null)

@@ -6,6 +6,7 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
+using ROBOT = ZenviNia.Structure.ROBOT;
 
 namespace ZenviNia.GH.Structure
 {
@@ -43,7 +44,7 @@ namespace ZenviNia.GH.Structure
             string[] names = Enum.GetNames(typeof(ROBOT.RobotPanel.Type));
             // The integer input defaults to Shell, but only as persistent data; SolveInstance
             // starts from 0 and relies on GetData to supply it.
-            pManager.AddIntegerParameter("Type", "T", "Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)ROBOT.RobotPanel.Type.Shell);
+            pManager.AddIntegerParameter("Type", "T", "Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)ROBOT.RobotPanel.Type.UNDEFINED);
             ggGHBasic.setIntParameterWithEnum(pManager[1] as Param_Integer, names);
             pManager.AddCurveParameter("Perimeter", "P", "Polyline for Panel Perimeter", GH_ParamAccess.item);
             pManager.AddCurveParameter("Openings", "O", "Polyline Opening perimeters", GH_ParamAccess.list);
@@ -74,7 +75,7 @@ namespace ZenviNia.GH.Structure
                     GH_Struct2dProp prop = null;
                     if (DA.GetData(0, ref prop))
                     {
-                        ROBOT.RobotPanel.Type type = ROBOT.RobotPanel.Type.Shell;
+                        ROBOT.RobotPanel.Type type = ROBOT.RobotPanel.Type.UNDEFINED;
                         // If the Type input gives no data this stays 0, not Shell, so the enum
                         // member with value 0 is used, whatever it is.
                         int itype = 0;

@@ -67,7 +67,7 @@ namespace ZenviNia.GH.Structure
                                     Surface s = null;
                                     // The ID is recorded straight after allocation so ClearData
                                     // can release it later.
-                                    sPanel = ggGHUtil.allocateGeoRevolve(topology, gAng.Value, gLine.Value, gName.Value, gInt.Value, out s);
+                                    sPanel = ggGHUtil.allocateGeoRevolve(topology, gAng.Value, gLine.Value, gName.Value, gInt.Value, ref s);
 
                                     mExistData.Add(sPanel.ID);
                                     DA.SetData(0, new GH_Surface(s));

@@ -16,7 +16,7 @@ using ZenviNia.Structure.Elements;
 using System.Windows.Forms;
 using System.Linq;
 using ZenviNia.Structure.Props;
-using ZenviNia.Structure.ROBOT.RobotSupport;
+using static ZenviNia.Structure.ROBOT.RobotSupport;
 
 namespace ZenviNia.GH.Structure
 {
@@ -524,7 +524,7 @@ namespace ZenviNia.GH.Structure
         /// </summary>
         public override bool IsBakeCapable => false;
 
-        public override Guid ComponentGuid => new Guid("98409f2a-fd4f-41fe-9548-939a801b0d84");
+        public override Guid ComponentGuid => new Guid("9ee7ec05-e43f-4829-af10-a4254c1656ff");
 
         protected override System.Drawing.Bitmap Icon => ggGH.mBeamRel;
     }

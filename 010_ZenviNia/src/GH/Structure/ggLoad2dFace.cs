@@ -30,7 +30,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddVectorParameter("Pressure", "P", "Pressure", GH_ParamAccess.item);
             pManager.AddBooleanParameter("Local Axis", "L", "Local Axis", GH_ParamAccess.item, false);
             pManager.AddBooleanParameter("Projected", "P", "Projected Loads", GH_ParamAccess.item, false);
-            string[] names = Enum.GetNames(typeof(ZenviNia.Structure.Units.Stress));
+            string[] names = Enum.GetNames(typeof(ZenviNia.Units.Stress));
             // This is a plain integer input whose description lists the Stress enum names,
             // defaulting to index 1.
             pManager.AddIntegerParameter("Units", "U", "Units " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, 1);

@@ -39,7 +39,7 @@ namespace ZenviNia.GH.Structure
             // rather than an integer default.
             ParameterPressure param = new ParameterPressure();
             param.SetPersistentData(new GH_Integer(1));
-            ggGHBasic.setIntParameterWithEnum(param, Enum.GetNames(typeof(ZenviNia.Structure.Units.Stress)));
+            ggGHBasic.setIntParameterWithEnum(param, Enum.GetNames(typeof(ZenviNia.Units.Stress)));
             pManager.AddParameter(param, "Pressure Unit", "U", "Pressure Unit", GH_ParamAccess.item);
         }
 

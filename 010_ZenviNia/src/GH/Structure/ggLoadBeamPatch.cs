@@ -52,7 +52,7 @@ namespace ZenviNia.GH.Structure
             ParameterForcePerLength param = new ParameterForcePerLength();
             // The unit always defaults to index 1, with no check of the document's unit system.
             param.SetPersistentData(new GH_Integer(1));
-            ggGHBasic.setIntParameterWithEnum(param, Enum.GetNames(typeof(ZenviNia.Structure.Units.ForcePerLength)));
+            ggGHBasic.setIntParameterWithEnum(param, Enum.GetNames(typeof(ZenviNia.Units.ForcePerLength)));
             pManager.AddParameter(param, "Load Units", "U", "Load Unit", GH_ParamAccess.item);
         }
 

@@ -39,7 +39,7 @@ namespace ZenviNia.GH.Structure
             // The unit input defaults to index 5 when the active Rhino document is imperial and to
             // index 1 otherwise, so the same default gives a different unit per document.
             param.SetPersistentData(new GH_Integer(isActiveRhinoImperial() ? 5 : 1));
-            ggGHBasic.setIntParameterWithEnum(param, Enum.GetNames(typeof(ZenviNia.Structure.Units.ForcePerLength)));
+            ggGHBasic.setIntParameterWithEnum(param, Enum.GetNames(typeof(ZenviNia.Units.ForcePerLength)));
             pManager.AddParameter(param, "Load Units", "U", "Load Unit", GH_ParamAccess.item);
         }
 

@@ -6,6 +6,8 @@ using Rhino.Geometry;
 using ZenviNia.Structure;
 using ZenviNia.Structure.ROBOT;
 using ZenviNia.GGRhino;
+using StructLoads = ZenviNia.Structure.StructLoads;
+using StructLists = ZenviNia.Structure.StructLists;
 
 namespace ZenviNia.GH.Structure
 {
@@ -15,7 +17,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadBeamUniformMoment : ggGHComp
     {
-        public ggLoadBeamUniformMoment() : base(ggGH.mPref + "LoadCrvUDM", "ggCUDM", "Create Uniform Distributed Moment Loads for Curve Elements", ZenviNia.ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
+        public ggLoadBeamUniformMoment() : base(ggGH.mPref + "LoadCrvUDM", "ggCUDM", "Create Uniform Distributed Moment Loads for Curve Elements", ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
         public override GH_Exposure Exposure { get { return GH_Exposure.quinary; } }
         protected override System.Drawing.Bitmap Icon { get { return ZenviNia.Properties.Resources.TributoryLoad; } }
         protected override void RegisterInputParams(GH_InputParamManager pManager)

@@ -137,7 +137,7 @@ namespace ZenviNia.GH.Structure
             {
                 // Only node lists can carry node loads. Lists of any other element type stop here
                 // with an error and produce no output.
-                if (SL.Type != ZenviNia.Structure.StructLists.StructList.ListType.Node)
+                if (SL.Type != ZenviNia.Structure.StructLists.StructListType.NODE)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Structural List must comprise of nodes");
                     return;
@@ -270,7 +270,7 @@ namespace ZenviNia.GH.Structure
             GH_List list = objects as GH_List;
             if (list != null && list.Value is ZenviNia.Structure.StructLists.StructList SL)
             {
-                if (SL.Type != ZenviNia.Structure.StructLists.StructList.ListType.Node)
+                if (SL.Type != ZenviNia.Structure.StructLists.StructListType.NODE)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Structural List must comprise of nodes");
                     return;

@@ -7,6 +7,7 @@ using Grasshopper.Kernel.Parameters;
 using ZenviNia.Structure;
 using ZenviNia.GGRhino;
 using ZenviNia.Structure.ROBOT;
+using StructLoads = ZenviNia.Structure.StructLoads;
 
 namespace ZenviNia.GH.Structure
 {
@@ -16,7 +17,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoad2dContourThreePoint : ggGHComp
     {
-        public ggLoad2dContourThreePoint() : base(ggGH.mPref + "Load2dContour3Point", "ggCL", "Create Contour loads for 2d Elements. Specify Loading Data with 3 Points", ZenviNia.ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
+        public ggLoad2dContourThreePoint() : base(ggGH.mPref + "Load2dContour3Point", "ggCL", "Create Contour loads for 2d Elements. Specify Loading Data with 3 Points", ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
         public override GH_Exposure Exposure { get { return GH_Exposure.senary; } }
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
@@ -96,7 +97,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoad2dContour : ggGHComp
     {
-        public ggLoad2dContour() : base(ggGH.mPref + "Load2dContourUniform", "ggCL", "Create Contour loads for 2d Elements", ZenviNia.ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
+        public ggLoad2dContour() : base(ggGH.mPref + "Load2dContourUniform", "ggCL", "Create Contour loads for 2d Elements", ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
         public override GH_Exposure Exposure { get { return GH_Exposure.senary; } }
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {

@@ -8,6 +8,8 @@ using Rhino.Geometry;
 using ZenviNia.Structure;
 using ZenviNia.Structure.ROBOT;
 using ZenviNia.GGRhino;
+using StructLoads = ZenviNia.Structure.StructLoads;
+using StructLists = ZenviNia.Structure.StructLists;
 
 namespace ZenviNia.GH.Structure
 {
@@ -17,7 +19,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadFaceLine : ggGHComp
     {
-        public ggLoadFaceLine() : base(ggGH.mPref+"LoadPanelLineLoad", "ggPLL", "Create Line Load on Panel Elements",  ZenviNia.ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
+        public ggLoadFaceLine() : base(ggGH.mPref+"LoadPanelLineLoad", "ggPLL", "Create Line Load on Panel Elements",  ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
         public override GH_Exposure Exposure { get { return GH_Exposure.tertiary; } }
         protected override System.Drawing.Bitmap Icon { get { return ZenviNia.Properties.Resources.TributoryLoad; } }
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -133,7 +135,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggLoadFace3Point : ggGHComp
     {
-        public ggLoadFace3Point() : base(ggGH.mPref + "LoadPanel3PointLoad", "ggPLL", "Create 3Point Load on Panel Elements", ZenviNia.ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
+        public ggLoadFace3Point() : base(ggGH.mPref + "LoadPanel3PointLoad", "ggPLL", "Create 3Point Load on Panel Elements", ggGH.mGHCat, ggGH.mGHSubCat + "Loads") { }
         public override GH_Exposure Exposure { get { return GH_Exposure.tertiary; } }
         protected override System.Drawing.Bitmap Icon { get { return ZenviNia.Properties.Resources.TributoryLoad; } }
         protected override void RegisterInputParams(GH_InputParamManager pManager)

@@ -12,6 +12,8 @@ using ZenviNia.GGRhino;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
 using ZenviNia.Structure.Props;
+using StructLoads = ZenviNia.Structure.StructLoads;
+using StructLists = ZenviNia.Structure.StructLists;
 
 namespace ZenviNia.GH.Structure
 {
@@ -73,7 +75,7 @@ namespace ZenviNia.GH.Structure
                 // The helper fills all the lists passed in and returns the summary as one list of
                 // strings per branch. Combinations are collected here but never sent to any
                 // output.
-                List<List<string>> summary = ZenviNia.GGRhino.ggGHUtil.ModelDecompose(nodes, beams, area, materials, props, props2D, lists, cases, combos);
+                List<List<string>> summary = ZenviNia.ggGHUtil.ModelDecompose(nodes, beams, area, materials, props, props2D, lists, cases, combos);
 
                 GH_Structure<Grasshopper.Kernel.Types.GH_String> outSummary = new GH_Structure<Grasshopper.Kernel.Types.GH_String>();
                 // Each inner summary list becomes its own branch, so branch {j} holds summary[j];

@@ -16,7 +16,6 @@ using Grasshopper.Kernel.Types;
 using Rhino.Runtime.InteropWrappers;
 using GH_IO.Serialization;
 using Grasshopper.GUI;
-using ZenviNia.Structure.LoadCombination;
 using ZenviNia.Structure.StructLoads;
 using ZenviNia.Structure.FEM;
 

@@ -14,7 +14,6 @@ using System.Drawing;
 using ZenviNia.Structure.Limits;
 using Grasshopper.Kernel.Types;
 using GH_IO.Serialization;
-using ZenviNia.Structure.LoadCombination;
 using ZenviNia.Structure.StructLoads;
 using ZenviNia.Structure.FEM;
 
@@ -87,7 +86,7 @@ namespace ZenviNia.GH.Structure
                     // queries, with query i built for caseIDs[i].
                     for (int i = 0; i < loadCases.Count; i++)
                     {
-                        ResultsExtractPanelReduced ex = ggGHUtil.createResultPanelReduced(panels, caseIDs[i], cutPosition);
+                        ResultExtract2dPanelReduced ex = ggGHUtil.createResultPanelReduced(panels, caseIDs[i], cutPosition);
                         extracts.Add(new GH_ResultsExtract(ex));
                     }
                     DA.SetDataList(0, extracts);

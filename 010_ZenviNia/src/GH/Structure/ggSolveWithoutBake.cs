@@ -9,7 +9,6 @@ using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
 using ZenviNia.Structure.Results;
 using Rhino;
-using SpreadsheetLight;
 
 using Grasshopper.Kernel.Data;
 using Rhino.Geometry;

@@ -2719,7 +2719,7 @@ namespace ZenviNia.Structure.Elements
             {
 
             }
-            public StructFiniteElemAtts(int lowID, string name, int group, Color col, bool dummy, int lowNodeID, StructElementRelease[] releases, Vector3d[] offsets, double coincTol, double angle)
+            public StructFiniteElemAtts(int lowID, string name, int group, Color col, bool dummy, int lowNodeID, StructElementRelease[] releases, Vector3d[] offsets, double coincTol, double angle = 0)
                 : base (lowID, name, group, col, dummy)
             {
                 mLowNodeID = lowNodeID;

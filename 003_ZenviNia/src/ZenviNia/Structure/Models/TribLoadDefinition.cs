@@ -7,7 +7,7 @@ namespace ZenviNia.Structure.Models
     /// Supplies the height offset used for tributary loading at an edge midpoint; the base returns
     /// 0, so an unspecialised definition adds no height.
     /// </summary>
-    public abstract class TribLoadDefinition
+    public abstract partial class TribLoadDefinition
     {
         internal virtual double ElevationDelta(Point3d edgeMidpoint, double distTol) { return 0; }
     }
@@ -47,7 +47,7 @@ namespace ZenviNia.Structure.Models
             LineCurve lc = new LineCurve(pt, pt + mLoadRef.ZAxis);
             // The line is built in model coordinates and moved into CAD space before intersecting,
             // so the brep is expected to be in CAD space.
-            lc.Transform(SolviFen.SolviFen.mXformToCAD);
+            lc.Transform(GGRhino.GGRhino.mXformToCAD);
             Curve[] leftOver;
             Point3d[] allPoints;
             Point3d ptToRef;

@@ -12,7 +12,7 @@ namespace ZenviNia.Structure.Props
 	/// Base for all cross-section property types: holds the analysis values (area, second moments,
 	/// torsion, shear areas) plus an optional geometry cache built on demand by genGeomXSect.
 	/// </summary>
-	public class StructBaseProperties
+	public partial class StructBaseProperties
 	{
 		public GeomXsect mGeom=null;
 		public bool mIsCatalogue = false;
@@ -56,7 +56,7 @@ namespace ZenviNia.Structure.Props
 			{
 				Brep myResult = mGeom.GetBrepSect(IP, fillets);
 				if (myResult != null)
-					myResult.Scale(SolviFen.SolviFen.mScaleToCAD);
+					myResult.Scale(GGRhino.GGRhino.mScaleToCAD);
 				return myResult;
 			}
 			return null ;
@@ -73,7 +73,7 @@ namespace ZenviNia.Structure.Props
 			// GetOuterProfileCurve may hand back null, and the Scale call that follows does not
 			// check for it.
 			Curve myResult = mGeom.GetOuterProfileCurve(IP, fillets);
-			myResult.Scale(SolviFen.SolviFen.mScaleToCAD);
+			myResult.Scale(GGRhino.GGRhino.mScaleToCAD);
 			return myResult;
 		}
 		internal Transform mTransform = Rhino.Geometry.Transform.Identity;
@@ -107,13 +107,13 @@ namespace ZenviNia.Structure.Props
 					StructBaseProperties bp = StructBaseProperties.Create(pEF);
 					// scale() is virtual and returns null in this base class, so a type that does
 					// not override it falls back to the catalogue entry with the same name.
-					bp = bp.scale(SolviFen.SolviFen.mScaleFromCAD);
+					bp = bp.scale(GGRhino.GGRhino.mScaleFromCAD);
 					if (bp == null)
 					{
 						bp = StructureModel.mCatalogue.FindProperties(pEF.Name);
 						if (bp == null)
 							return null;
-						bp = bp.scale(SolviFen.SolviFen.mScaleFromCAD);
+						bp = bp.scale(GGRhino.GGRhino.mScaleFromCAD);
 					}
 					else
 					{
@@ -139,7 +139,7 @@ namespace ZenviNia.Structure.Props
 					if(pEF != null)
 					{
 						StructBaseProperties bp = StructBaseProperties.Create(pEF);
-						bp = bp.scale(SolviFen.SolviFen.mScaleFromCAD);
+						bp = bp.scale(GGRhino.GGRhino.mScaleFromCAD);
 						if (bp == null)
 						{
 							// In this JSON fallback the catalogue entry is returned unscaled,
@@ -185,7 +185,7 @@ namespace ZenviNia.Structure.Props
 							double factor = 0.001;
 							Rhino.RhinoDoc doc = Rhino.RhinoDoc.ActiveDoc;
 							if (doc != null && doc.ModelUnitSystem == Rhino.UnitSystem.Inches)
-								factor = SolviFen.SolviFen.mScaleFromCAD;
+								factor = GGRhino.GGRhino.mScaleFromCAD;
 							// Written as height x width, e.g. "300x200" gives StructRectProperties
 							// with b = 0.2 and h = 0.3 in metres.
 							return new StructRectProperties("", b * factor, h * factor);

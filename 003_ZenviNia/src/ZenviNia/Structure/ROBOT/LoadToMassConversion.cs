@@ -1,7 +1,6 @@
 using System;
 using ZenviNia.Structure.Results;
 using ZenviNia.Structure.StructLoads;
-using static ZenviNia.Structure.ROBOT.BindingRobot;
 
 namespace ZenviNia.Structure.ROBOT
 {

@@ -20,7 +20,8 @@ namespace ZenviNia.Structure.ROBOT
         {
             SLAB,
             WALL,
-            UNDEFINED
+            UNDEFINED,
+            CLADDING
         }
         private bool isCladding;
         public string PanelCalculationModel { get { return mPanelCalculationModel; } set { mPanelCalculationModel = value; } }
@@ -51,7 +52,8 @@ namespace ZenviNia.Structure.ROBOT
             Cladding,
             X,
             Y,
-            XY
+            XY,
+            Single = Cladding
         }
         public Brep Brep;
         internal RobotMeshing Meshing;
@@ -63,7 +65,7 @@ namespace ZenviNia.Structure.ROBOT
         protected RobotPanel(int id, int prop, RobotPanel.Type type) : base(id, prop, (Polyline)null, (StructureAnalysisModel)null) { }
         internal RobotPanel(int id, Polyline perimeter, List<Polyline> outlines, string label, Type type, List<RobotEdgeSupport> edgeSupports, List<StructElementRelease> releases, RobotSupport support, StructureAnalysisModel model, Vector3d localXAxis, RobotMeshing meshing) : base(id, 0, perimeter, model)
         { Meshing = meshing; Label = label; PanelType = type; if (outlines != null && outlines.Count > 0) { for (int k = 0; k < outlines.Count; k++) { Outlines.Add(new Polyline(outlines[k])); if (!outlines[k].IsClosed) Outlines[k].Add(Outlines[k][0]); } } LocalXAxis = localXAxis; EdgeSupports = edgeSupports; if (releases != null && releases.Count > 0) ElementReleases = new List<StructElementRelease>(releases); if (support != null) SupportId = support.ID; }
-        internal RobotPanel(int id, List<FiniteElement> elements, string label, RobotPanel.Type type, StructureAnalysisModel model)
+        internal RobotPanel(int id, List<SurfaceElement> elements, string label, RobotPanel.Type type, StructureAnalysisModel model)
             : base(id, 0, (Polyline)null, model)
         { ElementIds = elements.ConvertAll(o => o.crk); Label = label; PanelType = type; }
         /// <summary>

@@ -19,7 +19,8 @@ namespace ZenviNia.Structure.ROBOT
     {
       NEGATIVE = 0,
       NONE = 1,
-      POSITIVE = 2
+      POSITIVE = 2,
+      UPLIFT = NONE, RESTRAINT = 3
     };
     public class RobotSupportDirParams
     {

@@ -59,8 +59,8 @@ namespace ZenviNia.Structure.ROBOT
     public class FootfallParameters
     {
         #region Robot miror
-        public enum EXICITATIONMETHOD { SELF_EXCITATION, FULL_EXCITATION };
-        public enum EXICITATIONFORCES { CONCRETE_CENTRE, SCI_P354 };
+        public enum EXICITATIONMETHOD { SELF_EXCITATION, FULL_EXCITATION, RESONANT_BUILDUP_BRASATEC_METHOD };
+        public enum EXICITATIONFORCES { CONCRETE_CENTRE, SCI_P354, FIXED_HARMONIC_AMPLITUDE };
         /// <summary>
         /// Unlike the other two enums these values start at 1. NodeSelection is not read when
         /// baking; selection type follows from whether the node lists are null.

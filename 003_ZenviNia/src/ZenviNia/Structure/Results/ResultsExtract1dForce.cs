@@ -4,6 +4,7 @@ using ZenviNia.Structure.ROBOT;
 using ZenviNia.Structure.Results;
 using RobotOM;
 using Rhino.Geometry;
+using RobotBar = ZenviNia.Structure.ROBOT.RobotBar;
 namespace ZenviNia.Structure.Results
 {
     /// <summary>

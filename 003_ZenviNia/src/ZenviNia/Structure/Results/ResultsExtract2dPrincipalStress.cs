@@ -5,6 +5,8 @@ using ZenviNia.Structure.ROBOT;
 using RobotOM;
 using ZenviNia.Structure.StructLists;
 using ZenviNia.Structure.Results;
+using ZenviNia.Properties;
+
 namespace ZenviNia.Structure.Results
 {
     /// <summary>

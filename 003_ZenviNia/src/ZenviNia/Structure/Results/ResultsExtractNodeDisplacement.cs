@@ -3,6 +3,7 @@ using ZenviNia.Structure.ROBOT;
 using Rhino.Geometry;
 using RobotOM;
 using Rhino;
+using ZenviNia.Properties;
 
 namespace ZenviNia.Structure.Results
 {

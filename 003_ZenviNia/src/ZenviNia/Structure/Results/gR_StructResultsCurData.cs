@@ -14,7 +14,8 @@ namespace ZenviNia.Structure.Results
         UPPER,
         MIDDLE,
         LOWER,
-        ARBITRARY
+        ARBITRARY,
+        Arbitrary = ARBITRARY, Average, MEMBRANE_BOTTOM
     }
     public class ResultPanelReduced : Result
     {
@@ -28,7 +29,8 @@ namespace ZenviNia.Structure.Results
             HORIZONTAL_TOP = 3,
             VERTICAL_LEFT = 4,
             VERTICAL_MIDDLE = 5,
-            VERTICAL_RIGHT = 6
+            VERTICAL_RIGHT = 6,
+            MidTop = HORIZONTAL_TOP, MidMid = HORIZONTAL_MIDDLE
         }
 
         public PanelResultReducedCutPosition mCutPosition;
@@ -38,6 +40,7 @@ namespace ZenviNia.Structure.Results
 
         public int mNodeLeftBottom, mNodeLeftTop, mNodeRightBottom, mNodeRightTop;
         public double mSRe, mSRo, mTr, mTy, mTz;
+        public ResultPanelReduced(int id, int loadCase, RobotOM.IRobotFeResultReduced r) : base(id, loadCase) { mMomentY = r.MomentY; mMomentZ = r.MomentZ; mInPlane = r.InPlane; }
     }
     
 }

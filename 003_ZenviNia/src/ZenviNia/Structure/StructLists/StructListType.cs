@@ -14,7 +14,8 @@ namespace ZenviNia.Structure.StructLists
         CASE,
         LINE,
         AREA,
-        REGION
+        REGION,
+        Element2D, FEMeshIDs, GuidPanel, MISC, Node = NODE, Element = ELEMENT, Elements = ELEMENT, Elements1d = ELEMENT, BeamIDs = ELEMENT, Elements2d = Element2D, Panel = Element2D
     }
 
 }

@@ -39,7 +39,8 @@ namespace ZenviNia.Structure.StructLoads
             BUCKLING = 3,
             /// <summary>A typical elastic modal analysis for the determination of natural vibration modes and corresponding periods.</summary>
             MODAL = 10,
-            DYNAMIC_FOOTFALL = 15
+            DYNAMIC_FOOTFALL = 15,
+            NONE = -1
         }
 
         public enum TYPE
@@ -56,7 +57,8 @@ namespace ZenviNia.Structure.StructLoads
             TEMPERATURE = 4,
             /// <summary>All loads expected to act on a structure with a small probability but with significant consequences (e.g. crash, explosion, fire, localized failure) shall be considered as an accidental load.</summary>
             ACCIDENTAL = 5,
-            SEISMIC = 6
+            SEISMIC = 6,
+            NONE = -1
         }
 
         public TYPE mType;
@@ -300,7 +302,7 @@ namespace ZenviNia.Structure.StructLoads
         internal double LoadValue;
         public StructLoad() { }
         public void SetLoad(double loadValue) { LoadValue = loadValue; }
-        protected StructLoad(string list, int caseID, double load)
+        protected StructLoad(string list, int caseID, double load = 0)
         {
             ListExpression = list;
             LoadCaseId = caseID;

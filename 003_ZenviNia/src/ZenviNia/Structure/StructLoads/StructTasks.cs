@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Rhino.Geometry;
 using ZenviNia.Ifc;
-using SolviFen = ZenviNia.SolviFen.SolviFen;
+using SolviFen = ZenviNia.GGRhino.GGRhino;
 
 using Rhino;
 using ZenviNia.Structure.Elements;
