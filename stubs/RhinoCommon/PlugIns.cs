@@ -67,8 +67,10 @@ namespace Rhino.Commands
     protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
     internal Result Run(RhinoDoc doc)
     {
-      _depth++; Result r;
+      _depth++; Result r = Result.Failure;
+      // As Rhino does, an exception from a command is caught and reported, and the command fails.
       try { r = RunCommand(doc, Rhino.Input.ScriptInput.HasWords ? RunMode.Scripted : RunMode.Interactive); }
+      catch (Exception ex) { RhinoApp.WriteLine("Exception caught during RunCommand: " + ex.GetType().FullName + ": " + ex.Message); }
       finally { _depth--; }
       return r;
     }
