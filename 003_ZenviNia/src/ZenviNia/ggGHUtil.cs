@@ -629,12 +629,12 @@ namespace ZenviNia
         #region Elements
         public static RobotBar allocateBeam(StructElem.StructCurveElemAtts atts, int prop, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, int nodeIDOrient, Point3d ptOrient, double angle)
         {
+            ValidateLicense();
             RobotBar sb = AllocateBeamCore(atts, prop, nodeIDOne, nodeIDTwo, nPt1, nPt2, cl, nodeIDOrient, ptOrient, angle);
             return sb;
         }
         internal static RobotBar AllocateBeamCore(StructElem.StructCurveElemAtts atts, int prop, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, int nodeIDOrient, Point3d ptOrient, double angle)
         {
-            ValidateLicense();
             double UL = GGRhino.GGRhino.alx();
             // The node IDs -1, -2 and -3 act as placeholders until the real end and orientation
             // nodes are set further down.
@@ -1824,7 +1824,7 @@ namespace ZenviNia
         {
             try
             {
-                int iid = id, z = ActiveModel.chb.cmc.Count;
+                int iid = id, z = ActiveModel.chb.cmc.Last;
                 // Section IDs are 1-based. The section with the highest ID is removed outright.
                 // Any other ID is overwritten by a placeholder flagged with crp, so that the other
                 // IDs stay in place.
@@ -1853,7 +1853,7 @@ namespace ZenviNia
                 for (int j = 0; j < ids.Count; j++)
                 {
                     int id = ids[j];
-                    int iid = id, z = ActiveModel.chb.cmc.Count;
+                    int iid = id, z = ActiveModel.chb.cmc.Last;
                     if (iid == z)
                         ActiveModel.chb.cmc.RemoveAt(id - 1);
                     else
