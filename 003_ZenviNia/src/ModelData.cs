@@ -63,6 +63,7 @@ internal partial class ModelData {
     internal StructureArray<RobotPanel> Panels;
     internal ModelData(StructureAnalysisModel a) {
         AnalysisModel = a;
+        FiniteElements = new StructureArray<FiniteElement>(a, 0); // its elements find their nodes through the model
         StructureArrays.Add(Bars = new StructureArray<RobotBar>(a, 0));
         StructureArrays.Add(GridLines = new StructureArray<StructGridLine>(a, 0));
         StructureArrays.Add(Profiles = new StructureArrayAdvanced<Struct2DProp>(a, 0));

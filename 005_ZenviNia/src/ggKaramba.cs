@@ -455,7 +455,8 @@ namespace ZenviNia
             if (curveAction != null)
             {
                 IfcStructuralLinearAction linAction = curveAction as IfcStructuralLinearAction;
-                if (linAction != null)
+                // IFC4 writes a uniform line load as a CONST curve action (IfcStructuralLinearAction is IFC2x3's name for it).
+                if (linAction != null || curveAction.PredefinedType == IfcStructuralCurveActivityTypeEnum.CONST)
                 {
                     IfcStructuralLoadLinearForce linForce = load as IfcStructuralLoadLinearForce;
                     if (linForce != null)
@@ -626,9 +627,9 @@ namespace ZenviNia
                     IfcMaterial mat = new IfcMaterial(dBase, fmm.name);
                     mat.Category = fmm.family;
                     double E = 0.3, E0 = fmm.E(0), E1 = fmm.G3(0), gamma = fmm.gamma(), alpha = fmm.alphaT(0), yieldPoint = 0;
-                    // Density is derived from unit weight by dividing by g = 9.806; for imperial
-                    // units it is gamma·1000/32.2 instead.
-                    double density = gamma / 9.806;
+                    // Density is unit weight (kN/m³) ·1000 / g = 9.806, in kg/m³ as the import
+                    // (ρ·g/1000) reads it; for imperial units it is gamma·1000/32.2 instead.
+                    double density = gamma * 1000 / 9.806;
                     if (isString)
                     {
                         // 0.00694444 is 1/144, turning a per-square-foot modulus into

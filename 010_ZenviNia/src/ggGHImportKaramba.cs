@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Rhino;
 
 
@@ -34,6 +35,19 @@ namespace ZenviNia {
       pManager.AddGenericParameter("Materials", "M", "Materials", GH_ParamAccess.list);
       pManager.AddGenericParameter("Joints", "J", "Joints", GH_ParamAccess.list); 
     }   
+    // Enabled: the active model, as an IFC structural model (behind the licence check), becomes a Karamba model on the outputs.
+    protected override void SolveInstance(IGH_DataAccess DA) {
+      bool enabled = false;
+      string log = "";
+      if (!DA.GetData(0, ref enabled) || !enabled) { Message = "Disabled"; return; }
+      mEnabled = true; Message = "";
+      ggKarambaDetect.CheckKaramba(ref log);
+      if (!string.IsNullOrEmpty(log)) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, log); return; }
+      Ifc.DatabaseIfc db = ggGHUtil.ExportToIFC(Ifc.ModelView.Ifc4DesignTransfer);
+      ggic.ggKarambaModel m = ggKaramba.importKarambaIFC(db.Objects.OfType<Ifc.IfcStructuralAnalysisModel>().FirstOrDefault());
+      DA.SetDataList(0, m.mPoints); DA.SetDataList(1, m.mElements); DA.SetDataList(2, m.mSupports); DA.SetDataList(3, m.mLoads);
+      DA.SetDataList(4, m.mSections); DA.SetDataList(5, m.mMaterials); DA.SetDataList(6, m.mJoints);
+    }
     /// <summary>
     /// Saved definitions depend on this GUID staying fixed.
     /// </summary>

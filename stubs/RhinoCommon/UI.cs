@@ -33,6 +33,19 @@ namespace Rhino.UI
     }
   }
 
+  /// <summary>Answers like OpenFileDialog; a name without extension takes DefaultExt.</summary>
+  public class SaveFileDialog
+  {
+    public string FileName { get; set; }
+    public string Filter { get; set; }
+    public string DefaultExt { get; set; }
+    public bool ShowSaveDialog()
+    {
+      if (!Rhino.Input.ScriptInput.Next("File name to save", out string a) || Rhino.Input.ScriptInput.IsCancel(a) || a.Length == 0) return false;
+      FileName = Path.HasExtension(a) || string.IsNullOrEmpty(DefaultExt) ? a : a + "." + DefaultExt.TrimStart('.'); return true;
+    }
+  }
+
   public static class RhinoEtoApp
   {
     /// <summary>No main window: the stand-in host has no Eto platform.</summary>

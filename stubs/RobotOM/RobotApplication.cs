@@ -22,7 +22,9 @@ namespace RobotOM
     }
     public class RobotApplication : IRobotApplication
     {
-        public RobotProject Project { get; } = new RobotProject();
+        // One Robot runs at a time: every application object reaches its project, as Robot's COM server does.
+        static readonly RobotProject Running = new RobotProject();
+        public RobotProject Project => Running;
         public int Visible { get; set; }
         public int Interactive { get; set; } = 1;
         public int UserControl { get; set; }
@@ -72,14 +74,14 @@ namespace RobotOM
         public IRobotProjectType Type => Structure.Type;
         public void New(IRobotProjectType type)
         {
-            Structure = new RobotStructure { Type = type };
+            Structure.Take(new RobotStructure { Type = type });
             Preferences = new RobotProjectPreferences();
             FileName = ""; IsActive = -1;
         }
         public void Open(string fileName)
         {
             var f = JsonConvert.DeserializeObject<ProjectFile>(File.ReadAllText(fileName), Settings);
-            Structure = f.Structure; Structure.Type = f.Type; Preferences = f.Preferences;
+            Structure.Take(f.Structure); Structure.Type = f.Type; Preferences = f.Preferences;
             FileName = fileName; IsActive = -1;
         }
         public void SaveAs(string fileName)
@@ -88,7 +90,7 @@ namespace RobotOM
             FileName = fileName;
         }
         public void Save() { if (!string.IsNullOrEmpty(FileName)) SaveAs(FileName); }
-        public void Close() { Structure = new RobotStructure(); Preferences = new RobotProjectPreferences(); FileName = ""; IsActive = 0; }
+        public void Close() { Structure.Take(new RobotStructure()); Preferences = new RobotProjectPreferences(); FileName = ""; IsActive = 0; }
 
         // Every stand-in object is written field by field (private ones too), with shared objects kept shared.
         static readonly JsonSerializerSettings Settings = new JsonSerializerSettings

@@ -260,12 +260,13 @@ namespace RobotOM
     }
     public class RobotNodeSupportData : IRobotNodeSupportData
     {
-        public int UX { get; set; }
-        public int UY { get; set; }
-        public int UZ { get; set; }
-        public int RX { get; set; }
-        public int RY { get; set; }
-        public int RZ { get; set; }
+        // UX..RZ are the fixings SetFixed sets: one state under two names, as in Robot.
+        public int UX { get => GetFixed(IRobotNodeSupportFixingDirection.I_NSFD_UX); set => SetFixed(IRobotNodeSupportFixingDirection.I_NSFD_UX, value); }
+        public int UY { get => GetFixed(IRobotNodeSupportFixingDirection.I_NSFD_UY); set => SetFixed(IRobotNodeSupportFixingDirection.I_NSFD_UY, value); }
+        public int UZ { get => GetFixed(IRobotNodeSupportFixingDirection.I_NSFD_UZ); set => SetFixed(IRobotNodeSupportFixingDirection.I_NSFD_UZ, value); }
+        public int RX { get => GetFixed(IRobotNodeSupportFixingDirection.I_NSFD_RX); set => SetFixed(IRobotNodeSupportFixingDirection.I_NSFD_RX, value); }
+        public int RY { get => GetFixed(IRobotNodeSupportFixingDirection.I_NSFD_RY); set => SetFixed(IRobotNodeSupportFixingDirection.I_NSFD_RY, value); }
+        public int RZ { get => GetFixed(IRobotNodeSupportFixingDirection.I_NSFD_RZ); set => SetFixed(IRobotNodeSupportFixingDirection.I_NSFD_RZ, value); }
         public double KX { get; set; }
         public double KY { get; set; }
         public double KZ { get; set; }

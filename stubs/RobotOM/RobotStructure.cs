@@ -159,6 +159,12 @@ namespace RobotOM
             FiniteElems = new RobotFiniteElementServer { Owner = this }; Labels = new RobotLabelServer { Owner = this };
             Cases = new RobotCaseServer { Owner = this }; Selections = new RobotSelectionFactory { Owner = this };
         }
+        // A project keeps one structure object, as Robot does: New, Open and Close put the new contents into it.
+        internal void Take(RobotStructure s)
+        {
+            foreach (var p in typeof(RobotStructure).GetProperties()) p.SetValue(this, p.GetValue(s));
+            Nodes.Owner = Bars.Owner = Objects.Owner = FiniteElems.Owner = Labels.Owner = Cases.Owner = Selections.Owner = this;
+        }
         public RobotStructureCache CreateCache() => new RobotStructureCache { Owner = this };
         public RobotStructureApplyInfo ApplyCache(RobotStructureCache cache)
         {

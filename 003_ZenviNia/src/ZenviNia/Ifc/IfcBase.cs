@@ -309,8 +309,8 @@ namespace ZenviNia.Ifc
                 }
                 if (!record.StartsWith("#")) continue;
                 int eq = record.IndexOf('=');
-                int open = record.IndexOf('(', eq);
-                if (eq < 0 || open < 0) continue;
+                int open = eq < 0 ? -1 : record.IndexOf('(', eq);
+                if (eq < 0 || open < 0 || record.LastIndexOf(')') < open) continue;
                 int id;
                 if (!int.TryParse(record.Substring(1, eq - 1).Trim(), out id)) continue;
                 string className = record.Substring(eq + 1, open - eq - 1).Trim();

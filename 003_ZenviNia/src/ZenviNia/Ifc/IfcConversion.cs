@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Rhino.Geometry;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Props;
@@ -139,19 +138,19 @@ namespace ZenviNia.Ifc
         }
     }
 
-    /// <summary>File dialogs for IFC files.</summary>
+    /// <summary>File prompts for IFC files, through Rhino's file dialogs (answered from the command line when scripted).</summary>
     public static class UtilityIFC
     {
         private const string Filter = "IFC (*.ifc)|*.ifc";
         public static string SeekSavePath()
         {
-            using (SaveFileDialog dlg = new SaveFileDialog() { Filter = Filter, DefaultExt = "ifc", AddExtension = true })
-                return dlg.ShowDialog() == DialogResult.OK ? dlg.FileName : "";
+            Rhino.UI.SaveFileDialog dlg = new Rhino.UI.SaveFileDialog() { Filter = Filter, DefaultExt = "ifc" };
+            return dlg.ShowSaveDialog() ? dlg.FileName : "";
         }
         public static string SeekOpenPath()
         {
-            using (OpenFileDialog dlg = new OpenFileDialog() { Filter = Filter, CheckFileExists = true })
-                return dlg.ShowDialog() == DialogResult.OK && File.Exists(dlg.FileName) ? dlg.FileName : "";
+            Rhino.UI.OpenFileDialog dlg = new Rhino.UI.OpenFileDialog() { Filter = Filter };
+            return dlg.ShowOpenDialog() && File.Exists(dlg.FileName) ? dlg.FileName : "";
         }
     }
 
@@ -287,7 +286,7 @@ namespace ZenviNia.Ifc
             if (activity.AppliedLoad is IfcStructuralLoadSingleForce f && nodes.TryGetValue(item.StepId, out target))
                 load = new StructLoadNode(target, caseId, 0, f.Force, f.Moment);
             else if (activity.AppliedLoad is IfcStructuralLoadLinearForce lf && bars.TryGetValue(item.StepId, out target) && activity is IfcStructuralCurveAction ca)
-                load = new StructLoadBeamUDL(target.ToString(), caseId, activity.GlobalOrLocal == IfcGlobalOrLocalEnum.GLOBAL_COORDS, ca.Projected, lf.LinearForce);
+                load = new StructLoadBeamUDL(target.ToString(), caseId, activity.GlobalOrLocal != IfcGlobalOrLocalEnum.GLOBAL_COORDS, ca.Projected, lf.LinearForce);
             if (load == null) return;
             load.crk = data.Loads.byq(1);
             data.Loads.Add(load);

@@ -490,7 +490,7 @@ namespace ZenviNia.Ifc
         internal IfcProfileProperties() : base() { }
         public IfcProfileProperties(string name, IfcProfileDef profile) : base(profile.Database) { mName = name; mProfileDefinition = profile; profile.mHasProperties.Add(this); }
         public IfcProfileProperties(string name, IEnumerable<IfcProperty> properties, IfcProfileDef profile) : this(name, profile) { foreach (IfcProperty p in properties) mProperties[p.Name] = p; }
-        protected void SetValue(string name, double value) { mProperties[name] = new IfcPropertySingleValue(mDatabase, name, new IfcReal(value)); }
+        protected void SetValue(string name, IfcMeasureValue value) { mProperties[name] = new IfcPropertySingleValue(mDatabase, name, value); }
         protected double GetValue(string name) { IfcProperty p = this[name]; return p is IfcPropertySingleValue sv && sv.NominalValue is IfcMeasureValue m ? m.Measure : double.NaN; }
         protected override string BuildStringSTEP(ReleaseVersion release) { return Str(mName) + "," + Str(mDescription) + "," + Refs(mProperties.Values) + "," + Ref(mProfileDefinition); }
         internal override void ParseStepArguments(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
@@ -508,12 +508,12 @@ namespace ZenviNia.Ifc
     {
         public override string StepClassName { get { return "IfcProfileProperties"; } }
         public Pset_ProfileMechanical(IfcProfileDef profile) : base("Pset_ProfileMechanical", profile) { }
-        public double CrossSectionArea { get { return GetValue("CrossSectionArea"); } set { SetValue("CrossSectionArea", value); } }
-        public double MomentOfInertiaY { get { return GetValue("MomentOfInertiaY"); } set { SetValue("MomentOfInertiaY", value); } }
-        public double MomentOfInertiaZ { get { return GetValue("MomentOfInertiaZ"); } set { SetValue("MomentOfInertiaZ", value); } }
-        public double TorsionalConstantX { get { return GetValue("TorsionalConstantX"); } set { SetValue("TorsionalConstantX", value); } }
-        public double ShearAreaY { get { return GetValue("ShearAreaY"); } set { SetValue("ShearAreaY", value); } }
-        public double ShearAreaZ { get { return GetValue("ShearAreaZ"); } set { SetValue("ShearAreaZ", value); } }
+        public double CrossSectionArea { get { return GetValue("CrossSectionArea"); } set { SetValue("CrossSectionArea", new IfcAreaMeasure(value)); } }
+        public double MomentOfInertiaY { get { return GetValue("MomentOfInertiaY"); } set { SetValue("MomentOfInertiaY", new IfcMomentOfInertiaMeasure(value)); } }
+        public double MomentOfInertiaZ { get { return GetValue("MomentOfInertiaZ"); } set { SetValue("MomentOfInertiaZ", new IfcMomentOfInertiaMeasure(value)); } }
+        public double TorsionalConstantX { get { return GetValue("TorsionalConstantX"); } set { SetValue("TorsionalConstantX", new IfcMomentOfInertiaMeasure(value)); } }
+        public double ShearAreaY { get { return GetValue("ShearAreaY"); } set { SetValue("ShearAreaY", new IfcAreaMeasure(value)); } }
+        public double ShearAreaZ { get { return GetValue("ShearAreaZ"); } set { SetValue("ShearAreaZ", new IfcAreaMeasure(value)); } }
     }
     /// <summary>IFC2x3 structural profile properties (IfcStructuralProfileProperties).</summary>
     [Serializable]

@@ -304,7 +304,7 @@ namespace ZenviNia.Ifc
                 thick *= Database.ScaleSI;
                 if (im != null)
                 {
-                    matIndex = im.mStructMaterial.Id;
+                    matIndex = im.convert(model).Id; // the member's material joins the model as the bars' materials do
                     int prevCount = model.Data.Properties2D.Last;
                     if (string.IsNullOrEmpty(name))
                         name = mls != null ? mls.Name : im != null ? im.Name + " " + thick.ToString() : " [From IFC]";

@@ -275,8 +275,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       else if (a_options.targetModel != null)
         a_options.targetModel.SaveAs(a_filename);
     }
-    // Null when the target was the host application, because ApplyTargets stored a null model.
-    return a_options.targetModel;
+    // The failure paths returned null above; a bake into the host gives an empty model, so callers see its success.
+    return a_options.targetModel ?? new Model();
   }
 
   /// <summary>
@@ -1552,7 +1552,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     }
     IRobotFiniteElementServer finiteElems = structure.FiniteElems;
     IRobotCollection all4 = finiteElems.GetAll();
-    for (int index = 0; index < all4.Count; ++index)
+    for (int index = 1; index <= all4.Count; ++index) // Robot collections count from 1
     {
       RobotFiniteElement elem = (RobotFiniteElement) all4.Get(index);
       SurfaceElement surface = new SurfaceElement(elem);
@@ -1566,7 +1566,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       {
         IRobotCollection robotCollection = robotGeoContour.Segments;
         List<Point3d> point3dList = new List<Point3d>();
-        for (int index1 = 0; index1 < robotCollection.Count; ++index1)
+        for (int index1 = 1; index1 <= robotCollection.Count; ++index1)
         {
           if (robotCollection.Get(index1) is RobotGeoSegment robotGeoSegment)
           {

@@ -52,6 +52,7 @@ namespace ZenviNia.GH.Structure
                 DA.GetData(4, ref xx);
                 DA.GetData(5, ref yy);
                 DA.GetData(6, ref zz);
+                release = new StructElementRelease(x, y, z, xx, yy, zz);
             }
             // Wrapped in a Grasshopper goo type so downstream components receive it as a release
             // object.

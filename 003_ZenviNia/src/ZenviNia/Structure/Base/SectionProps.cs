@@ -132,6 +132,9 @@ namespace ZenviNia.Structure.Props
             IfcProfileDef pd = mProperties?.GetIFC(db, 1);
             if (pd == null)
                 return null;
+            // Without an element material the section's own material goes with its profile.
+            if (material == null && mMatIndex > 0)
+                material = model?.chb.Materials[mMatIndex]?.ToIfcMaterial(db, objs);
             pd.Name = mName;
             return new IfcMaterialProfile(mName, material, pd);
         }

@@ -59,7 +59,8 @@ namespace ZenviNia.Structure
         internal string mName = "";
         internal Color mColor = Color.Empty;
         internal bool crp;
-        internal string cro = "", tagger = "", crn = "";
+        internal string cro = "", crn = "";
+        internal string tagger { get => mName; set => mName = value; }
         internal STATUS mStatus = STATUS.ACTIVE;
         internal StructureAnalysisModel ModelContext;
         public Guid Guid { get; set; } = Guid.Empty;
@@ -89,7 +90,7 @@ namespace ZenviNia.Structure
             mID = dup.ID; mName = dup.Name; Guid = dup.Guid;
             if (dup is StructObj o)
             {
-                mColor = o.mColor; crp = o.crp; cro = o.cro; tagger = o.tagger; mStatus = o.mStatus; ModelContext = o.ModelContext;
+                mColor = o.mColor; crp = o.crp; cro = o.cro; mStatus = o.mStatus; ModelContext = o.ModelContext;
             }
         }
 

@@ -2296,9 +2296,9 @@ namespace ZenviNia.Structure.Elements
                 }
 
                 IfcMaterialProfileSet matProSet = prop.getMaterialProfileSet(db, mStructureModel, material, allPreviousObjects);
-                IfcMaterialProfile matPro = matProSet.FirstProfile();
-                IfcProfileDef prof = matPro.Profile;
-                if (!prof.GetType().IsSubclassOf(typeof(IfcProfileDef)))
+                IfcMaterialProfile matPro = matProSet?.FirstProfile();
+                IfcProfileDef prof = matPro?.Profile;
+                if (prof == null || !prof.GetType().IsSubclassOf(typeof(IfcProfileDef)))
                     return null;
                 Vector3d vAxis = axLine.To - axLine.From;
                 IfcBuiltElement beam = null;

@@ -95,7 +95,10 @@ namespace ZenviNia.Structure.ROBOT
             Panel panel = null;
             if (this.mPerimeter != null)
             {
-                Contour3D contour = new Autodesk.SMX.Core.Contour3D(this.mPerimeter.ConvertAll(p => new Point3D(p.X, p.Y, p.Z)));
+                // A loop, not a lambda: a lambda typed with WPF's Point3D would sit in the class's shared lambda cache, which
+                // then fails to load where WPF is missing (Mono) and takes the element constructor's lambda with it.
+                List<Point3D> pts = new List<Point3D>(); foreach (Point3d p in this.mPerimeter) pts.Add(new Point3D(p.X, p.Y, p.Z));
+                Contour3D contour = new Autodesk.SMX.Core.Contour3D(pts);
                 panel = model.Data.AddPanel(contour);
             }
             if (panel != null)

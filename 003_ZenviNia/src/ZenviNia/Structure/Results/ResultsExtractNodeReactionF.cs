@@ -42,7 +42,7 @@ namespace ZenviNia.Structure.Results
             Vector3d temp = new Vector3d(data.FX, data.FY, data.FZ);
             max = temp;
             min = temp;
-            reactions.Add(temp);
+            ids.Add(n.mIndex); reactions.Add(temp);
             // Starts at 1 because index 0 was handled above.
             for (int i = 1; i < mIDs.Count; i++)
             {
@@ -59,7 +59,7 @@ namespace ZenviNia.Structure.Results
                         max = temp;
                     if (temp.Length < min.Length)
                         min = temp;
-                    reactions.Add(temp);
+                    ids.Add(n.mIndex); reactions.Add(temp);
                 }
             }
             List<object> lo = new List<object>();

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Karamba.CrossSections;
+using Karamba.Elements;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Parameters;
+using Karamba.GHopper.CrossSections;
+using Karamba.GHopper.Elements;
+using Karamba.GHopper.Loads;
+using Karamba.GHopper.Materials;
+using Karamba.GHopper.Models;
+using Karamba.GHopper.Supports;
+using Karamba.Loads;
+using Karamba.Loads.Beam;
+using Karamba.Materials;
+using Karamba.Models;
+using Karamba.Supports;
+using Rhino.Geometry;
+using Xunit;
+using ZenviNia.Ifc;
+using ZenviNia.Structure;
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.ROBOT;
+using ZenviNia.Structure.StructLoads;
+using RobotBar = ZenviNia.Structure.ROBOT.RobotBar;
+using K = Karamba.Geometry;
+
+namespace ZenviNia.Tests
+{
+    /// <summary>Issue 16, the Karamba link: Karamba model to IFC and a ZenviNia model, IFC structural model to Karamba model.</summary>
+    public class KarambaTests
+    {
+        /// <summary>A Karamba portal (m, kN, cm): 4 nodes, 3 beams of one I section and material, 2 fixed supports, gravity, a node load and a beam load.</summary>
+        static GH_Model KarambaPortal()
+        {
+            Model m = new Model();
+            FemMaterial steel = new FemMaterial_Isotrop("Steel", "S235", 2.1e8, 8.1e7, 8.1e7, 78.5, 2.35e5, -2.35e5, FemMaterial.FlowHypothesis.von_Mises, 1.2e-5, Color.Empty);
+            CroSec sec = new CroSec_I("HEA", "HEA200", "", Color.Empty, steel, 19, 20, 20, 1, 1, 0.65, 1.8, 0, 0);
+            m.materials.Add(steel); m.crosecs.Add(sec);
+            K.Point3[] pts = { new K.Point3(0, 0, 0), new K.Point3(0, 0, 3), new K.Point3(5, 0, 3), new K.Point3(5, 0, 0) };
+            for (int i = 0; i < 4; i++) m.nodes.Add(new Karamba.Nodes.Node(i, pts[i]));
+            for (int i = 0; i < 3; i++) m.elems.Add(new ModelBeam { id = "B" + i, ind = i, crosec = sec, node_inds = new List<int> { i, i + 1 } });
+            foreach (int n in new[] { 0, 3 }) m.supports.Add(new Support(n, Enumerable.Repeat(true, 6).ToList(), new K.Plane3(K.Point3.Zero, K.Vector3.XAxis, K.Vector3.YAxis)));
+            m.gravities[0] = new GravityLoad(new K.Vector3(0, 0, -1), "LC0");
+            m.ploads.Add(new PointLoad(1, new K.Vector3(10, 0, 0), new K.Vector3(0, 0, 0), "LC0", false));
+            m.elems[1].Elem_loads.Add(new DistributedForce(new List<string> { "B1" }, new List<Guid>(), "LC0", LoadOrientation.global, new K.Vector3(0, 0, -1),
+                new List<DistributedLoad.LoadPositionValue> { new DistributedLoad.LoadPositionValue(0, 5), new DistributedLoad.LoadPositionValue(1, 5) }));
+            return new GH_Model(m);
+        }
+
+        [Fact]
+        public void KarambaModelBecomesIfcDatabaseAndBehindTheLicenceAZenviNiaModel()
+        {
+            // What exportFromKaramba runs: the Karamba model to IFC (unguarded) ...
+            DatabaseIfc db = ggKaramba.exportKaramba(KarambaPortal(), new ExportOptions { Compliant = false, IncludeFiniteElements = true });
+            IfcStructuralAnalysisModel sam = db.Objects.OfType<IfcStructuralAnalysisModel>().Single();
+            var related = sam.IsGroupedBy.SelectMany(x => x.RelatedObjects).ToList();
+            Assert.Equal(4, related.OfType<IfcStructuralPointConnection>().Count());
+            Assert.Equal(2, related.OfType<IfcStructuralPointConnection>().Count(x => x.AppliedCondition != null));
+            Assert.Equal(3, related.OfType<IfcStructuralCurveMember>().Count());
+            IfcStructuralLoadCase lc = sam.LoadedBy.OfType<IfcStructuralLoadCase>().Single();
+            Assert.Equal(-1, lc.SelfWeightVector.Z);
+            var actions = lc.IsGroupedBy.SelectMany(x => x.RelatedObjects).OfType<IfcStructuralAction>().ToList();
+            Assert.Equal(10000, ((IfcStructuralLoadSingleForce)actions.OfType<IfcStructuralPointAction>().Single().AppliedLoad).ForceX);
+            Assert.Equal(-5000, ((IfcStructuralLoadLinearForce)actions.OfType<IfcStructuralCurveAction>().Single().AppliedLoad).LinearForce.Z);
+
+            // ... and, once BakeFromIFC's licence check has passed, the IFC project to a ZenviNia model with exportFromKaramba's options.
+            var detect = new IfcStructuralAnalysisModel.DetectOptions(db.ScaleSI) { NodeSeekTolerance = db.Tolerance, FlexTolerance = 0.000001, VerticalTolerance = db.Tolerance, BraceNodeSeekTolerance = 0.005 };
+            StructureAnalysisModel model = new StructureAnalysisModel();
+            model.chb.cmi = 0.001;
+            ((IfcProject)db.Context).extractStructureAnalysis(model, new IfcStructuralAnalysisModel.ConvertFromIfcOptions(detect) { GenerateFiniteElements = true });
+            ModelData d = model.Data;
+            var nodes = Enumerable.Range(1, d.RobotNodes.Last).Select(i => d.RobotNodes[i]).Where(x => x != null).ToList();
+            var bars = Enumerable.Range(1, d.Bars.Last).Select(i => d.Bars[i]).Where(x => x != null).ToList();
+            Assert.Equal(4, nodes.Count);
+            Assert.Equal(2, nodes.Count(x => x.Restraint != null && x.Restraint.X && x.Restraint.ZZ));
+            Assert.Equal(3, bars.Count);
+            var sec = d.Sections[bars[0].dwa];
+            Assert.Equal("HEA200", sec.Name);
+            var mat = (StructMaterialElasticIso)d.Materials[sec.mMatIndex];
+            Assert.Equal("S235", mat.Name);
+            Assert.Equal(2.1e11, mat.E);
+            Assert.Equal(78.5 * 1000 / 9.806, mat.ρ, 6); // kN/m³ unit weight to kg/m³
+            var loads = Enumerable.Range(1, d.Loads.Last).Select(i => d.Loads[i]).Where(x => x != null).ToList();
+            Assert.Equal(10000, loads.OfType<StructLoadNode>().Single().Load.X);
+            Assert.Equal(-5000, loads.OfType<StructLoadBeamUDL>().Single().Direction.Z);
+            Assert.Equal("LC0", d.LoadCases[1].Name);
+        }
+
+        [Fact]
+        public void ExportComponentFindsKarambaAndShowsTheRefusal()
+        {
+            Rhino.PlugIns.PlugIn.LoadPlugIn(typeof(ggPlugin).Assembly);
+            var c = new ggGHExportKaramba();
+            ((Param_Boolean)c.Params.Input[0]).SetPersistentData(true);
+            ((Param_GenericObject)c.Params.Input[1]).SetPersistentData(KarambaPortal());
+            new GH_Document().AddObject(c, false);
+            c.OnPingDocument().NewSolution(false);
+            string refusal = "";
+            Assert.NotEqual(LicenseManager.VALIDATE.VALID, LicenseManager.Instance.Validate(ref refusal));
+            // the stand-in passes the Karamba detection (Guid and 3.1 release), so the log is the licence's refusal
+            Assert.Equal(refusal, c.Params.Output[0].VolatileData.AllData(true).Single().ToString());
+            Assert.NotNull(c.mKarambaModel); // kept for the component's IFC menu
+        }
+
+        /// <summary>A ZenviNia portal: 4 nodes, 3 bars of one section in S355, 2 fixed supports, one case with a node load and a bar load.</summary>
+        static StructureAnalysisModel ZenviNiaPortal()
+        {
+            StructureAnalysisModel m = new StructureAnalysisModel();
+            ModelData d = m.Data;
+            StructMaterial steel = new StructMaterialElasticIso(d.Materials.NextIndex(1), "S355", 2.1e11, 0.3, 8.1e10, 7850, 1.2e-5, 0);
+            d.Materials.Add(steel);
+            // a section given by its properties: written to IFC as a plain profile with Pset_ProfileMechanical
+            RobotSect sec = new RobotSect(d.Sections.NextIndex(1), "P80", steel) { mMatIndex = steel.Index, mProperties = new StructBaseProperties("P80", 0.08, 1.07e-3, 2.7e-4, 7.3e-4, 0.067, 0.067) };
+            d.Sections.Add(sec);
+            Point3d[] pts = { new Point3d(0, 0, 0), new Point3d(0, 0, 3), new Point3d(5, 0, 3), new Point3d(5, 0, 0) };
+            ROBOTNode[] n = pts.Select(p => d.GetOrAddRobotNode(p)).ToArray();
+            n[0].Restraint = n[3].Restraint = new StructNodeRestraint(true, true, true, true, true, true);
+            for (int i = 0; i < 3; i++) d.AddBar(new RobotBar(d.Bars.NextIndex(1), sec.Index, n[i].Id, n[i + 1].Id));
+            d.LoadCases.Add(new StructLoadCase(1, "Live", StructLoadCase.TYPE.PERMANENT, StructLoadCase.NATURE.LINEAR));
+            StructLoad[] loads = { new StructLoadNode(n[1].Id, 1, 0, new Vector3d(10000, 0, 0), Vector3d.Zero), new StructLoadBeamUDL("2", 1, true, false, new Vector3d(0, 0, -5000)) };
+            foreach (StructLoad l in loads) { l.crk = d.Loads.byq(1); d.Loads.Add(l); }
+            return m;
+        }
+
+        [Fact]
+        public void IfcStructuralModelBecomesKarambaModel()
+        {
+            // What the import component runs once ggGHUtil.ExportToIFC's licence check has passed: the model as an IFC structural model, then to Karamba.
+            DatabaseIfc db = ZenviNiaPortal().ConvertToIfc(ModelView.Ifc4DesignTransfer, new StructureAnalysisModel.ConvertToIfcOptions());
+            ggKarambaModel k = ggKaramba.importKarambaIFC(db.Objects.OfType<IfcStructuralAnalysisModel>().First());
+            Assert.Equal(4, k.mPoints.Count);
+            var beams = k.mElements.Select(x => (BuilderBeam)((GH_Element)x).Value).ToList();
+            Assert.Equal(3, beams.Count);
+            Assert.Equal(new[] { 3.0, 3, 5 }, beams.Select(b => k.mPoints[b.node_inds[0]].DistanceTo(k.mPoints[b.node_inds[1]])).OrderBy(x => x));
+            var supports = k.mSupports.Select(x => ((GH_Support)x).Value).ToList();
+            Assert.Equal(2, supports.Count);
+            Assert.All(supports, x => { Assert.True(x.Condition.All(c => c)); Assert.Equal(0, k.mPoints[x.node_ind].Z); });
+            Assert.Equal(0.08, ((CroSec_Beam)((GH_CrossSection)k.mSections.Single()).Value).A, 9); // from Pset_ProfileMechanical
+            Assert.Equal(2.1e8, ((FemMaterial_Isotrop)((GH_FemMaterial)k.mMaterials.Single()).Value)._E);
+            Assert.Equal(-5, k.mLoads.Select(x => ((GH_Load)x).Value).OfType<DistributedForce>().Single().Direction.Z); // IFC4 CONST curve action
+        }
+    }
+}
