@@ -183,9 +183,8 @@ namespace ZenviNia.GH.Structure
                         mIsExplicit = true
                     };
                     StructPropSec.Parameters param = new StructPropSec.Parameters();
-                    // goo.Value is dereferenced here, so this line only works when the material
-                    // input was a GH_StructMaterial. The string branch above leaves goo null.
-                    StructPropSec sect = ggGHUtil.allocateSection(profile, name, goo.Value, param);
+                    // A material given by name (goo null) becomes a material of that name.
+                    StructPropSec sect = ggGHUtil.allocateSection(profile, name, goo?.Value ?? new StructMaterial(0, mat), param);
                     if(sect != null)
                     {
                         sect.Def = "EXP";
