@@ -79,10 +79,12 @@ namespace Rhino.Geometry
   {
     Plane _p; Interval _x, _y;
     public PlaneSurface(Plane plane, Interval xExtents, Interval yExtents) { _p = plane; _x = xExtents; _y = yExtents; }
-    public static PlaneSurface CreateThroughBox(Plane plane, BoundingBox box)
+    public static PlaneSurface CreateThroughBox(Plane plane, BoundingBox box) => !box.IsValid || !plane.IsValid ? null : Through(plane, box.GetCorners());
+    /// <summary>The plane's rectangle spanning the points' projections.</summary>
+    internal static PlaneSurface Through(Plane plane, IEnumerable<Point3d> points)
     {
-      if (!box.IsValid || !plane.IsValid) return null; var x = Interval.Unset; var y = Interval.Unset; bool f = true;
-      foreach (var c in box.GetCorners()) { plane.ClosestParameter(c, out double u, out double v); if (f) { x = new Interval(u, u); y = new Interval(v, v); f = false; } else { x.Grow(u); y.Grow(v); } }
+      var x = Interval.Unset; var y = Interval.Unset; bool f = true;
+      foreach (var c in points) { plane.ClosestParameter(c, out double u, out double v); if (f) { x = new Interval(u, u); y = new Interval(v, v); f = false; } else { x.Grow(u); y.Grow(v); } }
       return new PlaneSurface(plane, x, y);
     }
     public override Interval Domain(int direction) => direction == 0 ? _x : _y;
@@ -441,17 +443,11 @@ namespace Rhino.Geometry
       var pts = new List<Point3d> { a, b, c, d }; for (int i = pts.Count - 1; i > 0; i--) if (pts[i].DistanceTo(pts[i - 1]) <= tolerance) pts.RemoveAt(i);
       if (pts.Count > 2 && pts[0].DistanceTo(pts[pts.Count - 1]) <= tolerance) pts.RemoveAt(pts.Count - 1); if (pts.Count < 3) return null;
       var poly = new Polyline(pts) { pts[0] };
-      var s = NurbsSurface.CreateFromCorners(a, b, c, d); var br = new Brep();
-      if (new PolylineCurve(poly).TryGetPlane(out Plane pl, tolerance))
-      {
-        var x = Interval.Unset; var y = Interval.Unset; bool f = true;
-        foreach (var p in pts) { pl.ClosestParameter(p, out double u, out double v); if (f) { x = new Interval(u, u); y = new Interval(v, v); f = false; } else { x.Grow(u); y.Grow(v); } }
-        br.AddFace(new PlaneSurface(pl, x, y), new[] { new PolylineCurve(poly) }, tolerance);
-      }
-      else br.AddFace(s, new[] { new PolylineCurve(poly) }, tolerance);
+      var br = new Brep();
+      if (new PolylineCurve(poly).TryGetPlane(out Plane pl, tolerance)) br.AddFace(PlaneSurface.Through(pl, pts), new[] { new PolylineCurve(poly) }, tolerance);
+      else br.AddFace(NurbsSurface.CreateFromCorners(a, b, c, d), new[] { new PolylineCurve(poly) }, tolerance);
       br.JoinNakedEdges(tolerance); return br;
     }
-    public static Brep[] CreatePlanarBreps(Curve inputLoop) => CreatePlanarBreps(new[] { inputLoop }, 2.1e-3);
     public static Brep[] CreatePlanarBreps(Curve inputLoop, double tolerance) => CreatePlanarBreps(new[] { inputLoop }, tolerance);
     public static Brep[] CreatePlanarBreps(IEnumerable<Curve> inputLoops) => CreatePlanarBreps(inputLoops, 2.1e-3);
     /// <summary>Closed planar curves: each outer curve becomes a face, curves inside it in the same plane become holes.</summary>
@@ -514,7 +510,6 @@ namespace Rhino.Geometry
       if (rail == null || shape == null || !rail.IsValid || !shape.IsValid) return null; var b = CreateFromSurface(new SweepSurface(rail, shape)); return b == null ? null : new[] { b };
     }
     public static Brep[] CreateBooleanDifference(Brep firstBrep, Brep secondBrep, double tolerance) => null;
-    public static Brep[] CreateBooleanDifference(IEnumerable<Brep> firstSet, IEnumerable<Brep> secondSet, double tolerance) => null;
     public static Brep MergeBreps(IEnumerable<Brep> brepsToMerge, double tolerance)
     {
       var b = new Brep(); foreach (var x in brepsToMerge) if (x != null) b.Append(x); return b._faces.Count == 0 ? null : b;
@@ -641,8 +636,6 @@ namespace Rhino.Geometry
     }
     public bool MergeCoplanarFaces(double tolerance) => false;
     public Brep[] Split(Brep cutter, double intersectionTolerance) => new Brep[0];
-    public Brep[] Split(IEnumerable<Brep> cutters, double intersectionTolerance) => new Brep[0];
-    public Brep[] Split(IEnumerable<Curve> cutters, double intersectionTolerance) => new Brep[0];
   }
 
   public class AreaMassProperties
@@ -670,12 +663,6 @@ namespace Rhino.Geometry
       foreach (var f in mesh.Faces) foreach (var (p, q, r) in f.Triangles(v)) { double ta = Vector3d.CrossProduct(q - p, r - p).Length / 2; a += ta; c += ta * new Vector3d(p + q + r) / 3; }
       return a <= 0 ? null : new AreaMassProperties { Area = a, Centroid = new Point3d(c / a) };
     }
-    public static AreaMassProperties Compute(IEnumerable<GeometryBase> geometry)
-    {
-      double a = 0; var c = Vector3d.Zero;
-      foreach (var g in geometry) { var m = g is Brep b ? Compute(b) : g is Curve cv ? Compute(cv) : g is Mesh me ? Compute(me) : g is Surface s ? Compute(s) : null; if (m == null) continue; a += m.Area; c += m.Area * new Vector3d(m.Centroid); }
-      return a <= 0 ? null : new AreaMassProperties { Area = a, Centroid = new Point3d(c / a) };
-    }
   }
 
   public class VolumeMassProperties
@@ -690,7 +677,6 @@ namespace Rhino.Geometry
       foreach (var f in mesh.Faces) foreach (var (p, q, r) in f.Triangles(v)) { double tv = new Vector3d(p) * Vector3d.CrossProduct(new Vector3d(q), new Vector3d(r)) / 6; vol += tv; c += tv * new Vector3d(p + q + r) / 4; }
       if (Math.Abs(vol) < 1e-300) return null; return new VolumeMassProperties { Volume = Math.Abs(vol), Centroid = new Point3d(c / vol) };
     }
-    public static VolumeMassProperties Compute(Extrusion e) => Compute(e?.ToBrep());
   }
 }
 

@@ -29,7 +29,6 @@ namespace Rhino.Geometry
     public BoundingBox GetBoundingBox(Plane plane) => new BoundingBox(BoxPoints(), Rhino.Geometry.Transform.ChangeBasis(Plane.WorldXY, plane));
     public virtual GeometryBase Duplicate() => (GeometryBase)MemberwiseClone();
     public virtual bool MakeDeformable() => true;
-    public virtual bool IsDeformable => true;
   }
 
   /// <summary>A point-by-point deformation of space; geometry with control points or vertices is moved point by point.</summary>
@@ -63,8 +62,7 @@ namespace Rhino.Geometry
 
   public class TextDot : GeometryBase
   {
-    public TextDot(string text, Point3d location) { Text = text; Point = location; }
-    internal string Text { get; set; }
+    public TextDot(string text, Point3d location) { Point = location; }
     internal Point3d Point { get; set; }
     public override ObjectType ObjectType => ObjectType.TextDot;
     internal override IEnumerable<Point3d> BoxPoints() { yield return Point; }
@@ -190,11 +188,6 @@ namespace Rhino.Geometry
       if (includeEnds && !closed && Math.Abs(n * segmentLength - len) > 1e-9) r.Add(reverse ? Domain.T0 : Domain.T1);
       return r.ToArray();
     }
-    public double[] DivideByLength(double segmentLength, bool includeEnds, out Point3d[] points) => DivideByLength(segmentLength, includeEnds, false, out points);
-    internal double[] DivideByLength(double segmentLength, bool includeEnds, bool reverse, out Point3d[] points)
-    {
-      var t = DivideByLength(segmentLength, includeEnds, reverse); points = t?.Select(PointAt).ToArray(); return t;
-    }
 
     // shape queries
     List<Point3d> ShapePoints() => Sample(16).Select(s => Eval(s)).ToList();
@@ -250,12 +243,6 @@ namespace Rhino.Geometry
 
     // edits
     public virtual Curve Trim(double t0, double t1) => null;
-    public Curve Trim(CurveEnd side, double length)
-    {
-      double len = GetLength(); if (length >= len) return null;
-      double a = side.HasFlag(CurveEnd.Start) ? FromNat(NatAtLength(length)) : Domain.T0, b = side.HasFlag(CurveEnd.End) ? FromNat(NatAtLength(len - length)) : Domain.T1;
-      return Trim(a, b);
-    }
     internal Curve[] Split(IEnumerable<double> t)
     {
       var ts = t.Where(x => x > Domain.Min && x < Domain.Max).Distinct().OrderBy(x => x).ToList(); ts.Insert(0, Domain.T0); ts.Add(Domain.T1);
@@ -330,10 +317,9 @@ namespace Rhino.Geometry
       return false;
     }
     public Curve[] DuplicateSegments() => this is PolyCurve p ? p.Explode().Select(c => c.DuplicateCurve()).ToArray() : TryGetPolyline(out Polyline pl) ? pl.GetSegments().Select(l => (Curve)new LineCurve(l)).ToArray() : new[] { DuplicateCurve() };
-    public bool IsClosable(double tolerance) => IsClosable(tolerance, 0, 10);
-    internal bool IsClosable(double tolerance, double minimumAbsoluteSize, double minimumRelativeSize)
+    public bool IsClosable(double tolerance)
     {
-      if (IsClosed) return false; double gap = PointAtStart.DistanceTo(PointAtEnd); return gap <= tolerance && (minimumRelativeSize <= 0 || GetLength() > minimumRelativeSize * gap);
+      if (IsClosed) return false; double gap = PointAtStart.DistanceTo(PointAtEnd); return gap <= tolerance && GetLength() > 10 * gap;
     }
     public bool MakeClosed(double tolerance)
     {
@@ -519,14 +505,6 @@ namespace Rhino.Geometry
     public override GeometryBase Duplicate() => new ArcCurve(this);
   }
 
-  public class ControlPoint
-  {
-    public ControlPoint(Point3d location, double weight) { Location = location; Weight = weight; }
-    public ControlPoint(Point3d location) : this(location, 1) { }
-    public Point3d Location { get; set; }
-    public double Weight { get; set; }
-  }
-
   public class NurbsCurve : Curve
   {
     internal Point3d[] _cv; internal double[] _w; internal double[] _k; int _order; bool _rational;
@@ -648,15 +626,11 @@ namespace Rhino.Geometry
     public override GeometryBase Duplicate() => new NurbsCurve(this);
   }
 
-  public class NurbsCurvePointList : IEnumerable<ControlPoint>
+  public class NurbsCurvePointList
   {
     readonly NurbsCurve _c; internal NurbsCurvePointList(NurbsCurve c) { _c = c; }
-    internal int Count => _c._cv.Length;
-    internal ControlPoint this[int i] { get => new ControlPoint(_c._cv[i], _c._w[i]); set { _c._cv[i] = value.Location; _c._w[i] = value.Weight; } }
     public bool SetPoint(int i, Point3d p) { _c._cv[i] = p; return true; }
     internal bool SetPoint(int i, Point3d p, double weight) { _c._cv[i] = p; _c._w[i] = weight; return true; }
-    public IEnumerator<ControlPoint> GetEnumerator() { for (int i = 0; i < Count; i++) yield return this[i]; }
-    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
   }
 
   public class NurbsCurveKnotList : IEnumerable<double>

@@ -36,7 +36,6 @@ namespace Rhino
     public ViewTable Views { get; }
     public NamedConstructionPlaneTable NamedConstructionPlanes { get; }
     public InstanceDefinitionTable InstanceDefinitions { get; }
-    internal bool Modified { get; set; }
     public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Meters;
     public double ModelAbsoluteTolerance { get; set; } = 0.001;
     public double ModelAngleToleranceRadians { get; set; } = Math.PI / 180;
@@ -66,7 +65,6 @@ namespace Rhino.DocObjects
     PolyedgeFilter = 0x800000, MeshVertex = 0x01000000, MeshEdge = 0x02000000, MeshFace = 0x04000000, Cage = 0x08000000, Phantom = 0x10000000, ClipPlane = 0x20000000, Extrusion = 0x40000000, AnyObject = 0xFFFFFFFF
   }
   public enum ObjectColorSource { ColorFromLayer = 0, ColorFromObject = 1, ColorFromMaterial = 2, ColorFromParent = 3 }
-  internal enum ObjectMode { Normal = 0, Hidden = 1, Locked = 2, InstanceDefinitionObject = 3 }
 
   public class RhinoObjectEventArgs : EventArgs
   {
@@ -83,7 +81,6 @@ namespace Rhino.DocObjects
     public ObjectColorSource ColorSource { get; set; }
     public Color ObjectColor { get; set; } = Color.Black;
     internal bool Visible { get; set; } = true;
-    internal ObjectMode Mode { get; set; }
     public ObjectAttributes Duplicate() { var a = (ObjectAttributes)MemberwiseClone(); a._us = new Dictionary<string, string>(_us); return a; }
     public bool SetUserString(string key, string value) { if (value == null) _us.Remove(key); else _us[key] = value; return true; }
     public string GetUserString(string key) => _us.TryGetValue(key, out var v) ? v : null;
@@ -105,9 +102,7 @@ namespace Rhino.DocObjects
     public GeometryBase Geometry => _geom;
     public ObjectAttributes Attributes { get => _attr; set { var id = _attr.ObjectId; _attr = value.Duplicate(); _attr.ObjectId = id; } }
     internal ObjectType ObjectType => _geom?.ObjectType ?? ObjectType.None;
-    public bool IsHidden => !_attr.Visible || _attr.Mode == ObjectMode.Hidden;
-    internal bool IsLocked => _attr.Mode == ObjectMode.Locked;
-    internal string Name { get => _attr.Name; set => _attr.Name = value; }
+    public bool IsHidden => !_attr.Visible;
     public int Select(bool on) { _sel = on; return 1; }
     internal bool Selected => _sel;
   }
@@ -115,9 +110,7 @@ namespace Rhino.DocObjects
   public class PointObject : RhinoObject { internal PointObject(RhinoDoc d, GeometryBase g, ObjectAttributes a) : base(d, g, a) { } public Geometry.Point PointGeometry => (Geometry.Point)Geometry; }
   internal class InstanceObject : RhinoObject
   {
-    internal InstanceObject(RhinoDoc d, InstanceDefinition def, Transform x, ObjectAttributes a) : base(d, new InstanceReferenceGeometry(def, x), a) { InstanceDefinition = def; InstanceXform = x; }
-    public InstanceDefinition InstanceDefinition { get; }
-    public Transform InstanceXform { get; internal set; }
+    internal InstanceObject(RhinoDoc d, InstanceDefinition def, Transform x, ObjectAttributes a) : base(d, new InstanceReferenceGeometry(def, x), a) { }
   }
   /// <summary>Geometry of a block instance: the definition's objects under a transform.</summary>
   internal class InstanceReferenceGeometry : GeometryBase
@@ -131,26 +124,21 @@ namespace Rhino.DocObjects
 
   public class ObjRef
   {
-    readonly RhinoObject _o; readonly GeometryBase _g;
+    readonly RhinoObject _o;
     internal ObjRef(RhinoObject rhinoObject) { _o = rhinoObject; }
     public Guid ObjectId => _o?.Id ?? Guid.Empty;
     public RhinoObject Object() => _o;
-    internal GeometryBase Geometry() => _g ?? _o?.Geometry;
+    internal GeometryBase Geometry() => _o?.Geometry;
     public Curve Curve() => Geometry() as Curve;
     public Brep Brep() { var g = Geometry(); return g as Brep ?? (g as Extrusion)?.ToBrep() ?? (g as Surface)?.ToBrep(); }
   }
 
   public class ObjectEnumeratorSettings
   {
-    internal ObjectType ObjectTypeFilter { get; set; } = ObjectType.AnyObject;
     public bool HiddenObjects { get; set; }
-    internal bool LockedObjects { get; set; } = true;
     public bool IncludeGrips { get; set; }
     public bool IncludeLights { get; set; }
     public bool IncludePhantoms { get; set; }
-    internal bool SelectedObjectsFilter { get; set; }
-    internal int LayerIndexFilter { get; set; } = -1;
-    internal string NameFilter { get; set; }
   }
 
   public class Layer
@@ -162,13 +150,11 @@ namespace Rhino.DocObjects
     public string Name { get; set; }
     public Guid ParentLayerId { get; set; }
     public Color Color { get; set; } = Color.Black;
-    internal bool IsVisible { get; set; } = true;
-    internal bool IsLocked { get; set; }
     public bool IsDeleted { get; internal set; }
     public string FullPath { get { var p = _doc?.Layers.FindId(ParentLayerId); return p == null ? Name : p.FullPath + PathSeparator + Name; } }
     internal static string PathSeparator => "::";
     public Layer[] GetChildren() => _doc == null ? null : _doc.Layers.Where(l => l.ParentLayerId == Id && !l.IsDeleted).ToArray() is Layer[] k && k.Length > 0 ? k : null;
-    internal void CopyAttributesFrom(Layer other) { Name = other.Name; ParentLayerId = other.ParentLayerId; Color = other.Color; IsVisible = other.IsVisible; IsLocked = other.IsLocked; }
+    internal void CopyAttributesFrom(Layer other) { Name = other.Name; ParentLayerId = other.ParentLayerId; Color = other.Color; }
   }
 
   public class ConstructionPlane
@@ -183,9 +169,6 @@ namespace Rhino.DocObjects
     internal List<GeometryBase> _geom = new List<GeometryBase>(); internal RhinoDoc _doc;
     public int Index { get; internal set; }
     internal string Name { get; set; }
-    internal string Description { get; set; }
-    internal Point3d BasePoint { get; set; }
-    internal bool IsDeleted { get; set; }
   }
 }
 
@@ -198,7 +181,7 @@ namespace Rhino.DocObjects.Tables
     Guid AddObj(GeometryBase g, ObjectAttributes a)
     {
       if (g == null || !g.IsValid) return Guid.Empty; var at = a?.Duplicate() ?? _doc.CreateDefaultAttributes(); if (at.ObjectId == Guid.Empty || Find(at.ObjectId) != null) at.ObjectId = Guid.NewGuid();
-      var o = RhinoObject.Create(_doc, g.Duplicate(), at); _objs.Add(o); _doc.Modified = true; return at.ObjectId;
+      var o = RhinoObject.Create(_doc, g.Duplicate(), at); _objs.Add(o); return at.ObjectId;
     }
     public Guid Add(GeometryBase geometry) => AddObj(geometry, null);
     public Guid AddBrep(Brep brep) => AddObj(brep, null);
@@ -212,7 +195,6 @@ namespace Rhino.DocObjects.Tables
     public Guid AddLine(Line line, ObjectAttributes attributes) => AddObj(new LineCurve(line), attributes);
     public Guid AddPolyline(IEnumerable<Point3d> points) => AddObj(new PolylineCurve(points), null);
     public Guid AddPolyline(IEnumerable<Point3d> points, ObjectAttributes attributes) => AddObj(new PolylineCurve(points), attributes);
-    public Guid AddTextDot(string text, Point3d location) => AddObj(new TextDot(text, location), null);
     public Guid AddTextDot(string text, Point3d location, ObjectAttributes attributes) => AddObj(new TextDot(text, location), attributes);
     public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => AddObj(dot, attributes);
     public Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform) => AddInstanceObject(instanceDefinitionIndex, instanceXform, null);
@@ -223,43 +205,23 @@ namespace Rhino.DocObjects.Tables
     }
     public RhinoObject Find(Guid objectId) => _objs.FirstOrDefault(o => o.Id == objectId);
     public RhinoObject[] FindByLayer(Layer layer) => layer == null ? new RhinoObject[0] : _objs.Where(o => o.Attributes.LayerIndex == layer.Index).ToArray();
-    public RhinoObject[] FindByLayer(string layerName) { var l = _doc.Layers.FindName(layerName); return l == null ? new RhinoObject[0] : FindByLayer(l); }
-    public IEnumerable<RhinoObject> GetObjectList(ObjectType typeFilter) => _objs.Where(o => (o.ObjectType & typeFilter) != 0 && !o.IsHidden).ToList();
-    public IEnumerable<RhinoObject> GetObjectList(Type typeFilter) => _objs.Where(o => typeFilter.IsInstanceOfType(o) && !o.IsHidden).ToList();
-    public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings s) => _objs.Where(o => (o.ObjectType & s.ObjectTypeFilter) != 0 && (s.HiddenObjects || !o.IsHidden) && (!s.SelectedObjectsFilter || o.Selected)
-      && (s.LayerIndexFilter < 0 || o.Attributes.LayerIndex == s.LayerIndexFilter) && (s.NameFilter == null || o.Name == s.NameFilter) && (s.LockedObjects || !o.IsLocked)).ToList();
+    public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings s) => _objs.Where(o => o.ObjectType != ObjectType.None && (s.HiddenObjects || !o.IsHidden)).ToList();
     internal IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) => _objs.Where(o => o.Selected).ToList();
     public bool Delete(Guid objectId, bool quiet) { var o = Find(objectId); if (o == null) return false; _objs.Remove(o); RhinoDoc.RaiseDelete(_doc, o); return true; }
-    public bool Delete(RhinoObject obj, bool quiet) => obj != null && Delete(obj.Id, quiet);
-    public bool Delete(ObjRef objref, bool quiet) => objref != null && Delete(objref.ObjectId, quiet);
-    public int Delete(IEnumerable<Guid> objectIds, bool quiet) => objectIds.ToList().Count(id => Delete(id, quiet));
     public bool Hide(Guid objectId, bool ignoreLayerMode) { var o = Find(objectId); if (o == null) return false; o._attr.Visible = false; return true; }
     public bool Hide(RhinoObject obj, bool ignoreLayerMode) => obj != null && Hide(obj.Id, ignoreLayerMode);
-    public bool Hide(ObjRef objref, bool ignoreLayerMode) => objref != null && Hide(objref.ObjectId, ignoreLayerMode);
     public bool Show(Guid objectId, bool ignoreLayerMode) { var o = Find(objectId); if (o == null) return false; o._attr.Visible = true; return true; }
     public bool Show(RhinoObject obj, bool ignoreLayerMode) => obj != null && Show(obj.Id, ignoreLayerMode);
     public bool ModifyAttributes(Guid objectId, ObjectAttributes newAttributes, bool quiet) { var o = Find(objectId); if (o == null || newAttributes == null) return false; o.Attributes = newAttributes; return true; }
     public bool ModifyAttributes(RhinoObject obj, ObjectAttributes newAttributes, bool quiet) => obj != null && ModifyAttributes(obj.Id, newAttributes, quiet);
-    public bool ModifyAttributes(ObjRef objref, ObjectAttributes newAttributes, bool quiet) => objref != null && ModifyAttributes(objref.ObjectId, newAttributes, quiet);
     bool Rep(Guid id, GeometryBase g) { int i = _objs.FindIndex(o => o.Id == id); if (i < 0 || g == null) return false; var old = _objs[i]; _objs[i] = RhinoObject.Create(_doc, g.Duplicate(), old.Attributes); return true; }
-    public bool Replace(Guid objectId, GeometryBase geometry) => Rep(objectId, geometry);
-    public bool Replace(Guid objectId, Curve curve) => Rep(objectId, curve);
-    public bool Replace(Guid objectId, Brep brep) => Rep(objectId, brep);
-    public bool Replace(Guid objectId, Mesh mesh) => Rep(objectId, mesh);
     public bool Replace(Guid objectId, Extrusion extrusion) => Rep(objectId, extrusion);
-    public bool Replace(Guid objectId, Point3d point) => Rep(objectId, new Geometry.Point(point));
-    public bool Replace(Guid objectId, Line line) => Rep(objectId, new LineCurve(line));
-    public bool Replace(Guid objectId, Polyline polyline) => Rep(objectId, new PolylineCurve(polyline));
-    public bool Replace(Guid objectId, TextDot dot) => Rep(objectId, dot);
-    public bool Replace(ObjRef objref, GeometryBase geometry) => objref != null && Rep(objref.ObjectId, geometry);
     public Guid Transform(Guid objectId, Transform xform, bool deleteOriginal)
     {
       var o = Find(objectId); if (o == null) return Guid.Empty; var g = o.Geometry.Duplicate(); if (!g.Transform(xform)) return Guid.Empty;
       if (deleteOriginal) { Rep(objectId, g); return objectId; }
       var a = o.Attributes.Duplicate(); a.ObjectId = Guid.Empty; return AddObj(g, a);
     }
-    public Guid Transform(RhinoObject obj, Transform xform, bool deleteOriginal) => obj == null ? Guid.Empty : Transform(obj.Id, xform, deleteOriginal);
-    public Guid Transform(ObjRef objref, Transform xform, bool deleteOriginal) => objref == null ? Guid.Empty : Transform(objref.ObjectId, xform, deleteOriginal);
     public bool Select(Guid objectId) { var o = Find(objectId); if (o == null) return false; o.Select(true); return true; }
     public bool Select(ObjRef objref) => objref != null && Select(objref.ObjectId);
     public int UnselectAll() { int n = _objs.Count(o => o.Selected); foreach (var o in _objs) o.Select(false); return n; }
@@ -280,7 +242,6 @@ namespace Rhino.DocObjects.Tables
     }
     string PathOf(Layer l) { var p = FindId(l.ParentLayerId); return p == null ? l.Name : p.FullPath + Layer.PathSeparator + l.Name; }
     public int FindByFullPath(string layerPath, int notFoundReturnValue) { var l = _l.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.FullPath, layerPath, StringComparison.OrdinalIgnoreCase)); return l == null ? notFoundReturnValue : l.Index; }
-    internal Layer FindName(string layerName) => _l.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, layerName, StringComparison.OrdinalIgnoreCase));
     internal Layer FindId(Guid layerId) => layerId == Guid.Empty ? null : _l.FirstOrDefault(x => x.Id == layerId);
     public bool Modify(Layer newSettings, int layerIndex, bool quiet) { var l = this[layerIndex]; if (l == null || newSettings == null) return false; l.CopyAttributesFrom(newSettings); return true; }
     public IEnumerator<Layer> GetEnumerator() => _l.ToList().GetEnumerator();
@@ -308,9 +269,9 @@ namespace Rhino.DocObjects.Tables
     public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
     {
       if (string.IsNullOrEmpty(name) || Find(name, true) != null) return -1; var g = geometry?.Where(x => x != null).Select(x => x.Duplicate()).ToList(); if (g == null || g.Count == 0) return -1;
-      var d = new InstanceDefinition { Index = _d.Count, Name = name, Description = description, BasePoint = basePoint, _doc = _doc }; d._geom.AddRange(g); _d.Add(d); return d.Index;
+      var d = new InstanceDefinition { Index = _d.Count, Name = name, _doc = _doc }; d._geom.AddRange(g); _d.Add(d); return d.Index;
     }
-    public InstanceDefinition Find(string instanceDefinitionName, bool ignoreDeletedInstanceDefinitions) => _d.FirstOrDefault(d => string.Equals(d.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase) && (!ignoreDeletedInstanceDefinitions || !d.IsDeleted));
+    public InstanceDefinition Find(string instanceDefinitionName, bool ignoreDeletedInstanceDefinitions) => _d.FirstOrDefault(d => string.Equals(d.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
     public IEnumerator<InstanceDefinition> GetEnumerator() => _d.GetEnumerator();
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
   }

@@ -41,10 +41,7 @@ namespace Rhino.Geometry
     public static Point2d Unset => new Point2d(RhinoMath.UnsetValue, RhinoMath.UnsetValue);
     public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y);
     public double DistanceTo(Point2d o) => Math.Sqrt((X - o.X) * (X - o.X) + (Y - o.Y) * (Y - o.Y));
-    public static Point2d operator +(Point2d a, Vector2d b) => new Point2d(a.X + b.X, a.Y + b.Y);
     public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
-    public static Point2d operator -(Point2d a, Vector2d b) => new Point2d(a.X - b.X, a.Y - b.Y);
-    public static Point2d operator *(Point2d a, double t) => new Point2d(a.X * t, a.Y * t);
     public static bool operator ==(Point2d a, Point2d b) => a.X == b.X && a.Y == b.Y;
     public static bool operator !=(Point2d a, Point2d b) => !(a == b);
     public override bool Equals(object o) => o is Point2d p && p == this;
@@ -58,12 +55,6 @@ namespace Rhino.Geometry
     public double Y { get; set; }
     public Vector2d(double x, double y) { X = x; Y = y; }
     public double Length => Math.Sqrt(X * X + Y * Y);
-    public static Vector2d operator -(Vector2d a) => new Vector2d(-a.X, -a.Y);
-    public static Vector2d operator *(double t, Vector2d a) => new Vector2d(a.X * t, a.Y * t);
-    public static Vector2d operator /(Vector2d a, double t) => new Vector2d(a.X / t, a.Y / t);
-    public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
-    public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
-    public static Vector2d operator *(Vector2d a, double t) => new Vector2d(a.X * t, a.Y * t);
     public static double operator *(Vector2d a, Vector2d b) => a.X * b.X + a.Y * b.Y;
     public override string ToString() => $"{X},{Y}";
   }
@@ -96,7 +87,6 @@ namespace Rhino.Geometry
     public double Y { get; set; }
     public double Z { get; set; }
     public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-    public Point3d(Point3d p) { X = p.X; Y = p.Y; Z = p.Z; }
     public Point3d(Vector3d v) { X = v.X; Y = v.Y; Z = v.Z; }
     public Point3d(Point3f p) { X = p.X; Y = p.Y; Z = p.Z; }
     public static Point3d Origin => new Point3d(0, 0, 0);
@@ -112,19 +102,14 @@ namespace Rhino.Geometry
     }
     public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
     public static Point3d operator +(Point3d a, Vector3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-    public static Point3d operator +(Vector3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
     public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
     public static Point3d operator -(Point3d a, Vector3d b) => new Point3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-    public static Point3d operator -(Point3d a) => new Point3d(-a.X, -a.Y, -a.Z);
     public static Point3d operator *(Point3d a, double t) => new Point3d(a.X * t, a.Y * t, a.Z * t);
     public static Point3d operator *(double t, Point3d a) => new Point3d(a.X * t, a.Y * t, a.Z * t);
     public static Point3d operator /(Point3d a, double t) => new Point3d(a.X / t, a.Y / t, a.Z / t);
     public static bool operator ==(Point3d a, Point3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
     public static bool operator !=(Point3d a, Point3d b) => !(a == b);
-    public static bool operator <(Point3d a, Point3d b) => a.CompareTo(b) < 0;
-    public static bool operator >(Point3d a, Point3d b) => a.CompareTo(b) > 0;
     public static implicit operator Point3d(Point3f p) => new Point3d(p);
-    public static explicit operator Point3d(Vector3d v) => new Point3d(v);
     public static explicit operator Vector3d(Point3d p) => new Vector3d(p);
     public static explicit operator Point3f(Point3d p) => new Point3f((float)p.X, (float)p.Y, (float)p.Z);
     public bool Equals(Point3d o) => this == o;
@@ -143,7 +128,6 @@ namespace Rhino.Geometry
     public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
     public Vector3d(Vector3d v) { X = v.X; Y = v.Y; Z = v.Z; }
     public Vector3d(Point3d p) { X = p.X; Y = p.Y; Z = p.Z; }
-    public Vector3d(Vector3f v) { X = v.X; Y = v.Y; Z = v.Z; }
     public static Vector3d Zero => new Vector3d(0, 0, 0);
     public static Vector3d XAxis => new Vector3d(1, 0, 0);
     public static Vector3d YAxis => new Vector3d(0, 1, 0);
@@ -192,8 +176,6 @@ namespace Rhino.Geometry
     }
     public static Vector3d CrossProduct(Vector3d a, Vector3d b) => new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
     public static double Multiply(Vector3d a, Vector3d b) => a * b;
-    public static Vector3d Multiply(Vector3d a, double t) => a * t;
-    public static Vector3d Multiply(double t, Vector3d a) => a * t;
     public static double VectorAngle(Vector3d a, Vector3d b)
     {
       double l = a.Length * b.Length; if (l <= 0) return RhinoMath.UnsetValue;
@@ -209,7 +191,6 @@ namespace Rhino.Geometry
     public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
     public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
     public static explicit operator Vector3f(Vector3d v) => new Vector3f((float)v.X, (float)v.Y, (float)v.Z);
-    public static implicit operator Vector3d(Vector3f v) => new Vector3d(v);
     public bool Equals(Vector3d o) => this == o;
     public override bool Equals(object o) => o is Vector3d v && v == this;
     public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 7) ^ (Z.GetHashCode() * 13);
@@ -279,10 +260,9 @@ namespace Rhino.Geometry
       var nx = px - o; var ny = py - o; if (nx.IsTiny() || ny.IsTiny()) return false;
       this = new Plane(o, nx, ny); return true;
     }
-    public static PlaneFitResult FitPlaneToPoints(IEnumerable<Point3d> points, out Plane plane) => FitPlaneToPoints(points, out plane, out double _);
-    internal static PlaneFitResult FitPlaneToPoints(IEnumerable<Point3d> points, out Plane plane, out double maximumDeviation)
+    public static PlaneFitResult FitPlaneToPoints(IEnumerable<Point3d> points, out Plane plane)
     {
-      plane = Unset; maximumDeviation = 0; var pts = points?.ToList() ?? new List<Point3d>(); if (pts.Count < 2) return PlaneFitResult.Failure;
+      plane = Unset; var pts = points?.ToList() ?? new List<Point3d>(); if (pts.Count < 2) return PlaneFitResult.Failure;
       var c = new Point3d(pts.Average(p => p.X), pts.Average(p => p.Y), pts.Average(p => p.Z));
       var m = new double[3, 3];
       foreach (var p in pts) { var d = p - c; for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++) m[i, j] += d[i] * d[j]; }
@@ -292,7 +272,6 @@ namespace Rhino.Geometry
       var n = vecs[imin]; if (n.IsTiny()) return PlaneFitResult.Failure;
       var xd = vecs[imax]; plane = new Plane(c, xd, Vector3d.CrossProduct(n, xd));
       if (plane.ZAxis * n < 0) plane = new Plane(c, xd, -Vector3d.CrossProduct(n, xd));
-      foreach (var p in pts) maximumDeviation = Math.Max(maximumDeviation, Math.Abs(plane.DistanceTo(p)));
       return PlaneFitResult.Success;
     }
     static void Jacobi(double[,] a, out double[] ev, out Vector3d[] vecs)
@@ -383,7 +362,6 @@ namespace Rhino.Geometry
       return r;
     }
     public static Point3d operator *(Transform t, Point3d p) { p.Transform(t); return p; }
-    public static Vector3d operator *(Transform t, Vector3d v) { v.Transform(t); return v; }
     public bool TryGetInverse(out Transform inverse)
     {
       var a = new double[4, 8]; for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = this[i, j]; a[i, 4 + i] = 1; }

@@ -57,14 +57,13 @@ namespace Rhino.Geometry
     public MeshVertexNormalList Normals => new MeshVertexNormalList(this);
     public MeshNgonList Ngons => new MeshNgonList(this);
     public override bool IsValid => _v.Count > 0 && _f.Count > 0 && _f.All(f => f.A < _v.Count && f.B < _v.Count && f.C < _v.Count && f.D < _v.Count && f.IsValid());
-    IEnumerable<(int, int)> Edges() => _f.SelectMany(f => f.IsQuad ? new[] { (f.A, f.B), (f.B, f.C), (f.C, f.D), (f.D, f.A) } : new[] { (f.A, f.B), (f.B, f.C), (f.C, f.A) });
     int Key(int i) { var p = _v[i]; for (int k = 0; k < i; k++) if (_v[k] == p) return k; return i; }
     public bool IsClosed
     {
       get
       {
         if (_f.Count == 0) return false; var cnt = new Dictionary<(int, int), int>();
-        foreach (var (a0, b0) in Edges()) { int a = Key(a0), b = Key(b0); var k = a < b ? (a, b) : (b, a); cnt[k] = cnt.TryGetValue(k, out int c) ? c + 1 : 1; }
+        foreach (var (a0, b0) in _f.SelectMany(FaceEdges)) { int a = Key(a0), b = Key(b0); var k = a < b ? (a, b) : (b, a); cnt[k] = cnt.TryGetValue(k, out int c) ? c + 1 : 1; }
         return cnt.Values.All(c => c == 2);
       }
     }
@@ -111,11 +110,13 @@ namespace Rhino.Geometry
       }
       return flipped;
     }
-    static IEnumerable<(int, int)> FaceEdges(MeshFace f) => f.IsQuad ? new[] { (f.A, f.B), (f.B, f.C), (f.C, f.D), (f.D, f.A) } : new[] { (f.A, f.B), (f.B, f.C), (f.C, f.A) };
+    /// <summary>Face normal, not unitized: diagonals' cross product for a quad.</summary>
+    internal Vector3d FaceNormal(MeshFace f) => f.IsQuad ? Vector3d.CrossProduct(_v[f.C] - _v[f.A], _v[f.D] - _v[f.B]) : Vector3d.CrossProduct(_v[f.B] - _v[f.A], _v[f.C] - _v[f.A]);
+    internal static IEnumerable<(int, int)> FaceEdges(MeshFace f) => f.IsQuad ? new[] { (f.A, f.B), (f.B, f.C), (f.C, f.D), (f.D, f.A) } : new[] { (f.A, f.B), (f.B, f.C), (f.C, f.A) };
     /// <summary>Splits each vertex between groups of its faces whose normals differ by more than the angle (0 = every face gets its own vertices).</summary>
     public void Unweld(double angleToleranceRadians, bool modifyNormals)
     {
-      var fn = _f.Select(f => { var n = Vector3d.CrossProduct(_v[f.C] - _v[f.A], (f.IsQuad ? _v[f.D] : _v[f.C]) - _v[f.B]); if (!f.IsQuad) n = Vector3d.CrossProduct(_v[f.B] - _v[f.A], _v[f.C] - _v[f.A]); n.Unitize(); return n; }).ToList();
+      var fn = _f.Select(f => { var n = FaceNormal(f); n.Unitize(); return n; }).ToList();
       var nv = new List<Point3d>(); var nc = new List<Color>(); bool col = _c.Count == _v.Count; var corners = _f.Select(f => f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C }).ToList();
       var newIdx = corners.Select(c => new int[c.Length]).ToList();
       for (int v = 0; v < _v.Count; v++)
@@ -258,7 +259,6 @@ namespace Rhino.Geometry.Collections
     public int Count => _m._v.Count;
     public Point3f this[int i] { get => (Point3f)_m._v[i]; set => _m._v[i] = value; }
     public int Add(Point3d p) { _m._v.Add(p); return _m._v.Count - 1; }
-    public int Add(Point3f p) => Add((Point3d)p);
     public Point3d[] ToPoint3dArray() => _m._v.ToArray();
     public int CullUnused()
     {
@@ -322,8 +322,8 @@ namespace Rhino.Geometry.Collections
     readonly Mesh _m; internal MeshVertexNormalList(Mesh m) { _m = m; }
     public bool ComputeNormals()
     {
-      var n = new Vector3d[_m._v.Count]; var vl = _m.Vertices;
-      foreach (var f in _m._f) { var fn = Vector3d.CrossProduct(_m._v[f.C] - _m._v[f.A], (f.IsQuad ? _m._v[f.D] : _m._v[f.C]) - _m._v[f.B]); if (!f.IsQuad) fn = Vector3d.CrossProduct(_m._v[f.B] - _m._v[f.A], _m._v[f.C] - _m._v[f.A]); foreach (var i in new[] { f.A, f.B, f.C, f.D }.Distinct()) n[i] += fn; }
+      var n = new Vector3d[_m._v.Count];
+      foreach (var f in _m._f) { var fn = _m.FaceNormal(f); foreach (var i in new[] { f.A, f.B, f.C, f.D }.Distinct()) n[i] += fn; }
       _m._n = n.Select(x => { x.Unitize(); return (Vector3f)x; }).ToList(); return true;
     }
     public IEnumerator<Vector3f> GetEnumerator() => _m._n.GetEnumerator();
@@ -340,7 +340,6 @@ namespace Rhino.Geometry.Collections
     {
       var f = _m._f; var v = _m._v; var used = new HashSet<int>(_m._ngons.SelectMany(g => g._f).Select(x => (int)x)); int added = 0;
       Vector3d N(MeshFace x) { var n = Vector3d.CrossProduct(v[x.B] - v[x.A], v[x.C] - v[x.A]); n.Unitize(); return n; }
-      IEnumerable<(int, int)> E(MeshFace x) => x.IsQuad ? new[] { (x.A, x.B), (x.B, x.C), (x.C, x.D), (x.D, x.A) } : new[] { (x.A, x.B), (x.B, x.C), (x.C, x.A) };
       for (int i = 0; i < f.Count; i++)
       {
         if (used.Contains(i)) continue; var pl = new Plane(v[f[i].A], N(f[i])); var group = new List<int> { i }; used.Add(i); bool grown = true;
@@ -350,13 +349,13 @@ namespace Rhino.Geometry.Collections
           for (int j = 0; j < f.Count; j++)
           {
             if (used.Contains(j)) continue; var fj = f[j]; if (new[] { fj.A, fj.B, fj.C, fj.D }.Any(k => Math.Abs(pl.DistanceTo(v[k])) > coplanarTolerance) || N(fj) * pl.ZAxis < 0) continue;
-            if (!group.Any(g => E(f[g]).Any(e => E(fj).Any(e2 => e2.Item1 == e.Item2 && e2.Item2 == e.Item1)))) continue;
+            if (!group.Any(g => Mesh.FaceEdges(f[g]).Any(e => Mesh.FaceEdges(fj).Any(e2 => e2.Item1 == e.Item2 && e2.Item2 == e.Item1)))) continue;
             group.Add(j); used.Add(j); grown = true;
           }
         }
         if (group.Count < 2) continue;
-        var cnt = new Dictionary<(int, int), int>(); foreach (var g in group) foreach (var e in E(f[g])) { var k = e.Item1 < e.Item2 ? e : (e.Item2, e.Item1); cnt[k] = cnt.TryGetValue(k, out int c) ? c + 1 : 1; }
-        var bnd = group.SelectMany(g => E(f[g])).Where(e => cnt[e.Item1 < e.Item2 ? e : (e.Item2, e.Item1)] == 1).ToList(); if (bnd.Count == 0) continue;
+        var cnt = new Dictionary<(int, int), int>(); foreach (var g in group) foreach (var e in Mesh.FaceEdges(f[g])) { var k = e.Item1 < e.Item2 ? e : (e.Item2, e.Item1); cnt[k] = cnt.TryGetValue(k, out int c) ? c + 1 : 1; }
+        var bnd = group.SelectMany(g => Mesh.FaceEdges(f[g])).Where(e => cnt[e.Item1 < e.Item2 ? e : (e.Item2, e.Item1)] == 1).ToList(); if (bnd.Count == 0) continue;
         var loop = new List<int> { bnd[0].Item1 }; int cur = bnd[0].Item2; int guard = 0;
         while (cur != loop[0] && guard++ < bnd.Count) { loop.Add(cur); var nx = bnd.FirstOrDefault(e => e.Item1 == cur); cur = nx.Item2; }
         if (loop.Count != bnd.Count) { foreach (var g in group) used.Remove(g); used.Add(i); continue; }
@@ -377,13 +376,9 @@ namespace Rhino.Geometry.Intersect
   {
     public bool IsPoint { get; internal set; } = true;
     internal Point3d PointA { get; set; }
-    internal Point3d PointA2 { get; set; }
-    internal Point3d PointB { get; set; }
-    internal Point3d PointB2 { get; set; }
     public double ParameterA { get; internal set; }
     public double ParameterB { get; internal set; }
     public Interval OverlapA { get; internal set; }
-    internal Interval OverlapB { get; set; }
   }
 
   public class CurveIntersections : IEnumerable<IntersectionEvent>
@@ -441,7 +436,7 @@ namespace Rhino.Geometry.Intersect
           for (int k = 0; k < 20; k++) { curveB.ClosestPoint(curveA.PointAt(pa), out pb); curveA.ClosestPoint(curveB.PointAt(pb), out pa); }
           var A = curveA.PointAt(pa); var B = curveB.PointAt(pb); if (A.DistanceTo(B) > tolerance) continue;
           if (r._e.Any(e => e.PointA.DistanceTo(A) <= tolerance)) continue;
-          r._e.Add(new IntersectionEvent { PointA = A, PointA2 = A, PointB = B, PointB2 = B, ParameterA = pa, ParameterB = pb, OverlapA = new Interval(pa, pa), OverlapB = new Interval(pb, pb) });
+          r._e.Add(new IntersectionEvent { PointA = A, ParameterA = pa, ParameterB = pb, OverlapA = new Interval(pa, pa) });
         }
       r._e.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA)); return r;
     }
@@ -456,7 +451,7 @@ namespace Rhino.Geometry.Intersect
           var la = new Line(curve.PointAt(t[i]), curve.PointAt(t[i + 1])); var lb = new Line(curve.PointAt(t[j]), curve.PointAt(t[j + 1]));
           if (!LineLine(la, lb, out double s, out double u, tolerance, true)) continue;
           double pa = t[i] + s * (t[i + 1] - t[i]), pb = t[j] + u * (t[j + 1] - t[j]); var A = curve.PointAt(pa); var B = curve.PointAt(pb); if (A.DistanceTo(B) > tolerance) continue;
-          r._e.Add(new IntersectionEvent { PointA = A, PointA2 = A, PointB = B, PointB2 = B, ParameterA = pa, ParameterB = pb, OverlapA = new Interval(pa, pa), OverlapB = new Interval(pb, pb) });
+          r._e.Add(new IntersectionEvent { PointA = A, ParameterA = pa, ParameterB = pb, OverlapA = new Interval(pa, pa) });
         }
       return r;
     }

@@ -14,7 +14,6 @@ namespace Rhino
   public static class RhinoApp
   {
     public static void Write(string message) { Console.Out.Write(message); Console.Out.Flush(); }
-    public static void WriteLine() => Write(Environment.NewLine);
     public static void WriteLine(string message) => Write(message + Environment.NewLine);
     public static Version Version => new Version(8, 0, 0, 0);
     public static int ExeVersion => Version.Major;
@@ -24,13 +23,12 @@ namespace Rhino
     public static bool IsCloudZooNode => false;
     public static string LicenseUserOrganization => "";
     public static object GetPlugInObject(Guid pluginId) => PlugIn.Find(pluginId)?.GetPlugInObject();
-    public static object GetPlugInObject(string plugin) => PlugIn.Loaded.FirstOrDefault(p => string.Equals(p.Name, plugin, StringComparison.OrdinalIgnoreCase))?.GetPlugInObject() ?? (Guid.TryParse(plugin, out Guid g) ? GetPlugInObject(g) : null);
     /// <summary>Runs the command named by the first word among the loaded plug-ins' commands; the rest of the line answers its prompts.</summary>
     public static bool RunScript(string script, bool echo)
     {
       var words = Rhino.Input.ScriptInput.Split(script ?? ""); if (words.Count == 0) return false;
       var name = words[0].TrimStart('_', '-', '!', ' '); words.RemoveAt(0); if (name.Length == 0) return false;
-      var cmd = Command.Registered.FirstOrDefault(c => string.Equals(c.EnglishName, name, StringComparison.OrdinalIgnoreCase) || string.Equals(c.LocalName, name, StringComparison.OrdinalIgnoreCase));
+      var cmd = Command.Registered.FirstOrDefault(c => string.Equals(c.EnglishName, name, StringComparison.OrdinalIgnoreCase));
       if (echo) WriteLine("Command: " + script);
       if (cmd == null) { WriteLine("Unknown command: " + name); return false; }
       var saved = Rhino.Input.ScriptInput.Push(words);
@@ -49,8 +47,7 @@ namespace Rhino.Commands
   [AttributeUsage(AttributeTargets.Class)]
   public sealed class CommandStyleAttribute : Attribute
   {
-    public CommandStyleAttribute(Style styles) { Styles = styles; }
-    internal Style Styles { get; }
+    public CommandStyleAttribute(Style styles) { }
   }
 
   public abstract class Command
@@ -61,9 +58,7 @@ namespace Rhino.Commands
     /// <summary>The commands of the loaded plug-ins, in load order.</summary>
     public static IEnumerable<Command> RegisteredCommands => _registered.ToArray();
     public abstract string EnglishName { get; }
-    public virtual string LocalName => EnglishName;
     public virtual Guid Id => GetType().GUID;
-    internal PlugIn PlugIn { get; set; }
     protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
     internal Result Run(RhinoDoc doc)
     {
@@ -111,19 +106,14 @@ namespace Rhino.PlugIns
 
   public class PlugInInfo
   {
-    internal PlugInInfo(Guid id, string name, string path, bool loaded, Version v) { Id = id; Name = name; FileName = path; IsLoaded = loaded; VersionValue = v; }
-    Version VersionValue;
-    internal Guid Id { get; }
-    internal string Name { get; }
-    internal string FileName { get; }
+    internal PlugInInfo(bool loaded, Version v) { IsLoaded = loaded; Version = v?.ToString(); }
     public bool IsLoaded { get; }
-    public string Version => VersionValue?.ToString();
+    public string Version { get; }
   }
 
   public abstract class PlugIn
   {
     static readonly List<PlugIn> _loaded = new List<PlugIn>();
-    internal static IEnumerable<PlugIn> Loaded => _loaded;
     PersistentSettings _settings;
     protected PlugIn() { }
     internal Assembly Assembly { get; private set; }
@@ -134,7 +124,6 @@ namespace Rhino.PlugIns
     protected virtual LoadReturnCode OnLoad(ref string errorMessage) => LoadReturnCode.Success;
     protected virtual void OnShutdown() { }
     public virtual object GetPlugInObject() => null;
-    protected virtual void CreateCommands() { }
     static Guid IdOf(Assembly a) { var g = a.GetCustomAttributes(typeof(GuidAttribute), false).OfType<GuidAttribute>().FirstOrDefault(); return g != null && Guid.TryParse(g.Value, out Guid id) ? id : Guid.Empty; }
 
     /// <summary>Host side: creates the assembly's plug-in, records it, runs OnLoad, then creates and registers its commands.
@@ -151,19 +140,16 @@ namespace Rhino.PlugIns
       }
       foreach (var t in assembly.GetTypes().Where(t => Derives(t, typeof(Command)) && !t.ContainsGenericParameters && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null))
       {
-        var c = (Command)Activator.CreateInstance(t, true); c.PlugIn = p; Command.Register(c);
+        Command.Register((Command)Activator.CreateInstance(t, true));
       }
       return p;
     }
     // A type whose fields name a type the runtime lacks (WPF under Mono) can't load: it is no plug-in or command.
     static bool Derives(Type t, Type b) { try { return b.IsAssignableFrom(t) && !t.IsAbstract; } catch (TypeLoadException) { return false; } }
-    /// <summary>Host side: calls OnShutdown of every loaded plug-in (last loaded first).</summary>
-    public static void ShutdownPlugIns() { foreach (var p in _loaded.AsEnumerable().Reverse().ToList()) p.OnShutdown(); }
     internal static PlugIn Find(Guid plugInId) => _loaded.FirstOrDefault(p => p.Id == plugInId);
-    public static bool LoadPlugIn(Guid pluginId) => Find(pluginId) != null;
     public static PlugInInfo GetPlugInInfo(Guid pluginId)
     {
-      var p = Find(pluginId); if (p == null) return null; return new PlugInInfo(p.Id, p.Name, p.Assembly.Location, true, p.Assembly.GetName().Version);
+      var p = Find(pluginId); if (p == null) return null; return new PlugInInfo(true, p.Assembly.GetName().Version);
     }
     public static Dictionary<Guid, string> GetInstalledPlugIns() => _loaded.ToDictionary(p => p.Id, p => p.Name);
     public static string[] GetInstalledPlugInFolders() => _loaded.Select(p => Path.GetDirectoryName(p.Assembly.Location)).Where(d => !string.IsNullOrEmpty(d)).Distinct().ToArray();

@@ -11,8 +11,6 @@ namespace Rhino.Geometry
     Plane _plane; double _r;
     public Circle(double radius) : this(Plane.WorldXY, radius) { }
     public Circle(Plane plane, double radius) { _plane = plane; _r = radius; }
-    public Circle(Point3d center, double radius) { _plane = Plane.WorldXY; _plane.Origin = center; _r = radius; }
-    public Circle(Plane plane, Point3d center, double radius) { _plane = plane; _plane.Origin = center; _r = radius; }
     public Circle(Arc arc) { _plane = arc.Plane; _r = arc.Radius; }
     public Circle(Point3d a, Point3d b, Point3d c)
     {
@@ -43,7 +41,6 @@ namespace Rhino.Geometry
     public Arc(Circle circle, double angleRadians) : this(circle, new Interval(0, angleRadians)) { }
     public Arc(Circle circle, Interval angleIntervalRadians) { _plane = circle.Plane; _r = circle.Radius; _ang = angleIntervalRadians; }
     public Arc(Plane plane, double radius, double angleRadians) { _plane = plane; _r = radius; _ang = new Interval(0, angleRadians); }
-    public Arc(Point3d center, double radius, double angleRadians) : this(new Circle(center, radius), angleRadians) { }
     public Arc(Point3d startPoint, Point3d pointOnInterior, Point3d endPoint)
     {
       var c = new Circle(startPoint, pointOnInterior, endPoint); _plane = c.Plane; _r = c.Radius; _ang = Interval.Unset;
@@ -108,11 +105,9 @@ namespace Rhino.Geometry
 
   public struct Sphere
   {
-    public Sphere(Point3d center, double radius) { EquatorialPlane = new Plane(center, Vector3d.ZAxis); Radius = radius; }
-    public Sphere(Plane equatorialPlane, double radius) { EquatorialPlane = equatorialPlane; Radius = radius; }
-    internal Plane EquatorialPlane { get; set; }
-    internal Point3d Center => EquatorialPlane.Origin;
-    internal double Radius { get; set; }
+    public Sphere(Point3d center, double radius) { Center = center; Radius = radius; }
+    internal Point3d Center { get; }
+    internal double Radius { get; }
   }
 
   public struct Cylinder
@@ -169,11 +164,6 @@ namespace Rhino.Collections
   public class CurveList : RhinoList<Curve>
   {
     public CurveList() { }
-    public CurveList(int capacity) : base(capacity) { }
     public CurveList(IEnumerable<Curve> curves) : base(curves) { }
-    public void Add(Line line) => Add(new LineCurve(line));
-    public void Add(Polyline pl) => Add(new PolylineCurve(pl));
-    public void Add(Arc arc) => Add(new ArcCurve(arc));
-    public void Add(Circle circle) => Add(new ArcCurve(circle));
   }
 }

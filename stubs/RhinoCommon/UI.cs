@@ -70,7 +70,6 @@ namespace Rhino.Display
   /// <summary>A display pipeline with nothing to draw on: the draw calls do nothing.</summary>
   public class DisplayPipeline
   {
-    public DisplayPipeline() { }
     public void DrawBrepShaded(Brep brep, DisplayMaterial material) { }
     public void DrawBrepWires(Brep brep, Color color) { }
     public void DrawBrepWires(Brep brep, Color color, int wireDensity) { }
@@ -103,11 +102,8 @@ namespace Rhino.Runtime
 namespace Rhino.Runtime.InteropWrappers
 {
   /// <summary>Managed string holder (Rhino passes strings to native code through it).</summary>
-  public class StringWrapper : IDisposable
+  public class StringWrapper
   {
-    internal string Text { get; set; }
-    public void Dispose() { }
-    public override string ToString() => Text;
   }
 }
 
