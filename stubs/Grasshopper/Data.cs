@@ -15,11 +15,8 @@ namespace Grasshopper.Kernel.Data
         public GH_Path() { m_indices = new[] { 0 }; }
         public GH_Path(params int[] args) { m_indices = args == null || args.Length == 0 ? new[] { 0 } : (int[])args.Clone(); }
         public GH_Path(GH_Path other) { m_indices = (int[])other.m_indices.Clone(); }
-        public int[] Indices => (int[])m_indices.Clone();
         public int Length => m_indices.Length;
-        public int this[int index] => m_indices[index];
         public GH_Path AppendElement(int element) => new GH_Path(m_indices.Concat(new[] { element }).ToArray());
-        public GH_Path PrependElement(int element) => new GH_Path(new[] { element }.Concat(m_indices).ToArray());
         public bool FromString(string path)
         {
             if (path == null) return false;
@@ -47,48 +44,30 @@ namespace Grasshopper.Kernel.Data
     {
         int PathCount { get; }
         int DataCount { get; }
-        bool IsEmpty { get; }
         IList<GH_Path> Paths { get; }
-        IList get_Branch(GH_Path path);
         IList get_Branch(int index);
         IEnumerable<IGH_Goo> AllData(bool skipNulls);
-        void Clear();
     }
 
     /// <summary>Branches of T kept sorted by path.</summary>
     public class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
     {
         private readonly SortedList<GH_Path, List<T>> m_data = new SortedList<GH_Path, List<T>>();
-        public GH_Structure() { }
-        public GH_Structure(GH_Structure<T> other, bool shallowCopy)
-        {
-            foreach (var kv in other.m_data)
-                m_data.Add(new GH_Path(kv.Key), kv.Value.Select(x => shallowCopy || x == null ? x : (T)x.Duplicate()).ToList());
-        }
         public int PathCount => m_data.Count;
         public int DataCount => m_data.Values.Sum(b => b.Count);
-        public bool IsEmpty => DataCount == 0;
-        public IList<GH_Path> Paths => m_data.Keys.ToList();
-        public IList<List<T>> Branches => m_data.Values.ToList();
+        public IList<GH_Path> Paths => m_data.Keys;
         public List<T> EnsurePath(GH_Path path)
         {
             List<T> b;
             if (!m_data.TryGetValue(path, out b)) { b = new List<T>(); m_data.Add(new GH_Path(path), b); }
             return b;
         }
-        public List<T> EnsurePath(params int[] path) => EnsurePath(new GH_Path(path));
-        public bool PathExists(GH_Path path) => m_data.ContainsKey(path);
-        public void Append(T data) => Append(data, new GH_Path(0));
-        public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
+        public void Append(T data) => EnsurePath(new GH_Path(0)).Add(data);
         public void AppendRange(IEnumerable<T> data) => AppendRange(data, new GH_Path(0));
         public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
         public void Clear() => m_data.Clear();
-        public List<T> get_Branch(GH_Path path) { List<T> b; return m_data.TryGetValue(path, out b) ? b : null; }
-        IList IGH_Structure.get_Branch(GH_Path path) => get_Branch(path);
         public List<T> get_Branch(int index) => m_data.Values[index];
         IList IGH_Structure.get_Branch(int index) => get_Branch(index);
-        public GH_Path get_Path(int index) => m_data.Keys[index];
-        public T get_DataItem(GH_Path path, int index) { var b = get_Branch(path); return b != null && index >= 0 && index < b.Count ? b[index] : default(T); }
         public T get_FirstItem(bool filter_nulls)
         {
             foreach (var b in m_data.Values)
@@ -98,12 +77,11 @@ namespace Grasshopper.Kernel.Data
         }
         public List<T> FlattenData() => m_data.Values.SelectMany(b => b).ToList();
         public IEnumerable<IGH_Goo> AllData(bool skipNulls) => FlattenData().Where(x => !skipNulls || x != null).Cast<IGH_Goo>();
-        public void Flatten() => Flatten(new GH_Path(0));
-        public void Flatten(GH_Path path)
+        public void Flatten()
         {
             var all = FlattenData();
             m_data.Clear();
-            if (all.Count > 0) m_data.Add(path, all);
+            if (all.Count > 0) m_data.Add(new GH_Path(0), all);
         }
         public void Graft(bool ignoreEmptyBranches)
         {

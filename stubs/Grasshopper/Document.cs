@@ -39,19 +39,15 @@ namespace Grasshopper.Kernel
         private static long s_nextId;
         private readonly List<IGH_DocumentObject> m_objects = new List<IGH_DocumentObject>();
         private readonly List<GH_ScheduleDelegate> m_scheduled = new List<GH_ScheduleDelegate>();
-        private bool m_running, m_solving, m_again;
+        private bool m_running, m_again;
         public GH_Document() { RuntimeID = (ulong)Interlocked.Increment(ref s_nextId); }
         public event SolutionStartEventHandler SolutionStart;
         public event SolutionEndEventHandler SolutionEnd;
         public ulong RuntimeID { get; }
         public string FilePath { get; set; }
-        public string DisplayName => string.IsNullOrEmpty(FilePath) ? "unnamed" : System.IO.Path.GetFileNameWithoutExtension(FilePath);
         public bool IsModified { get; set; }
         public bool Enabled { get; set; } = true;
-        public bool SolutionRunning => m_solving;
-        public int SolutionCount { get; private set; }
         public ReadOnlyCollection<IGH_DocumentObject> Objects => m_objects.AsReadOnly();
-        public int ObjectCount => m_objects.Count;
         public void Modified() => IsModified = true;
 
         public bool AddObject(IGH_DocumentObject obj, bool update, int index = -1)
@@ -74,16 +70,6 @@ namespace Grasshopper.Kernel
             if (obj is GH_DocumentObject d) d.m_document = null;
             if (update) Modified();
             return true;
-        }
-        public IGH_DocumentObject FindObject(Guid instanceId, bool topLevelOnly)
-        {
-            foreach (var o in m_objects)
-            {
-                if (o.InstanceGuid == instanceId) return o;
-                if (!topLevelOnly && o is GH_Component c)
-                    foreach (var p in c.Params.Input.Concat(c.Params.Output)) if (p.InstanceGuid == instanceId) return p;
-            }
-            return null;
         }
 
         /// <summary>
@@ -110,19 +96,13 @@ namespace Grasshopper.Kernel
             if (expireAllObjects)
                 foreach (var a in m_objects.OfType<GH_ActiveObject>().ToList()) a.ExpireSolution(false);
             expireAllObjects = false;
-            m_solving = true;
             m_again = false;
-            try
+            SolutionStart?.Invoke(this, new GH_SolutionEventArgs(this));
+            if (Enabled)
             {
-                SolutionStart?.Invoke(this, new GH_SolutionEventArgs(this));
-                if (Enabled)
-                {
-                    var visiting = new HashSet<GH_ActiveObject>();
-                    foreach (var a in m_objects.OfType<GH_ActiveObject>().ToList()) Solve(a, visiting);
-                }
-                SolutionCount++;
+                var visiting = new HashSet<GH_ActiveObject>();
+                foreach (var a in m_objects.OfType<GH_ActiveObject>().ToList()) Solve(a, visiting);
             }
-            finally { m_solving = false; }
             SolutionEnd?.Invoke(this, new GH_SolutionEventArgs(this));
             return m_scheduled.Count > 0 || m_again;
         }
@@ -132,7 +112,7 @@ namespace Grasshopper.Kernel
             foreach (var up in obj.UpstreamObjects().ToList()) Solve(up, visiting);
             obj.ComputeData();
             obj.Phase = GH_SolutionPhase.Computed;
-            if (obj is GH_Component c) foreach (var p in c.Params.Input.Concat(c.Params.Output)) p.Phase = GH_SolutionPhase.Computed;
+            if (obj is GH_Component c) foreach (var p in c.Params) p.Phase = GH_SolutionPhase.Computed;
         }
         /// <summary>Headless: the callback and a new solution run right after the current solution (or at once when idle).</summary>
         public void ScheduleSolution(int delay, GH_ScheduleDelegate callback)
@@ -140,18 +120,15 @@ namespace Grasshopper.Kernel
             m_scheduled.Add(callback);
             if (!m_running) NewSolution(false);
         }
-        public void ScheduleSolution(int delay) => ScheduleSolution(delay, null);
     }
 
-    public class GH_DocumentServer : IEnumerable<GH_Document>
+    public class GH_DocumentServer
     {
         public delegate void DocumentAddedEventHandler(GH_DocumentServer sender, GH_Document doc);
         public delegate void DocumentRemovedEventHandler(GH_DocumentServer sender, GH_Document doc);
         private readonly List<GH_Document> m_docs = new List<GH_Document>();
         public event DocumentAddedEventHandler DocumentAdded;
         public event DocumentRemovedEventHandler DocumentRemoved;
-        public int DocumentCount => m_docs.Count;
-        public GH_Document this[int index] => m_docs[index];
         public void AddDocument(GH_Document doc)
         {
             if (doc == null || m_docs.Contains(doc)) return;
@@ -163,41 +140,22 @@ namespace Grasshopper.Kernel
         {
             if (m_docs.Remove(doc)) DocumentRemoved?.Invoke(this, doc);
         }
-        public IEnumerator<GH_Document> GetEnumerator() => m_docs.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public interface IGH_ObjectProxy
     {
         Guid Guid { get; }
-        IGH_InstanceDescription Desc { get; }
-        GH_Exposure Exposure { get; }
-        bool Obsolete { get; }
         Type Type { get; }
-        Guid LibraryGuid { get; }
         IGH_DocumentObject CreateInstance();
     }
 
-    /// <summary>Registration of a document object type: what it is called and how to make one.</summary>
+    /// <summary>Registration of a document object type: its component id and how to make one.</summary>
     public class GH_ObjectProxy : IGH_ObjectProxy
     {
-        public GH_ObjectProxy(IGH_DocumentObject prototype, Guid libraryId)
-        {
-            Guid = prototype.ComponentGuid;
-            Desc = new GH_InstanceDescription(prototype);
-            Exposure = prototype.Exposure;
-            Obsolete = prototype.Obsolete;
-            Type = prototype.GetType();
-            LibraryGuid = libraryId;
-        }
+        public GH_ObjectProxy(IGH_DocumentObject prototype) { Guid = prototype.ComponentGuid; Type = prototype.GetType(); }
         public Guid Guid { get; }
-        public IGH_InstanceDescription Desc { get; }
-        public GH_Exposure Exposure { get; }
-        public bool Obsolete { get; }
         public Type Type { get; }
-        public Guid LibraryGuid { get; }
         public IGH_DocumentObject CreateInstance() => (IGH_DocumentObject)Activator.CreateInstance(Type);
-        public override string ToString() => Desc.Name + " [" + Guid + "]";
     }
 
     public abstract class GH_AssemblyPriority
@@ -215,29 +173,24 @@ namespace Grasshopper.Kernel
         public virtual string AuthorContact => string.Empty;
         public virtual string Version => GetType().Assembly.GetName().Version.ToString();
         public virtual string AssemblyVersion => GetType().Assembly.GetName().Version.ToString();
-        public Assembly Assembly => GetType().Assembly;
-        public string Location => Assembly.Location;
     }
 
     public class GH_ComponentServer
     {
         private readonly List<IGH_ObjectProxy> m_proxies = new List<IGH_ObjectProxy>();
-        private readonly List<GH_AssemblyInfo> m_libraries = new List<GH_AssemblyInfo>();
         private readonly List<Assembly> m_loaded = new List<Assembly>();
         private readonly Dictionary<string, string> m_shortNames = new Dictionary<string, string>();
         private readonly Dictionary<string, char> m_symbols = new Dictionary<string, char>();
         public event EventHandler<Exception> LoadingException;
         public ReadOnlyCollection<IGH_ObjectProxy> ObjectProxies => m_proxies.AsReadOnly();
-        public ReadOnlyCollection<GH_AssemblyInfo> Libraries => m_libraries.AsReadOnly();
         public IReadOnlyDictionary<string, string> CategoryShortNames => m_shortNames;
         public IReadOnlyDictionary<string, char> CategorySymbolNames => m_symbols;
         public void AddCategoryShortName(string category, string shortName) => m_shortNames[category] = shortName;
         public void AddCategorySymbolName(string category, char symbol) => m_symbols[category] = symbol;
-        public string GetCategoryShortName(string category) { string s; return m_shortNames.TryGetValue(category, out s) ? s : category; }
 
         /// <summary>
-        /// Runs the assembly's GH_AssemblyPriority loaders (an Abort stops the load), records its GH_AssemblyInfo and registers
-        /// every public non-abstract document object type that has a public parameterless constructor.
+        /// Runs the assembly's GH_AssemblyPriority loaders (an Abort stops the load), then registers every public
+        /// non-abstract document object type that has a public parameterless constructor.
         /// </summary>
         public void LoadAssembly(Assembly assembly)
         {
@@ -252,31 +205,16 @@ namespace Grasshopper.Kernel
                 if (loader.PriorityLoad() == GH_LoadingInstruction.Abort) return;
             }
             m_loaded.Add(assembly);
-            Guid libId = Guid.Empty;
-            foreach (var t in types.Where(t => Concrete(t, typeof(GH_AssemblyInfo))))
-            {
-                var info = (GH_AssemblyInfo)Activator.CreateInstance(t);
-                m_libraries.Add(info);
-                if (libId == Guid.Empty) libId = info.Id;
-            }
             foreach (var t in types.Where(t => Concrete(t, typeof(IGH_DocumentObject))))
             {
                 try
                 {
                     var prototype = (IGH_DocumentObject)Activator.CreateInstance(t);
                     m_proxies.RemoveAll(p => p.Guid == prototype.ComponentGuid);
-                    m_proxies.Add(new GH_ObjectProxy(prototype, libId));
+                    m_proxies.Add(new GH_ObjectProxy(prototype));
                 }
                 catch (Exception ex) { LoadingException?.Invoke(t, ex is TargetInvocationException ti && ti.InnerException != null ? ti.InnerException : ex); }
             }
-        }
-        public IGH_ObjectProxy EmitObjectProxy(Guid componentGuid) => m_proxies.FirstOrDefault(p => p.Guid == componentGuid);
-        public IGH_DocumentObject EmitObject(Guid componentGuid) => EmitObjectProxy(componentGuid)?.CreateInstance();
-        public IGH_ObjectProxy FindObjectByName(string name, bool ignoreWhiteSpace, bool ignoreCapitals)
-        {
-            string Norm(string s) { s = s ?? ""; if (ignoreWhiteSpace) s = new string(s.Where(c => !char.IsWhiteSpace(c)).ToArray()); return ignoreCapitals ? s.ToUpperInvariant() : s; }
-            string n = Norm(name);
-            return m_proxies.FirstOrDefault(p => Norm(p.Desc.Name) == n) ?? m_proxies.FirstOrDefault(p => Norm(p.Desc.NickName) == n);
         }
     }
 }

@@ -22,13 +22,12 @@ namespace Grasshopper.GUI
         public GH_MenuCustomControl(ToolStripDropDown menu, Control control, KeyDownEventHandler keydown, bool enabled, int width, bool lockwidth)
         {
             Control = control;
-            Item = new ToolStripControlHost(control) { Enabled = enabled };
-            if (width > 0) Item.Width = width;
+            var item = new ToolStripControlHost(control) { Enabled = enabled };
+            if (width > 0) item.Width = width;
             if (keydown != null) control.KeyDown += (s, e) => keydown(this, e);
-            menu?.Items.Add(Item);
+            menu?.Items.Add(item);
         }
         public Control Control { get; }
-        public ToolStripControlHost Item { get; }
     }
 }
 
@@ -40,8 +39,7 @@ namespace Grasshopper.GUI.Canvas
 
     public class GH_CanvasDocumentChangedEventArgs : EventArgs
     {
-        public GH_CanvasDocumentChangedEventArgs(GH_Document oldDocument, GH_Document newDocument) { OldDocument = oldDocument; NewDocument = newDocument; }
-        public GH_Document OldDocument { get; }
+        public GH_CanvasDocumentChangedEventArgs(GH_Document newDocument) { NewDocument = newDocument; }
         public GH_Document NewDocument { get; }
     }
 
@@ -71,28 +69,22 @@ namespace Grasshopper.GUI.Canvas
             set
             {
                 if (m_document == value) return;
-                var old = m_document;
                 m_document = value;
-                DocumentChanged?.Invoke(this, new GH_CanvasDocumentChangedEventArgs(old, value));
+                DocumentChanged?.Invoke(this, new GH_CanvasDocumentChangedEventArgs(value));
             }
         }
         public void Refresh() { }
     }
 
+    /// <summary>A drawn box; keeps its bounds, draws nothing.</summary>
     public class GH_Capsule : IDisposable
     {
-        private GH_Capsule(Rectangle box, Rectangle textBox, GH_Palette palette, string text) { Box = box; TextBox = textBox; Palette = palette; Text = text; }
+        private GH_Capsule(RectangleF box) { Box = Rectangle.Round(box); }
         public Rectangle Box { get; }
-        public Rectangle TextBox { get; }
-        public GH_Palette Palette { get; }
-        public string Text { get; }
-        public float? OutputGripY { get; private set; }
-        public static GH_Capsule CreateCapsule(RectangleF box, GH_Palette palette) => new GH_Capsule(Rectangle.Round(box), Rectangle.Round(box), palette, null);
-        public static GH_Capsule CreateTextCapsule(RectangleF box, RectangleF textbox, GH_Palette palette, string text)
-            => new GH_Capsule(Rectangle.Round(box), Rectangle.Round(textbox), palette, text);
-        public static GH_Capsule CreateTextCapsule(RectangleF box, RectangleF textbox, GH_Palette palette, string text, int highlight, int radius)
-            => CreateTextCapsule(box, textbox, palette, text);
-        public void AddOutputGrip(float y) => OutputGripY = y;
+        public static GH_Capsule CreateCapsule(RectangleF box, GH_Palette palette) => new GH_Capsule(box);
+        public static GH_Capsule CreateTextCapsule(RectangleF box, RectangleF textbox, GH_Palette palette, string text) => new GH_Capsule(box);
+        public static GH_Capsule CreateTextCapsule(RectangleF box, RectangleF textbox, GH_Palette palette, string text, int highlight, int radius) => new GH_Capsule(box);
+        public void AddOutputGrip(float y) { }
         public void Render(Graphics graphics, bool selected, bool locked, bool hidden) { }
         public void Dispose() { }
     }
@@ -111,13 +103,11 @@ namespace Grasshopper.Kernel
 
     public interface IGH_Attributes
     {
-        IGH_DocumentObject DocObject { get; }
         bool Selected { get; set; }
         RectangleF Bounds { get; set; }
         PointF Pivot { get; set; }
         bool HasInputGrip { get; }
         bool HasOutputGrip { get; }
-        PointF InputGrip { get; }
         PointF OutputGrip { get; }
         void ExpireLayout();
         void PerformLayout();
@@ -128,7 +118,6 @@ namespace Grasshopper.Kernel
     {
         protected GH_Attributes(T owner) { Owner = owner; }
         public T Owner { get; }
-        public IGH_DocumentObject DocObject => Owner;
         public virtual bool Selected { get; set; }
         public virtual RectangleF Bounds { get; set; }
         public virtual PointF Pivot { get; set; }
@@ -136,7 +125,6 @@ namespace Grasshopper.Kernel
         public virtual bool HasInputGrip => true;
         public virtual bool HasOutputGrip => true;
         public virtual bool TooltipEnabled => true;
-        public virtual PointF InputGrip => new PointF(Bounds.Left, (Bounds.Top + Bounds.Bottom) / 2f);
         public virtual PointF OutputGrip => new PointF(Bounds.Right, (Bounds.Top + Bounds.Bottom) / 2f);
         public virtual bool IsPickRegion(PointF point) => Bounds.Contains(point);
         public virtual bool IsPickRegion(RectangleF box, GH_PickBox method) => method == GH_PickBox.Window ? box.Contains(Bounds) : box.IntersectsWith(Bounds);
@@ -147,7 +135,6 @@ namespace Grasshopper.Kernel
         public virtual void ExpireLayout() { }
         protected virtual void PrepareForRender(GH_Canvas canvas) { }
         protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
-        public void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel) { PrepareForRender(canvas); Render(canvas, canvas?.Graphics, channel); }
         public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
         public virtual GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
         public virtual GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
@@ -177,21 +164,19 @@ namespace Grasshopper.Kernel.Attributes
 // Namespaces the callers import; each holds one type of its own.
 namespace Grasshopper.Kernel.Special
 {
-    /// <summary>A canvas note; text only.</summary>
-    public class GH_Scribble { public string Text { get; set; } }
+    public class GH_Scribble { }
 }
 namespace Grasshopper.Kernel.Geometry
 {
-    /// <summary>A list of 2D nodes (x, y).</summary>
-    public class Node2List : System.Collections.Generic.List<PointF> { }
+    public class Node2List { }
 }
 namespace Grasshopper.Kernel.Types.Transforms
 {
-    public interface ITransform { Rhino.Geometry.Transform ToMatrix(); }
+    public interface ITransform { }
 }
 namespace Grasshopper.Kernel.Parameters.Hints
 {
-    public interface IGH_TypeHint { string TypeName { get; } bool Cast(object data, out object target); }
+    public interface IGH_TypeHint { }
 }
 namespace Grasshopper.Kernel.Expressions
 {
@@ -203,5 +188,5 @@ namespace Grasshopper.GUI.Gradient
 }
 namespace Grasshopper.GUI.Canvas.Interaction
 {
-    public interface IGH_MouseInteraction { bool Active { get; } }
+    public interface IGH_MouseInteraction { }
 }

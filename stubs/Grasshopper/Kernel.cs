@@ -41,8 +41,6 @@ namespace Grasshopper.Kernel
     public interface IGH_DocumentObject : IGH_InstanceDescription, GH_ISerializable
     {
         Guid ComponentGuid { get; }
-        GH_Exposure Exposure { get; }
-        bool Obsolete { get; }
         IGH_Attributes Attributes { get; set; }
         void CreateAttributes();
         GH_Document OnPingDocument();
@@ -56,7 +54,6 @@ namespace Grasshopper.Kernel
         void ClearData();
         void CollectData();
         void ComputeData();
-        GH_RuntimeMessageLevel RuntimeMessageLevel { get; }
         IList<string> RuntimeMessages(GH_RuntimeMessageLevel level);
         void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text);
     }
@@ -64,7 +61,6 @@ namespace Grasshopper.Kernel
     public interface IGH_Component : IGH_ActiveObject
     {
         GH_ComponentParamServer Params { get; }
-        bool Hidden { get; set; }
     }
 
     public interface IGH_Param : IGH_ActiveObject
@@ -72,19 +68,14 @@ namespace Grasshopper.Kernel
         GH_ParamAccess Access { get; set; }
         bool Optional { get; set; }
         GH_DataMapping DataMapping { get; set; }
-        GH_ParamKind Kind { get; }
-        GH_ParamData DataType { get; }
-        Type Type { get; }
-        string TypeName { get; }
         IList<IGH_Param> Sources { get; }
         IList<IGH_Param> Recipients { get; }
-        int SourceCount { get; }
         void AddSource(IGH_Param source);
         void RemoveSource(IGH_Param source);
         void RemoveAllSources();
         IGH_Structure VolatileData { get; }
         int VolatileDataCount { get; }
-        bool AddVolatileData(GH_Path path, int index, object data);
+        bool AddVolatileData(GH_Path path, object data);
         bool AddVolatileDataList(GH_Path path, IEnumerable list);
         bool AddVolatileDataTree(IGH_Structure tree);
     }
@@ -124,7 +115,6 @@ namespace Grasshopper.Kernel
 
     public class GH_InstanceDescription : IGH_InstanceDescription
     {
-        public GH_InstanceDescription() { }
         public GH_InstanceDescription(IGH_InstanceDescription other)
         {
             if (other == null) return;
@@ -141,7 +131,6 @@ namespace Grasshopper.Kernel
         public string SubCategory { get; set; }
         public Guid InstanceGuid { get; private set; } = Guid.NewGuid();
         public void NewInstanceGuid() => InstanceGuid = Guid.NewGuid();
-        public void NewInstanceGuid(Guid id) => InstanceGuid = id;
 
         public virtual bool Write(GH_IWriter writer)
         {
@@ -174,7 +163,6 @@ namespace Grasshopper.Kernel
         public virtual GH_Exposure Exposure => GH_Exposure.primary;
         public virtual bool Obsolete => GetType().IsDefined(typeof(ObsoleteAttribute), true);
         protected virtual Bitmap Icon => null;
-        public Bitmap Icon_24x24 => Icon;
         public IGH_Attributes Attributes
         {
             get { if (m_attributes == null) CreateAttributes(); return m_attributes; }
@@ -184,16 +172,12 @@ namespace Grasshopper.Kernel
         /// <summary>The document holding this object, or the one holding its owner (for a component's parameter).</summary>
         public GH_Document OnPingDocument() => m_document ?? m_owner?.OnPingDocument();
         public virtual void AppendAdditionalMenuItems(ToolStripDropDown menu) { }
-        public virtual bool AppendMenuItems(ToolStripDropDown menu) { AppendAdditionalMenuItems(menu); return true; }
 
-        public static ToolStripMenuItem Menu_AppendItem(ToolStripDropDown menu, string text) => Menu_AppendItem(menu, text, null, null, true, false);
-        public static ToolStripMenuItem Menu_AppendItem(ToolStripDropDown menu, string text, EventHandler click) => Menu_AppendItem(menu, text, click, null, true, false);
-        public static ToolStripMenuItem Menu_AppendItem(ToolStripDropDown menu, string text, EventHandler click, bool enabled) => Menu_AppendItem(menu, text, click, null, enabled, false);
-        public static ToolStripMenuItem Menu_AppendItem(ToolStripDropDown menu, string text, EventHandler click, bool enabled, bool @checked) => Menu_AppendItem(menu, text, click, null, enabled, @checked);
-        public static ToolStripMenuItem Menu_AppendItem(ToolStripDropDown menu, string text, EventHandler click, Image icon) => Menu_AppendItem(menu, text, click, icon, true, false);
-        public static ToolStripMenuItem Menu_AppendItem(ToolStripDropDown menu, string text, EventHandler click, Image icon, bool enabled, bool @checked)
+        public static ToolStripMenuItem Menu_AppendItem(ToolStripDropDown menu, string text) => Menu_AppendItem(menu, text, null, true, false);
+        public static ToolStripMenuItem Menu_AppendItem(ToolStripDropDown menu, string text, EventHandler click) => Menu_AppendItem(menu, text, click, true, false);
+        public static ToolStripMenuItem Menu_AppendItem(ToolStripDropDown menu, string text, EventHandler click, bool enabled, bool @checked)
         {
-            var item = new ToolStripMenuItem(text, icon) { Enabled = enabled, Checked = @checked };
+            var item = new ToolStripMenuItem(text) { Enabled = enabled, Checked = @checked };
             if (click != null) item.Click += click;
             menu?.Items.Add(item);
             return item;
@@ -219,9 +203,7 @@ namespace Grasshopper.Kernel
         public GH_SolutionPhase Phase { get; set; }
         public virtual void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text) => m_messages.Add(new KeyValuePair<GH_RuntimeMessageLevel, string>(level, text));
         public IList<string> RuntimeMessages(GH_RuntimeMessageLevel level) => m_messages.Where(m => m.Key == level).Select(m => m.Value).ToList();
-        public GH_RuntimeMessageLevel RuntimeMessageLevel => m_messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : m_messages.Max(m => m.Key);
-        public virtual void ClearRuntimeMessages() => m_messages.Clear();
-        public virtual void ClearData() => ClearRuntimeMessages();
+        public virtual void ClearData() => m_messages.Clear();
         public virtual void CollectData() { }
         public abstract void ComputeData();
         /// <summary>Clears data, returns to Blank, expires everything downstream; with recompute starts a new solution.</summary>
@@ -244,10 +226,6 @@ namespace Grasshopper.Kernel
         public GH_Component Owner { get; }
         public List<IGH_Param> Input { get; } = new List<IGH_Param>();
         public List<IGH_Param> Output { get; } = new List<IGH_Param>();
-        public bool RegisterInputParam(IGH_Param p) { ((GH_DocumentObject)p).m_owner = Owner; Input.Add(p); return true; }
-        public bool RegisterOutputParam(IGH_Param p) { ((GH_DocumentObject)p).m_owner = Owner; Output.Add(p); return true; }
-        public int IndexOfInputParam(string name) => Input.FindIndex(p => p.Name == name || p.NickName == name);
-        public int IndexOfOutputParam(string name) => Output.FindIndex(p => p.Name == name || p.NickName == name);
         public IEnumerator<IGH_Param> GetEnumerator() => Input.Concat(Output).GetEnumerator();
     }
 
@@ -263,13 +241,10 @@ namespace Grasshopper.Kernel
         public GH_ComponentParamServer Params { get; }
         public bool Hidden { get; set; }
         public string Message { get; set; }
-        public virtual bool IsPreviewCapable => true;
         public virtual bool IsBakeCapable => Params.Output.Any(p => p.VolatileData.AllData(true).Any(g => g is IGH_BakeAwareData || g is IGH_GeometricGoo));
         protected abstract void RegisterInputParams(GH_InputParamManager pManager);
         protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
         protected virtual void SolveInstance(IGH_DataAccess DA) { }
-        protected virtual void BeforeSolveInstance() { }
-        protected virtual void AfterSolveInstance() { }
         public override void CreateAttributes() => m_attributes = new GH_ComponentAttributes(this);
         public void ExpirePreview(bool redraw) { }
         public virtual void BakeGeometry(RhinoDoc doc, List<Guid> obj_ids) => BakeGeometry(doc, null, obj_ids);
@@ -286,7 +261,7 @@ namespace Grasshopper.Kernel
         public override void ClearData()
         {
             base.ClearData();
-            foreach (var p in Params.Input.Concat(Params.Output)) p.ClearData();
+            foreach (var p in Params) p.ClearData();
         }
         internal override IEnumerable<GH_ActiveObject> UpstreamObjects() => Params.Input.SelectMany(p => p.Sources).Select(TopLevel).Where(o => o != null && o != this);
         internal override IEnumerable<GH_ActiveObject> DownstreamObjects() => Params.Output.SelectMany(p => p.Recipients).Select(TopLevel).Where(o => o != null && o != this);
@@ -310,26 +285,23 @@ namespace Grasshopper.Kernel
                 }
             if (!missing)
             {
-                BeforeSolveInstance();
                 var DA = new GH_DataAccess(this);
                 var flat = Params.Input.Where(p => p.Access != GH_ParamAccess.tree).ToList();
                 var items = flat.Where(p => p.Access == GH_ParamAccess.item).ToList();
-                int branches = Math.Max(1, flat.Count == 0 ? 1 : flat.Max(p => p.VolatileData.PathCount));
                 var lead = flat.OrderByDescending(p => p.VolatileData.PathCount).FirstOrDefault();
-                for (int b = 0; b < branches && !DA.Aborted; b++)
+                int branches = Math.Max(1, lead?.VolatileData.PathCount ?? 0);
+                for (int b = 0; b < branches; b++)
                 {
                     var lists = flat.ToDictionary(p => p, p => p.VolatileData.PathCount == 0 ? new ArrayList() : new ArrayList(p.VolatileData.get_Branch(Math.Min(b, p.VolatileData.PathCount - 1))));
-                    GH_Path path = lead == null || lead.VolatileData.PathCount == 0 ? new GH_Path(0) : lead.VolatileData.Paths[Math.Min(b, lead.VolatileData.PathCount - 1)];
+                    GH_Path path = lead == null || lead.VolatileData.PathCount == 0 ? new GH_Path(0) : lead.VolatileData.Paths[b];
                     int n = Math.Max(1, items.Count == 0 ? 1 : items.Max(p => lists[p].Count));
-                    for (int i = 0; i < n && !DA.Aborted; i++)
+                    for (int i = 0; i < n; i++)
                     {
                         DA.Begin(lists, path, i, n);
                         try { SolveInstance(DA); }
                         catch (Exception ex) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + ex.Message); }
-                        DA.Iteration++;
                     }
                 }
-                AfterSolveInstance();
             }
             Phase = GH_SolutionPhase.Computed;
         }
@@ -349,57 +321,15 @@ namespace Grasshopper.Kernel
             return true;
         }
 
-        public class GH_InputParamManager
+        /// <summary>What the input and output managers share: adding a described parameter to one side of the component.</summary>
+        public abstract class GH_ParamManager
         {
             private readonly GH_Component m_owner;
-            internal GH_InputParamManager(GH_Component owner) { m_owner = owner; }
-            public int ParamCount => m_owner.Params.Input.Count;
-            public IGH_Param this[int index] => m_owner.Params.Input[index];
-            public int AddParameter(IGH_Param parameter) { m_owner.Params.RegisterInputParam(parameter); return ParamCount - 1; }
-            public int AddParameter(IGH_Param parameter, string name, string nickname, string description, GH_ParamAccess access)
-            {
-                parameter.Name = name; parameter.NickName = nickname; parameter.Description = description; parameter.Access = access;
-                return AddParameter(parameter);
-            }
-            private int Add<P>(P p, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults) where P : IGH_Param
-            {
-                int i = AddParameter(p, name, nickname, description, access);
-                if (defaults.Length > 0) (p as IGH_PersistentSetter)?.SetPersistentData(defaults);
-                return i;
-            }
-            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Boolean(), name, nickname, description, access);
-            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default) => Add(new Param_Boolean(), name, nickname, description, access, @default);
-            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Integer(), name, nickname, description, access);
-            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) => Add(new Param_Integer(), name, nickname, description, access, @default);
-            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Number(), name, nickname, description, access);
-            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => Add(new Param_Number(), name, nickname, description, access, @default);
-            public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_String(), name, nickname, description, access);
-            public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access, string @default) => Add(new Param_String(), name, nickname, description, access, @default);
-            public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Colour(), name, nickname, description, access);
-            public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access, Color @default) => Add(new Param_Colour(), name, nickname, description, access, @default);
-            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Plane(), name, nickname, description, access);
-            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access, Plane @default) => Add(new Param_Plane(), name, nickname, description, access, @default);
-            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Vector(), name, nickname, description, access);
-            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access, Vector3d @default) => Add(new Param_Vector(), name, nickname, description, access, @default);
-            public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Point(), name, nickname, description, access);
-            public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access, Point3d @default) => Add(new Param_Point(), name, nickname, description, access, @default);
-            public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Line(), name, nickname, description, access);
-            public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Curve(), name, nickname, description, access);
-            public int AddBrepParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Brep(), name, nickname, description, access);
-            public int AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Surface(), name, nickname, description, access);
-            public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Mesh(), name, nickname, description, access);
-            public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Geometry(), name, nickname, description, access);
-            public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_GenericObject(), name, nickname, description, access);
-            public int AddTransformParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Transform(), name, nickname, description, access);
-        }
-
-        public class GH_OutputParamManager
-        {
-            private readonly GH_Component m_owner;
-            internal GH_OutputParamManager(GH_Component owner) { m_owner = owner; }
-            public int ParamCount => m_owner.Params.Output.Count;
-            public IGH_Param this[int index] => m_owner.Params.Output[index];
-            public int AddParameter(IGH_Param parameter) { m_owner.Params.RegisterOutputParam(parameter); return ParamCount - 1; }
+            private readonly List<IGH_Param> m_params;
+            internal GH_ParamManager(GH_Component owner, List<IGH_Param> side) { m_owner = owner; m_params = side; }
+            public int ParamCount => m_params.Count;
+            public IGH_Param this[int index] => m_params[index];
+            public int AddParameter(IGH_Param parameter) { ((GH_DocumentObject)parameter).m_owner = m_owner; m_params.Add(parameter); return ParamCount - 1; }
             public int AddParameter(IGH_Param parameter, string name, string nickname, string description, GH_ParamAccess access)
             {
                 parameter.Name = name; parameter.NickName = nickname; parameter.Description = description; parameter.Access = access;
@@ -409,44 +339,56 @@ namespace Grasshopper.Kernel
             public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Integer(), name, nickname, description, access);
             public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Number(), name, nickname, description, access);
             public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_String(), name, nickname, description, access);
-            public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Colour(), name, nickname, description, access);
             public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Plane(), name, nickname, description, access);
             public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Vector(), name, nickname, description, access);
             public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Point(), name, nickname, description, access);
-            public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Line(), name, nickname, description, access);
             public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Curve(), name, nickname, description, access);
-            public int AddBrepParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Brep(), name, nickname, description, access);
-            public int AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Surface(), name, nickname, description, access);
-            public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Mesh(), name, nickname, description, access);
             public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Geometry(), name, nickname, description, access);
             public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_GenericObject(), name, nickname, description, access);
+        }
+
+        public class GH_InputParamManager : GH_ParamManager
+        {
+            internal GH_InputParamManager(GH_Component owner) : base(owner, owner.Params.Input) { }
+            private int Add(IGH_Param p, string name, string nickname, string description, GH_ParamAccess access, object @default)
+            {
+                int i = AddParameter(p, name, nickname, description, access);
+                (p as IGH_PersistentSetter)?.SetPersistentData(@default);
+                return i;
+            }
+            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default) => Add(new Param_Boolean(), name, nickname, description, access, @default);
+            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) => Add(new Param_Integer(), name, nickname, description, access, @default);
+            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => Add(new Param_Number(), name, nickname, description, access, @default);
+            public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access, string @default) => Add(new Param_String(), name, nickname, description, access, @default);
+            public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access, Color @default) => Add(new Param_Colour(), name, nickname, description, access, @default);
+            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access, Plane @default) => Add(new Param_Plane(), name, nickname, description, access, @default);
+            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access, Vector3d @default) => Add(new Param_Vector(), name, nickname, description, access, @default);
+            public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Line(), name, nickname, description, access);
+            public int AddBrepParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Brep(), name, nickname, description, access);
+            public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Mesh(), name, nickname, description, access);
             public int AddTransformParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Transform(), name, nickname, description, access);
-            public void Register_BRepParam(string name, string nickname, string description) => AddBrepParameter(name, nickname, description, GH_ParamAccess.item);
-            public void Register_SurfaceParam(string name, string nickname, string description) => AddSurfaceParameter(name, nickname, description, GH_ParamAccess.item);
-            public void Register_MeshParam(string name, string nickname, string description) => AddMeshParameter(name, nickname, description, GH_ParamAccess.item);
+        }
+
+        public class GH_OutputParamManager : GH_ParamManager
+        {
+            internal GH_OutputParamManager(GH_Component owner) : base(owner, owner.Params.Output) { }
+            public void Register_BRepParam(string name, string nickname, string description) => AddParameter(new Param_Brep(), name, nickname, description, GH_ParamAccess.item);
+            public void Register_SurfaceParam(string name, string nickname, string description) => AddParameter(new Param_Surface(), name, nickname, description, GH_ParamAccess.item);
+            public void Register_MeshParam(string name, string nickname, string description) => AddParameter(new Param_Mesh(), name, nickname, description, GH_ParamAccess.item);
             public void Register_PlaneParam(string name, string nickname, string description) => AddPlaneParameter(name, nickname, description, GH_ParamAccess.item);
             public void Register_PointParam(string name, string nickname, string description) => AddPointParameter(name, nickname, description, GH_ParamAccess.item);
-            public void Register_CurveParam(string name, string nickname, string description) => AddCurveParameter(name, nickname, description, GH_ParamAccess.item);
             public void Register_CurveParam(string name, string nickname, string description, GH_ParamAccess access) => AddCurveParameter(name, nickname, description, access);
         }
     }
 
     public interface IGH_DataAccess
     {
-        int Iteration { get; }
         bool GetData<T>(int index, ref T destination);
-        bool GetData<T>(string name, ref T destination);
         bool GetDataList<T>(int index, List<T> list);
-        bool GetDataList<T>(string name, List<T> list);
-        bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
         bool SetData(int paramIndex, object data);
-        bool SetData(string paramName, object data);
         bool SetDataList(int paramIndex, IEnumerable data);
-        bool SetDataList(string paramName, IEnumerable data);
         bool SetDataTree(int paramIndex, IGH_Structure tree);
         GH_Path ParameterTargetPath(int paramIndex);
-        int ParameterTargetIndex(int paramIndex);
-        void AbortComponentSolution();
     }
 
     /// <summary>What one SolveInstance call sees: the current branch of each input and the item index.</summary>
@@ -456,9 +398,7 @@ namespace Grasshopper.Kernel
         private Dictionary<IGH_Param, ArrayList> m_lists;
         private GH_Path m_path;
         private int m_item, m_count;
-        internal bool Aborted;
         public GH_DataAccess(GH_Component owner) { m_owner = owner; }
-        public int Iteration { get; internal set; }
         internal void Begin(Dictionary<IGH_Param, ArrayList> lists, GH_Path path, int item, int count) { m_lists = lists; m_path = path; m_item = item; m_count = count; }
 
         private IGH_Param In(int i) => i >= 0 && i < m_owner.Params.Input.Count ? m_owner.Params.Input[i] : null;
@@ -483,7 +423,6 @@ namespace Grasshopper.Kernel
             destination = v;
             return true;
         }
-        public bool GetData<T>(string name, ref T destination) => GetData(m_owner.Params.IndexOfInputParam(name), ref destination);
         public bool GetDataList<T>(int index, List<T> list)
         {
             var p = In(index);
@@ -496,45 +435,23 @@ namespace Grasshopper.Kernel
             }
             return b.Count > 0;
         }
-        public bool GetDataList<T>(string name, List<T> list) => GetDataList(m_owner.Params.IndexOfInputParam(name), list);
-        public bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo
-        {
-            tree = new GH_Structure<T>();
-            var p = In(index);
-            if (p == null) return false;
-            var src = p.VolatileData;
-            for (int i = 0; i < src.PathCount; i++)
-            {
-                var target = tree.EnsurePath(src.Paths[i]);
-                foreach (var data in src.get_Branch(i))
-                {
-                    T v;
-                    target.Add(data != null && Cast(p, data, out v) ? v : default(T));
-                }
-            }
-            return true;
-        }
         private GH_Path Target(IGH_Param o) => o.Access == GH_ParamAccess.list && m_count > 1 ? m_path.AppendElement(m_item) : m_path;
         public bool SetData(int paramIndex, object data)
         {
             var o = Out(paramIndex);
-            return o != null && o.AddVolatileData(Target(o), -1, data);
+            return o != null && o.AddVolatileData(Target(o), data);
         }
-        public bool SetData(string paramName, object data) => SetData(m_owner.Params.IndexOfOutputParam(paramName), data);
         public bool SetDataList(int paramIndex, IEnumerable data)
         {
             var o = Out(paramIndex);
             return o != null && o.AddVolatileDataList(Target(o), data);
         }
-        public bool SetDataList(string paramName, IEnumerable data) => SetDataList(m_owner.Params.IndexOfOutputParam(paramName), data);
         public bool SetDataTree(int paramIndex, IGH_Structure tree)
         {
             var o = Out(paramIndex);
             return o != null && tree != null && o.AddVolatileDataTree(tree);
         }
         public GH_Path ParameterTargetPath(int paramIndex) { var o = Out(paramIndex); return o == null ? m_path : Target(o); }
-        public int ParameterTargetIndex(int paramIndex) => m_item;
-        public void AbortComponentSolution() => Aborted = true;
     }
 
     /// <summary>The casting rule used by data access and parameters: target's CastFrom, source's CastTo, then plain conversions.</summary>

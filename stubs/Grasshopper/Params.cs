@@ -20,9 +20,6 @@ namespace Grasshopper.Kernel
         private readonly List<IGH_Param> m_sources = new List<IGH_Param>();
         private readonly List<IGH_Param> m_recipients = new List<IGH_Param>();
         protected GH_Param(IGH_InstanceDescription tag) : base(tag) { }
-        protected GH_Param(IGH_InstanceDescription tag, GH_ParamAccess access) : base(tag) { Access = access; }
-        protected GH_Param(string name, string nickname, string description, string category, string subcategory, GH_ParamAccess access)
-            : base(name, nickname, description, category, subcategory) { Access = access; }
         public GH_ParamAccess Access { get; set; }
         public bool Optional { get; set; }
         public GH_DataMapping DataMapping { get; set; }
@@ -36,12 +33,10 @@ namespace Grasshopper.Kernel
             }
         }
         public virtual GH_ParamData DataType => m_sources.Count > 0 ? GH_ParamData.remote : GH_ParamData.@local;
-        public Type Type => typeof(T);
         public virtual string TypeName => typeof(T).Name;
         public virtual bool IconCapableUI => true;
         public IList<IGH_Param> Sources => m_sources;
         public IList<IGH_Param> Recipients => m_recipients;
-        public int SourceCount => m_sources.Count;
         public void AddSource(IGH_Param source)
         {
             if (source == null || m_sources.Contains(source)) return;
@@ -79,16 +74,7 @@ namespace Grasshopper.Kernel
         }
         protected virtual void CollectVolatileData_FromSources()
         {
-            foreach (var s in m_sources)
-            {
-                var d = s.VolatileData;
-                for (int i = 0; i < d.PathCount; i++)
-                {
-                    var path = d.Paths[i];
-                    m_data.EnsurePath(path);
-                    foreach (var item in d.get_Branch(i)) AddVolatileData(path, -1, item);
-                }
-            }
+            foreach (var s in m_sources) AddVolatileDataTree(s.VolatileData);
         }
         protected virtual void CollectVolatileData_Custom() { }
         public override void ComputeData()
@@ -113,19 +99,18 @@ namespace Grasshopper.Kernel
             AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Data conversion failed from " + ((data as IGH_Goo)?.TypeName ?? data.GetType().Name) + " to " + TypeName);
             return false;
         }
-        public bool AddVolatileData(GH_Path path, int index, object data)
+        public bool AddVolatileData(GH_Path path, object data)
         {
             T v;
             bool ok = CastToT(data, out v);
-            var b = m_data.EnsurePath(path);
-            if (index >= 0 && index < b.Count) b[index] = v; else b.Add(v);
+            m_data.EnsurePath(path).Add(v);
             return ok;
         }
         public bool AddVolatileDataList(GH_Path path, IEnumerable list)
         {
             bool ok = true;
             m_data.EnsurePath(path);
-            if (list != null) foreach (var x in list) ok &= AddVolatileData(path, -1, x);
+            if (list != null) foreach (var x in list) ok &= AddVolatileData(path, x);
             return ok;
         }
         public bool AddVolatileDataTree(IGH_Structure tree)
@@ -142,9 +127,6 @@ namespace Grasshopper.Kernel
     {
         private readonly GH_Structure<T> m_persistent = new GH_Structure<T>();
         protected GH_PersistentParam(IGH_InstanceDescription tag) : base(tag) { }
-        protected GH_PersistentParam(IGH_InstanceDescription tag, GH_ParamAccess access) : base(tag, access) { }
-        protected GH_PersistentParam(string name, string nickname, string description, string category, string subcategory)
-            : base(name, nickname, description, category, subcategory, GH_ParamAccess.item) { }
         public GH_Structure<T> PersistentData => m_persistent;
         public void SetPersistentData(params object[] values)
         {
@@ -156,12 +138,6 @@ namespace Grasshopper.Kernel
                 if (CastToT(v, out t)) b.Add(t);
             }
         }
-        public void SetPersistentData(GH_Structure<T> data)
-        {
-            m_persistent.Clear();
-            for (int i = 0; i < data.PathCount; i++) m_persistent.AppendRange(data.get_Branch(i), data.Paths[i]);
-        }
-        public void ClearPersistentData() => m_persistent.Clear();
         protected override void CollectVolatileData_Custom()
         {
             for (int i = 0; i < m_persistent.PathCount; i++) m_data.AppendRange(m_persistent.get_Branch(i), m_persistent.Paths[i]);
@@ -169,7 +145,6 @@ namespace Grasshopper.Kernel
         protected virtual GH_GetterResult Prompt_Singular(ref T value) => GH_GetterResult.cancel;
         protected virtual GH_GetterResult Prompt_Plural(ref List<T> values) => GH_GetterResult.cancel;
         protected virtual ToolStripMenuItem Menu_CustomSingleValueItem() => null;
-        protected virtual ToolStripMenuItem Menu_CustomMultiValueItem() => null;
 
         public override bool Write(GH_IWriter writer)
         {
@@ -225,9 +200,7 @@ namespace Grasshopper.Kernel.Parameters
         public override GH_Exposure Exposure => GH_Exposure.primary;
         protected override System.Drawing.Bitmap Icon => null;
         public void AddNamedValue(string name, int value) => m_named.Add(new KeyValuePair<string, int>(name, value));
-        public bool HasNamedValues => m_named.Count > 0;
         public IList<KeyValuePair<string, int>> NamedValues => m_named;
-        public void ClearNamedValues() => m_named.Clear();
     }
     public class Param_Number : GH_PersistentParam<GH_Number>
     {

@@ -62,7 +62,6 @@ namespace Grasshopper.Kernel.Types
         protected GH_Goo(T internal_data) { m_value = internal_data; }
         protected GH_Goo(GH_Goo<T> other) { if (other != null) m_value = other.m_value; }
         public virtual T Value { get => m_value; set => m_value = value; }
-        public virtual string IsValidWhyNot => IsValid ? string.Empty : "Invalid " + TypeName;
         public override object ScriptVariable() => Value;
         public override bool CastFrom(object source) => false;
         public virtual bool CastTo<Q>(ref Q target)
@@ -358,10 +357,8 @@ namespace Grasshopper.Kernel
     public static class GH_TypeLib
     {
         public static readonly Type t_gh_brep = typeof(GH_Brep), t_gh_curve = typeof(GH_Curve), t_gh_int = typeof(GH_Integer), t_gh_mesh = typeof(GH_Mesh),
-            t_gh_plane = typeof(GH_Plane), t_gh_point = typeof(GH_Point), t_gh_number = typeof(GH_Number), t_gh_string = typeof(GH_String), t_gh_bool = typeof(GH_Boolean),
-            t_gh_vector = typeof(GH_Vector), t_guid = typeof(Guid), t_int16 = typeof(short), t_int32 = typeof(int), t_int64 = typeof(long), t_double = typeof(double),
-            t_string = typeof(string), t_bool = typeof(bool), t_rc_brep = typeof(Brep), t_rc_curve = typeof(Curve), t_rc_mesh = typeof(Mesh), t_rc_plane = typeof(Plane),
-            t_rc_point3d = typeof(Point3d), t_rc_vector3d = typeof(Vector3d);
+            t_gh_plane = typeof(GH_Plane), t_gh_point = typeof(GH_Point), t_guid = typeof(Guid), t_int16 = typeof(short), t_int32 = typeof(int), t_int64 = typeof(long),
+            t_rc_brep = typeof(Brep), t_rc_curve = typeof(Curve), t_rc_mesh = typeof(Mesh), t_rc_plane = typeof(Plane), t_rc_point3d = typeof(Point3d);
     }
 
     /// <summary>
@@ -528,7 +525,7 @@ namespace Grasshopper.Kernel
                 case Rhino.Geometry.Point rp: destination = rp.Location; return true;
             }
             Point3d v;
-            if (!(data is GH_Point) && Ask(data, out v)) { destination = v; return true; }
+            if (Ask(data, out v)) { destination = v; return true; }
             return false;
         }
 
