@@ -43,7 +43,6 @@ namespace Karamba.Geometry
             XAxis = xAxis.Unit();
             YAxis = (yAxis - XAxis * Vector3.Dot(yAxis, XAxis)).Unit();
         }
-        public Vector3 ZAxis => Vector3.Cross(XAxis, YAxis);
     }
 
     public struct Face3

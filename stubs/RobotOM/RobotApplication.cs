@@ -15,7 +15,6 @@ namespace RobotOM
         RobotProject Project { get; }
         int Visible { get; set; }
         int Interactive { get; set; }
-        int UserControl { get; set; }
         string ProgramVersion { get; }
         RobotComponentFactory CmpntFactory { get; }
         RobotPreferences Preferences { get; }
@@ -27,40 +26,22 @@ namespace RobotOM
         public RobotProject Project => Running;
         public int Visible { get; set; }
         public int Interactive { get; set; } = 1;
-        public int UserControl { get; set; }
         public string ProgramVersion => "0.0 (stand-in)";
         public RobotComponentFactory CmpntFactory { get; } = new RobotComponentFactory();
         public RobotPreferences Preferences { get; } = new RobotPreferences();
     }
     public class RobotApplicationClass : RobotApplication { }
 
-    public interface IRobotPreferences { string GetDirectory(IRobotDirectory dir); }
-    public class RobotPreferences : IRobotPreferences
+    public class RobotPreferences
     {
         public string GetDirectory(IRobotDirectory dir) => Path.GetDirectoryName(typeof(RobotPreferences).Assembly.Location);
     }
 
-    public interface IRobotCalcEngine { int Calculate(); }
+    public interface IRobotCalcEngine { }
     // No solver: results come from StandInResults.
     public class RobotCalcEngine : IRobotCalcEngine { public int Calculate() => 1; }
 
-    public interface IRobotProject
-    {
-        RobotStructure Structure { get; }
-        RobotCalcEngine CalcEngine { get; }
-        RobotProjectPreferences Preferences { get; }
-        RobotViewMngr ViewMngr { get; }
-        int IsActive { get; }
-        string Name { get; }
-        string FileName { get; }
-        IRobotProjectType Type { get; }
-        void New(IRobotProjectType type);
-        void Open(string fileName);
-        void SaveAs(string fileName);
-        void Save();
-        void Close();
-    }
-    public class RobotProject : IRobotProject
+    public class RobotProject
     {
         class ProjectFile { public IRobotProjectType Type; public RobotStructure Structure; public RobotProjectPreferences Preferences; }
         public RobotStructure Structure { get; private set; } = new RobotStructure();
@@ -68,10 +49,9 @@ namespace RobotOM
         public RobotProjectPreferences Preferences { get; private set; } = new RobotProjectPreferences();
         public RobotViewMngr ViewMngr { get; } = new RobotViewMngr();
         // COM boolean: -1 while a project is open, 0 otherwise.
-        public int IsActive { get; private set; } // COM boolean: -1 while a project is open
+        public int IsActive { get; private set; }
         public string FileName { get; private set; } = "";
         public string Name => string.IsNullOrEmpty(FileName) ? "" : Path.GetFileNameWithoutExtension(FileName);
-        public IRobotProjectType Type => Structure.Type;
         public void New(IRobotProjectType type)
         {
             Structure.Take(new RobotStructure { Type = type });
@@ -89,7 +69,6 @@ namespace RobotOM
             File.WriteAllText(fileName, JsonConvert.SerializeObject(new ProjectFile { Type = Structure.Type, Structure = Structure, Preferences = Preferences }, Settings));
             FileName = fileName;
         }
-        public void Save() { if (!string.IsNullOrEmpty(FileName)) SaveAs(FileName); }
         public void Close() { Structure.Take(new RobotStructure()); Preferences = new RobotProjectPreferences(); FileName = ""; IsActive = 0; }
 
         // Every stand-in object is written field by field (private ones too), with shared objects kept shared.
@@ -136,7 +115,6 @@ namespace RobotOM
     {
         RobotPrefMaterials Materials { get; }
         RobotMeshParams MeshParams { get; }
-        RobotUnitMngr Units { get; }
     }
     public class RobotProjectPreferences : IRobotProjectPreferences
     {
@@ -144,22 +122,14 @@ namespace RobotOM
         public RobotMeshParams MeshParams { get; set; } = new RobotMeshParams();
         public RobotUnitMngr Units { get; set; } = new RobotUnitMngr();
     }
-    public interface IRobotPrefMaterials { string GetDefault(IRobotMaterialType type); }
-    public class RobotPrefMaterials : IRobotPrefMaterials
+    public class RobotPrefMaterials
     {
         public Dictionary<IRobotMaterialType, string> Defaults = new Dictionary<IRobotMaterialType, string>();
         public string GetDefault(IRobotMaterialType type) => Defaults.TryGetValue(type, out var n) ? n : "";
     }
     public interface IRobotMeshParams { RobotMeshSurfaceParams SurfaceParams { get; } }
     public class RobotMeshParams : IRobotMeshParams { public RobotMeshSurfaceParams SurfaceParams { get; set; } = new RobotMeshSurfaceParams(); }
-    public interface IRobotMeshSurfaceParams
-    {
-        RobotMeshCoonsParams Coons { get; }
-        RobotMeshDelaunayParams Delaunay { get; }
-        RobotMeshGeneration Generation { get; }
-        RobotMeshMethod Method { get; }
-    }
-    public class RobotMeshSurfaceParams : IRobotMeshSurfaceParams
+    public class RobotMeshSurfaceParams
     {
         public RobotMeshCoonsParams Coons { get; set; } = new RobotMeshCoonsParams();
         public RobotMeshDelaunayParams Delaunay { get; set; } = new RobotMeshDelaunayParams();
@@ -195,10 +165,8 @@ namespace RobotOM
         public int TypeCode;
         public Enum Type { get => (IRobotMeshDelaunayType)TypeCode; set => TypeCode = Convert.ToInt32(value); }
     }
-    public interface IRobotMeshGeneration { IRobotMeshGenerationType Type { get; set; } double ElementSize { get; set; } }
-    public class RobotMeshGeneration : IRobotMeshGeneration { public IRobotMeshGenerationType Type { get; set; } public double ElementSize { get; set; } }
-    public interface IRobotMeshMethod { IRobotMeshMethodType Method { get; set; } }
-    public class RobotMeshMethod : IRobotMeshMethod { public IRobotMeshMethodType Method { get; set; } = IRobotMeshMethodType.IRMMT_DELAUNAY; }
+    public class RobotMeshGeneration { public IRobotMeshGenerationType Type { get; set; } public double ElementSize { get; set; } }
+    public class RobotMeshMethod { public IRobotMeshMethodType Method { get; set; } = IRobotMeshMethodType.IRMMT_DELAUNAY; }
 
     public interface IRobotUnitData { string Name { get; set; } bool E { get; set; } int Precision { get; set; } }
     public interface IRobotUnitComplexData : IRobotUnitData { string Name2 { get; set; } }
@@ -209,8 +177,7 @@ namespace RobotOM
         public bool E { get; set; }
         public int Precision { get; set; } = 2;
     }
-    public interface IRobotUnitMngr { RobotUnitData Get(IRobotUnitType type); void Set(IRobotUnitType type, IRobotUnitData data); void Refresh(); }
-    public class RobotUnitMngr : IRobotUnitMngr
+    public class RobotUnitMngr
     {
         public Dictionary<IRobotUnitType, RobotUnitData> Units = new Dictionary<IRobotUnitType, RobotUnitData>();
         public RobotUnitData Get(IRobotUnitType type)

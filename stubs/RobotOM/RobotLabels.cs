@@ -49,14 +49,7 @@ namespace RobotOM
     {
         RobotLabel Create(IRobotLabelType type, string name);
         void Store(IRobotLabel label);
-        IRobotLabel Get(IRobotLabelType type, string name);
-        int Exist(IRobotLabelType type, string name);
-        int Delete(IRobotLabelType type, string name);
-        bool IsAvailable(IRobotLabelType type, string name);
-        RobotNamesArray GetAvailableNames(IRobotLabelType type);
-        RobotCollection GetMany(IRobotLabelType type);
         RobotCollection GetAll();
-        string GetPredefinedName(IRobotPredefinedLabel label);
     }
     // Create gives a label that is kept once Store is called; Get gives the stored label itself.
     public class RobotLabelServer : IRobotLabelServer
@@ -71,18 +64,6 @@ namespace RobotOM
             l.Type = type; l.Name = name; l.Data = RobotLabel.NewData(type);
             return l;
         }
-        public RobotLabel CreateLike(IRobotLabelType type, string name, string likeName)
-        {
-            var like = Find(type, likeName);
-            var l = Create(type, name);
-            if (like != null) l.Data = Clone(like.Data);
-            return l;
-        }
-        static IRobotDataObject Clone(IRobotDataObject d)
-        {
-            var s = new Newtonsoft.Json.JsonSerializerSettings { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All };
-            return (IRobotDataObject)Newtonsoft.Json.JsonConvert.DeserializeObject(Newtonsoft.Json.JsonConvert.SerializeObject(d, s), s);
-        }
         public void Store(IRobotLabel label)
         {
             var l = (RobotLabel)label;
@@ -94,7 +75,6 @@ namespace RobotOM
         public int Exist(IRobotLabelType type, string name) => Find(type, name) != null ? 1 : 0;
         public int Delete(IRobotLabelType type, string name) => Items.RemoveAll(l => l.Type == type && l.Name == name) > 0 ? 1 : 0;
         public bool IsAvailable(IRobotLabelType type, string name) => Find(type, name) != null;
-        public bool IsUsed(IRobotLabelType type, string name) => Find(type, name) != null;
         public RobotNamesArray GetAvailableNames(IRobotLabelType type) => new RobotNamesArray(Items.Where(l => l.Type == type).Select(l => l.Name));
         public RobotCollection GetMany(IRobotLabelType type) => new RobotCollection(Items.Where(l => l.Type == type));
         public RobotCollection GetAll() => new RobotCollection(Items);
@@ -108,7 +88,6 @@ namespace RobotOM
         string MaterialName { get; set; }
         IRobotBarSectionType Type { get; set; }
         IRobotBarSectionShapeType ShapeType { get; set; }
-        void SetValue(IRobotBarSectionDataValue id, double value);
         double GetValue(IRobotBarSectionDataValue id);
         int LoadFromDBase(string name);
         RobotBarSectionNonstdData CreateNonstd(double position);
@@ -125,14 +104,12 @@ namespace RobotOM
         public Dictionary<IRobotBarSectionDataValue, double> Values = new Dictionary<IRobotBarSectionDataValue, double>();
         public List<RobotBarSectionNonstdData> Nonstd = new List<RobotBarSectionNonstdData>();
         public RobotBarSectionConcreteData Concrete { get; set; } = new RobotBarSectionConcreteData();
-        public bool IsConcrete { get; set; }
         public void SetValue(IRobotBarSectionDataValue id, double value) => Values[id] = value;
         public double GetValue(IRobotBarSectionDataValue id) => Values.TryGetValue(id, out var v) ? v : 0;
         // No section database in the stand-in: nothing is found.
         public int LoadFromDBase(string name) => 0;
         public RobotBarSectionNonstdData CreateNonstd(double position) { var n = new RobotBarSectionNonstdData { Position = position }; Nonstd.Add(n); return n; }
         public IRobotBarSectionNonstdData GetNonstd(int idx) => idx >= 1 && idx <= Nonstd.Count ? Nonstd[idx - 1] : null;
-        public int NonstdCount => Nonstd.Count;
         // Area and second moments of the first non-standard shape (rectangle, I, T, tube, box).
         public void CalcNonstdGeometry()
         {
@@ -178,12 +155,11 @@ namespace RobotOM
         public double GetValue(IRobotBarSectionNonstdDataValue id) => Get(id);
         internal double Get(IRobotBarSectionNonstdDataValue id) => Values.TryGetValue(id, out var v) ? v : 0;
     }
-    public interface IRobotBarSectionConcreteData { void SetValue(IRobotBarSectionConcreteDataValue id, double value); double GetValue(IRobotBarSectionConcreteDataValue id); }
+    public interface IRobotBarSectionConcreteData { void SetValue(IRobotBarSectionConcreteDataValue id, double value); }
     public class RobotBarSectionConcreteData : IRobotBarSectionConcreteData
     {
         public Dictionary<IRobotBarSectionConcreteDataValue, double> Values = new Dictionary<IRobotBarSectionConcreteDataValue, double>();
         public void SetValue(IRobotBarSectionConcreteDataValue id, double value) => Values[id] = value;
-        public double GetValue(IRobotBarSectionConcreteDataValue id) => Values.TryGetValue(id, out var v) ? v : 0;
     }
 
     public interface IRobotMaterialData : IRobotDataObject
@@ -193,23 +169,9 @@ namespace RobotOM
         double E { get; set; }
         double NU { get; set; }
         double GMean { get; set; }
-        double Kirchoff { get; set; }
         double RO { get; set; }
         double LX { get; set; }
         double DumpCoef { get; set; }
-        double RE { get; set; }
-        double RT { get; set; }
-        string SecondName { get; set; }
-        string Nuance { get; set; }
-        double CS { get; set; }
-        double RE_AxCompr { get; set; }
-        double RE_AxTens { get; set; }
-        double RE_Bending { get; set; }
-        double RE_Shear { get; set; }
-        double RE_TrCompr { get; set; }
-        double RE_TrTens { get; set; }
-        int LoadFromDBase(string name);
-        int SaveToDBase();
     }
     public class RobotMaterialData : IRobotMaterialData
     {
@@ -283,16 +245,7 @@ namespace RobotOM
         public void SetOneDir(IRobotNodeSupportFixingDirection dir, IRobotNodeSupportOneDirectionFixingType type) => OneDir[dir] = type;
     }
 
-    public interface IRobotBarEndReleaseData
-    {
-        IRobotBarEndReleaseValue UX { get; set; }
-        IRobotBarEndReleaseValue UY { get; set; }
-        IRobotBarEndReleaseValue UZ { get; set; }
-        IRobotBarEndReleaseValue RX { get; set; }
-        IRobotBarEndReleaseValue RY { get; set; }
-        IRobotBarEndReleaseValue RZ { get; set; }
-    }
-    public class RobotBarEndReleaseData : IRobotBarEndReleaseData
+    public class RobotBarEndReleaseData
     {
         public IRobotBarEndReleaseValue UX { get; set; }
         public IRobotBarEndReleaseValue UY { get; set; }
@@ -307,8 +260,7 @@ namespace RobotOM
         public RobotBarEndReleaseData StartNode { get; set; } = new RobotBarEndReleaseData();
         public RobotBarEndReleaseData EndNode { get; set; } = new RobotBarEndReleaseData();
     }
-    public interface IRobotBarOffsetOneEndData { double UX { get; set; } double UY { get; set; } double UZ { get; set; } }
-    public class RobotBarOffsetOneEndData : IRobotBarOffsetOneEndData { public double UX { get; set; } public double UY { get; set; } public double UZ { get; set; } }
+    public class RobotBarOffsetOneEndData { public double UX { get; set; } public double UY { get; set; } public double UZ { get; set; } }
     public interface IRobotBarOffsetData : IRobotDataObject { IRobotGeoCoordinateSystem CoordinateSystem { get; set; } RobotBarOffsetOneEndData Start { get; } RobotBarOffsetOneEndData End { get; } }
     public class RobotBarOffsetData : IRobotBarOffsetData
     {
@@ -326,7 +278,7 @@ namespace RobotOM
         public double AssemblingParamValue { get; set; }
     }
 
-    public interface IRobotThicknessHomoData : IRobotDataObject { IRobotThicknessHomoType Type { get; set; } double ThickConst { get; set; } }
+    public interface IRobotThicknessHomoData : IRobotDataObject { double ThickConst { get; set; } }
     public class RobotThicknessHomoData : IRobotThicknessHomoData { public IRobotThicknessHomoType Type { get; set; } public double ThickConst { get; set; } }
     public interface IRobotThicknessOrthoData : IRobotDataObject
     {
@@ -421,7 +373,8 @@ namespace RobotOM
     public interface IRobotCladdingData : IRobotDataObject { IRobotCladdingType Type { get; set; } }
     public class RobotCladdingData : IRobotCladdingData { public IRobotCladdingType Type { get; set; } }
 
-    // RDim member definition with its design-code parameters (one object serves every code).
+    // RDim member definition with its design-code parameters. They are LRFD ones: the callers test for LRFD first, so
+    // another code's parameters would never be reached.
     public interface IRDimMembParams { }
     public interface IRDimMembDefData : IRobotDataObject { IRDimMembParams CodeParams { get; } }
     public class RDimMembDefData : IRDimMembDefData { public IRDimMembParams CodeParams { get; set; } = new RDimMembParams(); }
@@ -502,75 +455,17 @@ namespace RobotOM
         IRDimLatBuckLengthCoefDiagramBS59_2000 LatBuckLengthCoef_UppFlan { get; set; }
         IRDimLaterBuckTypeBS59_2000 LatBuckType { get; set; }
     }
-    // Values are kept by property name, per code.
-    public class RDimMembParams : IRDimMembParamsEC3, IRDimMembParamsLRFD, IRDimMembParamsCM66, IRDimMembParamsNS34, IRDimMembParamsBS59, IRDimMembParamsBS59_2000
+    public class RDimMembParams : IRDimMembParamsLRFD
     {
-        public Dictionary<string, double> Values = new Dictionary<string, double>();
-        double G(string code, string n) => Values.TryGetValue(code + "." + n, out var v) ? v : 0;
-        void S(string code, string n, double v) => Values[code + "." + n] = v;
-        double IRDimMembParamsEC3.BuckLengthCoeffY { get => G("EC3", "BLY"); set => S("EC3", "BLY", value); }
-        double IRDimMembParamsEC3.BuckLengthCoeffZ { get => G("EC3", "BLZ"); set => S("EC3", "BLZ", value); }
-        IRDimBuckDiagramEC3 IRDimMembParamsEC3.BucklingDiagramY { get => (IRDimBuckDiagramEC3)G("EC3", "BDY"); set => S("EC3", "BDY", (int)value); }
-        IRDimBuckDiagramEC3 IRDimMembParamsEC3.BucklingDiagramZ { get => (IRDimBuckDiagramEC3)G("EC3", "BDZ"); set => S("EC3", "BDZ", (int)value); }
-        IRDimLaterBuckTypeEC3 IRDimMembParamsEC3.LatBuckType { get => (IRDimLaterBuckTypeEC3)G("EC3", "LBT"); set => S("EC3", "LBT", (int)value); }
-        IRDimLatBuckCoeffDiagramEC3 IRDimMembParamsEC3.LatCoeffLowerFlange { get => (IRDimLatBuckCoeffDiagramEC3)G("EC3", "LCL"); set => S("EC3", "LCL", (int)value); }
-        IRDimLatBuckCoeffDiagramEC3 IRDimMembParamsEC3.LatCoeffUpperFlange { get => (IRDimLatBuckCoeffDiagramEC3)G("EC3", "LCU"); set => S("EC3", "LCU", (int)value); }
-        IRDimLoadLevelEC3 IRDimMembParamsEC3.LoadLevel { get => (IRDimLoadLevelEC3)G("EC3", "LL"); set => S("EC3", "LL", (int)value); }
-        IRDimLoadTypeEC3 IRDimMembParamsEC3.LoadTypeY { get => (IRDimLoadTypeEC3)G("EC3", "LTY"); set => S("EC3", "LTY", (int)value); }
-        IRDimLoadTypeEC3 IRDimMembParamsEC3.LoadTypeZ { get => (IRDimLoadTypeEC3)G("EC3", "LTZ"); set => S("EC3", "LTZ", (int)value); }
-        double IRDimMembParamsEC3.MaterCoeffGamma0 { get => G("EC3", "G0"); set => S("EC3", "G0", value); }
-        double IRDimMembParamsEC3.MaterCoeffGamma1 { get => G("EC3", "G1"); set => S("EC3", "G1", value); }
-        double IRDimMembParamsEC3.TensAreaNetGros { get => G("EC3", "TA"); set => S("EC3", "TA", value); }
-
-        double IRDimMembParamsLRFD.BuckLenghtCoeffY { get => G("LRFD", "BLY"); set => S("LRFD", "BLY", value); }
-        double IRDimMembParamsLRFD.BuckLenghtCoeffZ { get => G("LRFD", "BLZ"); set => S("LRFD", "BLZ", value); }
-        IRDimBuckDiagramLRFD IRDimMembParamsLRFD.BucklingDiagramY { get => (IRDimBuckDiagramLRFD)G("LRFD", "BDY"); set => S("LRFD", "BDY", (int)value); }
-        IRDimBuckDiagramLRFD IRDimMembParamsLRFD.BucklingDiagramZ { get => (IRDimBuckDiagramLRFD)G("LRFD", "BDZ"); set => S("LRFD", "BDZ", (int)value); }
-        double IRDimMembParamsLRFD.FactAnetto { get => G("LRFD", "FA"); set => S("LRFD", "FA", value); }
-        int IRDimMembParamsLRFD.LatBuck { get => (int)G("LRFD", "LB"); set => S("LRFD", "LB", value); }
-        double IRDimMembParamsLRFD.LatBuckCbCoeff { get => G("LRFD", "CB"); set => S("LRFD", "CB", value); }
-        IRDimLatBuckCbCoeffDiagramLRFD IRDimMembParamsLRFD.LatBuckCbCoeffDiagram { get => (IRDimLatBuckCbCoeffDiagramLRFD)G("LRFD", "CBD"); set => S("LRFD", "CBD", (int)value); }
-        IRDimLatBuckCoefDiagramLRFD IRDimMembParamsLRFD.LatBuckCoef_LowFlan { get => (IRDimLatBuckCoefDiagramLRFD)G("LRFD", "LCL"); set => S("LRFD", "LCL", (int)value); }
-        IRDimLatBuckCoefDiagramLRFD IRDimMembParamsLRFD.LatBuckCoef_UppFlan { get => (IRDimLatBuckCoefDiagramLRFD)G("LRFD", "LCU"); set => S("LRFD", "LCU", (int)value); }
-
-        double IRDimMembParamsCM66.BuckLenghtCoeffY { get => G("CM66", "BLY"); set => S("CM66", "BLY", value); }
-        double IRDimMembParamsCM66.BuckLenghtCoeffZ { get => G("CM66", "BLZ"); set => S("CM66", "BLZ", value); }
-        IRDimBuckDiagramCM66 IRDimMembParamsCM66.BucklingDiagramY { get => (IRDimBuckDiagramCM66)G("CM66", "BDY"); set => S("CM66", "BDY", (int)value); }
-        IRDimBuckDiagramCM66 IRDimMembParamsCM66.BucklingDiagramZ { get => (IRDimBuckDiagramCM66)G("CM66", "BDZ"); set => S("CM66", "BDZ", (int)value); }
-        IRDimLatBuckCoefDiagramCM66 IRDimMembParamsCM66.LatBuckCoef_LowFlan { get => (IRDimLatBuckCoefDiagramCM66)G("CM66", "LCL"); set => S("CM66", "LCL", (int)value); }
-        IRDimLatBuckCoefDiagramCM66 IRDimMembParamsCM66.LatBuckCoef_UppFlan { get => (IRDimLatBuckCoefDiagramCM66)G("CM66", "LCU"); set => S("CM66", "LCU", (int)value); }
-        IRDimLaterBuckTypeCM66 IRDimMembParamsCM66.LatBuckType { get => (IRDimLaterBuckTypeCM66)G("CM66", "LBT"); set => S("CM66", "LBT", (int)value); }
-        IRDimLoadLevelCM66 IRDimMembParamsCM66.LoadLevel { get => (IRDimLoadLevelCM66)G("CM66", "LL"); set => S("CM66", "LL", (int)value); }
-        IRDimLoadTypeCM66 IRDimMembParamsCM66.LoadTypeY { get => (IRDimLoadTypeCM66)G("CM66", "LTY"); set => S("CM66", "LTY", (int)value); }
-        IRDimLoadTypeCM66 IRDimMembParamsCM66.LoadTypeZ { get => (IRDimLoadTypeCM66)G("CM66", "LTZ"); set => S("CM66", "LTZ", (int)value); }
-        double IRDimMembParamsCM66.TensAreaNetGros { get => G("CM66", "TA"); set => S("CM66", "TA", value); }
-
-        double IRDimMembParamsNS34.BuckLenghtCoeffY { get => G("NS34", "BLY"); set => S("NS34", "BLY", value); }
-        double IRDimMembParamsNS34.BuckLenghtCoeffZ { get => G("NS34", "BLZ"); set => S("NS34", "BLZ", value); }
-        IRDimBuckDiagramNS34 IRDimMembParamsNS34.BucklingDiagramY { get => (IRDimBuckDiagramNS34)G("NS34", "BDY"); set => S("NS34", "BDY", (int)value); }
-        IRDimBuckDiagramNS34 IRDimMembParamsNS34.BucklingDiagramZ { get => (IRDimBuckDiagramNS34)G("NS34", "BDZ"); set => S("NS34", "BDZ", (int)value); }
-        int IRDimMembParamsNS34.LatBuck { get => (int)G("NS34", "LB"); set => S("NS34", "LB", value); }
-        IRDimLatBuckCoefDiagramNS34 IRDimMembParamsNS34.LatBuckCoef_LowFlan { get => (IRDimLatBuckCoefDiagramNS34)G("NS34", "LCL"); set => S("NS34", "LCL", (int)value); }
-        IRDimLatBuckCoefDiagramNS34 IRDimMembParamsNS34.LatBuckCoef_UppFlan { get => (IRDimLatBuckCoefDiagramNS34)G("NS34", "LCU"); set => S("NS34", "LCU", (int)value); }
-        IRDimLoadLevelNS34 IRDimMembParamsNS34.LoadLevel { get => (IRDimLoadLevelNS34)G("NS34", "LL"); set => S("NS34", "LL", (int)value); }
-        IRDimLoadTypeNS34 IRDimMembParamsNS34.LoadTypeY { get => (IRDimLoadTypeNS34)G("NS34", "LTY"); set => S("NS34", "LTY", (int)value); }
-        IRDimLoadTypeNS34 IRDimMembParamsNS34.LoadTypeZ { get => (IRDimLoadTypeNS34)G("NS34", "LTZ"); set => S("NS34", "LTZ", (int)value); }
-        double IRDimMembParamsNS34.TensAreaNetGros { get => G("NS34", "TA"); set => S("NS34", "TA", value); }
-
-        double IRDimMembParamsBS59.BuckLengthCoeffY { get => G("BS59", "BLY"); set => S("BS59", "BLY", value); }
-        double IRDimMembParamsBS59.BuckLengthCoeffZ { get => G("BS59", "BLZ"); set => S("BS59", "BLZ", value); }
-        IRDimBuckDiagramBS59 IRDimMembParamsBS59.BucklingDiagramY { get => (IRDimBuckDiagramBS59)G("BS59", "BDY"); set => S("BS59", "BDY", (int)value); }
-        IRDimBuckDiagramBS59 IRDimMembParamsBS59.BucklingDiagramZ { get => (IRDimBuckDiagramBS59)G("BS59", "BDZ"); set => S("BS59", "BDZ", (int)value); }
-        IRDimLatBuckLengthCoefDiagramBS59 IRDimMembParamsBS59.LatBuckLengthCoef_LowFlan { get => (IRDimLatBuckLengthCoefDiagramBS59)G("BS59", "LCL"); set => S("BS59", "LCL", (int)value); }
-        IRDimLatBuckLengthCoefDiagramBS59 IRDimMembParamsBS59.LatBuckLengthCoef_UppFlan { get => (IRDimLatBuckLengthCoefDiagramBS59)G("BS59", "LCU"); set => S("BS59", "LCU", (int)value); }
-        IRDimLaterBuckTypeBS59 IRDimMembParamsBS59.LatBuckType { get => (IRDimLaterBuckTypeBS59)G("BS59", "LBT"); set => S("BS59", "LBT", (int)value); }
-
-        double IRDimMembParamsBS59_2000.BuckLengthCoeffY { get => G("BS2000", "BLY"); set => S("BS2000", "BLY", value); }
-        double IRDimMembParamsBS59_2000.BuckLengthCoeffZ { get => G("BS2000", "BLZ"); set => S("BS2000", "BLZ", value); }
-        IRDimBuckDiagramBS59_2000 IRDimMembParamsBS59_2000.BucklingDiagramY { get => (IRDimBuckDiagramBS59_2000)G("BS2000", "BDY"); set => S("BS2000", "BDY", (int)value); }
-        IRDimBuckDiagramBS59_2000 IRDimMembParamsBS59_2000.BucklingDiagramZ { get => (IRDimBuckDiagramBS59_2000)G("BS2000", "BDZ"); set => S("BS2000", "BDZ", (int)value); }
-        IRDimLatBuckLengthCoefDiagramBS59_2000 IRDimMembParamsBS59_2000.LatBuckLengthCoef_LowFlan { get => (IRDimLatBuckLengthCoefDiagramBS59_2000)G("BS2000", "LCL"); set => S("BS2000", "LCL", (int)value); }
-        IRDimLatBuckLengthCoefDiagramBS59_2000 IRDimMembParamsBS59_2000.LatBuckLengthCoef_UppFlan { get => (IRDimLatBuckLengthCoefDiagramBS59_2000)G("BS2000", "LCU"); set => S("BS2000", "LCU", (int)value); }
-        IRDimLaterBuckTypeBS59_2000 IRDimMembParamsBS59_2000.LatBuckType { get => (IRDimLaterBuckTypeBS59_2000)G("BS2000", "LBT"); set => S("BS2000", "LBT", (int)value); }
+        public double BuckLenghtCoeffY { get; set; }
+        public double BuckLenghtCoeffZ { get; set; }
+        public IRDimBuckDiagramLRFD BucklingDiagramY { get; set; }
+        public IRDimBuckDiagramLRFD BucklingDiagramZ { get; set; }
+        public double FactAnetto { get; set; }
+        public int LatBuck { get; set; }
+        public double LatBuckCbCoeff { get; set; }
+        public IRDimLatBuckCbCoeffDiagramLRFD LatBuckCbCoeffDiagram { get; set; }
+        public IRDimLatBuckCoefDiagramLRFD LatBuckCoef_LowFlan { get; set; }
+        public IRDimLatBuckCoefDiagramLRFD LatBuckCoef_UppFlan { get; set; }
     }
 }

@@ -12,7 +12,6 @@ namespace RobotOM
         string Name { get; set; }
         IRobotCaseNature Nature { get; set; }
         IRobotCaseType Type { get; }
-        IRobotCaseAnalizeType AnalizeType { get; }
     }
     public abstract class RobotCase : IRobotCase
     {
@@ -52,8 +51,7 @@ namespace RobotOM
     }
 
     public class RobotCaseFactor { public int CaseNumber { get; set; } public double Factor { get; set; } }
-    public interface IRobotCaseFactorMngr { int Count { get; } RobotCaseFactor Get(int idx); int New(int caseNumber, double factor); void Delete(int idx); }
-    public class RobotCaseFactorMngr : IRobotCaseFactorMngr
+    public class RobotCaseFactorMngr
     {
         public List<RobotCaseFactor> Items = new List<RobotCaseFactor>();
         public int Count => Items.Count;
@@ -74,8 +72,7 @@ namespace RobotOM
         public int Count => Items.Count;
         public RobotCodeCmbFactor Get(int idx) => Items[idx - 1];
     }
-    public interface IRobotCodeCmbComponentMngr { int Count { get; } RobotCodeCmbComponent Get(int idx); }
-    public class RobotCodeCmbComponentMngr : IRobotCodeCmbComponentMngr
+    public class RobotCodeCmbComponentMngr
     {
         public List<RobotCodeCmbComponent> Items = new List<RobotCodeCmbComponent>();
         public int Count => Items.Count;
@@ -95,18 +92,7 @@ namespace RobotOM
         public IRobotCase Get(int idx) => Items[idx - 1];
         object IRobotCollection.Get(int idx) => Get(idx);
     }
-    public interface IRobotCaseServer
-    {
-        RobotSimpleCase CreateSimple(int number, string name, Enum nature, IRobotCaseAnalizeType analizeType);
-        RobotCaseCombination CreateCombination(int number, string name, IRobotCombinationType combType, IRobotCaseNature nature, IRobotCaseAnalizeType analizeType);
-        IRobotCase Get(int number);
-        RobotCaseCollection GetAll();
-        int FreeNumber { get; }
-        void Delete(int number);
-        void BeginMultiOperation();
-        void EndMultiOperation();
-    }
-    public class RobotCaseServer : IRobotCaseServer
+    public class RobotCaseServer
     {
         public RobotStructure Owner;
         public SortedDictionary<int, IRobotCase> Items = new SortedDictionary<int, IRobotCase>();
@@ -127,7 +113,6 @@ namespace RobotOM
         public IRobotCase Get(int number) => Items.TryGetValue(number, out var c) ? c : null;
         public RobotCaseCollection GetAll() => new RobotCaseCollection { Items = Items.Values.ToList() };
         public int FreeNumber => Items.Count == 0 ? 1 : Items.Keys.Max() + 1;
-        public int Exist(int number) => Items.ContainsKey(number) ? 1 : 0;
         public void Delete(int number) => Items.Remove(number);
         public void BeginMultiOperation() { }
         public void EndMultiOperation() { }
@@ -143,17 +128,9 @@ namespace RobotOM
         double GetValue(int id);
     }
     public interface IRobotLoadRecord2 : IRobotLoadRecord { }
-    public interface IRobotLoadRecordIn3Points : IRobotLoadRecord { void SetPoint(int idx, double x, double y, double z); int GetPoint(int idx, out double x, out double y, out double z); }
-    public interface IRobotLoadRecordInContour : IRobotLoadRecord
-    {
-        void SetPoint(int idx, double x, double y, double z);
-        int GetPoint(int idx, out double x, out double y, out double z);
-        void SetContourPoint(int idx, double x, double y, double z);
-        int GetContourPoint(int idx, out double x, out double y, out double z);
-        void SetVector(double x, double y, double z);
-        void SetGeoLimits(RobotGeoObject geo);
-    }
-    public interface IRobotLoadRecordLinear3D : IRobotLoadRecord { void SetPoint(int idx, double x, double y, double z); int GetPoint(int idx, out double x, out double y, out double z); }
+    public interface IRobotLoadRecordIn3Points : IRobotLoadRecord { void SetPoint(int idx, double x, double y, double z); }
+    public interface IRobotLoadRecordInContour : IRobotLoadRecord { }
+    public interface IRobotLoadRecordLinear3D : IRobotLoadRecord { void SetPoint(int idx, double x, double y, double z); }
     public interface IRobotLoadRecordBarTrapezoidal : IRobotLoadRecord { int PointCount { get; } int GetPoint(int idx, out double p, out double x, out double rel, out double offset); }
     public class RobotLoadRecord : IRobotLoadRecord2
     {
@@ -195,7 +172,7 @@ namespace RobotOM
             p = v[0]; x = v[1]; rel = v[2]; offset = v[3]; return 1;
         }
     }
-    public interface IRobotLoadRecordMngr { int Count { get; } IRobotLoadRecord Get(int idx); int New(IRobotLoadRecordType type); void Delete(int idx); }
+    public interface IRobotLoadRecordMngr { IRobotLoadRecord Get(int idx); int New(IRobotLoadRecordType type); }
     public class RobotLoadRecordMngr : IRobotLoadRecordMngr
     {
         public RobotStructure Owner;
@@ -249,8 +226,7 @@ namespace RobotOM
         public double ValueDirX { get; set; }
         public double ValueDirY { get; set; }
     }
-    public interface IRobotModalShifts { int IterationsCount { get; set; } }
-    public class RobotModalShifts : IRobotModalShifts { public int IterationsCount { get; set; } }
+    public class RobotModalShifts { public int IterationsCount { get; set; } }
     public interface IRobotModalAnalysisParams : IRobotDataObject
     {
         int ModesCount { get; set; }
@@ -261,18 +237,13 @@ namespace RobotOM
         double Damping { get; set; }
         IRobotModalAnalysisMassMatrixType MassMatrix { get; set; }
         bool DisregardDensity { get; set; }
-        bool IgnoreDensity { get; set; }
         bool SturmVerification { get; set; }
         IRobotModalAnalysisMode Mode { get; set; }
         IRobotModalAnalysisMethod Method { get; set; }
         RobotModalShifts Shifts { get; }
         RobotModalAnalysisLimits Limits { get; }
         double MassParticipation { get; set; }
-        double FrequencyLimit { get; set; }
         RobotMassEccentricities MassEccentricities { get; }
-        bool IncludeMassForDirX { get; set; }
-        bool IncludeMassForDirY { get; set; }
-        bool IncludeMassForDirZ { get; set; }
     }
     public class RobotModalAnalysisParams : IRobotModalAnalysisParams
     {
@@ -297,10 +268,8 @@ namespace RobotOM
         public bool IncludeMassForDirY { get; set; }
         public bool IncludeMassForDirZ { get; set; } = true;
     }
-    public interface IRobotDampingParams { double ConstValue { get; set; } }
-    public class RobotDampingParams : IRobotDampingParams { public double ConstValue { get; set; } }
-    public interface IRobotFootfallNodes { IRobotFootfallAnalysisNodeSelectionType Type { get; set; } RobotSelection SelectedNodes { get; } }
-    public class RobotFootfallNodes : IRobotFootfallNodes
+    public class RobotDampingParams { public double ConstValue { get; set; } }
+    public class RobotFootfallNodes
     {
         public IRobotFootfallAnalysisNodeSelectionType Type { get; set; }
         public RobotSelection SelectedNodes { get; set; } = new RobotSelection { Type = IRobotObjectType.I_OT_NODE };

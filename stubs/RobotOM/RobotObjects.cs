@@ -25,19 +25,17 @@ namespace RobotOM
         }
     }
 
-    public interface IRobotGeoPoint3D { double X { get; set; } double Y { get; set; } double Z { get; set; } void Set(double x, double y, double z); }
-    public class RobotGeoPoint3D : IRobotGeoPoint3D
+    public class RobotGeoPoint3D
     {
         public double X { get; set; }
         public double Y { get; set; }
         public double Z { get; set; }
         public void Set(double x, double y, double z) { X = x; Y = y; Z = z; }
     }
-    public interface IRobotGeoDivision { bool IsAnalytical { get; set; } }
-    public class RobotGeoDivision : IRobotGeoDivision { public bool IsAnalytical { get; set; } = true; }
+    public class RobotGeoDivision { public bool IsAnalytical { get; set; } = true; }
     public interface IRobotGeoSegment { RobotGeoPoint3D P1 { get; } }
     public class RobotGeoSegment : IRobotGeoSegment { public RobotGeoPoint3D P1 { get; set; } = new RobotGeoPoint3D(); }
-    public interface IRobotGeoSegmentLine : IRobotGeoSegment { double Round { get; set; } }
+    public interface IRobotGeoSegmentLine : IRobotGeoSegment { }
     public class RobotGeoSegmentLine : RobotGeoSegment, IRobotGeoSegmentLine { public double Round { get; set; } }
     public interface IRobotGeoSegmentArc : IRobotGeoSegment { RobotGeoPoint3D P2 { get; } RobotGeoDivision Div { get; } }
     public class RobotGeoSegmentArc : RobotGeoSegment, IRobotGeoSegmentArc
@@ -45,27 +43,23 @@ namespace RobotOM
         public RobotGeoPoint3D P2 { get; set; } = new RobotGeoPoint3D();
         public RobotGeoDivision Div { get; set; } = new RobotGeoDivision();
     }
-    public interface IRobotGeoSegmentCollection : IRobotCollection { new RobotGeoSegment Get(int idx); }
-    public class RobotGeoSegmentCollection : IRobotGeoSegmentCollection
+    public class RobotGeoSegmentCollection : IRobotCollection
     {
         public List<RobotGeoSegment> Items = new List<RobotGeoSegment>();
         public int Count => Items.Count;
         public RobotGeoSegment Get(int idx) => Items[idx - 1];
         object IRobotCollection.Get(int idx) => Get(idx);
     }
-    public interface IRobotGeoObject { IRobotGeoObjectType Type { get; } RobotGeoSegment Get(int idx); }
-    public class RobotGeoObject : IRobotGeoObject
+    public class RobotGeoObject
     {
         public IRobotGeoObjectType Type { get; set; } = IRobotGeoObjectType.I_GOT_CONTOUR;
         public RobotGeoSegmentCollection Segments { get; set; } = new RobotGeoSegmentCollection();
-        public RobotGeoSegment Get(int idx) => Segments.Get(idx);
         public void Add(RobotGeoSegment segment) => Segments.Items.Add(segment);
         public void Clear() => Segments.Items.Clear();
         public void Initialize() { }
     }
-    public interface IRobotGeoContour : IRobotGeoObject
+    public interface IRobotGeoContour
     {
-        RobotGeoSegmentCollection Segments { get; }
         void Add(RobotGeoSegment segment);
         void Clear();
         void Initialize();
@@ -81,14 +75,11 @@ namespace RobotOM
         public double Thickness { get; set; }
         public bool IsThickDefined { get; set; }
     }
-    public interface IRobotPointsArray { int Count { get; } void SetSize(int size); void Set(int idx, double x, double y, double z); void Get(int idx, out double x, out double y, out double z); }
-    public class RobotPointsArray : IRobotPointsArray
+    public class RobotPointsArray
     {
         public List<double[]> Points = new List<double[]>();
-        public int Count => Points.Count;
         public void SetSize(int size) { while (Points.Count < size) Points.Add(new double[3]); if (Points.Count > size) Points.RemoveRange(size, Points.Count - size); }
         public void Set(int idx, double x, double y, double z) { if (Points.Count < idx) SetSize(idx); Points[idx - 1] = new[] { x, y, z }; }
-        public void Get(int idx, out double x, out double y, out double z) { var p = Points[idx - 1]; x = p[0]; y = p[1]; z = p[2]; }
         // Closed contour of line segments through the points.
         internal RobotGeoContour ToContour()
         {
@@ -109,9 +100,7 @@ namespace RobotOM
     public interface IRobotObjAttributes
     {
         int Meshed { get; set; }
-        int DirZ { get; set; }
         void SetDirX(IRobotObjLocalXDirDefinitionType type, double x, double y, double z);
-        void SetLabel(IRobotLabelType type, string name);
     }
     public class RobotObjAttributes : RobotLabeled, IRobotObjAttributes
     {
@@ -130,22 +119,13 @@ namespace RobotOM
     // An edge's path runs from its segment's first point to the next segment's first point.
     public interface IRobotObjEdge { RobotGeoPoint3DCollection Path { get; } void SetLabel(IRobotLabelType type, string name); }
     public class RobotObjEdge : RobotLabeled, IRobotObjEdge { public RobotGeoPoint3DCollection Path { get; set; } = new RobotGeoPoint3DCollection(); }
-    public interface IRobotObjEdgeCollection { int Count { get; } RobotObjEdge Get(int idx); }
-    public class RobotObjEdgeCollection : IRobotObjEdgeCollection
+    public class RobotObjEdgeCollection
     {
         public List<RobotObjEdge> Items = new List<RobotObjEdge>();
         public int Count => Items.Count;
         public RobotObjEdge Get(int idx) => Items[idx - 1];
     }
-    public interface IRobotObjPart
-    {
-        RobotGeoObject Geometry { get; set; }
-        RobotObjAttributes Attribs { get; }
-        RobotObjEdgeCollection Edges { get; }
-        RobotGeoObject GetGeometry();
-        void AddModification(IRobotObjModification modif);
-    }
-    public class RobotObjPart : IRobotObjPart
+    public class RobotObjPart
     {
         RobotGeoObject geometry;
         public RobotGeoObject Geometry
@@ -172,7 +152,6 @@ namespace RobotOM
         public RobotGeoObject GetGeometry() => geometry;
         public void AddModification(IRobotObjModification modif) => Modifications.Add(modif);
     }
-    public interface IRobotMeshParams2 { }
     public interface IRobotObjMesh { bool Freeze { get; set; } RobotMeshParams Params { get; } }
     public class RobotObjMesh : IRobotObjMesh { public bool Freeze { get; set; } public RobotMeshParams Params { get; set; } = new RobotMeshParams(); }
 
@@ -182,13 +161,6 @@ namespace RobotOM
         RobotObjPart Main { get; }
         RobotObjMesh Mesh { get; }
         int UniqueId { get; }
-        string FiniteElems { get; }
-        string Nodes { get; }
-        int Host { get; set; }
-        string NameTemplate { get; set; }
-        IRobotObjectStructuralType StructuralType { get; set; }
-        RobotSelection GetHostedObjects();
-        void SetHostedObjects(RobotSelection sel);
         void Initialize();
         void Update();
         void SetLabel(IRobotLabelType type, string name);
@@ -217,25 +189,11 @@ namespace RobotOM
     }
     public interface IRobotObjObjectServer
     {
-        bool AutoRecalcHoles { get; set; }
-        RobotObjLinearReleaseServer LinearReleases { get; }
         RobotObjObject Create(int number);
-        RobotObjObject CreateContour(int number, RobotPointsArray points);
-        RobotObjObject CreateCylinder(int number, RobotPointsArray points, bool topCap, bool bottomCap, int radialDivisions, int heightDivisions, bool closed);
-        RobotObjObject CreateSolid(int number, string faces);
-        RobotNumbersCollection CreateOnFiniteElems(string elements, int number);
-        RobotObjObject Get(int number);
-        RobotCollection GetAll();
         int FreeNumber { get; }
-        int Exist(int number);
-        void Delete(int number);
-        void DeleteMany(RobotSelection sel);
-        void BeginMultiOperation();
-        void EndMultiOperation();
     }
     public class RobotObjLinearRelease { public int Object, Edge, Object2, Edge2; public string Label = ""; }
-    public interface IRobotObjLinearReleaseServer { void Set(int obj, int edge, int obj2, int edge2, string label); }
-    public class RobotObjLinearReleaseServer : IRobotObjLinearReleaseServer
+    public class RobotObjLinearReleaseServer
     {
         public List<RobotObjLinearRelease> Items = new List<RobotObjLinearRelease>();
         public void Set(int obj, int edge, int obj2, int edge2, string label) => Items.Add(new RobotObjLinearRelease { Object = obj, Edge = edge, Object2 = obj2, Edge2 = edge2, Label = label });

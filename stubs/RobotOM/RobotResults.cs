@@ -41,7 +41,7 @@ namespace RobotOM
         internal static double[] Get(Dictionary<(int, int), double[]> d, int a, int b, int n) => d.TryGetValue((a, b), out var v) ? v : new double[n];
     }
 
-    public interface IRobotDisplacementData { double UX { get; } double UY { get; } double UZ { get; } double RX { get; } double RY { get; } double RZ { get; } }
+    public interface IRobotDisplacementData { double UX { get; } double UY { get; } double UZ { get; } }
     public class RobotDisplacementData : IRobotDisplacementData
     {
         public double UX { get; set; }
@@ -61,8 +61,7 @@ namespace RobotOM
         public double MY { get; set; }
         public double MZ { get; set; }
     }
-    public interface IRobotNodeDisplacementServer { RobotDisplacementData Value(int node, int loadCase); }
-    public class RobotNodeDisplacementServer : IRobotNodeDisplacementServer
+    public class RobotNodeDisplacementServer
     {
         public RobotDisplacementData Value(int node, int loadCase)
         {
@@ -79,8 +78,7 @@ namespace RobotOM
             return new RobotReactionData { FX = v[0], FY = v[1], FZ = v[2], MX = v[3], MY = v[4], MZ = v[5] };
         }
     }
-    public interface IRobotNodeResultServer { RobotNodeDisplacementServer Displacements { get; } RobotReactionServer Reactions { get; } }
-    public class RobotNodeResultServer : IRobotNodeResultServer
+    public class RobotNodeResultServer
     {
         public RobotNodeDisplacementServer Displacements { get; } = new RobotNodeDisplacementServer();
         public RobotReactionServer Reactions { get; } = new RobotReactionServer();
@@ -95,8 +93,7 @@ namespace RobotOM
         public double MY { get; set; }
         public double MZ { get; set; }
     }
-    public interface IRobotBarForceServer { RobotBarForceData Value(int bar, int loadCase, double position); }
-    public class RobotBarForceServer : IRobotBarForceServer
+    public class RobotBarForceServer
     {
         public RobotBarForceData Value(int bar, int loadCase, double position)
         {
@@ -106,8 +103,7 @@ namespace RobotOM
             return new RobotBarForceData { FX = v[0], FY = v[1], FZ = v[2], MX = v[3], MY = v[4], MZ = v[5] };
         }
     }
-    public interface IRobotBarResultServer { RobotBarForceServer Forces { get; } }
-    public class RobotBarResultServer : IRobotBarResultServer { public RobotBarForceServer Forces { get; } = new RobotBarForceServer(); }
+    public class RobotBarResultServer { public RobotBarForceServer Forces { get; } = new RobotBarForceServer(); }
 
     public class RobotFeResultParams
     {
@@ -120,7 +116,7 @@ namespace RobotOM
     public class RobotFeResultPrincipal { public double S1 { get; set; } public double S2 { get; set; } public double SAL { get; set; } }
     public interface IRobotFeResultReduced { double MomentY { get; } double MomentZ { get; } double InPlane { get; } }
     public class RobotFeResultReduced : IRobotFeResultReduced { public double MomentY { get; set; } public double MomentZ { get; set; } public double InPlane { get; set; } }
-    public interface IRobotFeResultServer { RobotFeResultPrincipal Principal(RobotFeResultParams prms); IRobotFeResultReduced Reduced(int panel, Enum cutPosition, int loadCase); }
+    public interface IRobotFeResultServer { IRobotFeResultReduced Reduced(int panel, Enum cutPosition, int loadCase); }
     public class RobotFeResultServer : IRobotFeResultServer
     {
         public RobotFeResultPrincipal Principal(RobotFeResultParams prms)
@@ -153,8 +149,7 @@ namespace RobotOM
         public double RF_Transient { get; set; }
         public double RF_Overall { get; set; }
     }
-    public interface IRobotAdvancedResultServer { RobotEigenvaluesServer Eigenvalues { get; } RobotFootfallResults FootfallValue(int node, int loadCase); }
-    public class RobotAdvancedResultServer : IRobotAdvancedResultServer
+    public class RobotAdvancedResultServer
     {
         public RobotEigenvaluesServer Eigenvalues { get; } = new RobotEigenvaluesServer();
         public RobotFootfallResults FootfallValue(int node, int loadCase)
@@ -163,8 +158,7 @@ namespace RobotOM
             return new RobotFootfallResults { ExcitationNode = (int)v[0], Frequency = v[1], A = v[2], RF_Resonant = v[3], RF_Transient = v[4], RF_Overall = v[5] };
         }
     }
-    public interface IRobotResultServer { RobotNodeResultServer Nodes { get; } RobotBarResultServer Bars { get; } RobotFeResultServer FiniteElems { get; } RobotAdvancedResultServer Advanced { get; } }
-    public class RobotResultServer : IRobotResultServer
+    public class RobotResultServer
     {
         [NonSerialized] RobotNodeResultServer nodes;
         [NonSerialized] RobotBarResultServer bars;

@@ -18,7 +18,7 @@ namespace RobotOM
         public int Count => Items.Count;
         public object Get(int idx) => Items[idx - 1];
     }
-    public interface IRobotNumbersArray { int Count { get; } int Get(int idx); void Set(int idx, int value); void SetSize(int size); }
+    public interface IRobotNumbersArray { int Count { get; } int Get(int idx); }
     public class RobotNumbersArray : IRobotNumbersArray
     {
         public List<int> Values = new List<int>();
@@ -30,14 +30,12 @@ namespace RobotOM
         public void SetSize(int size) { while (Values.Count < size) Values.Add(0); if (Values.Count > size) Values.RemoveRange(size, Values.Count - size); }
     }
     public class RobotNumbersArrayClass : RobotNumbersArray { }
-    public interface IRobotNumbersCollection { int Count { get; } int Get(int idx); }
-    public class RobotNumbersCollection : RobotNumbersArray, IRobotNumbersCollection
+    public class RobotNumbersCollection : RobotNumbersArray
     {
         public RobotNumbersCollection() { }
         public RobotNumbersCollection(IEnumerable<int> v) : base(v) { }
     }
-    public interface IRobotNamesArray { int Count { get; } string Get(int idx); }
-    public class RobotNamesArray : IRobotNamesArray
+    public class RobotNamesArray
     {
         public List<string> Names = new List<string>();
         public RobotNamesArray() { }
@@ -49,17 +47,8 @@ namespace RobotOM
     // Robot list text: "1to5 7 9to13by2", "all"; numbers separated by blanks or commas.
     public interface IRobotSelection
     {
-        IRobotObjectType Type { get; }
-        int Count { get; }
-        int Get(int idx);
         void AddOne(int number);
-        void AddText(string text);
-        void FromText(string text);
         string ToText();
-        void Clear();
-        void Add(RobotSelection sel);
-        void And(RobotSelection sel);
-        int Contains(int number);
     }
     public class RobotSelection : IRobotSelection
     {
@@ -76,7 +65,6 @@ namespace RobotOM
         public void Clear() => Numbers.Clear();
         public void Add(RobotSelection sel) { foreach (int n in sel.Numbers) Numbers.Add(n); }
         public void And(RobotSelection sel) => Numbers.IntersectWith(sel.Numbers);
-        public int Contains(int number) => Numbers.Contains(number) ? 1 : 0;
         public string ToText() => Format(Numbers);
 
         public static IEnumerable<int> Parse(string text, RobotStructure owner, IRobotObjectType type)
@@ -114,8 +102,7 @@ namespace RobotOM
             return sb.ToString();
         }
     }
-    public interface IRobotSelectionFactory { RobotSelection Create(IRobotObjectType type); RobotSelection CreateFull(IRobotObjectType type); }
-    public class RobotSelectionFactory : IRobotSelectionFactory
+    public class RobotSelectionFactory
     {
         public RobotStructure Owner;
         public RobotSelection Create(IRobotObjectType type) => new RobotSelection(type, Owner);
@@ -127,12 +114,9 @@ namespace RobotOM
         RobotNodeServer Nodes { get; }
         RobotBarServer Bars { get; }
         RobotObjObjectServer Objects { get; }
-        RobotFiniteElementServer FiniteElems { get; }
         RobotLabelServer Labels { get; }
         RobotCaseServer Cases { get; }
-        RobotResultServer Results { get; }
         RobotSelectionFactory Selections { get; }
-        RobotGroupServer Groups { get; }
         RobotStoreyMngr Storeys { get; }
         RobotParamServer ExtParams { get; }
         IRobotProjectType Type { get; }
@@ -208,8 +192,9 @@ namespace RobotOM
         public int EnsureNodeExist(double x, double y, double z)
         {
             const double tol = 1e-6;
-            foreach (var n in CachedNodes) if (Math.Abs(n.X - x) < tol && Math.Abs(n.Y - y) < tol && Math.Abs(n.Z - z) < tol) return n.Number;
-            foreach (var n in Owner.Nodes.Items.Values) if (Math.Abs(n.X - x) < tol && Math.Abs(n.Y - y) < tol && Math.Abs(n.Z - z) < tol) return n.Number;
+            bool at(double nx, double ny, double nz) => Math.Abs(nx - x) < tol && Math.Abs(ny - y) < tol && Math.Abs(nz - z) < tol;
+            foreach (var n in CachedNodes) if (at(n.X, n.Y, n.Z)) return n.Number;
+            foreach (var n in Owner.Nodes.Items.Values) if (at(n.X, n.Y, n.Z)) return n.Number;
             int num = Math.Max(Owner.Nodes.Items.Count == 0 ? 0 : Owner.Nodes.Items.Keys.Max(), CachedNodes.Count == 0 ? 0 : CachedNodes.Max(c => c.Number)) + 1;
             AddNode(num, x, y, z);
             return num;
@@ -230,13 +215,10 @@ namespace RobotOM
 
     public interface IRobotNode : IRobotDataObject
     {
-        int Number { get; }
         double X { get; set; }
         double Y { get; set; }
         double Z { get; set; }
         void SetLabel(IRobotLabelType type, string name);
-        int HasLabel(IRobotLabelType type);
-        IRobotLabel GetLabel(IRobotLabelType type);
         void RemoveLabel(IRobotLabelType type);
     }
     public class RobotNode : RobotLabeled, IRobotNode
@@ -248,10 +230,7 @@ namespace RobotOM
     }
     public interface IRobotNodeServer
     {
-        RobotNode Get(int number);
         RobotCollection GetAll();
-        RobotNumbersArray GetConnectedBars(string nodes);
-        RobotNodeRigidLinkServer RigidLinks { get; }
     }
     public class RobotNodeServer : IRobotNodeServer
     {
@@ -265,15 +244,12 @@ namespace RobotOM
             return n;
         }
         public RobotNode Get(int number) => Items.TryGetValue(number, out var n) ? n : null;
-        public int Exist(int number) => Items.ContainsKey(number) ? 1 : 0;
-        public int FreeNumber => Items.Count == 0 ? 1 : Items.Keys.Max() + 1;
         public RobotCollection GetAll() => new RobotCollection(Items.Values);
         public RobotNumbersArray GetConnectedBars(string nodes)
         {
             var set = new HashSet<int>(RobotSelection.Parse(nodes, Owner, IRobotObjectType.I_OT_NODE));
             return new RobotNumbersArray(Owner.Bars.Items.Values.Where(b => set.Contains(b.StartNode) || set.Contains(b.EndNode)).Select(b => b.Number));
         }
-        public void Delete(int number) => Items.Remove(number);
     }
     public class RobotNodeRigidLinkDef { public int Master { get; set; } public string Slaves { get; set; } = ""; public string Label { get; set; } = ""; }
     public class RobotNodeRigidLinkServer
@@ -290,23 +266,7 @@ namespace RobotOM
         int Number { get; }
         int StartNode { get; set; }
         int EndNode { get; set; }
-        double Gamma { get; set; }
-        string Name { get; set; }
-        string NameTemplate { get; set; }
-        IRobotObjectStructuralType StructuralType { get; set; }
-        IRobotBarTensionCompression TensionCompression { get; set; }
-        bool TrussBar { get; set; }
-        bool InactiveBar { get; set; }
-        bool ShearForces { get; set; }
-        bool IsSuperBar { get; }
-        RobotSelection GetSimpleBars();
-        void SetOffset(string label, bool atStart);
         void GetLCS(RobotGeoPoint3D x, RobotGeoPoint3D y, RobotGeoPoint3D z);
-        void SetLabel(IRobotLabelType type, string name);
-        int HasLabel(IRobotLabelType type);
-        IRobotLabel GetLabel(IRobotLabelType type);
-        string GetLabelName(IRobotLabelType type);
-        void RemoveLabel(IRobotLabelType type);
     }
     public class RobotBar : RobotLabeled, IRobotBar
     {
@@ -345,15 +305,8 @@ namespace RobotOM
     public interface IRobotBarServer
     {
         RobotBar Create(int number, int startNode, int endNode);
-        RobotBar CreateSuperBar(int number, string bars);
-        int GetUniqueId(int number);
-        void Update();
         RobotBar Get(int number);
         RobotCollection GetAll();
-        int FreeNumber { get; }
-        void DeleteMany(RobotSelection sel);
-        void BeginMultiOperation();
-        void EndMultiOperation();
     }
     public class RobotBarServer : IRobotBarServer
     {
@@ -376,18 +329,16 @@ namespace RobotOM
             return sb;
         }
         public RobotBar Get(int number) => Items.TryGetValue(number, out var b) ? b : null;
-        public int Exist(int number) => Items.ContainsKey(number) ? 1 : 0;
         public RobotCollection GetAll() => new RobotCollection(Items.Values);
         public int FreeNumber => Items.Count == 0 ? 1 : Items.Keys.Max() + 1;
         public int GetUniqueId(int number) => UniqueIds.TryGetValue(number, out var u) ? u : 0;
-        public void Delete(int number) => Items.Remove(number);
         public void DeleteMany(RobotSelection sel) { foreach (int n in sel.Numbers) Items.Remove(n); }
         public void Update() { }
         public void BeginMultiOperation() { }
         public void EndMultiOperation() { }
     }
 
-    public interface IRobotFiniteElementNodes { int Count { get; } int Get(int idx); RobotNumbersArray GetAll(); }
+    public interface IRobotFiniteElementNodes { RobotNumbersArray GetAll(); }
     public class RobotFiniteElementNodes : IRobotFiniteElementNodes
     {
         public List<int> Numbers = new List<int>();
@@ -400,7 +351,7 @@ namespace RobotOM
         public int Number { get; set; }
         public RobotFiniteElementNodes Nodes { get; set; } = new RobotFiniteElementNodes();
     }
-    public interface IRobotFiniteElementServer { RobotFiniteElement Create(int number, IRobotNumbersArray nodes, bool check); RobotFiniteElement Get(int number); RobotCollection GetAll(); void Update(); }
+    public interface IRobotFiniteElementServer { RobotCollection GetAll(); }
     public class RobotFiniteElementServer : IRobotFiniteElementServer
     {
         public RobotStructure Owner;
@@ -414,7 +365,6 @@ namespace RobotOM
         }
         public RobotFiniteElement Get(int number) => Items.TryGetValue(number, out var f) ? f : null;
         public RobotCollection GetAll() => new RobotCollection(Items.Values);
-        public int FreeNumber => Items.Count == 0 ? 1 : Items.Keys.Max() + 1;
         public void Update() { }
     }
 
@@ -423,10 +373,8 @@ namespace RobotOM
     {
         public List<RobotGroup> Items = new List<RobotGroup>();
         public int Create(IRobotObjectType type, string name, string list, int color) { Items.Add(new RobotGroup { Type = type, Name = name, List = list, Color = color }); return Items.Count; }
-        public int GetCount(IRobotObjectType type) => Items.Count(g => g.Type == type);
     }
-    public interface IRobotStorey { string Name { get; set; } double Level { get; set; } bool AutomaticSelection { get; set; } }
-    public class RobotStorey : IRobotStorey { public string Name { get; set; } = ""; public double Level { get; set; } public bool AutomaticSelection { get; set; } = true; }
+    public class RobotStorey { public string Name { get; set; } = ""; public double Level { get; set; } public bool AutomaticSelection { get; set; } = true; }
     public class RobotStoreyMngr
     {
         public List<RobotStorey> Items = new List<RobotStorey>();
@@ -444,8 +392,7 @@ namespace RobotOM
         public void SetParam(int index, string name, string value) => Values[index + "|" + name] = value;
         public int GetParam(int index, string name, out string value) => Values.TryGetValue(index + "|" + name, out value) ? 1 : 0;
     }
-    public interface IRobotParamSchemaMngr { RobotParamSchema Create(string name); bool Exist(string name); RobotParamSchema GetByName(string name); void RemoveByName(string name); }
-    public class RobotParamSchemaMngr : IRobotParamSchemaMngr
+    public class RobotParamSchemaMngr
     {
         public Dictionary<string, RobotParamSchema> Items = new Dictionary<string, RobotParamSchema>();
         public RobotParamSchema Create(string name) => Items[name] = new RobotParamSchema { Name = name };
@@ -453,14 +400,12 @@ namespace RobotOM
         public RobotParamSchema GetByName(string name) => Items.TryGetValue(name, out var s) ? s : null;
         public void RemoveByName(string name) => Items.Remove(name);
     }
-    public interface IRobotExtParamServer { RobotParamSchemaMngr Schemas { get; } }
-    public interface IRobotParamServer : IRobotExtParamServer { void SetParam(int uniqueId, string name, string value); }
+    public interface IRobotParamServer { void SetParam(int uniqueId, string name, string value); }
     // Named parameters attached to an object's unique id, and the parameter schemas.
     public class RobotParamServer : IRobotParamServer
     {
         public RobotParamSchemaMngr Schemas { get; set; } = new RobotParamSchemaMngr();
         public Dictionary<string, string> Params = new Dictionary<string, string>();
         public void SetParam(int uniqueId, string name, string value) => Params[uniqueId + "|" + name] = value;
-        public string GetParam(int uniqueId, string name) => Params.TryGetValue(uniqueId + "|" + name, out var v) ? v : "";
     }
 }
