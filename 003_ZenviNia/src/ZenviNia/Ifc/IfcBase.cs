@@ -55,7 +55,6 @@ namespace ZenviNia.Ifc
         public int StepId { get { return mStepId; } }
         public int Index { get { return mStepId; } }
         public virtual string StepClassName { get { return GetType().Name; } }
-        internal string mGlobalIdJson = "";
 
         protected BaseClassIfc() { }
         protected BaseClassIfc(DatabaseIfc db) { if (db != null) db.Add(this); }
@@ -148,16 +147,17 @@ namespace ZenviNia.Ifc
             return mDatabase.Objects.OfType<T>().FirstOrDefault(x => x.References().Contains(this));
         }
         /// <summary>Entities this one refers to by its attributes, read from its STEP text.</summary>
-        internal IEnumerable<BaseClassIfc> References()
+        internal IEnumerable<BaseClassIfc> References() { return Referenced(BuildStringSTEP(mDatabase == null ? ReleaseVersion.IFC4X3 : mDatabase.Release), mDatabase); }
+        /// <summary>Entities of db named by #id in STEP text s.</summary>
+        internal static IEnumerable<BaseClassIfc> Referenced(string s, DatabaseIfc db)
         {
-            string s = BuildStringSTEP(mDatabase == null ? ReleaseVersion.IFC4X3 : mDatabase.Release);
             int i = 0;
             while ((i = s.IndexOf('#', i)) >= 0)
             {
                 int j = i + 1;
                 while (j < s.Length && char.IsDigit(s[j])) j++;
                 int id;
-                if (int.TryParse(s.Substring(i + 1, j - i - 1), out id) && mDatabase != null && mDatabase[id] != null) yield return mDatabase[id];
+                if (int.TryParse(s.Substring(i + 1, j - i - 1), out id) && db != null && db[id] != null) yield return db[id];
                 i = j;
             }
         }
@@ -250,18 +250,30 @@ namespace ZenviNia.Ifc
         }
 
         // ---- STEP reading
+        private static Type[] mIfcTypes = null;
+        /// <summary>
+        /// The classes of this namespace, read once. Only they are looked at, so types of other parts
+        /// (which may need assemblies absent here) are never loaded.
+        /// </summary>
+        internal static Type[] IfcTypes()
+        {
+            if (mIfcTypes == null)
+            {
+                Type[] all;
+                try { all = typeof(BaseClassIfc).Assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { all = e.Types.Where(x => x != null).ToArray(); }
+                mIfcTypes = all.Where(t => t.Namespace == typeof(BaseClassIfc).Namespace).ToArray();
+            }
+            return mIfcTypes;
+        }
         private static Dictionary<string, Type> mTypes = null;
         internal static Type EntityType(string name)
         {
             if (mTypes == null)
             {
                 Dictionary<string, Type> types = new Dictionary<string, Type>();
-                Type[] all;
-                try { all = typeof(BaseClassIfc).Assembly.GetTypes(); }
-                catch (ReflectionTypeLoadException e) { all = e.Types.Where(x => x != null).ToArray(); }
-                // Only this namespace's entity classes are looked at, so types of other parts (which may need assemblies absent here) are never loaded.
-                foreach (Type t in all)
-                    if (t.Namespace == typeof(BaseClassIfc).Namespace && !t.IsNested && !t.IsAbstract && !t.IsGenericType && t.IsSubclassOf(typeof(BaseClassIfc)))
+                foreach (Type t in IfcTypes())
+                    if (!t.IsNested && !t.IsAbstract && !t.IsGenericType && t.IsSubclassOf(typeof(BaseClassIfc)))
                         types[t.Name.ToUpperInvariant()] = t;
                 mTypes = types;
             }
@@ -344,7 +356,7 @@ namespace ZenviNia.Ifc
             string args = def.Substring(open + 1, def.LastIndexOf(')') - open - 1);
             int pos = 0;
             ConcurrentDictionary<int, BaseClassIfc> dictionary = new ConcurrentDictionary<int, BaseClassIfc>();
-            foreach (BaseClassIfc o in Objects) dictionary[o.StepId] = o;
+            foreach (BaseClassIfc o in BaseClassIfc.Referenced(args, this)) dictionary[o.StepId] = o;
             e.ReadStep(args, ref pos, mRelease, args.Length, dictionary);
             return e;
         }

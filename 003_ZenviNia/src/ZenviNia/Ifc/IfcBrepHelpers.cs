@@ -186,27 +186,22 @@ namespace ZenviNia.Ifc
             List<List<int>> loops = new List<List<int>>();
             List<Plane> planes = new List<Plane>();
             Dictionary<string, EdgeRecord> lookup = new Dictionary<string, EdgeRecord>();
-            List<EdgeKey> edges = new List<EdgeKey>();
-            List<HashSet<int>> faceEdges = new List<HashSet<int>>();
             for (int f = 0; f < mesh.Faces.Count; f++)
             {
                 MeshFace mf = mesh.Faces[f];
                 List<int> loop = mf.IsQuad ? new List<int> { mf.A, mf.B, mf.C, mf.D, mf.A } : new List<int> { mf.A, mf.B, mf.C, mf.A };
                 loops.Add(loop);
                 planes.Add(new Plane(points[mf.A], points[mf.B], points[mf.C]));
-                HashSet<int> fe = new HashSet<int>();
                 for (int j = 0; j + 1 < loop.Count; j++)
                 {
-                    EdgeKey k = new EdgeKey(loop[j], loop[j + 1]);
+                    string k = new EdgeKey(loop[j], loop[j + 1]).key;
                     EdgeRecord r;
-                    if (lookup.TryGetValue(k.key, out r)) r.faces.Add(f);
-                    else { lookup[k.key] = r = new EdgeRecord(points[loop[j]].DistanceTo(points[loop[j + 1]]), edges.Count, f); edges.Add(k); }
-                    fe.Add(r.index);
+                    if (lookup.TryGetValue(k, out r)) r.faces.Add(f);
+                    else lookup[k] = new EdgeRecord(points[loop[j]].DistanceTo(points[loop[j + 1]]), lookup.Count, f);
                 }
-                faceEdges.Add(fe);
             }
             if (!mergeCoplanar) return loops.Select(l => new List<Polyline> { new Polyline(l.Select(i => points[i])) }).ToList();
-            return SplitFaces(lookup, points, edges, loops, faceEdges, planes, new HashSet<int>(), mesh.GetBoundingBox(false), Math.Max(deviation, tolerance), tolerance);
+            return SplitFaces(lookup, points, null, loops, null, planes, new HashSet<int>(), BoundingBox.Empty, Math.Max(deviation, tolerance), tolerance);
         }
     }
 }

@@ -204,7 +204,7 @@ namespace ZenviNia.Ifc
                     nodes[pc.StepId] = pc.ID = Node(data, pc, scale);
                 foreach (IfcStructuralCurveMember cm in sam.CurveMembers)
                 {
-                    int bar = Bar(model, cm, nodes, scale, options);
+                    int bar = Bar(model, cm, scale, options);
                     if (bar > 0) bars[cm.StepId] = cm.ID = bar;
                 }
                 int panelOffset = 1;
@@ -254,19 +254,17 @@ namespace ZenviNia.Ifc
         }
         private static int Section(StructureAnalysisModel model, IfcMaterialSelect ms, string name, Guid guid, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
         {
-            IfcMaterialProfile mp = ms as IfcMaterialProfile ?? (ms as IfcMaterialProfileSet)?.FirstProfile();
-            IfcMaterial material = mp != null ? mp.Material : IfcMaterialSelectExtensions.PrimaryMaterial(ms);
+            IfcProfileDef profile;
+            IfcMaterial material = IfcMaterialSelectExtensions.MaterialAndProfile(ms, out profile);
             if (material != null && material.mStructMaterial == null) { material.Name = options.MapMaterial(material.Name); material.convert(model); }
-            IfcProfileDef profile = mp == null ? null : mp.Profile;
             string mapped = options.MapProfile(profile == null ? name : profile.Name);
             if (profile != null && mapped != profile.Name) profile = null;
             StructPropSec sec = model.Data.GetOrAddSection(mapped, profile, material, guid);
             return sec == null ? 0 : sec.Index;
         }
-        private static int Bar(StructureAnalysisModel model, IfcStructuralCurveMember cm, Dictionary<int, int> nodes, double scale, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
+        private static int Bar(StructureAnalysisModel model, IfcStructuralCurveMember cm, double scale, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
         {
             ModelData data = model.Data;
-            List<IfcStructuralPointConnection> ends = cm.Connections.OfType<IfcStructuralPointConnection>().ToList();
             Line axis = cm.AxisLine();
             if (!axis.IsValid) return 0;
             axis.Transform(Transform.Scale(Point3d.Origin, scale));

@@ -60,15 +60,15 @@ namespace ZenviNia.Ifc
                 }
                 if (!prism || caps.Count != 2) continue;
                 BrepFace baseFace = brep.Faces[caps[0]];
-                Curve[] loops = baseFace.OuterLoop == null ? null : new Curve[] { baseFace.OuterLoop.To3dCurve() };
-                if (loops == null || loops[0] == null) continue;
+                Curve outer = baseFace.OuterLoop == null ? null : baseFace.OuterLoop.To3dCurve();
+                if (outer == null) continue;
                 Plane basePlane = planes[caps[0]];
                 double height = basePlane.DistanceTo(planes[caps[1]].Origin);
                 if (height < 0) { basePlane.Flip(); height = -height; }
-                Curve profile = loops[0].DuplicateCurve();
+                Curve profile = outer.DuplicateCurve();
                 profile.Transform(Transform.ChangeBasis(Plane.WorldXY, basePlane));
                 Extrusion ex = new Extrusion();
-                ex.SetOuterProfile(profile, cap || true);
+                ex.SetOuterProfile(profile, true);
                 ex.SetPathAndUp(basePlane.Origin, basePlane.Origin + basePlane.Normal * height, basePlane.YAxis);
                 return ex;
             }

@@ -33,8 +33,6 @@ namespace ZenviNia.Ifc
         internal IfcVertexPoint mOfVertex = null;
         /// <summary>Location; a 2D point has z = 0.</summary>
         public override Point3d Location { get { return mPreferTwoDimensionalCoordinates ? new Point3d(mCoordinates2.X, mCoordinates2.Y, 0) : mCoordinates; } set { mCoordinates = value; mPreferTwoDimensionalCoordinates = false; } }
-        public Point2d Location2d { get { return mPreferTwoDimensionalCoordinates ? mCoordinates2 : new Point2d(mCoordinates.X, mCoordinates.Y); } }
-        public bool Is2D { get { return mPreferTwoDimensionalCoordinates; } }
         internal IfcCartesianPoint() : base() { }
         internal IfcCartesianPoint(DatabaseIfc db, IfcCartesianPoint p, DuplicateOptions options) : base(db, p, options) { mCoordinates = p.mCoordinates; mCoordinates2 = p.mCoordinates2; mPreferTwoDimensionalCoordinates = p.mPreferTwoDimensionalCoordinates; }
         public IfcCartesianPoint(DatabaseIfc db, Point3d p) : base(db) { mCoordinates = p; }
@@ -63,7 +61,6 @@ namespace ZenviNia.Ifc
     {
         internal double[] mDirectionRatios = new double[] { 1, 0, 0 };
         public Vector3d Vector { get { return new Vector3d(mDirectionRatios[0], mDirectionRatios.Length > 1 ? mDirectionRatios[1] : 0, mDirectionRatios.Length > 2 ? mDirectionRatios[2] : 0); } }
-        public Vector3d DirectionRatios { get { return Vector; } }
         internal IfcDirection() : base() { }
         internal IfcDirection(DatabaseIfc db, IfcDirection d, DuplicateOptions options) : base(db, d, options) { mDirectionRatios = (double[])d.mDirectionRatios.Clone(); }
         public IfcDirection(DatabaseIfc db, Vector3d v) : base(db) { mDirectionRatios = new[] { v.X, v.Y, v.Z }; }
@@ -230,7 +227,6 @@ namespace ZenviNia.Ifc
     [Serializable]
     public abstract partial class IfcObjectPlacement : BaseClassIfc
     {
-        internal List<IfcProduct> mPlacesObject = new List<IfcProduct>();
         protected IfcObjectPlacement() : base() { }
         protected IfcObjectPlacement(DatabaseIfc db) : base(db) { }
         protected IfcObjectPlacement(DatabaseIfc db, IfcObjectPlacement p, DuplicateOptions options) : base(db, p, options) { }
@@ -242,8 +238,6 @@ namespace ZenviNia.Ifc
     {
         internal IfcObjectPlacement mPlacementRelTo = null;
         internal IfcAxis2Placement mRelativePlacement = null;
-        public IfcObjectPlacement PlacementRelTo { get { return mPlacementRelTo; } set { mPlacementRelTo = value; } }
-        public IfcAxis2Placement RelativePlacement { get { return mRelativePlacement; } set { mRelativePlacement = value; } }
         internal IfcLocalPlacement() : base() { }
         internal IfcLocalPlacement(DatabaseIfc db, IfcLocalPlacement p, DuplicateOptions options) : base(db, p, options)
         {
@@ -371,10 +365,7 @@ namespace ZenviNia.Ifc
         public virtual Polyline Polyline(double tolerance)
         {
             Curve c = Curve(tolerance);
-            if (c == null) return null;
-            Polyline pl;
-            if (c.TryGetPolyline(out pl)) return pl;
-            return Sample(c, tolerance);
+            return c == null ? null : Sample(c, tolerance);
         }
         /// <summary>Points along a curve: ends of lines, otherwise divisions fine enough for the tolerance (at most 256).</summary>
         internal static Polyline Sample(Curve c, double tolerance)
@@ -458,7 +449,6 @@ namespace ZenviNia.Ifc
         internal IfcCartesianPoint mPnt = null;
         internal IfcVector mDir = null;
         public IfcCartesianPoint Pnt { get { return mPnt; } set { mPnt = value; } }
-        public IfcVector Dir { get { return mDir; } set { mDir = value; } }
         internal IfcLine() : base() { }
         internal IfcLine(DatabaseIfc db, IfcLine l, DuplicateOptions options) : base(db, l, options) { mPnt = db.Factory.Duplicate(l.mPnt, options); mDir = db.Factory.Duplicate(l.mDir, options); }
         public IfcLine(IfcCartesianPoint point, IfcVector dir) : base(point.Database) { mPnt = point; mDir = dir; }
@@ -1055,7 +1045,6 @@ namespace ZenviNia.Ifc
     public partial class IfcFaceBasedSurfaceModel : IfcGeometricRepresentationItem
     {
         internal SET<IfcConnectedFaceSet> mFbsmFaces = new SET<IfcConnectedFaceSet>();
-        public SET<IfcConnectedFaceSet> FbsmFaces { get { return mFbsmFaces; } }
         internal IfcFaceBasedSurfaceModel() : base() { }
         public IfcFaceBasedSurfaceModel(IfcConnectedFaceSet faces) : base(faces.Database) { mFbsmFaces.Add(faces); }
         protected override string BuildStringSTEP(ReleaseVersion release) { return Refs(mFbsmFaces); }

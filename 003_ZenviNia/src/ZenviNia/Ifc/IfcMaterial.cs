@@ -21,6 +21,13 @@ namespace ZenviNia.Ifc
             if (m is IfcMaterialProfileSet pset) return pset.MaterialProfiles.Select(x => x.Material).FirstOrDefault(x => x != null);
             return null;
         }
+        /// <summary>Material and profile of a material profile (set); else the first plain material and no profile.</summary>
+        internal static IfcMaterial MaterialAndProfile(IfcMaterialSelect m, out IfcProfileDef profile)
+        {
+            IfcMaterialProfile mp = m as IfcMaterialProfile ?? (m as IfcMaterialProfileSet)?.FirstProfile();
+            profile = mp == null ? null : mp.Profile;
+            return mp != null ? mp.Material : PrimaryMaterial(m);
+        }
         /// <summary>Total layer thickness of a layer, layer set or usage; 0 otherwise.</summary>
         internal static double Thickness(IfcMaterialSelect m)
         {
@@ -49,36 +56,28 @@ namespace ZenviNia.Ifc
         public List<IfcMaterialProperties> HasProperties { get { return mHasProperties; } }
         /// <summary>The model material made from (or for) this material on import.</summary>
         internal ZenviNia.Structure.StructMaterial mStructMaterial = null;
-        /// <summary>
-        /// Mechanical properties as the IFC4 property set Pset_MaterialMechanical (and Pset_MaterialCommon for density);
-        /// values that are NaN or zero are left out.
-        /// </summary>
         /// <summary>Steel properties: the mechanical set plus Pset_MaterialSteel (yield and ultimate stress, hardening).</summary>
         public void SetSteel(double strength, double youngModulus, double shearModulus, double poissonRatio, double thermalExpansion, double massDensity, double yieldStress, double ultimateStress, double ultimateStrain, double hardeningModule, double proportionalStress, double relaxation, List<int> ids)
         {
             SetMechanical(strength, youngModulus, shearModulus, poissonRatio, thermalExpansion, massDensity, ids);
-            List<IfcProperty> props = new List<IfcProperty>();
-            Action<string, IfcValue, double> add = (n, v, d) => { if (!double.IsNaN(d) && d != 0) props.Add(new IfcPropertySingleValue(mDatabase, n, v)); };
-            add("YieldStress", new IfcPressureMeasure(yieldStress), yieldStress);
-            add("UltimateStress", new IfcPressureMeasure(ultimateStress), ultimateStress);
-            add("UltimateStrain", new IfcPositiveRatioMeasure(ultimateStrain), ultimateStrain);
-            add("HardeningModule", new IfcModulusOfElasticityMeasure(hardeningModule), hardeningModule);
-            add("ProportionalStress", new IfcPressureMeasure(proportionalStress), proportionalStress);
-            add("Relaxations", new IfcPositiveRatioMeasure(relaxation), relaxation);
-            if (props.Count > 0) ids.Add(new IfcMaterialProperties("Pset_MaterialSteel", this, props).StepId);
+            addProperties("Pset_MaterialSteel", ids, ("YieldStress", new IfcPressureMeasure(yieldStress)), ("UltimateStress", new IfcPressureMeasure(ultimateStress)), ("UltimateStrain", new IfcPositiveRatioMeasure(ultimateStrain)),
+                ("HardeningModule", new IfcModulusOfElasticityMeasure(hardeningModule)), ("ProportionalStress", new IfcPressureMeasure(proportionalStress)), ("Relaxations", new IfcPositiveRatioMeasure(relaxation)));
         }
+        /// <summary>
+        /// Mechanical properties as the IFC4 property set Pset_MaterialMechanical (and Pset_MaterialCommon for density);
+        /// values that are NaN or zero are left out.
+        /// </summary>
         public void SetMechanical(double strength, double youngModulus, double shearModulus, double poissonRatio, double thermalExpansion, double massDensity, List<int> ids)
         {
-            List<IfcProperty> props = new List<IfcProperty>();
-            Action<string, IfcValue, double> add = (n, v, d) => { if (!double.IsNaN(d) && d != 0) props.Add(new IfcPropertySingleValue(mDatabase, n, v)); };
-            add("YoungModulus", new IfcModulusOfElasticityMeasure(youngModulus), youngModulus);
-            add("ShearModulus", new IfcModulusOfElasticityMeasure(shearModulus), shearModulus);
-            add("PoissonRatio", new IfcPositiveRatioMeasure(poissonRatio), poissonRatio);
-            add("ThermalExpansionCoefficient", new IfcThermalExpansionCoefficientMeasure(thermalExpansion), thermalExpansion);
-            add("YieldStress", new IfcPressureMeasure(strength), strength);
-            if (props.Count > 0) ids.Add(new IfcMaterialProperties("Pset_MaterialMechanical", this, props).StepId);
-            if (!double.IsNaN(massDensity) && massDensity != 0)
-                ids.Add(new IfcMaterialProperties("Pset_MaterialCommon", this, new IfcProperty[] { new IfcPropertySingleValue(mDatabase, "MassDensity", new IfcMassDensityMeasure(massDensity)) }).StepId);
+            addProperties("Pset_MaterialMechanical", ids, ("YoungModulus", new IfcModulusOfElasticityMeasure(youngModulus)), ("ShearModulus", new IfcModulusOfElasticityMeasure(shearModulus)), ("PoissonRatio", new IfcPositiveRatioMeasure(poissonRatio)),
+                ("ThermalExpansionCoefficient", new IfcThermalExpansionCoefficientMeasure(thermalExpansion)), ("YieldStress", new IfcPressureMeasure(strength)));
+            addProperties("Pset_MaterialCommon", ids, ("MassDensity", new IfcMassDensityMeasure(massDensity)));
+        }
+        /// <summary>A property set of the values that are neither NaN nor zero, if any; its id goes to ids.</summary>
+        private void addProperties(string name, List<int> ids, params (string Name, IfcMeasureValue Value)[] values)
+        {
+            List<IfcProperty> props = values.Where(v => !double.IsNaN(v.Value.Measure) && v.Value.Measure != 0).Select(v => (IfcProperty)new IfcPropertySingleValue(mDatabase, v.Name, v.Value)).ToList();
+            if (props.Count > 0) ids.Add(new IfcMaterialProperties(name, this, props).StepId);
         }
         internal IfcMaterial() : base() { }
         internal IfcMaterial(DatabaseIfc db, IfcMaterial m, DuplicateOptions options) : base(db, m, options) { mName = m.mName; mDescription = m.mDescription; mCategory = m.mCategory; }
@@ -128,7 +127,6 @@ namespace ZenviNia.Ifc
         internal IfcMaterial mMaterial = null;
         internal double mLayerThickness = 0;
         internal string mName = "", mDescription = "", mCategory = "";
-        internal IfcMaterialLayerSet mToMaterialLayerSet = null;
         public IfcMaterial Material { get { return mMaterial; } set { mMaterial = value; } }
         public double LayerThickness { get { return mLayerThickness; } set { mLayerThickness = value; } }
         public string Name { get { return mName; } set { mName = value ?? ""; } }
@@ -168,7 +166,7 @@ namespace ZenviNia.Ifc
         public double raq { get { return mMaterialLayers.Sum(x => x.LayerThickness); } }
         internal IfcMaterialLayerSet() : base() { }
         internal IfcMaterialLayerSet(DatabaseIfc db, IfcMaterialLayerSet s, DuplicateOptions options) : base(db, s, options) { mMaterialLayers.AddRange(s.mMaterialLayers.Select(x => db.Factory.Duplicate(x, options))); mLayerSetName = s.mLayerSetName; }
-        public IfcMaterialLayerSet(IfcMaterialLayer layer, string name) : base(layer.Database) { mMaterialLayers.Add(layer); layer.mToMaterialLayerSet = this; LayerSetName = name; }
+        public IfcMaterialLayerSet(IfcMaterialLayer layer, string name) : base(layer.Database) { mMaterialLayers.Add(layer); LayerSetName = name; }
         public IfcMaterialLayerSet(IEnumerable<IfcMaterialLayer> layers, string name) : base(layers.First().Database) { mMaterialLayers.AddRange(layers); LayerSetName = name; }
         /// <summary>Total thickness and the material of the first layer that has one.</summary>
         public void Thickness(out double thickness, out IfcMaterial material)

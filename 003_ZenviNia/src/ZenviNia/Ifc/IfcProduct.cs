@@ -73,12 +73,6 @@ namespace ZenviNia.Ifc
             if (rel == null) rel = new IfcRelAggregates(this, o);
             else rel.Add(o);
         }
-        public void AddNested(IfcObjectDefinition o)
-        {
-            IfcRelNests rel = mIsNestedBy.FirstOrDefault();
-            if (rel == null) rel = new IfcRelNests(this, o);
-            else rel.Add(o);
-        }
         /// <summary>The spatial element or context this object is placed in, if any.</summary>
         internal IfcObjectDefinition Host()
         {
@@ -94,18 +88,15 @@ namespace ZenviNia.Ifc
     {
         internal string mObjectType = "";
         internal IfcRelDefinesByType mIsTypedBy = null;
-        internal List<IfcRelDefinesByProperties> mIsDefinedBy = new List<IfcRelDefinesByProperties>();
         public string ObjectType { get { return mObjectType; } set { mObjectType = value ?? ""; } }
         public IfcTypeObject RelatingType
         {
             get { return mIsTypedBy == null ? null : mIsTypedBy.RelatingType; }
             set { if (mIsTypedBy != null) mIsTypedBy.mRelatedObjects.Remove(this); mIsTypedBy = null; if (value != null) value.AddTyped(this); }
         }
-        public IEnumerable<IfcPropertySet> PropertySets { get { return mIsDefinedBy.Select(x => x.RelatingPropertyDefinition).OfType<IfcPropertySet>(); } }
         protected IfcObject() : base() { }
         protected IfcObject(DatabaseIfc db) : base(db) { }
         protected IfcObject(DatabaseIfc db, IfcObject o, DuplicateOptions options) : base(db, o, options) { mObjectType = o.mObjectType; }
-        public void AddPropertySet(IfcPropertySet pset) { new IfcRelDefinesByProperties(this, pset); }
         protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + Str(mObjectType); }
         internal override void ParseStepArguments(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
         {
@@ -122,17 +113,12 @@ namespace ZenviNia.Ifc
         internal IfcProductDefinitionShape mRepresentation = null;
         internal IfcRelContainedInSpatialStructure mContainedInStructure = null;
         internal List<IfcRelAssignsToProduct> mReferencedBy = new List<IfcRelAssignsToProduct>();
-        public IfcObjectPlacement ObjectPlacement
-        {
-            get { return mObjectPlacement; }
-            set { if (mObjectPlacement != null) mObjectPlacement.mPlacesObject.Remove(this); mObjectPlacement = value; if (value != null) value.mPlacesObject.Add(this); }
-        }
+        public IfcObjectPlacement ObjectPlacement { get { return mObjectPlacement; } set { mObjectPlacement = value; } }
         public IfcProductDefinitionShape Representation
         {
             get { return mRepresentation; }
             set { if (mRepresentation != null) mRepresentation.mShapeOfProduct.Remove(this); mRepresentation = value; if (value != null) value.mShapeOfProduct.Add(this); }
         }
-        public IfcSpatialElement ContainedInStructure { get { return mContainedInStructure == null ? null : mContainedInStructure.RelatingStructure; } }
         protected IfcProduct() : base() { }
         protected IfcProduct(DatabaseIfc db) : base(db) { }
         protected IfcProduct(DatabaseIfc db, IfcProduct p, DuplicateOptions options) : base(db, p, options)
@@ -163,14 +149,10 @@ namespace ZenviNia.Ifc
         public class GeometryCache
         {
             private Dictionary<int, List<GeometryBase>> mGeometry = new Dictionary<int, List<GeometryBase>>();
-            private Dictionary<int, Curve> mCurves = new Dictionary<int, Curve>();
             public List<GeometryBase> Geometry(IfcRepresentationItem item) { List<GeometryBase> g; return item != null && mGeometry.TryGetValue(item.StepId, out g) ? g : null; }
             public void Add(IfcRepresentationItem item, List<GeometryBase> geometry) { if (item != null) mGeometry[item.StepId] = geometry; }
-            public void SetGeometry(IfcRepresentationItem item, GeometryBase geometry) { Add(item, new List<GeometryBase> { geometry }); }
             public void SetGeometry(IfcRepresentationItem item, List<GeometryBase> geometry) { Add(item, geometry); }
             public List<GeometryBase> GetGeometry(IfcRepresentationItem item) { return Geometry(item); }
-            public Curve Curve(BaseClassIfc item) { Curve c; return item != null && mCurves.TryGetValue(item.StepId, out c) ? c : null; }
-            public void SetCurve(BaseClassIfc item, Curve c) { if (item != null) mCurves[item.StepId] = c; }
         }
     }
 
@@ -178,7 +160,6 @@ namespace ZenviNia.Ifc
     public abstract partial class IfcElement : IfcProduct
     {
         internal string mTag = "";
-        internal List<IfcRelAssignsToProduct> mAssignedMembers = new List<IfcRelAssignsToProduct>();
         public string Tag { get { return mTag; } set { mTag = value ?? ""; } }
         public IfcMaterialSelect MaterialSelect() { return GetMaterialSelect(); }
         protected IfcElement() : base() { }
@@ -219,31 +200,32 @@ namespace ZenviNia.Ifc
         /// <summary>Placement at the start of an axis line: local z along the axis (the extrusion direction), local y along the normal (the profile's up).</summary>
         internal static IfcLocalPlacement AxisPlacement(IfcObjectDefinition host, Line axis, Vector3d normal)
         {
-            DatabaseIfc db = host.Database;
             Vector3d z = axis.Direction; z.Unitize();
             Vector3d y = normal - (normal * z) * z;
             if (!y.Unitize()) { y = Vector3d.CrossProduct(z, Math.Abs(z.Z) < 0.9 ? Vector3d.ZAxis : Vector3d.XAxis); y.Unitize(); }
-            Plane pl = new Plane(axis.From, Vector3d.CrossProduct(y, z), y);
-            IfcProduct hostProduct = host as IfcProduct;
-            return new IfcLocalPlacement(hostProduct == null ? null : hostProduct.ObjectPlacement, new IfcAxis2Placement3D(db, pl));
+            return HostPlacement(host, new Plane(axis.From, Vector3d.CrossProduct(y, z), y));
         }
         /// <summary>Placement at the start of a wall's axis: local x along the axis, z up.</summary>
         internal static IfcLocalPlacement WallPlacement(IfcObjectDefinition host, Line axis)
         {
             Vector3d x = axis.Direction; x.Unitize();
-            Plane pl = new Plane(axis.From, x, Vector3d.CrossProduct(Vector3d.ZAxis, x));
-            IfcProduct hostProduct = host as IfcProduct;
-            return new IfcLocalPlacement(hostProduct == null ? null : hostProduct.ObjectPlacement, new IfcAxis2Placement3D(host.Database, pl));
+            return HostPlacement(host, new Plane(axis.From, x, Vector3d.CrossProduct(Vector3d.ZAxis, x)));
+        }
+        /// <summary>Placement at plane, relative to the host's placement when the host is a product.</summary>
+        internal static IfcLocalPlacement HostPlacement(IfcObjectDefinition host, Plane plane)
+        {
+            return new IfcLocalPlacement(host is IfcProduct hp ? hp.ObjectPlacement : null, new IfcAxis2Placement3D(host.Database, plane));
         }
         internal static IfcProductDefinitionShape AxisShape(DatabaseIfc db, double length)
         {
             IfcPolyline pl = new IfcPolyline(new IfcCartesianPoint(db, 0, 0, 0), new IfcCartesianPoint(db, 0, 0, length));
             return new IfcProductDefinitionShape(new IfcShapeRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), pl, "Axis", "Curve3D"));
         }
-        internal static IfcProductDefinitionShape ExtrusionShape(DatabaseIfc db, IfcProfileDef profile, double length, Vector3d direction)
+        /// <summary>Body representation: profile placed at position and extruded along its z by depth.</summary>
+        internal static IfcShapeRepresentation BodyExtrusion(DatabaseIfc db, IfcProfileDef profile, Plane position, double depth)
         {
-            IfcExtrudedAreaSolid eas = new IfcExtrudedAreaSolid(profile, new IfcAxis2Placement3D(db, Plane.WorldXY), new IfcDirection(db, direction), length);
-            return new IfcProductDefinitionShape(new IfcShapeRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Body), eas, "Body", "SweptSolid"));
+            IfcExtrudedAreaSolid eas = new IfcExtrudedAreaSolid(profile, new IfcAxis2Placement3D(db, position), new IfcDirection(db, Vector3d.ZAxis), depth);
+            return new IfcShapeRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Body), eas, "Body", "SweptSolid");
         }
     }
     [Serializable] public partial class IfcBeam : IfcBuiltElement
@@ -259,11 +241,9 @@ namespace ZenviNia.Ifc
         }
         internal static IfcProductDefinitionShape MemberShape(DatabaseIfc db, IfcElementType type, double length)
         {
-            IfcMaterialProfile mp = type == null ? null : type.MaterialSelect as IfcMaterialProfile;
-            if (mp == null && type != null && type.MaterialSelect is IfcMaterialProfileSet mps) mp = mps.MaterialProfiles.FirstOrDefault();
-            if (mp == null || mp.Profile == null) return AxisShape(db, length);
-            IfcProductDefinitionShape shape = ExtrusionShape(db, mp.Profile, length, Vector3d.ZAxis);
-            return shape;
+            IfcProfileDef profile;
+            IfcMaterialSelectExtensions.MaterialAndProfile(type == null ? null : type.MaterialSelect, out profile);
+            return profile == null ? AxisShape(db, length) : new IfcProductDefinitionShape(BodyExtrusion(db, profile, Plane.WorldXY, length));
         }
     }
     [Serializable] public partial class IfcBeamStandardCase : IfcBeam
@@ -302,8 +282,7 @@ namespace ZenviNia.Ifc
             if (thickness > 0)
             {
                 IfcRectangleProfileDef rect = new IfcRectangleProfileDef(db, "", axis.Length, thickness) { Position = new IfcAxis2Placement2D(db, new Point2d(axis.Length / 2, offset + thickness / 2), new Vector2d(1, 0)) };
-                IfcExtrudedAreaSolid eas = new IfcExtrudedAreaSolid(rect, new IfcAxis2Placement3D(db, Plane.WorldXY), new IfcDirection(db, Vector3d.ZAxis), height);
-                reps.Add(new IfcShapeRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Body), eas, "Body", "SweptSolid"));
+                reps.Add(BodyExtrusion(db, rect, Plane.WorldXY, height));
             }
             Representation = new IfcProductDefinitionShape(reps);
         }
@@ -314,7 +293,7 @@ namespace ZenviNia.Ifc
         internal IfcSlab(DatabaseIfc db, IfcSlab s, DuplicateOptions options) : base(db, s, options) { }
         /// <summary>Slab whose body is the planar brep's outline extruded by the type's layer thickness, offset along the face normal.</summary>
         public IfcSlab(IfcObjectDefinition host, IfcSlabType slabType, Brep brep, double offset, bool openings, List<Plane> cuts, IfcRepresentationItem.ConvertCurveOptions options, List<int> ids)
-            : base(host, new IfcLocalPlacement(host is IfcProduct hp ? hp.ObjectPlacement : null, new IfcAxis2Placement3D(host.Database, Plane.WorldXY)), null)
+            : base(host, HostPlacement(host, Plane.WorldXY), null)
         {
             ids.Add(StepId);
             mPredefinedTypeText = "FLOOR";
@@ -334,8 +313,7 @@ namespace ZenviNia.Ifc
             List<Point2d> pts = outline.Select(p => { Point3d q = p; q.Transform(toPlane); return new Point2d(q.X, q.Y); }).ToList();
             IfcPolyline pl = new IfcPolyline(db, pts);
             IfcArbitraryClosedProfileDef profile = new IfcArbitraryClosedProfileDef("", pl);
-            IfcExtrudedAreaSolid eas = new IfcExtrudedAreaSolid(profile, new IfcAxis2Placement3D(db, plane), new IfcDirection(db, Vector3d.ZAxis), thickness > 0 ? thickness : db.Tolerance);
-            Representation = new IfcProductDefinitionShape(new IfcShapeRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Body), eas, "Body", "SweptSolid"));
+            Representation = new IfcProductDefinitionShape(BodyExtrusion(db, profile, plane, thickness > 0 ? thickness : db.Tolerance));
         }
     }
 
@@ -374,7 +352,6 @@ namespace ZenviNia.Ifc
         protected IfcElementType(DatabaseIfc db, string name) : base(db) { Name = name; }
         protected IfcElementType(DatabaseIfc db, IfcElementType t, DuplicateOptions options) : base(db, t, options) { mTag = t.mTag; mElementType = t.mElementType; mPredefinedTypeText = t.mPredefinedTypeText; }
         protected IfcElementType(string name, IfcMaterialSelect material) : base(material.Database) { Name = name; SetMaterialSelect(material); }
-        public new List<IfcRelNests> IsNestedBy { get { return mIsNestedBy; } }
         /// <summary>The type's material profile set (a single profile is wrapped in a new set).</summary>
         public IfcMaterialProfileSet getMaterialProfileSet()
         {
@@ -444,7 +421,6 @@ namespace ZenviNia.Ifc
         public string LongName { get { return mLongName; } set { mLongName = value ?? ""; } }
         public string Phase { get { return mPhase; } set { mPhase = value ?? ""; } }
         public IfcUnitAssignment UnitsInContext { get { return mUnitsInContext; } set { mUnitsInContext = value; } }
-        public List<IfcRepresentationContext> RepresentationContexts { get { return mRepresentationContexts; } }
         public List<IfcRelDeclares> Declares { get { return mDeclares; } }
         protected IfcContext() : base() { }
         protected IfcContext(DatabaseIfc db, IfcContext c, DuplicateOptions options) : base(db, c, options) { mObjectType = c.mObjectType; mLongName = c.mLongName; mPhase = c.mPhase; }
@@ -513,7 +489,6 @@ namespace ZenviNia.Ifc
         internal string mLongName = "";
         internal List<IfcRelContainedInSpatialStructure> mContainsElements = new List<IfcRelContainedInSpatialStructure>();
         public string LongName { get { return mLongName; } set { mLongName = value ?? ""; } }
-        public IEnumerable<IfcProduct> ContainedElements { get { return mContainsElements.SelectMany(x => x.RelatedElements); } }
         protected IfcSpatialElement() : base() { }
         protected IfcSpatialElement(DatabaseIfc db) : base(db) { }
         protected IfcSpatialElement(DatabaseIfc db, IfcSpatialElement s, DuplicateOptions options) : base(db, s, options) { mLongName = s.mLongName; }
@@ -579,7 +554,6 @@ namespace ZenviNia.Ifc
     public partial class IfcBuilding : IfcFacility
     {
         internal double mElevationOfRefHeight = double.NaN, mElevationOfTerrain = double.NaN;
-        public double ElevationOfRefHeight { get { return mElevationOfRefHeight; } set { mElevationOfRefHeight = value; } }
         internal IfcBuilding() : base() { }
         public IfcBuilding(DatabaseIfc db, string name) : base(db)
         {
@@ -673,7 +647,6 @@ namespace ZenviNia.Ifc
         internal string mAxisTag = "";
         internal IfcCurve mAxisCurve = null;
         internal bool mSameSense = true;
-        public string AxisTag { get { return mAxisTag; } set { mAxisTag = value; } }
         public IfcCurve AxisCurve { get { return mAxisCurve; } set { mAxisCurve = value; } }
         internal IfcGridAxis() : base() { }
         public IfcGridAxis(string tag, IfcCurve axis, bool sameSense) : base(axis.Database) { mAxisTag = tag; mAxisCurve = axis; mSameSense = sameSense; }

@@ -53,7 +53,6 @@ namespace ZenviNia.Ifc
         internal IfcObjectDefinition mRelatingObject = null;
         public IfcObjectDefinition RelatingObject { get { return mRelatingObject; } }
         internal IfcRelNests() : base() { }
-        public IfcRelNests(IfcObjectDefinition relating, IfcObjectDefinition related) : base(relating.Database) { mRelatingObject = relating; relating.mIsNestedBy.Add(this); Add(related); }
         protected override void Link(IfcObjectDefinition o) { }
         protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + Ref(mRelatingObject) + "," + RelatedStep(); }
         internal override void ParseStepArguments(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
@@ -69,7 +68,6 @@ namespace ZenviNia.Ifc
     {
         internal IfcSpatialElement mRelatingStructure = null;
         public IfcSpatialElement RelatingStructure { get { return mRelatingStructure; } }
-        public List<IfcProduct> RelatedElements { get { return mRelatedObjects; } }
         internal IfcRelContainedInSpatialStructure() : base() { }
         public IfcRelContainedInSpatialStructure(IfcSpatialElement structure, IfcProduct element) : base(structure.Database) { mRelatingStructure = structure; structure.mContainsElements.Add(this); Add(element); }
         protected override void Link(IfcProduct o) { o.mContainedInStructure = this; }
@@ -176,10 +174,9 @@ namespace ZenviNia.Ifc
     public partial class IfcRelDefinesByProperties : IfcRelOneToMany<IfcObjectDefinition>
     {
         internal IfcPropertySetDefinition mRelatingPropertyDefinition = null;
-        public IfcPropertySetDefinition RelatingPropertyDefinition { get { return mRelatingPropertyDefinition; } }
         internal IfcRelDefinesByProperties() : base() { }
         public IfcRelDefinesByProperties(IfcObjectDefinition related, IfcPropertySetDefinition pset) : base(pset.Database) { mRelatingPropertyDefinition = pset; Add(related); }
-        protected override void Link(IfcObjectDefinition o) { if (o is IfcObject ob && !ob.mIsDefinedBy.Contains(this)) ob.mIsDefinedBy.Add(this); }
+        protected override void Link(IfcObjectDefinition o) { }
         protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + RelatedStep() + "," + Ref(mRelatingPropertyDefinition); }
         internal override void ParseStepArguments(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
         {
@@ -192,7 +189,6 @@ namespace ZenviNia.Ifc
     public partial class IfcRelDeclares : IfcRelOneToMany<IfcDefinitionSelect>
     {
         internal IfcContext mRelatingContext = null;
-        public IfcContext RelatingContext { get { return mRelatingContext; } }
         public List<IfcDefinitionSelect> RelatedDefinitions { get { return mRelatedObjects; } }
         internal IfcRelDeclares() : base() { }
         public IfcRelDeclares(IfcContext context, IfcDefinitionSelect definition) : base(context.Database) { mRelatingContext = context; context.mDeclares.Add(this); Add(definition); }
@@ -215,7 +211,6 @@ namespace ZenviNia.Ifc
         internal IfcBoundaryCondition mAppliedCondition = null;
         internal double mSupportedLength = double.NaN;
         internal IfcAxis2Placement3D mConditionCoordinateSystem = null;
-        public IfcStructuralMember RelatingStructuralMember { get { return mRelatingStructuralMember; } }
         public IfcStructuralConnection RelatedStructuralConnection { get { return mRelatedStructuralConnection; } }
         public IfcBoundaryCondition AppliedCondition { get { return mAppliedCondition; } set { mAppliedCondition = value; } }
         internal IfcRelConnectsStructuralMember() : base() { }
@@ -241,14 +236,12 @@ namespace ZenviNia.Ifc
         internal override void PostParse()
         {
             if (mRelatingStructuralMember != null && !mRelatingStructuralMember.mConnectedBy.Contains(this)) mRelatingStructuralMember.mConnectedBy.Add(this);
-            if (mRelatedStructuralConnection != null && !mRelatedStructuralConnection.mConnectsStructuralMembers.Contains(this)) mRelatedStructuralConnection.mConnectsStructuralMembers.Add(this);
         }
     }
     [Serializable]
     public partial class IfcRelConnectsWithEccentricity : IfcRelConnectsStructuralMember
     {
         internal IfcConnectionPointEccentricity mConnectionConstraint = null;
-        public IfcConnectionPointEccentricity ConnectionConstraint { get { return mConnectionConstraint; } }
         internal IfcRelConnectsWithEccentricity() : base() { }
         public IfcRelConnectsWithEccentricity(IfcStructuralMember member, IfcStructuralConnection connection, IfcConnectionPointEccentricity eccentricity) : base(member, connection) { mConnectionConstraint = eccentricity; }
         protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + Ref(mConnectionConstraint); }
@@ -264,7 +257,6 @@ namespace ZenviNia.Ifc
         internal IfcStructuralActivityAssignmentSelect mRelatingElement = null;
         internal IfcStructuralActivity mRelatedStructuralActivity = null;
         public IfcStructuralActivityAssignmentSelect RelatingElement { get { return mRelatingElement; } }
-        public IfcStructuralActivity RelatedStructuralActivity { get { return mRelatedStructuralActivity; } }
         internal IfcRelConnectsStructuralActivity() : base() { }
         public IfcRelConnectsStructuralActivity(IfcStructuralActivityAssignmentSelect element, IfcStructuralActivity activity) : base(activity.Database)
         {
@@ -281,7 +273,6 @@ namespace ZenviNia.Ifc
         internal override void PostParse()
         {
             if (mRelatedStructuralActivity != null) mRelatedStructuralActivity.mAssignedToStructuralItem = this;
-            if (mRelatingElement is IfcStructuralItem item && !item.mAssignedStructuralActivity.Contains(this)) item.mAssignedStructuralActivity.Add(this);
         }
     }
 }

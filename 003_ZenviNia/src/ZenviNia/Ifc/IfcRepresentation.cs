@@ -11,7 +11,6 @@ namespace ZenviNia.Ifc
     public abstract partial class IfcRepresentationContext : BaseClassIfc
     {
         internal string mContextIdentifier = "", mContextType = "";
-        public string ContextIdentifier { get { return mContextIdentifier; } }
         protected IfcRepresentationContext() : base() { }
         protected IfcRepresentationContext(DatabaseIfc db) : base(db) { }
     }
@@ -23,7 +22,6 @@ namespace ZenviNia.Ifc
         internal double mPrecision = 1e-5;
         internal IfcAxis2Placement mWorldCoordinateSystem = null;
         internal IfcDirection mTrueNorth = null;
-        internal List<IfcGeometricRepresentationSubContext> mHasSubContexts = new List<IfcGeometricRepresentationSubContext>();
         internal IfcGeometricRepresentationContext() : base() { }
         public IfcGeometricRepresentationContext(DatabaseIfc db, GeometricContextIdentifier id) : base(db)
         {
@@ -57,9 +55,9 @@ namespace ZenviNia.Ifc
         public IfcGeometricRepresentationSubContext(IfcGeometricRepresentationContext parent, SubContextIdentifier id) : base()
         {
             parent.Database.Add(this);
-            mParentContext = parent; parent.mHasSubContexts.Add(this);
+            mParentContext = parent;
             mContextIdentifier = id.ToString(); mContextType = parent.mContextType;
-            mTargetView = id == SubContextIdentifier.Axis || id == SubContextIdentifier.FootPrint ? "GRAPH_VIEW" : id == SubContextIdentifier.Box ? "MODEL_VIEW" : id == SubContextIdentifier.Reference ? "GRAPH_VIEW" : "MODEL_VIEW";
+            mTargetView = id == SubContextIdentifier.Axis || id == SubContextIdentifier.FootPrint || id == SubContextIdentifier.Reference ? "GRAPH_VIEW" : "MODEL_VIEW";
         }
         protected override string BuildStringSTEP(ReleaseVersion release) { return Str(mContextIdentifier) + "," + Str(mContextType) + ",*,*,*,*," + Ref(mParentContext) + ",$,." + mTargetView + ".,$"; }
         internal override void ParseStepArguments(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
@@ -111,9 +109,6 @@ namespace ZenviNia.Ifc
         internal string mRepresentationIdentifier = "", mRepresentationType = "";
         internal SET<IfcRepresentationItem> mItems = new SET<IfcRepresentationItem>();
         internal List<IfcProductRepresentation> mOfProductRepresentation = new List<IfcProductRepresentation>();
-        public IfcRepresentationContext ContextOfItems { get { return mContextOfItems; } }
-        public string RepresentationIdentifier { get { return mRepresentationIdentifier; } set { mRepresentationIdentifier = value; } }
-        public string RepresentationType { get { return mRepresentationType; } set { mRepresentationType = value; } }
         public SET<IfcRepresentationItem> Items { get { return mItems; } }
         protected IfcRepresentation() : base() { }
         protected IfcRepresentation(IfcRepresentationContext context, IEnumerable<IfcRepresentationItem> items, string identifier, string type) : base(items.First().Database)

@@ -26,11 +26,9 @@ namespace ZenviNia.Ifc
     public abstract partial class IfcStructuralItem : IfcProduct
     {
         internal int mID = 0;
-        internal List<IfcRelConnectsStructuralActivity> mAssignedStructuralActivity = new List<IfcRelConnectsStructuralActivity>();
         /// <summary>Number of the member or node in the analysis model it came from.</summary>
         public int ID { get { return mID; } set { mID = value; } }
         public IfcMaterialSelect MaterialSelect { get { return GetMaterialSelect(); } set { SetMaterialSelect(value); } }
-        public IEnumerable<IfcStructuralActivity> AssignedStructuralActivity { get { return mAssignedStructuralActivity.Select(x => x.RelatedStructuralActivity); } }
         protected IfcStructuralItem() : base() { }
         protected IfcStructuralItem(DatabaseIfc db) : base(db) { }
         protected IfcStructuralItem(DatabaseIfc db, IfcStructuralItem i, DuplicateOptions options) : base(db, i, options) { mID = i.mID; }
@@ -59,11 +57,6 @@ namespace ZenviNia.Ifc
         internal List<IfcRelAssignsToProduct> mAssignedToProduct = new List<IfcRelAssignsToProduct>();
         /// <summary>Predefined types that an older release does not know fall back to NOTDEFINED.</summary>
         internal static T validPredefinedType<T>(T value, ReleaseVersion release) where T : struct { return value; }
-        /// <summary>Connects this member to a point connection, with the member-end condition if any.</summary>
-        public IfcRelConnectsStructuralMember Connect(IfcStructuralConnection connection, IfcBoundaryCondition condition)
-        {
-            return new IfcRelConnectsStructuralMember(this, connection) { AppliedCondition = condition };
-        }
         public IEnumerable<IfcStructuralConnection> Connections { get { return mConnectedBy.Select(x => x.RelatedStructuralConnection); } }
     }
 
@@ -110,9 +103,7 @@ namespace ZenviNia.Ifc
             IfcMaterialSelect ms = MaterialSelect;
             IfcElement element = getElement();
             if (ms == null && element != null) ms = element.MaterialSelect() ?? (element.RelatingType as IfcTypeObject)?.MaterialSelect;
-            IfcMaterialProfile mp = ms as IfcMaterialProfile ?? (ms as IfcMaterialProfileSet)?.FirstProfile();
-            if (mp != null) { material = mp.Material; profile = mp.Profile; }
-            else material = IfcMaterialSelectExtensions.PrimaryMaterial(ms);
+            material = IfcMaterialSelectExtensions.MaterialAndProfile(ms, out profile);
         }
         /// <summary>Start and end vertex of the member's edge.</summary>
         public IfcEdge Edge { get { return Representation == null ? null : Representation.Representations.SelectMany(x => x.Items).OfType<IfcEdge>().FirstOrDefault(); } }
@@ -141,9 +132,7 @@ namespace ZenviNia.Ifc
     public abstract partial class IfcStructuralConnection : IfcStructuralItem
     {
         internal IfcBoundaryNodeCondition mAppliedCondition = null;
-        internal List<IfcRelConnectsStructuralMember> mConnectsStructuralMembers = new List<IfcRelConnectsStructuralMember>();
         public IfcBoundaryNodeCondition AppliedCondition { get { return mAppliedCondition; } set { mAppliedCondition = value; } }
-        public IEnumerable<IfcStructuralMember> ConnectsStructuralMembers { get { return mConnectsStructuralMembers.Select(x => x.RelatingStructuralMember); } }
         protected IfcStructuralConnection() : base() { }
         protected IfcStructuralConnection(DatabaseIfc db, IfcStructuralConnection c, DuplicateOptions options) : base(db, c, options) { if (c.mAppliedCondition != null) mAppliedCondition = db.Factory.Duplicate(c.mAppliedCondition, options); }
         protected IfcStructuralConnection(IfcStructuralAnalysisModel sm, int id) : base(sm, id) { }
@@ -221,14 +210,11 @@ namespace ZenviNia.Ifc
             mAppliedLoad = Link<IfcStructuralLoad>(dictionary, ParserSTEP.StripLink(str, ref pos, len));
             mGlobalOrLocal = ParserIfc.StripEnum(str, ref pos, len, IfcGlobalOrLocalEnum.GLOBAL_COORDS);
         }
-        /// <summary>The load case or group this activity belongs to.</summary>
-        public IfcStructuralLoadGroup LoadGroup() { return mHasAssignments.Select(x => x.RelatingGroup).OfType<IfcStructuralLoadGroup>().FirstOrDefault(); }
     }
     [Serializable]
     public abstract partial class IfcStructuralAction : IfcStructuralActivity
     {
         internal bool mDestabilizingLoad = false;
-        public bool DestabilizingLoad { get { return mDestabilizingLoad; } set { mDestabilizingLoad = value; } }
         protected IfcStructuralAction() : base() { }
         protected IfcStructuralAction(DatabaseIfc db, IfcStructuralAction a, DuplicateOptions options) : base(db, a, options) { mDestabilizingLoad = a.mDestabilizingLoad; }
         protected IfcStructuralAction(IfcStructuralLoadGroup loadGroup, IfcStructuralActivityAssignmentSelect item, IfcStructuralLoad load, bool global) : base(loadGroup, item, load, global) { }
@@ -327,8 +313,6 @@ namespace ZenviNia.Ifc
         public IfcActionTypeEnum ActionType { get { return mActionType; } set { mActionType = value; } }
         public IfcActionSourceTypeEnum ActionSource { get { return mActionSource; } set { mActionSource = value; } }
         public double Coefficient { get { return mCoefficient; } set { mCoefficient = value; } }
-        public string Purpose { get { return mPurpose; } set { mPurpose = value ?? ""; } }
-        public IEnumerable<IfcStructuralAnalysisModel> LoadGroupFor { get { return mHasAssignments.Select(x => x.RelatingGroup).OfType<IfcStructuralAnalysisModel>(); } }
         /// <summary>Activities (loads) assigned to this group.</summary>
         public IEnumerable<IfcStructuralActivity> Activities { get { return GroupedObjects.OfType<IfcStructuralActivity>(); } }
         internal IfcStructuralLoadGroup() : base() { }
@@ -380,7 +364,6 @@ namespace ZenviNia.Ifc
     public partial class IfcStructuralLoadCase : IfcStructuralLoadGroup
     {
         internal double[] mSelfWeightCoefficients = null;
-        public double[] SelfWeightCoefficients { get { return mSelfWeightCoefficients; } set { mSelfWeightCoefficients = value; } }
         /// <summary>Self weight as a vector of coefficients (unset: zero).</summary>
         public Vector3d SelfWeightVector
         {
@@ -395,13 +378,7 @@ namespace ZenviNia.Ifc
         /// <summary>Point actions with load on each connection.</summary>
         internal List<IfcStructuralPointAction> iwp(string name, IEnumerable<IfcStructuralPointConnection> points, IfcStructuralLoadSingleForce load, bool global, List<int> ids)
         {
-            List<IfcStructuralPointAction> result = new List<IfcStructuralPointAction>();
-            foreach (IfcStructuralPointConnection pc in points.Where(x => x != null))
-            {
-                IfcStructuralPointAction a = new IfcStructuralPointAction(this, pc, load, global) { Name = name };
-                ids.Add(a.StepId); result.Add(a);
-            }
-            return result;
+            return actions(name, points, pc => new IfcStructuralPointAction(this, pc, load, global), ids);
         }
         /// <summary>Uniform linear actions with load on each curve member.</summary>
         internal List<IfcStructuralCurveAction> iwr(string name, IEnumerable<IfcStructuralCurveMember> members, IfcStructuralLoadLinearForce load, bool global, bool projected, List<int> ids)
@@ -410,22 +387,21 @@ namespace ZenviNia.Ifc
         }
         internal List<IfcStructuralCurveAction> iws(string name, IEnumerable<IfcStructuralCurveMember> members, IfcStructuralLoad load, bool global, bool projected, IfcStructuralCurveActivityTypeEnum type, List<int> ids)
         {
-            List<IfcStructuralCurveAction> result = new List<IfcStructuralCurveAction>();
-            foreach (IfcStructuralCurveMember m in members.Where(x => x != null))
-            {
-                IfcStructuralCurveAction a = new IfcStructuralCurveAction(this, m, load, global, projected, type) { Name = name };
-                ids.Add(a.StepId); result.Add(a);
-            }
-            return result;
+            return actions(name, members, m => new IfcStructuralCurveAction(this, m, load, global, projected, type), ids);
         }
         /// <summary>Uniform planar actions with load on each surface member.</summary>
         internal List<IfcStructuralSurfaceAction> iwt(string name, IEnumerable<IfcStructuralSurfaceMember> members, IfcStructuralLoadPlanarForce load, bool global, bool projected, List<int> ids)
         {
-            List<IfcStructuralSurfaceAction> result = new List<IfcStructuralSurfaceAction>();
-            foreach (IfcStructuralSurfaceMember m in members.Where(x => x != null))
+            return actions(name, members, m => new IfcStructuralSurfaceAction(this, m, load, global, projected, IfcStructuralSurfaceActivityTypeEnum.CONST), ids);
+        }
+        /// <summary>One named action per item (nulls skipped), its id added to ids.</summary>
+        private static List<A> actions<T, A>(string name, IEnumerable<T> items, Func<T, A> create, List<int> ids) where T : class where A : IfcStructuralAction
+        {
+            List<A> result = new List<A>();
+            foreach (T item in items.Where(x => x != null))
             {
-                IfcStructuralSurfaceAction a = new IfcStructuralSurfaceAction(this, m, load, global, projected, IfcStructuralSurfaceActivityTypeEnum.CONST) { Name = name };
-                ids.Add(a.StepId); result.Add(a);
+                A a = create(item);
+                a.Name = name; ids.Add(a.StepId); result.Add(a);
             }
             return result;
         }
@@ -444,20 +420,16 @@ namespace ZenviNia.Ifc
     [Serializable]
     public abstract partial class IfcSystem : IfcGroup
     {
-        internal List<IfcRelServicesBuildings> mServicesBuildingsRel = new List<IfcRelServicesBuildings>();
         protected IfcSystem() : base() { }
         protected IfcSystem(DatabaseIfc db) : base(db) { }
         protected IfcSystem(DatabaseIfc db, IfcSystem s, DuplicateOptions options) : base(db, s, options) { }
-        public IEnumerable<IfcSpatialElement> ServicesBuildings { get { return mServicesBuildingsRel.SelectMany(x => x.RelatedBuildings); } }
     }
     [Serializable]
     public partial class IfcRelServicesBuildings : IfcRelOneToMany<IfcSpatialElement>
     {
         internal IfcSystem mRelatingSystem = null;
-        public IfcSystem RelatingSystem { get { return mRelatingSystem; } }
-        public List<IfcSpatialElement> RelatedBuildings { get { return mRelatedObjects; } }
         internal IfcRelServicesBuildings() : base() { }
-        public IfcRelServicesBuildings(IfcSystem system, IfcSpatialElement building) : base(system.Database) { mRelatingSystem = system; system.mServicesBuildingsRel.Add(this); Add(building); }
+        public IfcRelServicesBuildings(IfcSystem system, IfcSpatialElement building) : base(system.Database) { mRelatingSystem = system; Add(building); }
         protected override void Link(IfcSpatialElement o) { if (mRelatingSystem is IfcStructuralAnalysisModel sam && !sam.mServicesBuildings.Contains(o)) sam.mServicesBuildings.Add(o); }
         protected override string BuildStringSTEP(ReleaseVersion release) { return base.BuildStringSTEP(release) + "," + Ref(mRelatingSystem) + "," + RelatedStep(); }
         internal override void ParseStepArguments(string str, ref int pos, ReleaseVersion release, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
@@ -466,7 +438,6 @@ namespace ZenviNia.Ifc
             mRelatingSystem = Link<IfcSystem>(dictionary, ParserSTEP.StripLink(str, ref pos, len));
             ReadRelated(str, ref pos, len, dictionary);
         }
-        internal override void PostParse() { if (mRelatingSystem != null) mRelatingSystem.mServicesBuildingsRel.Add(this); base.PostParse(); }
     }
     /// <summary>The analysis model: its members, connections, load groups and shared placement.</summary>
     [Serializable]
@@ -658,7 +629,6 @@ namespace ZenviNia.Ifc
         internal List<IfcStructuralLoadOrResult> mValues = new List<IfcStructuralLoadOrResult>();
         internal List<double> mLocations = new List<double>();
         public List<IfcStructuralLoadOrResult> Values { get { return mValues; } }
-        public List<double> Locations { get { return mLocations; } }
         internal IfcStructuralLoadConfiguration() : base() { }
         public IfcStructuralLoadConfiguration(IfcStructuralLoadOrResult load, double location) : base(load.Database) { mValues.Add(load); mLocations.Add(location); }
         public IfcStructuralLoadConfiguration(IfcStructuralLoadOrResult load1, double location1, IfcStructuralLoadOrResult load2, double location2) : this(load1, location1) { mValues.Add(load2); mLocations.Add(location2); }

@@ -103,7 +103,6 @@ namespace ZenviNia.Ifc
         internal IfcEdge mEdgeElement = null;
         internal bool mOrientation = true;
         internal IfcEdgeLoop mOfLoop = null;
-        public IfcEdge EdgeElement { get { return mEdgeElement; } }
         public bool Orientation { get { return mOrientation; } set { mOrientation = value; } }
         internal IfcOrientedEdge() : base() { }
         public IfcOrientedEdge(IfcEdge edge, bool orientation) : base(edge.Database)
@@ -372,11 +371,10 @@ namespace ZenviNia.Ifc
             else if (indices.Count == 4) mesh.Faces.AddFace(indices[0], indices[1], indices[2], indices[3]);
             else for (int i = 1; i < indices.Count - 1; i++) mesh.Faces.AddFace(indices[0], indices[i], indices[i + 1]);
         }
-        /// <summary>Adds the faces of a mesh to this face's point octree (used when faces are rebuilt from a mesh).</summary>
+        /// <summary>Adds this face to mesh, sharing vertices by location through the octree.</summary>
         internal void AddMesh(Mesh mesh, double tol, NodeOctree octree)
         {
-            Dictionary<int, int> map = new Dictionary<int, int>();
-            GetMesh(mesh, new GeometryGenerateOptions(tol, tol, Math.PI / 180), false, map, octree);
+            GetMesh(mesh, new GeometryGenerateOptions(tol, tol, Math.PI / 180), false, null, octree);
         }
         internal override bool IsWithinTolerance(double dim)
         {

@@ -99,7 +99,6 @@ namespace ZenviNia.Ifc
         internal string mName = "";
         internal IfcMeasureWithUnit mConversionFactor = null;
         public string Name { get { return mName; } }
-        public IfcMeasureWithUnit ConversionFactor { get { return mConversionFactor; } }
         internal IfcConversionBasedUnit() : base() { }
         public IfcConversionBasedUnit(IfcUnitEnum unitType, string name, IfcMeasureWithUnit factor) : base(factor.Database, unitType)
         {
@@ -167,7 +166,6 @@ namespace ZenviNia.Ifc
     {
         internal IfcValue mValueComponent = null;
         internal IfcUnit mUnitComponent = null;
-        public IfcValue ValueComponent { get { return mValueComponent; } }
         public IfcUnit UnitComponent { get { return mUnitComponent; } }
         public double Value { get { return mValueComponent is IfcMeasureValue m ? m.Measure : 1; } }
         internal IfcMeasureWithUnit() : base() { }
@@ -252,16 +250,8 @@ namespace ZenviNia.Ifc
             {
                 case IfcConversionBasedUnit.CommonUnitName.inch: result = new IfcConversionBasedUnit(IfcUnitEnum.LENGTHUNIT, "inch", new IfcMeasureWithUnit(new IfcLengthMeasure(0.0254), SILength)); break;
                 case IfcConversionBasedUnit.CommonUnitName.foot: result = new IfcConversionBasedUnit(IfcUnitEnum.LENGTHUNIT, "foot", new IfcMeasureWithUnit(new IfcLengthMeasure(0.3048), SILength)); break;
-                case IfcConversionBasedUnit.CommonUnitName.yard: result = new IfcConversionBasedUnit(IfcUnitEnum.LENGTHUNIT, "yard", new IfcMeasureWithUnit(new IfcLengthMeasure(0.9144), SILength)); break;
-                case IfcConversionBasedUnit.CommonUnitName.mile: result = new IfcConversionBasedUnit(IfcUnitEnum.LENGTHUNIT, "mile", new IfcMeasureWithUnit(new IfcLengthMeasure(1609.344), SILength)); break;
-                case IfcConversionBasedUnit.CommonUnitName.square_inch: result = new IfcConversionBasedUnit(IfcUnitEnum.AREAUNIT, "square inch", new IfcMeasureWithUnit(new IfcAreaMeasure(0.0254 * 0.0254), SIUnit(IfcUnitEnum.AREAUNIT, IfcSIPrefix.NONE, IfcSIUnitName.SQUARE_METRE))); break;
                 case IfcConversionBasedUnit.CommonUnitName.square_foot: result = new IfcConversionBasedUnit(IfcUnitEnum.AREAUNIT, "square foot", new IfcMeasureWithUnit(new IfcAreaMeasure(0.3048 * 0.3048), SIUnit(IfcUnitEnum.AREAUNIT, IfcSIPrefix.NONE, IfcSIUnitName.SQUARE_METRE))); break;
-                case IfcConversionBasedUnit.CommonUnitName.cubic_inch: result = new IfcConversionBasedUnit(IfcUnitEnum.VOLUMEUNIT, "cubic inch", new IfcMeasureWithUnit(new IfcVolumeMeasure(Math.Pow(0.0254, 3)), SIUnit(IfcUnitEnum.VOLUMEUNIT, IfcSIPrefix.NONE, IfcSIUnitName.CUBIC_METRE))); break;
                 case IfcConversionBasedUnit.CommonUnitName.cubic_foot: result = new IfcConversionBasedUnit(IfcUnitEnum.VOLUMEUNIT, "cubic foot", new IfcMeasureWithUnit(new IfcVolumeMeasure(Math.Pow(0.3048, 3)), SIUnit(IfcUnitEnum.VOLUMEUNIT, IfcSIPrefix.NONE, IfcSIUnitName.CUBIC_METRE))); break;
-                case IfcConversionBasedUnit.CommonUnitName.degree: result = new IfcConversionBasedUnit(IfcUnitEnum.PLANEANGLEUNIT, "degree", new IfcMeasureWithUnit(new IfcPlaneAngleMeasure(Math.PI / 180), SIUnit(IfcUnitEnum.PLANEANGLEUNIT, IfcSIPrefix.NONE, IfcSIUnitName.RADIAN))); break;
-                case IfcConversionBasedUnit.CommonUnitName.pound: result = new IfcConversionBasedUnit(IfcUnitEnum.MASSUNIT, "pound", new IfcMeasureWithUnit(new IfcMassMeasure(0.45359237), SIUnit(IfcUnitEnum.MASSUNIT, IfcSIPrefix.KILO, IfcSIUnitName.GRAM))); break;
-                case IfcConversionBasedUnit.CommonUnitName.lbf: result = new IfcConversionBasedUnit(IfcUnitEnum.FORCEUNIT, "pound-force", new IfcMeasureWithUnit(new IfcForceMeasure(4.4482216152605), SIUnit(IfcUnitEnum.FORCEUNIT, IfcSIPrefix.NONE, IfcSIUnitName.NEWTON))); break;
-                case IfcConversionBasedUnit.CommonUnitName.kip: result = new IfcConversionBasedUnit(IfcUnitEnum.FORCEUNIT, "kip", new IfcMeasureWithUnit(new IfcForceMeasure(4448.2216152605), SIUnit(IfcUnitEnum.FORCEUNIT, IfcSIPrefix.NONE, IfcSIUnitName.NEWTON))); break;
                 default: throw new NotImplementedException(name.ToString());
             }
             mUnits[key] = result;
@@ -354,9 +344,11 @@ namespace ZenviNia.Ifc
             string inner = field.Substring(open + 1, field.LastIndexOf(')') - open - 1);
             if (inner.StartsWith("'")) return new IfcLabel(ParserSTEP.ParseString(inner));
             double d = ParserSTEP.ParseDouble(inner);
-            Type t = typeof(IfcMeasureValue).Assembly.GetTypes().FirstOrDefault(x => typeof(IfcMeasureValue).IsAssignableFrom(x) && !x.IsAbstract && string.Compare(x.Name, name, true) == 0);
-            return t == null ? new IfcReal(d) : (IfcValue)Activator.CreateInstance(t, d);
+            if (mMeasures == null) mMeasures = DatabaseIfc.IfcTypes().Where(x => typeof(IfcMeasureValue).IsAssignableFrom(x) && !x.IsAbstract).ToDictionary(x => x.Name, StringComparer.OrdinalIgnoreCase);
+            Type t;
+            return mMeasures.TryGetValue(name, out t) ? (IfcValue)Activator.CreateInstance(t, d) : new IfcReal(d);
         }
+        private static Dictionary<string, Type> mMeasures = null;
     }
 
     // ---- properties

@@ -109,7 +109,6 @@ namespace ZenviNia.STEP
         }
         public static List<int> StripListLink(string s, ref int pos, int len) { return SplitList(StripField(s, ref pos, len)).ConvertAll(x => ParseLink(x)); }
         public static List<double> StripListDouble(string s, ref int pos, int len) { return SplitList(StripField(s, ref pos, len)).ConvertAll(x => ParseDouble(x)); }
-        public static List<string> StripListString(string s, ref int pos, int len) { return SplitList(StripField(s, ref pos, len)).ConvertAll(x => ParseString(x)); }
 
         public static string DoubleToString(double d)
         {
@@ -119,13 +118,9 @@ namespace ZenviNia.STEP
             else if (r.IndexOf('E') > 0 && r.IndexOf('.') < 0) r = r.Replace("E", ".E");
             return r;
         }
-        public static string DoubleOptionalToString(double d) { return double.IsNaN(d) ? "$" : DoubleToString(d); }
-        public static string IntToString(int i) { return i.ToString(Inv); }
+        public static string DoubleOptionalToString(double d) { return DoubleToString(d); }
         public static string BoolToString(bool b) { return b ? ".T." : ".F."; }
-        public static string LinkToString(int id) { return id > 0 ? "#" + id.ToString(Inv) : "$"; }
-        public static string ListLinkToString(IEnumerable<int> ids) { return "(" + string.Join(",", ids.Select(x => "#" + x.ToString(Inv))) + ")"; }
         public static string ListDoubleToString(IEnumerable<double> ds) { return "(" + string.Join(",", ds.Select(DoubleToString)) + ")"; }
-        public static string EnumToString(object e) { return e == null ? "$" : "." + e.ToString() + "."; }
         /// <summary>STEP string literal; non-ASCII characters use the \X2\ hexadecimal encoding.</summary>
         public static string StringToString(string str)
         {
