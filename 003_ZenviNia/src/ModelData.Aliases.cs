@@ -55,8 +55,8 @@ internal partial class ModelData {
     internal Dictionary<string, RobotLinearRelease> cnr => LinearReleases;
     internal StructureArray<StructLathe> cns => SurfaceLoads;
     internal StructureArray<RobotPanel> cnt => Panels;
-    /// <summary>Finite elements read back from Robot, and Robot's element numbers to the model's.</summary>
-    internal StructureArray<FiniteElement> FiniteElements = new StructureArray<FiniteElement>(null, 0);
+    /// <summary>Finite elements read back from Robot (made by the constructor), and Robot's element numbers to the model's.</summary>
+    internal StructureArray<FiniteElement> FiniteElements;
     internal Dictionary<int, int> FiniteElementMap = new Dictionary<int, int>();
 
     internal ROBOTNode cnw(Point3d p, ref int iRef, out bool created) => GetOrAddRobotNodeIndexed(p, ref iRef, out created);

@@ -115,10 +115,11 @@ internal static partial class CurveApproximation
 		return result;
 	}
 	/// <summary>The points in a chain (from the one farthest from their centre, each to the nearest left), simplified.</summary>
-	internal static Polyline GetRelevantPolyline(IEnumerable<Point3d> points, double deviation)
+	internal static Polyline GetRelevantPolyline(IEnumerable<Point3d> points, double deviation) => SimplifyPolyline(new Polyline(ChainFromFarthest(points.ToList())), deviation);
+	/// <summary>Takes the points out of left in a chain: from the one farthest from their centre, each followed by the nearest one left.</summary>
+	internal static List<Point3d> ChainFromFarthest(List<Point3d> left)
 	{
-		List<Point3d> left = points.ToList();
-		Polyline chain = new Polyline();
+		List<Point3d> chain = new List<Point3d>();
 		if (left.Count == 0)
 			return chain;
 		Point3d centre = new Point3d(left.Average(p => p.X), left.Average(p => p.Y), left.Average(p => p.Z));
@@ -128,11 +129,10 @@ internal static partial class CurveApproximation
 			chain.Add(current);
 			left.Remove(current);
 			if (left.Count == 0)
-				break;
+				return chain;
 			Point3d from = current;
 			current = left.OrderBy(p => p.DistanceTo(from)).First();
 		}
-		return SimplifyPolyline(chain, deviation);
 	}
 	/// <summary>Bounding box of the points in the plane's coordinates.</summary>
 	internal static BoundingBox GetBoundingBox(Polyline pl, Plane plane)

@@ -12,8 +12,6 @@ namespace ZenviNia.Structure
 	/// </summary>
 	internal class PointIndex
 	{
-		readonly ModelData mData;
-		readonly bool mRobotNodes;
 		readonly NodeOctree mTree;
 		readonly Dictionary<int, TreeNode<int, PointLocation>> mByIndex = new Dictionary<int, TreeNode<int, PointLocation>>();
 		internal double mIntersectionTol1;
@@ -21,8 +19,6 @@ namespace ZenviNia.Structure
 		internal PointIndex(ModelData data, bool robotNodes) : this(data, robotNodes, 0.001) { }
 		internal PointIndex(ModelData data, bool robotNodes, double tolerance)
 		{
-			mData = data;
-			mRobotNodes = robotNodes;
 			mIntersectionTol1 = tolerance;
 			mTree = new NodeOctree(tolerance);
 		}
@@ -69,20 +65,7 @@ namespace ZenviNia
 				if (!left.Any(x => x.DistanceTo(p) <= tolerance))
 					left.Add(p);
 			}
-			List<Point3d> ordered = new List<Point3d>();
-			if (left.Count == 0)
-				return ordered;
-			Point3d centre = new Point3d(left.Average(x => x.X), left.Average(x => x.Y), left.Average(x => x.Z));
-			Point3d current = left.OrderByDescending(x => x.DistanceTo(centre)).First();
-			while (true)
-			{
-				ordered.Add(current);
-				left.Remove(current);
-				if (left.Count == 0)
-					return ordered;
-				Point3d from = current;
-				current = left.OrderBy(x => x.DistanceTo(from)).First();
-			}
+			return CurveApproximation.ChainFromFarthest(left);
 		}
 		/// <summary>The point object nearest to p.</summary>
 		internal PointObject findInPoints(Point3d p) => mPoints.OrderBy(x => x.PointGeometry.Location.DistanceTo(p)).FirstOrDefault();

@@ -111,22 +111,10 @@ namespace ZenviNia.Structure.Props
         internal Brep createBrep(IfcCardinalPointReference cp) => mProperties?.GetBrep(cp, mCap, Fillets);
         internal Brep getSweptBrep(Curve axis, Point3d refPoint, double rotation, double tol) => getIfcProfile(axis, refPoint, rotation, tol, false, IP) as Brep;
         /// <summary>The profile placed at the start of the axis.</summary>
-        internal Curve getSectionCurve(Curve axis, Point3d refPoint, double rotation)
-        {
-            Curve profile = getOutline()?.DuplicateCurve();
-            if (profile == null || axis == null)
-                return null;
-            profile.Transform(Transform.PlaneToPlane(Plane.WorldXY, SectionPlane(axis, refPoint, rotation)));
-            return profile;
-        }
+        internal Curve getSectionCurve(Curve axis, Point3d refPoint, double rotation) => Place(getOutline(), axis, refPoint, rotation);
         /// <summary>The solid of a profile along a curve.</summary>
         internal static Brep dfr(GeomXsect section, Curve curve, Point3d orientPoint, double rotation, double tol, IfcCardinalPointReference cp, bool cap, bool fillets)
-            {
-            Curve profile = section?.GetOuterProfileCurve(cp, fillets);
-            if (profile == null)
-                return null;
-            return new StructPropSec { mProperties = new StructUserCurveProperties("", new List<Curve> { profile }), mCap = cap }.getIfcProfile(curve, orientPoint, rotation, tol, false, IfcCardinalPointReference.DEFAULT) as Brep;
-        }
+            => Sweep(section?.GetOuterProfileCurve(cp, fillets), curve, orientPoint, rotation, tol, cap);
         internal IfcMaterialProfile getMaterialProfile(DatabaseIfc db, StructureAnalysisModel model, IfcMaterial material, StructureModel.IFCObejcts objs)
         {
             IfcProfileDef pd = mProperties?.GetIFC(db, 1);
@@ -143,7 +131,36 @@ namespace ZenviNia.Structure.Props
             IfcMaterialProfile mp = getMaterialProfile(db, model, material, objs);
             return mp == null ? null : new IfcMaterialProfileSet(mName, mp);
         }
-        /// <summary>Plane of the profile at the start of the axis: x along the axis, local z toward refPoint, turned by rotation (degrees).</summary>
+        /// <summary>
+        /// A copy of the profile (drawn in the Y-Z plane) standing at the start of the axis: x along
+        /// the axis, local z toward refPoint, turned by rotation (degrees).
+        /// </summary>
+        static Curve Place(Curve profile, Curve axis, Point3d refPoint, double rotation)
+        {
+            if (profile == null || axis == null)
+                return null;
+            profile = profile.DuplicateCurve();
+            profile.Transform(Transform.PlaneToPlane(Plane.WorldXY, SectionPlane(axis, refPoint, rotation)));
+            return profile;
+        }
+        /// <summary>The placed profile extruded (straight axis) or swept (curved axis), capped when cap is set.</summary>
+        static Brep Sweep(Curve profile, Curve axis, Point3d refPoint, double rotation, double tol, bool cap)
+        {
+            profile = Place(profile, axis, refPoint, rotation);
+            if (profile == null)
+                return null;
+            Brep brep = null;
+            if (axis.IsLinear(tol))
+                brep = Surface.CreateExtrusion(profile, axis.PointAtEnd - axis.PointAtStart)?.ToBrep();
+            else
+            {
+                Brep[] sweep = Brep.CreateFromSweep(axis, profile, false, tol);
+                brep = sweep != null && sweep.Length > 0 ? sweep[0] : null;
+            }
+            if (brep != null && cap)
+                brep = brep.CapPlanarHoles(tol) ?? brep;
+            return brep;
+        }
         static Plane SectionPlane(Curve axis, Point3d refPoint, double rotation)
         {
             Point3d start = axis.PointAtStart;
@@ -158,41 +175,13 @@ namespace ZenviNia.Structure.Props
             return pl;
         }
         /// <summary>Layer of the section under the model's element layer.</summary>
-        internal int get3DLayer(RhinoDoc doc)
-        {
-            if (doc == null)
-                return -1;
-            if (!StructureModel.cha.cpv)
-                StructureModel.cha.cpw(doc, ModelContext, true, false);
-            return StructureDisplay.GetLayer(doc, string.IsNullOrEmpty(mName) ? genName() : mName, StructureModel.cha.cpp.Layer, mColor.IsEmpty ? Color.SteelBlue : mColor).Index;
-        }
-        /// <summary>
-        /// The solid of the section along an axis: the profile stands at the start of the axis,
-        /// its local z toward refPoint, turned by rotation (degrees), and is extruded (straight
-        /// axis) or swept (curved axis).
-        /// </summary>
+        internal int get3DLayer(RhinoDoc doc) => StructureModel.cha.ItemLayer(doc, this, StructureModel.cha.cpp, Color.SteelBlue);
+        /// <summary>The solid of the section along an axis (see Sweep); simple leaves out the fillets.</summary>
         internal GeometryBase getIfcProfile(Curve axis, Point3d refPoint, double rotation, double tol, bool simple, IfcCardinalPointReference cp)
         {
             if (axis == null || mProperties == null)
                 return null;
-            Curve profile = mProperties.getOuterProfileCurveSI(cp, Fillets && !simple);
-            if (profile == null)
-                return null;
-            Plane pl = SectionPlane(axis, refPoint, rotation);
-            Point3d start = pl.Origin;
-            profile = profile.DuplicateCurve();
-            profile.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl));
-            Brep brep = null;
-            if (axis.IsLinear(tol))
-                brep = Surface.CreateExtrusion(profile, axis.PointAtEnd - start)?.ToBrep();
-            else
-            {
-                Brep[] sweep = Brep.CreateFromSweep(axis, profile, false, tol);
-                brep = sweep != null && sweep.Length > 0 ? sweep[0] : null;
-            }
-            if (brep != null && mCap)
-                brep = brep.CapPlanarHoles(tol) ?? brep;
-            return brep;
+            return Sweep(mProperties.getOuterProfileCurveSI(cp, Fillets && !simple), axis, refPoint, rotation, tol, mCap);
         }
 
         /// <summary>Analysis modifiers of a section (factors on its values).</summary>
@@ -222,14 +211,7 @@ namespace ZenviNia.Structure.Props
         internal bool orientX;
         internal double mDepth { get => mThickness; set => mThickness = value; }
         internal string Material { get => mMaterialName; set => mMaterialName = value; }
-        internal int get3DLayer(RhinoDoc doc)
-        {
-            if (doc == null)
-                return -1;
-            if (!StructureModel.cha.cpv)
-                StructureModel.cha.cpw(doc, ModelContext, true, false);
-            return StructureDisplay.GetLayer(doc, string.IsNullOrEmpty(mName) ? genName() : mName, StructureModel.cha.surfaces.Layer, mColor.IsEmpty ? Color.LightGray : mColor).Index;
-        }
+        internal int get3DLayer(RhinoDoc doc) => StructureModel.cha.ItemLayer(doc, this, StructureModel.cha.surfaces, Color.LightGray);
         internal IfcMaterialLayer getMaterialLayer(DatabaseIfc db, StructureModel.IFCObejcts objs)
         {
             StructMaterial m = mMaterial ?? ModelContext?.chb.Materials[mMatIndex];

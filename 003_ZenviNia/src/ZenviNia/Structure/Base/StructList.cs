@@ -19,7 +19,7 @@ namespace ZenviNia.Structure.StructLists
         public enum SectionFlag { None = 0, Selected = 1 }
         internal string name = "";
         internal StructListType mType;
-        internal StructureAnalysisModel qyq;
+        internal StructureAnalysisModel qyq { get => ModelContext; set => ModelContext = value; }
         List<Regex> mPatterns;
 
         public StructListType Type { get => mType; set => mType = value; }
@@ -35,7 +35,6 @@ namespace ZenviNia.Structure.StructLists
         public StructList(int ind, string n, StructListType type, string def, StructureAnalysisModel model) : this(ind, n, type, def)
         {
             qyq = model;
-            ModelContext = model;
         }
         protected StructList(SerializationInfo info, StreamingContext context)
         {
@@ -230,7 +229,7 @@ namespace ZenviNia.Structure.StructLists
                         continue;
                     }
                 }
-                mPatterns.Add(new Regex("^" + Regex.Escape(t).Replace("\\*", ".*").Replace("\\?", ".") + "$", RegexOptions.IgnoreCase));
+                mPatterns.Add(new Regex(ggBasic.RegexPattern(t), RegexOptions.IgnoreCase));
             }
         }
         /// <summary>Selected when one of the names matches a number or a pattern of the list.</summary>
@@ -287,12 +286,6 @@ namespace ZenviNia.Structure.StructLists
         public class StructListCollection : StructureArray<StructList>
         {
             internal StructListCollection(StructureAnalysisModel model) : base(model, 0) { }
-            internal new bool Add(StructList sl)
-            {
-                if (sl != null && sl.qyq == null)
-                    sl.qyq = mModel;
-                return base.Add(sl);
-            }
             internal string[] GetNames(StructListType type) => this.Where(x => x.mType == type).Select(x => x.mName).ToArray();
             internal string[] dsn(StructListType type) => GetNames(type);
         }

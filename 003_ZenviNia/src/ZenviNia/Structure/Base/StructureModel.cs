@@ -108,18 +108,15 @@ namespace ZenviNia.Structure
         /// <summary>True once the layers have been made in the document.</summary>
         internal bool cpv;
 
-        internal static Layer GetLayer(RhinoDoc doc, string name, Layer parent, Color c)
+        internal static Layer GetLayer(RhinoDoc doc, string name, Layer parent, Color c) => GGRhino.GGRhino.findLayer(doc, parent == null ? name : parent.FullPath + "::" + name, c, true);
+        /// <summary>Index of the item's own layer under parent (the model layers are made first), in its colour or else fallback.</summary>
+        internal int ItemLayer(RhinoDoc doc, StructObj item, ModelLayer parent, Color fallback)
         {
-            string full = parent == null ? name : parent.FullPath + "::" + name;
-            int i = doc.Layers.FindByFullPath(full, -1);
-            if (i < 0)
-            {
-                Layer l = new Layer { Name = name, Color = c };
-                if (parent != null)
-                    l.ParentLayerId = parent.Id;
-                i = doc.Layers.Add(l);
-            }
-            return doc.Layers[i];
+            if (doc == null)
+                return -1;
+            if (!cpv)
+                cpw(doc, item.ModelContext, true, false);
+            return GetLayer(doc, item.genName(), parent.Layer, item.mColor.IsEmpty ? fallback : item.mColor).Index;
         }
         /// <summary>Makes (or finds) the model layers in the document.</summary>
         internal void cpw(RhinoDoc doc, StructureAnalysisModel model, bool makeCurrent, bool reset)
