@@ -157,6 +157,7 @@ namespace ZenviNia.GH
       {
         get { return new System.Guid("13ef0fe5-b5ee-480d-ba1d-93fafc785e42"); }
       }
+      public override string SaveState() { return false.ToString(); }
     }
     /// <summary>
     /// A floating param that acts as a bake button on the canvas. It outputs a single string, and

@@ -77,7 +77,6 @@ namespace ZenviNia.GH.Structure
       catch (Exception ex) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ggGH.mPref + ex.Message + ex.StackTrace); }
     }
     public override Guid ComponentGuid { get { return new Guid("daf5e090-8e54-4c41-bd9a-c9abd681adf5"); } }
-    public override string SaveState() { return false.ToString(); }
   }
   
   /// <summary>
@@ -122,7 +121,6 @@ namespace ZenviNia.GH.Structure
       catch (Exception ex) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ggGH.mPref + ex.Message + ex.StackTrace); }
     }
     public override Guid ComponentGuid { get { return new Guid("{D75F20C0-B8C2-4257-94BF-870B478F33C3}"); } }
-    public override string SaveState() { return false.ToString(); }
   }
   
   /// <summary>
