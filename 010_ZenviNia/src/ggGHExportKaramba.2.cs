@@ -1,4 +1,5 @@
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
 using ZenviNia.Structure;
 using Ifc = ZenviNia.Ifc;
 
@@ -16,13 +17,14 @@ namespace ZenviNia {
       if (string.IsNullOrEmpty(log) && ggKaramba.exportFromKaramba(mKarambaModel, independent, finiteElements, ref log) && string.IsNullOrEmpty(log)) log = "Succeeded";
       DA.SetData(0, log);
     }
+    private void ExportToIFC(Ifc.ReleaseVersion version) { ExportToIFC(this, mKarambaModel, version); }
     // Same steps as ggGHExportKarambaSSRobot: Karamba must be detected and a model set before the export.
-    private void ExportToIFC(Ifc.ReleaseVersion version) {
+    internal static void ExportToIFC(GH_ActiveObject owner, IGH_GeometricGoo karambaModel, Ifc.ReleaseVersion version) {
       string strLog = "";
       ggKarambaDetect.CheckKaramba(ref strLog);
-      if (!string.IsNullOrEmpty(strLog)) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, strLog); return; }
-      if (mKarambaModel == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Can't detect Karamba Model"); return; }
-      Ifc.DatabaseIfc db = ggKaramba.exportKaramba(mKarambaModel, new ExportOptions() { IFC4 = version != Ifc.ReleaseVersion.IFC2x3 });
+      if (!string.IsNullOrEmpty(strLog)) { owner.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, strLog); return; }
+      if (karambaModel == null) { owner.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Can't detect Karamba Model"); return; }
+      Ifc.DatabaseIfc db = ggKaramba.exportKaramba(karambaModel, new ExportOptions() { IFC4 = version != Ifc.ReleaseVersion.IFC2x3 });
       if (db != null)
         db.WriteFile();
     }

@@ -36,7 +36,7 @@ namespace ZenviNia.Tests
         public void Dispose() { ggGHUtil.ActiveModel = saved; ggGHUtil.LicenseSuppression = savedSuppression; }
 
         /// <summary>A component with its inputs in order: null leaves one as it is, a component is wired in, an array is a list.</summary>
-        static T Comp<T>(params object[] inputs) where T : GH_Component, new()
+        internal static T Comp<T>(params object[] inputs) where T : GH_Component, new()
         {
             var c = new T();
             for (int i = 0; i < inputs.Length; i++)

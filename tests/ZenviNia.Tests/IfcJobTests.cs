@@ -47,23 +47,21 @@ namespace ZenviNia.Tests
             return m;
         }
 
-        static IEnumerable<T> Items<T>(StructureArray<T> a) where T : StructObj => Enumerable.Range(1, Math.Max(0, a.Last)).Select(i => a[i]).Where(x => x != null);
-
         // What the round trip must keep: nodes with supports, bars with section and material, cases, loads.
         static List<string> Describe(StructureAnalysisModel m)
         {
             ModelData d = m.Data;
             var r = new List<string>();
-            foreach (ROBOTNode n in Items(d.RobotNodes))
+            foreach (ROBOTNode n in d.RobotNodes)
                 r.Add($"node {n.Id} {n.ModelPoint} " + (n.Restraint == null ? "free" : $"{n.Restraint.X}{n.Restraint.Y}{n.Restraint.Z}{n.Restraint.XX}{n.Restraint.YY}{n.Restraint.ZZ}"));
-            foreach (RobotBar b in Items(d.Bars))
+            foreach (RobotBar b in d.Bars)
             {
                 RobotSect s = d.Sections[b.dwa];
                 var mat = d.Materials[s.mMatIndex] as StructMaterialElasticIso;
                 r.Add($"bar {b.Index} {b.NodeA}-{b.NodeB} {s.Name} {s.mProperties?.GetType().Name} {s.mProperties?.mHeight}x{s.mProperties?.mWidth} {mat?.Name} E={mat?.E}");
             }
-            foreach (StructLoadCase c in Items(d.LoadCases)) r.Add($"case {c.crk} {c.Name} {c.mType}");
-            foreach (StructLoad l in Items(d.Loads))
+            foreach (StructLoadCase c in d.LoadCases) r.Add($"case {c.crk} {c.Name} {c.mType}");
+            foreach (StructLoad l in d.Loads)
                 r.Add(l is StructLoadNode ln ? $"node load {ln.ListExpression} case {ln.LoadCaseId} {ln.Load} {ln.Moment}"
                     : l is StructLoadBeamUDL u ? $"bar load {u.ListExpression} case {u.LoadCaseId} {u.Direction} {u.mAxisRef} {u.mProjected}" : l.GetType().Name);
             return r;
@@ -122,7 +120,7 @@ namespace ZenviNia.Tests
             Assert.Empty(db.Objects.OfType<IfcBuiltElement>());
             var back = new StructureAnalysisModel();
             ((IfcProject)db.Context).extractStructureAnalysis(back, new IfcStructuralAnalysisModel.ConvertFromIfcOptions(db.ScaleSI));
-            Assert.Equal(new[] { "1-2", "2-3", "3-4" }, Items(back.Data.Bars).Select(b => b.NodeA + "-" + b.NodeB));
+            Assert.Equal(new[] { "1-2", "2-3", "3-4" }, back.Data.Bars.Select(b => b.NodeA + "-" + b.NodeB));
         }
 
         [Fact]
@@ -142,8 +140,7 @@ namespace ZenviNia.Tests
             string output = Path.Combine(dir, "out.ifc"), input = Path.Combine(dir, "in.ifc");
             new DatabaseIfc(ModelView.Ifc4DesignTransfer).WriteFile(input);
             var doc = new GH_Document();
-            GH_Component export = new ZenviNia.GH.ggStreamBakeIfc(), import = new ZenviNia.GH.ggConvertIfcToDatabase();
-            Set(export, 0, true); Set(export, 2, output); Set(import, 0, true); Set(import, 1, input);
+            GH_Component export = GrasshopperJobTests.Comp<ZenviNia.GH.ggStreamBakeIfc>(true, null, output), import = GrasshopperJobTests.Comp<ZenviNia.GH.ggConvertIfcToDatabase>(true, input);
             doc.AddObject(export, false); doc.AddObject(import, false);
             doc.NewSolution(true);
             foreach (var c in new[] { export, import })
@@ -154,6 +151,5 @@ namespace ZenviNia.Tests
             foreach (string item in new[] { "BakeToIFC4", "BakeToIFC2x3" })
                 Assert.Contains("failed to initialise", Assert.ThrowsAny<Exception>(() => ((EventHandler)Delegate.CreateDelegate(typeof(EventHandler), bake, item))(null, EventArgs.Empty)).Message);
         }
-        static void Set(GH_Component c, int i, object v) { var p = c.Params.Input[i]; p.GetType().GetMethod("SetPersistentData", new[] { typeof(object[]) }).Invoke(p, new object[] { new[] { v } }); }
     }
 }

@@ -72,8 +72,8 @@ namespace ZenviNia.Tests
             model.chb.cmi = 0.001;
             ((IfcProject)db.Context).extractStructureAnalysis(model, new IfcStructuralAnalysisModel.ConvertFromIfcOptions(detect) { GenerateFiniteElements = true });
             ModelData d = model.Data;
-            var nodes = Enumerable.Range(1, d.RobotNodes.Last).Select(i => d.RobotNodes[i]).Where(x => x != null).ToList();
-            var bars = Enumerable.Range(1, d.Bars.Last).Select(i => d.Bars[i]).Where(x => x != null).ToList();
+            var nodes = d.RobotNodes.ToList();
+            var bars = d.Bars.ToList();
             Assert.Equal(4, nodes.Count);
             Assert.Equal(2, nodes.Count(x => x.Restraint != null && x.Restraint.X && x.Restraint.ZZ));
             Assert.Equal(3, bars.Count);
@@ -83,7 +83,7 @@ namespace ZenviNia.Tests
             Assert.Equal("S235", mat.Name);
             Assert.Equal(2.1e11, mat.E);
             Assert.Equal(78.5 * 1000 / 9.806, mat.ρ, 6); // kN/m³ unit weight to kg/m³
-            var loads = Enumerable.Range(1, d.Loads.Last).Select(i => d.Loads[i]).Where(x => x != null).ToList();
+            var loads = d.Loads.ToList();
             Assert.Equal(10000, loads.OfType<StructLoadNode>().Single().Load.X);
             Assert.Equal(-5000, loads.OfType<StructLoadBeamUDL>().Single().Direction.Z);
             Assert.Equal("LC0", d.LoadCases[1].Name);

@@ -95,8 +95,8 @@ namespace ZenviNia.Tests
             string ifc = Path.Combine(dir, "in.ifc"), rtd = Path.Combine(dir, "in.rtd");
             new ZenviNia.Ifc.DatabaseIfc(ZenviNia.Ifc.ModelView.Ifc4DesignTransfer).WriteFile(ifc); File.WriteAllText(rtd, "");
             var doc = new Grasshopper.Kernel.GH_Document();
-            Grasshopper.Kernel.GH_Component solve = new ZenviNia.GH.Structure.ggSolve(), fromIfc = new ZenviNia.GH.ggConvertFromIfc(), toIfc = new ZenviNia.GH.Structure.ggConvertToIfc();
-            Set(solve, 0, true); Set(fromIfc, 0, true); Set(fromIfc, 1, ifc); Set(toIfc, 0, true); Set(toIfc, 1, rtd);
+            Grasshopper.Kernel.GH_Component solve = GrasshopperJobTests.Comp<ZenviNia.GH.Structure.ggSolve>(true), fromIfc = GrasshopperJobTests.Comp<ZenviNia.GH.ggConvertFromIfc>(true, ifc),
+                toIfc = GrasshopperJobTests.Comp<ZenviNia.GH.Structure.ggConvertToIfc>(true, rtd);
             foreach (var c in new[] { solve, fromIfc, toIfc }) doc.AddObject(c, false);
             var output = new StringWriter(); var saved = Console.Out; Console.SetOut(output);
             try { doc.NewSolution(true); } finally { Console.SetOut(saved); }
@@ -109,7 +109,6 @@ namespace ZenviNia.Tests
             Assert.ThrowsAny<Exception>(() => ggGHUtil.remoteOpen(rtd, true));                                 // "Open Model in Robot"
             ggGHUtil.LicenseSuppression = suppressed;
         }
-        static void Set(Grasshopper.Kernel.GH_Component c, int i, object v) { var p = c.Params.Input[i]; p.GetType().GetMethod("SetPersistentData", new[] { typeof(object[]) }).Invoke(p, new[] { new[] { v } }); }
 
         [Fact]
         public void BakeToRobotPutsNodesBarsLabelsCasesLoadsAndCombinationsInTheSavedProject()

@@ -218,10 +218,7 @@ namespace Autodesk.SMX.Core.Schema
     }
 
     /// <summary>A parametric section whose dimensions vary along the bar.</summary>
-    public class SectionParamTapered : SectionParam
-    {
-        public SectionDimensions EndDimensions { get; set; } = new SectionDimensions();
-    }
+    public class SectionParamTapered : SectionParam { }
 
     public class SectionParamCharacteristics
     {
