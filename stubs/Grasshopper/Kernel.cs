@@ -299,7 +299,7 @@ namespace Grasshopper.Kernel
                     {
                         DA.Begin(lists, path, i, n);
                         try { SolveInstance(DA); }
-                        catch (Exception ex) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + ex.Message); }
+                        catch (Exception ex) { if (Environment.GetEnvironmentVariable("GH_TRACE") != null) Console.Error.WriteLine(ex); AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + ex.Message); }
                     }
                 }
             }
