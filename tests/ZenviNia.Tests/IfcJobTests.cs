@@ -140,7 +140,7 @@ namespace ZenviNia.Tests
             string output = Path.Combine(dir, "out.ifc"), input = Path.Combine(dir, "in.ifc");
             new DatabaseIfc(ModelView.Ifc4DesignTransfer).WriteFile(input);
             var doc = new GH_Document();
-            GH_Component export = GrasshopperJobTests.Comp<ZenviNia.GH.ggStreamBakeIfc>(true, null, output), import = GrasshopperJobTests.Comp<ZenviNia.GH.ggConvertIfcToDatabase>(true, input);
+            GH_Component export = Licensed.Comp<ZenviNia.GH.ggStreamBakeIfc>(true, null, output), import = Licensed.Comp<ZenviNia.GH.ggConvertIfcToDatabase>(true, input);
             doc.AddObject(export, false); doc.AddObject(import, false);
             doc.NewSolution(true);
             foreach (var c in new[] { export, import })

@@ -95,8 +95,8 @@ namespace ZenviNia.Tests
             string ifc = Path.Combine(dir, "in.ifc"), rtd = Path.Combine(dir, "in.rtd");
             new ZenviNia.Ifc.DatabaseIfc(ZenviNia.Ifc.ModelView.Ifc4DesignTransfer).WriteFile(ifc); File.WriteAllText(rtd, "");
             var doc = new Grasshopper.Kernel.GH_Document();
-            Grasshopper.Kernel.GH_Component solve = GrasshopperJobTests.Comp<ZenviNia.GH.Structure.ggSolve>(true), fromIfc = GrasshopperJobTests.Comp<ZenviNia.GH.ggConvertFromIfc>(true, ifc),
-                toIfc = GrasshopperJobTests.Comp<ZenviNia.GH.Structure.ggConvertToIfc>(true, rtd);
+            Grasshopper.Kernel.GH_Component solve = Licensed.Comp<ZenviNia.GH.Structure.ggSolve>(true), fromIfc = Licensed.Comp<ZenviNia.GH.ggConvertFromIfc>(true, ifc),
+                toIfc = Licensed.Comp<ZenviNia.GH.Structure.ggConvertToIfc>(true, rtd);
             foreach (var c in new[] { solve, fromIfc, toIfc }) doc.AddObject(c, false);
             var output = new StringWriter(); var saved = Console.Out; Console.SetOut(output);
             try { doc.NewSolution(true); } finally { Console.SetOut(saved); }
