@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Xml;
 using Autodesk.SMX.Core;
 using Autodesk.SMX.Core.Schema;
 using Autodesk.SMX.Tools.Analyzer;
@@ -45,6 +47,26 @@ namespace ZenviNia.Tests
             Assert.IsType<SectionDB>(back.Data.SectionsById[2]);
             Assert.Equal(-10, ((PointLoad)back.Data.Loads.Single()).Fz);
             Assert.Throws<System.InvalidOperationException>(() => Model.ImportFromXmlString("<Other/>"));
+        }
+
+        [Fact]
+        public void ASavedModelLoadsBackEqualWithItsSuperBar()
+        {
+            var m = Frame();
+            m.Data.Nodes.Add(new Node { X = 8, Y = 0, Z = 3 });
+            var super = m.Data.AddBar(2, 4);   // a super bar over the beam 2-3 and on to 4, as the export builds it
+            foreach (var n in new[] { 2, 3, 4 }) super.Tessellation.Add(n);
+            string path = Path.GetTempFileName();
+            try
+            {
+                m.SaveAs(path);
+                new XmlDocument().Load(path);
+                var back = Model.ImportFromXmlString(File.ReadAllText(path));
+                Assert.Equal(m.ExportToXmlString(), back.ExportToXmlString());
+                Assert.Equal(new[] { 2, 3, 4 }, back.Data.BarsById[super.Id].GetAllNodesWithTessallation());
+                Assert.Equal(new[] { 1, 2 }, back.Data.Bars[0].GetAllNodesWithTessallation());
+            }
+            finally { File.Delete(path); }
         }
 
         [Fact]

@@ -35,7 +35,8 @@ namespace Autodesk.SMX.Core
             }
         }
 
-        public void SaveAs(string path) { File.WriteAllText(path, ExportToXmlString()); }
+        /// <summary>Writes the XML form in the encoding it declares (UTF-16, as a StringWriter gives it).</summary>
+        public void SaveAs(string path) { File.WriteAllText(path, ExportToXmlString(), System.Text.Encoding.Unicode); }
 
         /// <summary>Marks as selected exactly the elements having one of the given ids in the named attribute.</summary>
         public void SetSelection(string attrName, IEnumerable<string> ids)

@@ -79,20 +79,20 @@ namespace Autodesk.SMX.Core.Schema
         /// <summary>Six release flags (UX..RZ, non-zero = released) at each end, or null.</summary>
         [XmlIgnore] public ObservableCollection<int> StartReleases { get; set; }
         [XmlIgnore] public ObservableCollection<int> EndReleases { get; set; }
-        /// <summary>Intermediate nodes of a curved/polyline bar, in order from start to end.</summary>
-        [XmlIgnore] public ObservableCollection<int> Tessellation { get; set; }
+        /// <summary>Every node of a polyline or super bar, in order from start to end node; empty for a straight bar.</summary>
+        [XmlIgnore] public ObservableCollection<int> Tessellation { get; set; } = new ObservableCollection<int>();
         // Lists that may be null are kept in XML as attributes of space-separated ids (absent when null).
         [XmlAttribute("StartReleases")] public string StartReleasesXml { get { return Ints(StartReleases); } set { StartReleases = Ints(value); } }
         [XmlAttribute("EndReleases")] public string EndReleasesXml { get { return Ints(EndReleases); } set { EndReleases = Ints(value); } }
-        [XmlAttribute("Tessellation")] public string TessellationXml { get { return Ints(Tessellation); } set { Tessellation = Ints(value); } }
+        [XmlAttribute("Tessellation")] public string TessellationXml { get { return IsStraight ? null : Ints(Tessellation); } set { Tessellation = Ints(value); } }
 
         [XmlIgnore] public bool IsStraight { get { return Tessellation == null || Tessellation.Count == 0; } }
         [XmlIgnore] public bool IsDegenerated { get { return StartNode == EndNode; } }
 
         public IEnumerable<int> GetAllNodesWithTessallation()
         {
+            if (!IsStraight) { foreach (var n in Tessellation) yield return n; yield break; }
             yield return StartNode;
-            if (Tessellation != null) foreach (var n in Tessellation) yield return n;
             yield return EndNode;
         }
 
