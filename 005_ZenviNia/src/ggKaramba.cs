@@ -349,7 +349,7 @@ namespace ZenviNia
         private static Karamba.CrossSections.CroSec_Beam convert(IfcProfileDef profile, double siScale, Karamba.Materials.FemMaterial material)
         {
             // Profile dimensions are scaled by the SI factor and then by 100, so metres become
-            // centimetres; e.g. a 0.3 m depth becomes 30.
+            // centimetres; e.g. a 0.3 m depth becomes 30. Areas and inertias below follow (cm², cm⁴).
             double scale = siScale * 100;
             Karamba.CrossSections.CroSec_Beam beam = null;
             System.Drawing.Color col = System.Drawing.Color.Empty;
@@ -388,32 +388,32 @@ namespace ZenviNia
                     if (string.Compare(val.Name, "CrossSectionArea", true) == 0)
                     {
                         IfcAreaMeasure m = val.NominalValue as IfcAreaMeasure;
-                        beam.A = m.Measure;
+                        beam.A = m.Measure * scale * scale;
                     }
                     if (string.Compare(val.Name, "MomentOfInertiaY", true) == 0)
                     {
                         IfcMomentOfInertiaMeasure m = val.NominalValue as IfcMomentOfInertiaMeasure;
-                        beam.Iyy = m.Measure;
+                        beam.Iyy = m.Measure * Math.Pow(scale, 4);
                     }
                     if (string.Compare(val.Name, "MomentOfInertiaZ", true) == 0)
                     {
                         IfcMomentOfInertiaMeasure m = val.NominalValue as IfcMomentOfInertiaMeasure;
-                        beam.Izz = m.Measure;
+                        beam.Izz = m.Measure * Math.Pow(scale, 4);
                     }
                     if (string.Compare(val.Name, "TorsionalConstantX", true) == 0)
                     {
                         IfcMomentOfInertiaMeasure m = val.NominalValue as IfcMomentOfInertiaMeasure;
-                        beam.Ipp = m.Measure;
+                        beam.Ipp = m.Measure * Math.Pow(scale, 4);
                     }
                     if (string.Compare(val.Name, "ShearAreaZ", true) == 0)
                     {
                         IfcAreaMeasure m = val.NominalValue as IfcAreaMeasure;
-                        beam.Az = m.Measure;
+                        beam.Az = m.Measure * scale * scale;
                     }
                     if (string.Compare(val.Name, "ShearAreaY", true) == 0)
                     {
                         IfcAreaMeasure m = val.NominalValue as IfcAreaMeasure;
-                        beam.Ay = m.Measure;
+                        beam.Ay = m.Measure * scale * scale;
                     }
                 }
                 catch (Exception e) { ggBasic.printMessage(e.Message); }
@@ -465,10 +465,10 @@ namespace ZenviNia
                         List<string> elemIds = new List<string>();
                         elemIds.Add(elem.id);
                         List<Karamba.Loads.Beam.DistributedLoad.LoadPositionValue> LoadPositionValues = new List<DistributedLoad.LoadPositionValue>();
-                        // The distributed load is built with both position values at 0, so the
+                        // The distributed load is built with the value 1 at both positions, so the
                         // direction vector carries the magnitude over the whole beam.
-                        LoadPositionValues.Add(new Karamba.Loads.Beam.DistributedLoad.LoadPositionValue(0, 0));
-                        LoadPositionValues.Add(new Karamba.Loads.Beam.DistributedLoad.LoadPositionValue(1, 0));
+                        LoadPositionValues.Add(new Karamba.Loads.Beam.DistributedLoad.LoadPositionValue(0, 1));
+                        LoadPositionValues.Add(new Karamba.Loads.Beam.DistributedLoad.LoadPositionValue(1, 1));
                         Karamba.Loads.Beam.DistributedForce distForce = new Karamba.Loads.Beam.DistributedForce(elemIds, new List<Guid>(), loadCase, orientation, new Karamba.Geometry.Vector3(force.X, force.Y, force.Z), LoadPositionValues);
                         loads.Add(distForce);
                         return distForce;
@@ -661,6 +661,9 @@ namespace ZenviNia
                 Dictionary<Guid, IfcProfileDef> profiles = new Dictionary<Guid, IfcProfileDef>();
                 Dictionary<Guid, IfcPropertySet> springs = new Dictionary<Guid, IfcPropertySet>();
                 Dictionary<Guid, string> shells = new Dictionary<Guid, string>();
+                // Karamba's section sizes are in centimetres (areas cm², inertias cm⁴), as the import
+                // reads them back; sconv turns centimetres into the file's length unit.
+                double sconv = 0.01 / dBase.ScaleSI;
                 foreach (CroSec crosec in tModel.crosecs)
                 {
                     IfcProfileDef profile = null;
@@ -677,7 +680,7 @@ namespace ZenviNia
                                 // A trapezoid with equal flange widths within tolerance is written
                                 // as a plain rectangle.
                                 if (Math.Abs(R2.lf_width - R2.uf_width) < tol)
-                                    profile = new IfcRectangleProfileDef(dBase, string.IsNullOrEmpty(name) ? (R2._height + "x" + R2.uf_width) : name, R2.lf_width * conv, R2._height * conv);
+                                    profile = new IfcRectangleProfileDef(dBase, string.IsNullOrEmpty(name) ? (R2._height + "x" + R2.uf_width) : name, R2.lf_width * sconv, R2._height * sconv);
                                 else
                                 {
                                     if (string.IsNullOrEmpty(name))
@@ -687,15 +690,15 @@ namespace ZenviNia
                                     if (dBase.Release <= ReleaseVersion.IFC2x3)
                                         profile = new IfcProfileDef(dBase, name);
                                     else
-                                        profile = new IfcTrapeziumProfileDef(dBase, name, R2.lf_width * conv, R2.uf_width * conv, R2._height * conv, 0);
+                                        profile = new IfcTrapeziumProfileDef(dBase, name, R2.lf_width * sconv, R2.uf_width * sconv, R2._height * sconv, 0);
                                 }
                             }
                             else
-                                profile = new IfcRectangleHollowProfileDef(dBase, string.IsNullOrEmpty(name) ? ("RHS" + R._height + "x" + R.uf_width + "x" + R.uf_thick) : name, R.uf_width * conv, R._height * conv, R.uf_thick * conv);
+                                profile = new IfcRectangleHollowProfileDef(dBase, string.IsNullOrEmpty(name) ? ("RHS" + R._height + "x" + R.uf_width + "x" + R.uf_thick) : name, R.uf_width * sconv, R._height * sconv, R.uf_thick * sconv);
                         }
                         else
                         {
-                            profile = new IfcIShapeProfileDef(dBase, string.IsNullOrEmpty(name) ? ("I" + I._height + "x" + I.uf_width + "x" + I.w_thick + "x" + I.uf_thick) : name, I.uf_width * conv, I._height * conv, I.w_thick * conv, I.uf_thick * conv) { FilletRadius = I.fillet_r * conv };
+                            profile = new IfcIShapeProfileDef(dBase, string.IsNullOrEmpty(name) ? ("I" + I._height + "x" + I.uf_width + "x" + I.w_thick + "x" + I.uf_thick) : name, I.uf_width * sconv, I._height * sconv, I.w_thick * sconv, I.uf_thick * sconv) { FilletRadius = I.fillet_r * sconv };
                         }
                     }
                     else
@@ -703,8 +706,8 @@ namespace ZenviNia
                         CroSec_Circle C = crosec as CroSec_Circle;
                         if (C != null)
                         {
-                            double dia = C.getHeight() * conv;
-                            double t = C.getThickness() * conv;
+                            double dia = C.getHeight() * sconv;
+                            double t = C.getThickness() * sconv;
                             // A wall thickness at or below tolerance is taken as a solid circle.
                             if (t <= dBase.Tolerance)
                                 profile = new IfcCircleProfileDef(dBase, string.IsNullOrEmpty(name) ? ("CIRC" + dia) : name, dia / 2);
@@ -752,12 +755,12 @@ namespace ZenviNia
                             Pset_ProfileMechanical info = new Pset_ProfileMechanical(profile);
                             // The fixed indices pick area, shear areas, second moments and torsion
                             // constant out of the section property array, in that order.
-                            info.CrossSectionArea = (crosec.props[1]).Value;
-                            info.ShearAreaY = (crosec.props[2]).Value;
-                            info.ShearAreaZ = (crosec.props[3]).Value;
-                            info.MomentOfInertiaY = (crosec.props[4]).Value;
-                            info.MomentOfInertiaZ = (crosec.props[9]).Value;
-                            info.TorsionalConstantX = (crosec.props[13]).Value;
+                            info.CrossSectionArea = (crosec.props[1]).Value * sconv * sconv;
+                            info.ShearAreaY = (crosec.props[2]).Value * sconv * sconv;
+                            info.ShearAreaZ = (crosec.props[3]).Value * sconv * sconv;
+                            info.MomentOfInertiaY = (crosec.props[4]).Value * Math.Pow(sconv, 4);
+                            info.MomentOfInertiaZ = (crosec.props[9]).Value * Math.Pow(sconv, 4);
+                            info.TorsionalConstantX = (crosec.props[13]).Value * Math.Pow(sconv, 4);
                         }
                     }
                 }
@@ -911,7 +914,7 @@ namespace ZenviNia
                                     pts.Add(p2.Vertex.VertexGeometry as IfcCartesianPoint);
                                     IfcFaceOuterBound outer = new IfcFaceOuterBound(new IfcPolyLoop(pts), true);
                                     IfcFace tri = new IfcFace(outer);
-                                    IfcStructuralSurfaceMember plate = new IfcStructuralSurfaceMember(model, model.SharedPlacement, tri, IfcStructuralSurfaceMemberTypeEnum.SHELL, matRef, shell.ind);
+                                    IfcStructuralSurfaceMember plate = new IfcStructuralSurfaceMember(model, model.SharedPlacement, tri, IfcStructuralSurfaceMemberTypeEnum.SHELL, matRef, shell.ind + 1);
                                 }
                             }
                             else
@@ -964,7 +967,7 @@ namespace ZenviNia
                                     tris.Add(new Tuple<int, int, int>(k0, k1, k2));
                                 }
                                 IfcTriangulatedFaceSet tri = new IfcTriangulatedFaceSet(new IfcCartesianPointList3D(dBase, pts), tris);
-                                IfcStructuralSurfaceMember plate = new IfcStructuralSurfaceMember(model, tri, IfcStructuralSurfaceMemberTypeEnum.SHELL, matRef, shell.ind);
+                                IfcStructuralSurfaceMember plate = new IfcStructuralSurfaceMember(model, tri, IfcStructuralSurfaceMemberTypeEnum.SHELL, matRef, shell.ind + 1);
                             }
                         }
                         else
@@ -1069,7 +1072,7 @@ namespace ZenviNia
                                     if(spring != null)
                                     {
                                         ifcType = IfcStructuralCurveMemberTypeEnum.USERDEFINED;
-                                        member = new IfcStructuralCurveMember(model, p0, p1, new IfcDirection(dBase, normal), elem.ind) { PredefinedType = ifcType };
+                                        member = new IfcStructuralCurveMember(model, p0, p1, new IfcDirection(dBase, normal), elem.ind + 1) { PredefinedType = ifcType };
                                         member.ObjectType = "SPRING";
                                         IfcPropertySet ps = springs[key.Item2];
                                         if (ps != null)
@@ -1097,7 +1100,7 @@ namespace ZenviNia
                                 else
                                     profile = t.getMaterialProfileSet().MaterialProfiles[0];
                                 IfcColumn c = new IfcColumn(building, t, axis, normal);
-                                member = new IfcStructuralCurveMember(model, p0, ec1, p1, ec2, profile, normal, elem.ind) { PredefinedType = ifcType };
+                                member = new IfcStructuralCurveMember(model, p0, ec1, p1, ec2, profile, normal, elem.ind + 1) { PredefinedType = ifcType };
                                 c.AddMember(member);
                             }
                             else
@@ -1112,7 +1115,7 @@ namespace ZenviNia
                                 else
                                     profile = t.getMaterialProfileSet().MaterialProfiles[0];
                                 IfcBeam b = new IfcBeam(building, t, axis, normal);
-                                member = new IfcStructuralCurveMember(model, p0, ec1, p1, ec2, profile, normal, elem.ind) { PredefinedType = ifcType };
+                                member = new IfcStructuralCurveMember(model, p0, ec1, p1, ec2, profile, normal, elem.ind + 1) { PredefinedType = ifcType };
                                 b.AddMember(member);
                             }
 

@@ -22,7 +22,7 @@ namespace Karamba.CrossSections
         public void AddElemId(string id) { if (!elemIds.Contains(id)) elemIds.Add(id); }
     }
 
-    /// <summary>props holds A at 1, Ay at 2, Az at 3, Iyy at 4, Izz at 9 and Ipp (torsion) at 13.</summary>
+    /// <summary>Sizes in centimetres; props holds A at 1, Ay at 2, Az at 3 (cm²), Iyy at 4, Izz at 9 and Ipp (torsion) at 13 (cm⁴).</summary>
     public abstract class CroSec_Beam : CroSec
     {
         protected CroSec_Beam(string family, string name, string country, Color color, FemMaterial material)

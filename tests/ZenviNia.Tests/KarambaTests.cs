@@ -138,9 +138,76 @@ namespace ZenviNia.Tests
             var supports = k.mSupports.Select(x => ((GH_Support)x).Value).ToList();
             Assert.Equal(2, supports.Count);
             Assert.All(supports, x => { Assert.True(x.Condition.All(c => c)); Assert.Equal(0, k.mPoints[x.node_ind].Z); });
-            Assert.Equal(0.08, ((CroSec_Beam)((GH_CrossSection)k.mSections.Single()).Value).A, 9); // from Pset_ProfileMechanical
+            Assert.Equal(800, ((CroSec_Beam)((GH_CrossSection)k.mSections.Single()).Value).A, 6); // from Pset_ProfileMechanical, 0.08 m² in cm²
             Assert.Equal(2.1e8, ((FemMaterial_Isotrop)((GH_FemMaterial)k.mMaterials.Single()).Value)._E);
             Assert.Equal(-5, k.mLoads.Select(x => ((GH_Load)x).Value).OfType<DistributedForce>().Single().Direction.Z); // IFC4 CONST curve action
+        }
+
+        /// <summary>Issue 25's truss in Karamba's units (m, kN, sections in cm): RHS 20x10x0.8 chords B1-B3, CHS 11.4x0.6 diagonals B4-B7, a pin and a roller,
+        /// gravity, a node load and a line load in LC0, a second line load in LC1.</summary>
+        static GH_Model KarambaTruss()
+        {
+            Model m = new Model();
+            FemMaterial steel = new FemMaterial_Isotrop("Steel", "S235", 2.1e8, 8.1e7, 8.1e7, 78.5, 2.35e5, -2.35e5, FemMaterial.FlowHypothesis.von_Mises, 1.2e-5, Color.Empty);
+            CroSec rhs = new CroSec_Box("RHS", "RHS200x100x8", "", Color.Empty, steel, 20, 10, 10, 0.8, 0.8, 0.8, 0, -1), chs = new CroSec_Circle("CHS", "CHS114x6", "", Color.Empty, steel, 11.4, 0.6);
+            m.materials.Add(steel); m.crosecs.Add(rhs); m.crosecs.Add(chs);
+            K.Point3[] pts = { new K.Point3(0, 0, 0), new K.Point3(4, 0, 0), new K.Point3(8, 0, 0), new K.Point3(2, 0, 2), new K.Point3(6, 0, 2) };
+            for (int i = 0; i < 5; i++) m.nodes.Add(new Karamba.Nodes.Node(i, pts[i]));
+            int[,] ends = { { 0, 1 }, { 1, 2 }, { 3, 4 }, { 0, 3 }, { 3, 1 }, { 1, 4 }, { 4, 2 } };
+            for (int i = 0; i < 7; i++)
+            {
+                ModelElement e = i < 3 ? (ModelElement)new ModelBeam() : new ModelTruss();
+                e.id = "B" + (i + 1); e.ind = i; e.crosec = i < 3 ? rhs : chs; e.node_inds = new List<int> { ends[i, 0], ends[i, 1] };
+                m.elems.Add(e);
+            }
+            m.supports.Add(new Support(0, new List<bool> { true, true, true, false, false, false }, new K.Plane3(K.Point3.Zero, K.Vector3.XAxis, K.Vector3.YAxis)));
+            m.supports.Add(new Support(2, new List<bool> { false, true, true, false, false, false }, new K.Plane3(K.Point3.Zero, K.Vector3.XAxis, K.Vector3.YAxis)));
+            m.gravities[0] = new GravityLoad(new K.Vector3(0, 0, -1), "LC0");
+            m.ploads.Add(new PointLoad(3, new K.Vector3(0, 0, -20), new K.Vector3(0, 0, 0), "LC0", false));
+            foreach (var (elem, lc, q) in new[] { (2, "LC0", 5.0), (0, "LC1", 2.0) })
+                m.elems[elem].Elem_loads.Add(new DistributedForce(new List<string> { m.elems[elem].id }, new List<Guid>(), lc, LoadOrientation.global, new K.Vector3(0, 0, -1),
+                    new List<DistributedLoad.LoadPositionValue> { new DistributedLoad.LoadPositionValue(0, q), new DistributedLoad.LoadPositionValue(1, q) }));
+            return new GH_Model(m);
+        }
+
+        [Fact]
+        public void KarambaModelExportedAndImportedBackKeepsSectionSizesLoadsAndElementIds()
+        {
+            GH_Model karamba = KarambaTruss();
+            Model km = (Model)karamba.Value;
+            var app = ggGHUtil.RobotApplication;
+            using (new Licensed())
+            {
+                // The export component: Karamba model -> IFC -> ZenviNia model baked to Robot, sections in metres
+                var export = Licensed.Comp<ggGHExportKaramba>(true, karamba, true, true);
+                Licensed.Solve(export);
+                Assert.Equal("Succeeded", Licensed.Out(export).Single().ToString());
+                var labels = ggGHUtil.RobotApplication.Project.Structure.Labels;
+                var rhs = (RobotOM.RobotBarSectionData)labels.Get(RobotOM.IRobotLabelType.I_LT_BAR_SECTION, "RHS200x100x8").Data;
+                var chs = (RobotOM.RobotBarSectionData)labels.Get(RobotOM.IRobotLabelType.I_LT_BAR_SECTION, "CHS114x6").Data;
+                ggGHUtil.RobotApplication.Project.Close(); ggGHUtil.RobotApplication = app;
+                Assert.Equal(new[] { 0.1, 0.2 }, rhs.Nonstd[0].Values.Values.Select(x => Math.Round(x, 9)));
+                Assert.Equal(45.44e-4, rhs.GetValue(RobotOM.IRobotBarSectionDataValue.I_BSDV_AX), 9); // cm² to m²
+                Assert.Equal(2306.0138667e-8, rhs.GetValue(RobotOM.IRobotBarSectionDataValue.I_BSDV_IY), 12); // cm⁴ to m⁴
+                Assert.Equal(new[] { 0.114, 0.006 }, chs.Nonstd[0].Values.Values.Select(x => Math.Round(x, 9)));
+            }
+            // Back: the same IFC structural model (the component's IFC export) to Karamba as the import component converts it.
+            DatabaseIfc db = ggKaramba.exportKaramba(karamba, new ExportOptions { Compliant = false, IncludeFiniteElements = true });
+            ggKarambaModel k = ggKaramba.importKarambaIFC(db.Objects.OfType<IfcStructuralAnalysisModel>().Single());
+            Assert.Equal(km.elems.Select(e => e.id), k.mElements.Select(x => ((GH_Element)x).Value.id));
+            var secs = k.mSections.Select(x => (CroSec_Beam)((GH_CrossSection)x).Value).ToList();
+            var box = (CroSec_Box)secs[0]; var tube = (CroSec_Circle)secs[1];
+            Assert.Equal(new[] { 20, 10, 0.8 }, new[] { box._height, box.uf_width, box.uf_thick }.Select(x => Math.Round(x, 9)));
+            Assert.Equal(new[] { 11.4, 0.6 }, new[] { tube.getHeight(), tube.getThickness() }.Select(x => Math.Round(x, 9)));
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(km.crosecs[i].props.Select(x => Math.Round(x ?? 0, 6)), secs[i].props.Select(x => Math.Round(x ?? 0, 6)));
+                Assert.Equal(km.crosecs[i].name, secs[i].name);
+            }
+            Assert.Equal(new[] { "B1", "B2", "B3" }, secs[0].elemIds);
+            // a line load is its values times its direction, on the same element in the same case
+            var lines = k.mLoads.Select(x => ((GH_Load)x).Value).OfType<DistributedForce>().ToList();
+            Assert.Equal(new[] { "LC0 B3 -5 -5", "LC1 B1 -2 -2" }, lines.Select(d => $"{d.LcName} {d.ElementIds.Single()} {d.Direction.Z * d.Values[0]} {d.Direction.Z * d.Values[1]}"));
         }
     }
 }
