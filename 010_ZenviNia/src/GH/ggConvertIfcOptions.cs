@@ -48,7 +48,9 @@ namespace ZenviNia.GH
         {
             // The tolerances read below overwrite the defaults in op only when their input yields
             // data. Inputs 0–7 all have defaults, so in practice they are always set.
-            IfcStructuralAnalysisModel.DetectOptions op = new IfcStructuralAnalysisModel.DetectOptions(1d);
+            // Lengths are read in CAD units, which are sf metres each.
+            double sf = GGRhino.GGRhino.mScaleFromCAD;
+            IfcStructuralAnalysisModel.DetectOptions op = new IfcStructuralAnalysisModel.DetectOptions(sf);
             _ = DA.GetData(0, ref op.NodeSeekTolerance);
             _ = DA.GetData(1, ref op.VerticalTolerance);
             _ = DA.GetData(2, ref op.BraceNodeSeekTolerance);
@@ -158,7 +160,7 @@ namespace ZenviNia.GH
             }
             // The detect options are attached before the filter and path steps, so they must be
             // fully read by this point. AnalysisMembersOnly is always false here.
-            IfcStructuralAnalysisModel.ConvertFromIfcOptions result = new IfcStructuralAnalysisModel.ConvertFromIfcOptions(1d) { mDetect = op, AnalysisMembersOnly = false };
+            IfcStructuralAnalysisModel.ConvertFromIfcOptions result = new IfcStructuralAnalysisModel.ConvertFromIfcOptions(sf) { mDetect = op, AnalysisMembersOnly = false };
             List<Grasshopper.Kernel.Types.IGH_Goo> include = new List<Grasshopper.Kernel.Types.IGH_Goo>();
             string sIfcClass = "IfcBuildingElement";
             // The include list falls back to a default class filter only when input 11 yields

@@ -127,7 +127,7 @@ namespace ZenviNia.Ifc
                 private static bool Contains(List<string> items, string text) { return items.Count == 0 || items.Any(x => (text ?? "").IndexOf(x, StringComparison.OrdinalIgnoreCase) >= 0); }
                 public bool Matches(IfcObjectDefinition element)
                 {
-                    bool classMatch = filterClass == null || filterClass.Applies(element) || (filterClass.ClassName == "IfcBuiltElement" && element is IfcBuiltElement);
+                    bool classMatch = filterClass == null || filterClass.Applies(element) || (string.Compare(filterClass.ClassName, "IfcBuildingElement", true) == 0 && element is IfcBuiltElement);
                     if (!classMatch) return false;
                     IfcObject o = element as IfcObject;
                     IfcElement e = element as IfcElement;
@@ -185,7 +185,8 @@ namespace ZenviNia.Ifc
         /// Fills model with the structure described by this project: the analysis model's point connections as nodes
         /// (with their supports), curve members as bars with their sections and materials, surface members as panels,
         /// load cases with their nodal and uniform member loads. Without an analysis model (or when not limited to
-        /// analysis members) the axes of the beams and columns that pass the filters are taken as bars.
+        /// analysis members) the axes of the beams and columns that pass the filters are taken as bars, their ends found as
+        /// the detect options say (planes, tolerances, restraint planes, split).
         /// </summary>
         public void extractStructureAnalysis(StructureAnalysisModel model, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
         {
@@ -217,24 +218,78 @@ namespace ZenviNia.Ifc
                     data.LoadCases.Add(slc);
                     foreach (IfcStructuralActivity a in lc.Activities)
                         Load(data, a, caseId, nodes, bars, scale);
+                    // The case's self weight is a gravity load on the whole model.
+                    if (lc is IfcStructuralLoadCase selfWeight && !selfWeight.SelfWeightVector.IsZero)
+                        AddLoad(data, new StructLoadGravity("ALL", caseId, selfWeight.SelfWeightVector));
                     caseId = data.LoadCases.NextIndex(caseId + 1);
                 }
             }
             if (sam == null || !options.AnalysisMembersOnly)
             {
+                // The detection works in the options' units (tolerances and planes are given in units of options.ScaleSI metres).
+                IfcStructuralAnalysisModel.DetectOptions detect = options.mDetect;
+                double s = options.ScaleSI;
+                Transform toOptions = Transform.Scale(Point3d.Origin, scale / s);
+                List<IfcStructuralAnalysisModel.ProjectionPlaneCurve> planes = detect.HorizontalPlanes.Concat(detect.ProjectionPlanes).ToList();
+                if (detect.ProjectNodesToStories)
+                    foreach (IfcBuildingStorey storey in db.Objects.OfType<IfcBuildingStorey>())
+                    {
+                        Plane plane = storey.ElevationPlane;
+                        plane.Transform(toOptions);
+                        planes.Add(new IfcStructuralAnalysisModel.ProjectionPlaneCurve(plane, detect.VerticalTolerance));
+                    }
+                if (detect.ProjectNodesToGrids)
+                    foreach (IfcGrid grid in db.Objects.OfType<IfcGrid>())
+                        foreach (IfcGridAxis gridAxis in grid.mUAxes.Concat(grid.mVAxes).Concat(grid.mWAxes).Where(x => x.AxisCurve != null))
+                        {
+                            // A node near the axis in plan is moved onto the vertical plane through it.
+                            Curve c = gridAxis.AxisCurve.Curve(db.Tolerance);
+                            Line line = new Line(c.PointAtStart, c.PointAtEnd);
+                            line.Transform(toOptions * grid.PlacementTransform());
+                            planes.Add(new IfcStructuralAnalysisModel.ProjectionPlaneCurve(new Plane(line.From, line.Direction, Vector3d.ZAxis), detect.NodeSeekTolerance));
+                        }
+                List<int[]> members = new List<int[]>();
                 foreach (IfcBuiltElement element in db.Objects.OfType<IfcBuiltElement>().Where(x => (x is IfcBeam || x is IfcColumn) && options.Accepts(x)))
                 {
                     if (sam != null && element.StructuralMembers.Any()) continue;
                     Line axis = PhysicalAxis(element);
                     if (!axis.IsValid || axis.Length < db.Tolerance) continue;
-                    axis.Transform(Transform.Scale(Point3d.Origin, scale));
-                    ROBOTNode a = data.GetOrAddRobotNode(axis.From), b = data.GetOrAddRobotNode(axis.To);
+                    axis.Transform(toOptions);
+                    ROBOTNode a = DetectNode(data, axis.From, planes, detect, s, element is IfcColumn), b = DetectNode(data, axis.To, planes, detect, s, element is IfcColumn);
+                    if (a == b) continue;
                     IfcTypeObject type = element.RelatingType;
                     IfcMaterialSelect ms = element.MaterialSelect() ?? (type == null ? null : type.MaterialSelect);
-                    RobotBar bar = new RobotBar(data.Bars.NextIndex(1), Section(model, ms, element.Name, element.Guid, options), a.Id, b.Id);
-                    data.AddBar(bar);
+                    members.Add(new[] { Section(model, ms, element.Name, element.Guid, options), a.Id, b.Id });
+                }
+                // Each member becomes one bar, or with Split one bar between each two nodes lying on it (within the flex tolerance of its axis).
+                foreach (int[] m in members)
+                {
+                    Line axis = new Line(data.RobotNodes[m[1]].ModelPoint, data.RobotNodes[m[2]].ModelPoint);
+                    List<int> nodeIds = new List<int> { m[1] };
+                    if (detect.SplitMembersToElements)
+                        nodeIds.AddRange(data.RobotNodes.Where(n => n.Id != m[1] && n.Id != m[2] && axis.DistanceTo(n.ModelPoint, true) <= detect.FlexTolerance * s)
+                            .Select(n => new { n.Id, t = axis.ClosestParameter(n.ModelPoint) }).Where(x => x.t > 0 && x.t < 1).OrderBy(x => x.t).Select(x => x.Id));
+                    nodeIds.Add(m[2]);
+                    for (int i = 1; i < nodeIds.Count; i++)
+                        data.AddBar(new RobotBar(data.Bars.NextIndex(1), m[0], nodeIds[i - 1], nodeIds[i]));
                 }
             }
+        }
+        /// <summary>
+        /// The node at a physical member's end p (in the options' units): p is moved onto each plane within its tolerance,
+        /// then meets the nearest node within the plan radius and vertical range, else a new node; a column's end on a restraint plane is pinned.
+        /// </summary>
+        private static ROBOTNode DetectNode(ModelData data, Point3d p, List<IfcStructuralAnalysisModel.ProjectionPlaneCurve> planes, IfcStructuralAnalysisModel.DetectOptions detect, double s, bool column)
+        {
+            foreach (IfcStructuralAnalysisModel.ProjectionPlaneCurve plane in planes)
+                plane.Project(ref p);
+            p *= s;
+            ROBOTNode node = data.RobotNodes.Where(n => new Vector3d(n.ModelPoint.X - p.X, n.ModelPoint.Y - p.Y, 0).Length <= detect.NodeSeekTolerance * s && Math.Abs(n.ModelPoint.Z - p.Z) <= detect.VerticalTolerance * s)
+                .OrderBy(n => n.ModelPoint.DistanceTo(p)).FirstOrDefault() ?? data.GetOrAddRobotNode(p);
+            Point3d q = node.ModelPoint / s;
+            if (column && detect.RestraintPlanes.Any(x => x.Project(ref q)))
+                node.Restraint = new StructNodeRestraint(true, true, true, false, false, false);
+            return node;
         }
         private static int Node(ModelData data, IfcStructuralPointConnection pc, double scale)
         {
@@ -285,7 +340,10 @@ namespace ZenviNia.Ifc
                 load = new StructLoadNode(target, caseId, 0, f.Force, f.Moment);
             else if (activity.AppliedLoad is IfcStructuralLoadLinearForce lf && bars.TryGetValue(item.StepId, out target) && activity is IfcStructuralCurveAction ca)
                 load = new StructLoadBeamUDL(target.ToString(), caseId, activity.GlobalOrLocal != IfcGlobalOrLocalEnum.GLOBAL_COORDS, ca.Projected, lf.LinearForce);
-            if (load == null) return;
+            if (load != null) AddLoad(data, load);
+        }
+        private static void AddLoad(ModelData data, StructLoad load)
+        {
             load.crk = data.Loads.byq(1);
             data.Loads.Add(load);
         }
