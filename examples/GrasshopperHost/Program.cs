@@ -59,6 +59,7 @@ namespace GrasshopperHost
             Add("ggCreateSectionPropNonPrismatic", "Taper", "C30/37", section, column);
             Add("ggGenerateNumeric", "Explicit", "S355", 0.01, 1e-5, 2e-4, 1e-4);
             Add("ggCreateSectionProperty", tee, "T300", "S355");
+            Add("ggNominateSectionProperty", "IPE 300");
             var release = Add("ggRelease", "Pinned", null, null, null, null, true, true);
             Add("ggBarRelease", "Pinned end", null, null, null, null, null, null, null, null, null, null, true, true);
             var hinge = Add("ggRobotCreateLinearRelease", "Hinge");

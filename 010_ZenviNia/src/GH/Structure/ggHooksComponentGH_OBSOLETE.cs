@@ -80,6 +80,41 @@ namespace ZenviNia.GH.Structure
         }
 
         /// <summary>
+        /// This is the method that actually does the work.
+        /// </summary>
+        /// <param name="DA">The DA object can be used to retrieve data from input parameters and 
+        /// to store data in output parameters.</param>
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            string str = "";
+            if (DA.GetData(0, ref str))
+            {
+                // A section of this name already in the model is given as it is; it is not this
+                // component's to release.
+                RobotSect sect = ggGHUtil.findSection(str);
+                if (sect == null)
+                {
+                    StructPropSec.Parameters prms = new StructPropSec.Parameters();
+                    IGH_Goo iprofgoo = null;
+                    // The profile only shapes the preview. Without one, the section carries its
+                    // name alone, and the template model supplies the rest.
+                    if (DA.GetData(1, ref iprofgoo))
+                        sect = ggCreateSectionProperty.allocateSection(iprofgoo, str, null, prms);
+                    else
+                        sect = ggGHUtil.allocateSection("", str, null, prms);
+                    if (sect == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Profile not recognized");
+                        return;
+                    }
+                    sect.Status = StructObj.STATUS.Existing;
+                    mExistData.Add(sect.ID);
+                }
+                DA.SetData(0, new GH_StructPropSec(sect));
+            }
+        }
+
+        /// <summary>
         /// Gets the unique ID for this component. Do not change this ID after release
         /// </summary>
         public override Guid ComponentGuid => new Guid("7c04d1db-39e6-4ee7-ad38-386ae436f32d");
@@ -146,6 +181,64 @@ namespace ZenviNia.GH.Structure
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
             pManager.AddGenericParameter("Section Property ", "P", "Section Property", GH_ParamAccess.item);
+        }
+
+        /// <summary>
+        /// This is the method that actually does the work.
+        /// </summary>
+        /// <param name="DA">The DA object is used to retrieve from inputs and store in outputs.</param>
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            IGH_Goo iprofgoo = null;
+            string name = "";
+            if (DA.GetData(0, ref iprofgoo))
+            {
+                DA.GetData(1, ref name);
+                IGH_Goo m = null;
+                if (DA.GetData(2, ref m))
+                {
+                    StructMaterial material = null;
+                    GH_StructMaterial goo = m as GH_StructMaterial;
+                    if (goo != null)
+                        material = goo.Value;
+                    else
+                    {
+                        string mat = m.ToString();
+                        if (string.IsNullOrEmpty(mat))
+                        {
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid Material");
+                            return;
+                        }
+                        material = new StructMaterial(0, mat);
+                    }
+                    StructPropSec.Parameters prms = new StructPropSec.Parameters();
+                    DA.GetData(3, ref prms.dfs);
+                    RobotSect sect = allocateSection(iprofgoo, name, material, prms);
+                    if (sect == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Profile not recognized");
+                        return;
+                    }
+                    // The ID is recorded so that ClearData can release the section on the next
+                    // solution.
+                    mExistData.Add(sect.ID);
+                    DA.SetData(0, new GH_StructPropSec(sect));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Allocates a section from a profile shape, a planar curve or surface, or a profile text.
+        /// </summary>
+        internal static RobotSect allocateSection(IGH_Goo profile, string name, StructMaterial material, StructPropSec.Parameters prms)
+        {
+            GH_StructProfileShape shape = profile as GH_StructProfileShape;
+            if (shape != null)
+                return ggGHUtil.allocateSection(shape.Value, name, material, prms);
+            GeometryBase geo = profile.ScriptVariable() as GeometryBase;
+            if (geo != null)
+                return ggGHUtil.allocateSection(geo, name, material, prms);
+            return ggGHUtil.allocateSection(profile.ToString(), name, material, prms);
         }
 
         /// <summary>
