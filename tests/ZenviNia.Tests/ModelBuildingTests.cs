@@ -40,5 +40,30 @@ namespace ZenviNia.Tests
                 Assert.Equal(4, ggGHUtil.ActiveModel.chb.cmc.Count(s => s != null && !s.crp));
             }
         }
+
+        [Fact]
+        public void RecomputesReleaseWhatTheLastSolutionAllocated()
+        {
+            using (new Licensed())
+            {
+                var d = ggGHUtil.ActiveModel.chb;
+                var material = Licensed.Comp<ggNominateMaterial>("C30/37", 1);
+                var numeric = Licensed.Comp<ggGenerateNumeric>("Explicit", "S355", 0.01, 1e-5, 2e-4, 1e-4);
+                var n1 = Licensed.Comp<ggCreateOrFindNode>(new Point3d(0, 0, 0));
+                var n2 = Licensed.Comp<ggCreateOrFindNode>(new Point3d(4, 0, 0));
+                var bar = Licensed.Comp<ggCreateBeam>(1, n1, n2);
+                var list = Licensed.Comp<ggCreateList>(bar, "Bars");
+                var lc = Licensed.Comp<ggLoadCase>("Live", 1, 0, 0);
+                var one = Licensed.Comp<brasatecLoadBeamLackOfFit>(lc, bar, 0.001);
+                var group = Licensed.Comp<brasatecLoadBeamLackOfFit>(lc, list, 0.001);
+                Func<int[]> counts = () => new[] { d.cms.Count(x => x != null), d.cmc.Count(x => x != null && !x.crp), d.cmx.Count(x => x != null) };
+                int[] before = counts();
+                var doc = Licensed.Solve(material, numeric, n1, n2, bar, list, lc, one, group);
+                // one material, one section and two loads more, and no more on the next solution
+                Assert.Equal(before.Zip(new[] { 1, 1, 2 }, (a, b) => a + b), counts());
+                doc.NewSolution(true);
+                Assert.Equal(before.Zip(new[] { 1, 1, 2 }, (a, b) => a + b), counts());
+            }
+        }
     }
 }

@@ -74,9 +74,8 @@ namespace ZenviNia.GH.Structure
                                 // becomes 0.005.
                                 StructLoad ssp = ggGHUtil.allocateLoadBeamDilation(sl, gk.Value as StructLoadCase, GGRhino.GGRhino.mScaleFromCAD * gdil.Value, ga.Value);
                                 GH_StructLoad s = new GH_StructLoad(ssp);
+                                mExistData.Add(ssp.ID);
                                 DA.SetData(0, s);
-                                // Loads made from a list are not added to mExistData, so ClearData
-                                // does not pass them to clearLoads.
                                 return;
                             }
                         }

@@ -34,6 +34,17 @@ namespace ZenviNia.GH.Structure
         public override GH_Exposure Exposure => GH_Exposure.quarternary;
 
         /// <summary>
+        /// Releases the sections of the last solution before clearing
+        /// </summary>
+        public override void ClearData()
+        {
+            for (int i = 0; i < mExistData.Count; i++)
+                ggGHUtil.releaseSectionProperty(mExistData[i]);
+            mExistData.Clear();
+            base.ClearData();
+        }
+
+        /// <summary>
         /// Registers Input Parameters
         /// </summary>
         protected override void RegisterInputParams(GH_InputParamManager pManager)

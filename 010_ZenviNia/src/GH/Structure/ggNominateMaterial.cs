@@ -21,6 +21,13 @@ namespace ZenviNia.GH.Structure
         {
         }
         public override GH_Exposure Exposure => GH_Exposure.secondary;
+        public override void ClearData()
+        {
+            for (int i = 0; i < mExistData.Count; i++)
+                ggGHUtil.releaseMaterial(mExistData[i]);
+            mExistData.Clear();
+            base.ClearData();
+        }
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddTextParameter("Name", "N", "Name for Property", GH_ParamAccess.item);
@@ -42,9 +49,9 @@ namespace ZenviNia.GH.Structure
                 StructMaterial sm = new StructMaterial(0, name);
                 // The catalogue flag is set before allocateMaterial is called.
                 sm.IsCatalouge = true;
-                // The material is allocated before its type is set, and its ID is never added to
-                // mExistData, so ClearData does not release it.
-                ggGHUtil.allocateMaterial(sm, false);
+                // The material is allocated before its type is set. Its ID is recorded so that
+                // ClearData can release it before the next solution.
+                mExistData.Add(ggGHUtil.allocateMaterial(sm, false));
                 int type = 0;
                 if (DA.GetData(1, ref type))
                 {
