@@ -65,5 +65,38 @@ namespace ZenviNia.Tests
                 Assert.Equal(before.Zip(new[] { 1, 1, 2 }, (a, b) => a + b), counts());
             }
         }
+
+        [Fact]
+        public void MovedBarKeepsItsOrientation()
+        {
+            using (new Licensed())
+            {
+                var atts = Licensed.Comp<ggBeamAtts>(null, new Vector3d(0, 0, 0.5), new Vector3d(0, 0, 0.5));
+                var bar = Licensed.Comp<ggCreateBeam>(1, new Point3d(0, 0, 0), new Point3d(4, 0, 0), null, 270.0, atts);
+                var move = Licensed.Comp<ggTransformStructure>(Transform.Translation(0, 5, 0), bar);
+                Licensed.Solve(atts, bar, move);
+                // the copy of a bar offset from its nodes, moved along y: local z stays (0, 1, 0), roll 270
+                var b = Licensed.One<GH_Beam>(move).Value;
+                Assert.True((b.OrientationPlane().ZAxis - new Vector3d(0, 1, 0)).Length < 1e-9, b.OrientationPlane().ZAxis.ToString());
+                Assert.Equal(270, ((StructElem)b).mSectRotation, 9);
+            }
+        }
+
+        [Fact]
+        public void MeshTrianglesAreNumberedFromTheLowElementId()
+        {
+            using (new Licensed())
+            {
+                var mesh = new Mesh();
+                foreach (var v in new[] { new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(1, 1, 0), new Point3d(0, 1, 0), new Point3d(2, 0, 0) }) mesh.Vertices.Add(v);
+                mesh.Faces.AddFace(0, 1, 2, 3);
+                mesh.Faces.AddFace(1, 4, 2);
+                var prop = Licensed.Comp<ggROBOTCreateProp2d>("Slab200", 0.2, "C30/37");
+                var options = Licensed.Comp<ggFEGenOptions>(null, null, null, 200);
+                var fe = Licensed.Comp<ggFEConvMesh>(prop, mesh, null, null, options);
+                Licensed.Solve(prop, options, fe);
+                Assert.Equal(new[] { 200, 201 }, Licensed.Out(fe).Select(g => ((GH_FiniteElem)g).Value.ID));
+            }
+        }
     }
 }

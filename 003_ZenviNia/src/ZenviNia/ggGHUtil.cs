@@ -810,9 +810,6 @@ namespace ZenviNia
                 node = ActiveModel.chb.cml[newbe.dwc[0]];
                 if(node == null)
                     return null;
-                Point3d pt = node.ModelPoint;
-                pt.Transform(GGRhino.GGRhino.mXformToCAD); pt.Transform(xform); pt.Transform(GGRhino.GGRhino.mXformFromCAD);
-                Point3d startPt = pt;
                 // Each end is replaced by a transformed copy of its node, so the original beam
                 // keeps its own nodes.
                 newbe.dwc[0] = TransformNode(node, loNode, xform, tol).ID;
@@ -829,13 +826,10 @@ namespace ZenviNia
                 else
                 {
                     // Without an orientation node, the orientation is carried across by
-                    // transforming a point one unit along the old frame's Z axis. The new vector
-                    // is measured from the transformed start point.
+                    // transforming the old frame's Z axis as a vector.
                     Plane frm = be.OrientationPlane();
-                    pt = GGRhino.GGRhino.mScaleToCAD * (frm.Origin + frm.ZAxis);
-                    pt.Transform(xform);
-                    pt = GGRhino.GGRhino.mScaleFromCAD * pt;
-                    Vector3d v = pt - startPt;
+                    Vector3d v = frm.ZAxis;
+                    v.Transform(xform);
                     newbe.SetOrientationVector(v, 0);
                 }
                 return newbe;
@@ -1322,7 +1316,7 @@ namespace ZenviNia
                     // A triangle with repeated nodes is rejected with null rather than stored as a
                     // degenerate element.
                     if (i1 == i2 || i1 == i3 || i2 == i3) return null;
-                    ActiveModel.chb.coj(p2 = new SurfaceElement(ActiveModel.chb.cne.byq(1), propID, new int[] { i1, i2, i3 }));
+                    ActiveModel.chb.coj(p2 = new SurfaceElement(ActiveModel.chb.cne.byq(lowElem), propID, new int[] { i1, i2, i3 }));
                     if (orientNode != null)
                     {
                         p2.dwb = orientNode.ID;
