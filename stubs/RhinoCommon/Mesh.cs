@@ -145,7 +145,8 @@ namespace Rhino.Geometry
     }
     public static Mesh[] CreateFromBrep(Brep brep, MeshingParameters meshingParameters)
     {
-      if (brep == null) return null; var r = brep._faces.Select(f => BrepMesher.MeshFace(f, meshingParameters?.GridMinCount ?? 16)).Where(m => m != null).ToArray(); return r.Length == 0 ? null : r;
+      if (brep == null) return null; var r = brep._faces.Select(f => BrepMesher.MeshFace(f, meshingParameters?.GridMinCount ?? 16)).Where(m => m != null).ToArray();
+      double max = meshingParameters?.MaximumEdgeLength ?? 0; if (max > 0) foreach (var m in r) BrepMesher.Split(m, max); return r.Length == 0 ? null : r;
     }
   }
 
@@ -191,6 +192,34 @@ namespace Rhino.Geometry
         m.Vertices.CullUnused(); if (m._f.Count == 0) return null;
       }
       if (f._rev) m.Flip(true, true, true); return m;
+    }
+    /// <summary>
+    /// Splits faces (as triangles) at the midpoints of their longest edges until no edge is longer than max. An edge is split
+    /// with every face on it, so no vertex hangs, and only when it is itself too long, so faces sharing a brep edge split it alike.
+    /// </summary>
+    internal static void Split(Mesh m, double max)
+    {
+      var t = new List<int[]>(); foreach (var f in m._f) { t.Add(new[] { f.A, f.B, f.C }); if (f.IsQuad) t.Add(new[] { f.A, f.C, f.D }); }
+      double Len((int a, int b) e) => m._v[e.a].DistanceTo(m._v[e.b]);
+      while (true)
+      {
+        var on = new Dictionary<(int, int), List<int>>();
+        for (int i = 0; i < t.Count; i++) for (int k = 0; k < 3; k++) { int a = t[i][k], b = t[i][(k + 1) % 3]; var e = a < b ? (a, b) : (b, a); if (!on.TryGetValue(e, out var l)) on[e] = l = new List<int>(); l.Add(i); }
+        var longs = on.Keys.Where(e => Len(e) > max).OrderByDescending(Len).ToList(); if (longs.Count == 0) break;
+        // Longest first; a face is split once a round, at its longest edge (a face passed over keeps it for the next round).
+        var done = new HashSet<int>();
+        foreach (var e in longs)
+        {
+          bool skip = on[e].Any(done.Contains); foreach (int i in on[e]) done.Add(i); if (skip) continue;
+          int mid = m._v.Count; m._v.Add((m._v[e.Item1] + m._v[e.Item2]) / 2);
+          foreach (int i in on[e])
+          {
+            var f = t[i]; int k = 0; while (!((f[k] == e.Item1 && f[(k + 1) % 3] == e.Item2) || (f[k] == e.Item2 && f[(k + 1) % 3] == e.Item1))) k++;
+            t[i] = new[] { f[k], mid, f[(k + 2) % 3] }; t.Add(new[] { mid, f[(k + 1) % 3], f[(k + 2) % 3] });
+          }
+        }
+      }
+      m._f = t.Select(f => new MeshFace(f[0], f[1], f[2])).ToList(); m._c.Clear(); m._n.Clear(); m._ngons.Clear();
     }
     static Vector3d AreaNormal(Mesh m) { var n = Vector3d.Zero; var v = m.Vertices; foreach (var f in m._f) foreach (var (a, b, c) in f.Triangles(v)) n += Vector3d.CrossProduct(b - a, c - a); return n; }
     /// <summary>Ear clipping of an outer polygon with holes (bridged in), in the plane's coordinates.</summary>

@@ -98,5 +98,23 @@ namespace ZenviNia.Tests
                 Assert.Equal(new[] { 200, 201 }, Licensed.Out(fe).Select(g => ((GH_FiniteElem)g).Value.ID));
             }
         }
+
+        [Fact]
+        public void BrepMeshingHonoursSizeAndPoints()
+        {
+            using (new Licensed())
+            {
+                var brep = Brep.CreateFromCornerPoints(new Point3d(0, 0, 0), new Point3d(2, 0, 0), new Point3d(2, 2, 0), new Point3d(0, 2, 0), 0.001);
+                var prop = Licensed.Comp<ggROBOTCreateProp2d>("Slab200", 0.2, "C30/37");
+                var coarse = Licensed.Comp<ggFEMeshBrep>(prop, brep, 1.0);
+                var fine = Licensed.Comp<ggFEMeshBrep>(prop, brep, 0.5, new object[] { new Point3d(0.3, 0.7, 0), new Point3d(5, 5, 0) });
+                Licensed.Solve(prop, coarse, fine);
+                // edges of at most 1 and 0.5: 16 and 64 triangles; the point on the brep splits its triangle in three
+                Assert.Equal(16, Licensed.Out(coarse).Count);
+                Assert.Equal(66, Licensed.Out(fine).Count);
+                Assert.Contains(Licensed.Out(fine, 1), g => ((GH_Node)g).Value.ModelPoint.DistanceTo(new Point3d(0.3, 0.7, 0)) < 1e-6);
+                Assert.DoesNotContain(Licensed.Out(fine, 1), g => ((GH_Node)g).Value.ModelPoint.X > 2);
+            }
+        }
     }
 }

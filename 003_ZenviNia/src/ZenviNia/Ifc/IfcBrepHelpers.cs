@@ -229,11 +229,50 @@ namespace ZenviNia
         internal static Mesh bir(Brep brep, List<Point3d> points, double edgeLength, MeshOptions options, ref string message)
         {
             if (brep == null) { message = "No brep"; return null; }
-            MeshingParameters mp = new MeshingParameters() { Tolerance = options.Tolerance, MaximumEdgeLength = edgeLength, MinimumEdgeLength = options.bjb };
+            MeshingParameters mp = new MeshingParameters() { Tolerance = options.Tolerance, MaximumEdgeLength = options.bja ? edgeLength : 0, MinimumEdgeLength = options.bjb };
             Mesh m = Combine(Mesh.CreateFromBrep(brep, mp));
             if (m == null) { message = "Meshing failed"; return null; }
             m.Vertices.CombineIdentical(true, true);
+            if (points != null && options.bjd)
+                foreach (Point3d p in points)
+                    if (brep.ClosestPoint(p, out Point3d cp, out _, out _, out _, options.Tolerance, out _))
+                        AddVertex(m, cp, options.Tolerance);
             return m;
+        }
+        /// <summary>Makes the point a vertex: each face it lies in is split into triangles from it to the face's edges it is not on.</summary>
+        static void AddVertex(Mesh m, Point3d p, double tol)
+        {
+            Point3d[] v = m.Vertices.ToPoint3dArray();
+            if (v.Any(x => x.DistanceTo(p) <= tol))
+                return;
+            int iv = -1, count = m.Faces.Count;
+            for (int i = 0; i < count; i++)
+            {
+                MeshFace f = m.Faces[i];
+                int[] c = f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C };
+                bool[] onEdge = c.Select((x, k) => new Line(v[x], v[c[(k + 1) % c.Length]]).DistanceTo(p, true) <= tol).ToArray();
+                if (!onEdge.Any(x => x) && !Enumerable.Range(1, c.Length - 2).Any(k => InTriangle(p, v[c[0]], v[c[k]], v[c[k + 1]], tol)))
+                    continue;
+                if (iv < 0)
+                    iv = m.Vertices.Add(p);
+                bool first = true;
+                for (int k = 0; k < c.Length; k++)
+                {
+                    if (onEdge[k]) continue;
+                    MeshFace tri = new MeshFace(c[k], c[(k + 1) % c.Length], iv);
+                    if (first) m.Faces[i] = tri; else m.Faces.AddFace(tri.A, tri.B, tri.C);
+                    first = false;
+                }
+            }
+        }
+        static bool InTriangle(Point3d p, Point3d a, Point3d b, Point3d c, double tol)
+        {
+            Vector3d n = Vector3d.CrossProduct(b - a, c - a);
+            double n2 = n * n;
+            if (n2 == 0 || Math.Abs((p - a) * n) > tol * Math.Sqrt(n2))
+                return false;
+            double u = Vector3d.CrossProduct(c - b, p - b) * n / n2, w = Vector3d.CrossProduct(a - c, p - c) * n / n2;
+            return u >= 0 && w >= 0 && u + w <= 1;
         }
     }
 }
