@@ -2726,7 +2726,7 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoadBeamPoint sload = new StructLoadBeamPoint(elems.Def, lc.crk, local, pos, load);
+            StructLoadBeamPoint sload = new StructLoadBeamPoint(elems.Def, lc.crk, !local, pos, load);
             sload.crk = ActiveModel.chb.cmx.byq(1);
             ActiveModel.chb.cmx.Add(sload);
             return sload;
@@ -2739,7 +2739,7 @@ namespace ZenviNia
             int iid = ActiveModel.chb.cmx.byq(1);
             int maxelem = elem.ID;
 
-            StructLoadBeamPoint sload = new StructLoadBeamPoint(maxelem.ToString(), lc.crk, local, pos, load);
+            StructLoadBeamPoint sload = new StructLoadBeamPoint(maxelem.ToString(), lc.crk, !local, pos, load);
             sload.crk = iid;
             ActiveModel.chb.cmx.Add(sload);
             return sload;

@@ -866,20 +866,20 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           SurfaceElement surface = this.chb.Surfaces[index];
           if (surface != null && (a_options.BakeAll || surface.Status == StructObj.STATUS.ACTIVE))
           {
-            surface.crk = l++;
+            surface.Number = l++;
             RobotNumbersArray robotNumbersArray = new RobotNumbersArrayClass();
             int upperBound = surface.dwc.Length;
             // Host number arrays are 1-based, so index2 - 1 maps to the 0-based dwc.
             robotNumbersArray.SetSize(upperBound);
             for (int index2 = 1; index2 <= upperBound; ++index2)
               robotNumbersArray.Set(index2, surface.dwc[index2 - 1]);
-            finiteElems?.Create(surface.crk, (IRobotNumbersArray) robotNumbersArray, false);
+            finiteElems?.Create(surface.Number, (IRobotNumbersArray) robotNumbersArray, false);
             // Only surfaces with LocalIndex <= 0 are gathered into panel objects.
             if (surface.LocalIndex <= 0)
             {
               flag2 = true;
               if (flag1)
-                intListList[surface.dwa].Add(surface.crk);
+                intListList[surface.dwa].Add(surface.Number);
             }
           }
         }
@@ -1062,7 +1062,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
 
   /// <summary>
   /// Host only. Node lists use their own text. Element and region lists are rebuilt from the
-  /// current numbers (crk) of the referenced bars or panels, sorted by index.
+  /// current numbers (crk, Number) of the referenced bars or panels, sorted by index.
   /// </summary>
   private void BakeGroups(StructureAnalysisModel.BakeOptions a_options)
   {
@@ -1102,7 +1102,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           {
             RobotPanel robotPanel = cnj.qyq.chb.cnt[index2];
             if (robotPanel != null)
-              str = str + StringTable.qtp(17434) + robotPanel.crk.ToString();
+              str = str + StringTable.qtp(17434) + robotPanel.Number.ToString();
           }
           DelimitedStructList list = new DelimitedStructList(0, "", str.Substring(1), StructListType.REGION);
           robotGroupServer.Create((IRobotObjectType) 4, cnj.crm, list.dpy, ggBasic.ToRGB(cnj.crq));
@@ -3100,7 +3100,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         values3.Add(cms.ToString());
       }
     }
-    // Materials are added to vMaterials, but their lines are not added to the result.
+    stringListList.Add(values3);
     int last6 = this.chb.cmd.Last;
     List<string> values4 = new List<string>(last6 + 1);
     for (int index = 1; index <= last6; ++index)
@@ -3126,17 +3126,17 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     }
     stringListList.Add(values5);
     int last9 = this.chb.Surfaces.Last + 1;
+    List<string> values6 = new List<string>(last9);
     for (int num2 = 1; num2 < last9; ++num2)
     {
       SurfaceElement surface = this.chb.Surfaces[num2];
       if (surface != null)
       {
         vStructFiniteElements.Add((IStructFiniteElement) surface);
-        // Surface lines are appended to the bar list, and that same list is added a second time.
-        values5.Add(surface.ToString());
+        values6.Add(surface.ToString());
       }
     }
-    stringListList.Add(values5);
+    stringListList.Add(values6);
     int last10 = this.chb.Lists.Last;
     List<string> values7 = new List<string>(last10 + 1);
     for (int index = 1; index <= last10; ++index)

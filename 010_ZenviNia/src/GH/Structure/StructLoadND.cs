@@ -74,8 +74,8 @@ namespace ZenviNia.GH.Structure
             // every enum cast below.
             if (DA.GetData(2, ref iIn)) { try { type = (StructLoadCase.TYPE)iIn; } catch (Exception) { } }
 
-            // Footfall cases always use NATURE.NONE here. The modal component uses MODAL instead.
-            StructLoadCase.NATURE nature = StructLoadCase.NATURE.NONE;
+            // Footfall cases are always tagged NATURE.DYNAMIC_FOOTFALL, whatever type is chosen.
+            StructLoadCase.NATURE nature = StructLoadCase.NATURE.DYNAMIC_FOOTFALL;
 
             iIn = 0;
             FootfallParameters.EXICITATIONMETHOD exitationMethod = FootfallParameters.EXICITATIONMETHOD.RESONANT_BUILDUP_BRASATEC_METHOD;

@@ -56,6 +56,8 @@ namespace ZenviNia.Structure
         internal static NumberFormatInfo ni => ggBasic.ni;
 
         internal int mID;
+        /// <summary>Robot's number of the object, given by the bake; until then its own number.</summary>
+        internal int mNumber;
         internal string mName = "";
         internal Color mColor = Color.Empty;
         internal bool crp;
@@ -67,7 +69,7 @@ namespace ZenviNia.Structure
 
         public int ID { get => mID; set => mID = value; }
         public int Index { get => mID; set => mID = value; }
-        public int Number { get => mID; set => mID = value; }
+        public int Number { get => mNumber != 0 ? mNumber : mID; set => mNumber = value; }
         public int Id { get => mID; set => mID = value; }
         internal int crk { get => mID; set => mID = value; }
         internal int mId { get => mID; set => mID = value; }

@@ -112,7 +112,7 @@ namespace ZenviNia.Structure.ROBOT
         {
             // The panel number is taken from the server's next free number before creation and
             // reassigned after, since the server may store the object under another number.
-            this.crk = server.FreeNumber;
+            this.Number = server.FreeNumber;
             if (this.mPerimeter != null)
             {
                 // Robot point arrays are 1-based, so point i of the perimeter goes to slot i + 1;
@@ -122,16 +122,16 @@ namespace ZenviNia.Structure.ROBOT
                 {
                     Point3d point = this.mPerimeter[i]; points.Set(i + 1, point.X, point.Y, point.Z);
                 }
-                server.CreateContour(this.crk, points);
+                server.CreateContour(this.Number, points);
             }
             else
             {
                 IRobotSelection selection = selections.Create(IRobotObjectType.I_OT_FINITE_ELEMENT);
                 for (int m = 0; m < this.ElementIds.Count; m++)
-                    selection.AddOne(ModelContext.chb.cne[this.ElementIds[m]].crk);
+                    selection.AddOne(ModelContext.chb.cne[this.ElementIds[m]].Number);
                 string text = selection.ToText();
-                RobotNumbersCollection numbers = server.CreateOnFiniteElems(text, this.crk);
-                IRobotDataObject dataObject = server.Get(this.crk);
+                RobotNumbersCollection numbers = server.CreateOnFiniteElems(text, this.Number);
+                IRobotDataObject dataObject = server.Get(this.Number);
                 if (dataObject != null)
                 {
                     RobotObjObject created = dataObject as RobotObjObject;
@@ -141,14 +141,14 @@ namespace ZenviNia.Structure.ROBOT
                     created.SetLabel(IRobotLabelType.I_LT_PANEL_THICKNESS, this.Label);
                     created.Update();
                     parameters.SetParam(created.UniqueId, StringTable.qtp(22815), StringTable.qtp(22820));
-                    this.crk = created.Number;
-                    RobotObjObject stored = (RobotObjObject)server.Get(this.crk);
+                    this.Number = created.Number;
+                    RobotObjObject stored = (RobotObjObject)server.Get(this.Number);
                     stored.Main.Attribs.Meshed = Convert.ToInt32(true);
                     return created;
                 }
                 return null;
             }
-            RobotObjObject obj = (RobotObjObject)server.Get(this.crk);
+            RobotObjObject obj = (RobotObjObject)server.Get(this.Number);
             obj.Initialize();
             if (this.isCladding)
             {
@@ -180,7 +180,7 @@ namespace ZenviNia.Structure.ROBOT
             // The outlines are handed back through the caller's list rather than created as
             // openings here.
             obj.Update(); outlines.AddRange(this.Outlines);
-            this.crk = obj.Number;
+            this.Number = obj.Number;
             if (this.EdgeSupports != null)
             {
                 foreach (RobotEdgeSupport support in this.EdgeSupports)
@@ -229,7 +229,7 @@ namespace ZenviNia.Structure.ROBOT
                                     if ((d11 < tolerance && d22 < tolerance) || (d12 < tolerance && d21 < tolerance))
                                         edge.SetLabel(IRobotLabelType.I_LT_SUPPORT, supportLabel);
                                 }
-                                ggBasic.printMessage(StringTable.qtp(22566) + (index + 1).ToString() + StringTable.qtp(22726) + this.crk.ToString());
+                                ggBasic.printMessage(StringTable.qtp(22566) + (index + 1).ToString() + StringTable.qtp(22726) + this.Number.ToString());
                             }
                         }
                     }
@@ -260,7 +260,7 @@ namespace ZenviNia.Structure.ROBOT
                             {
                                 // The first edge matching the segment in either direction gets the
                                 // release, and the search stops there.
-                                server.LinearReleases.Set(this.crk, k, this.crk, 1, releaseLabel); break;
+                                server.LinearReleases.Set(this.Number, k, this.Number, 1, releaseLabel); break;
                             }
                         }
                     }
@@ -293,7 +293,7 @@ namespace ZenviNia.Structure.ROBOT
         { this.BaseCircle = baseCircle; this.Radius = radius; this.HasTopCap = hasTopCap; this.HasBottomCap = hasBottomCap; this.IsClosed = isClosed; this.RadialDivisions = radialDivisions; this.HeightDivisions = heightDivisions; }
         internal override RobotObjObject CreateRobotObject(RobotObjObjectServer server, RobotComponentFactory factory, IRobotParamServer parameters, IRobotLabelServer labels, RobotSelectionFactory selections, List<Polyline> outlines)
         {
-            this.crk = server.FreeNumber;
+            this.Number = server.FreeNumber;
             // Robot defines the cylinder from five points; three on the base circle at 0, a
             // quarter turn and a half turn, and one along the axis, leaving slot 5 unset.
             RobotPointsArray points = new RobotPointsArray(); points.SetSize(5); Point3d point = this.BaseCircle.PointAt(0.0);
@@ -306,7 +306,7 @@ namespace ZenviNia.Structure.ROBOT
             // 3 and normal Z it is 3 units above the centre.
             point = this.BaseCircle.Plane.Origin + this.Radius * this.BaseCircle.Plane.Normal;
             points.Set(4, point.X, point.Y, point.Z);
-            return server.CreateCylinder(this.crk, points, this.HasTopCap, this.HasBottomCap, this.RadialDivisions, this.HeightDivisions, this.IsClosed);
+            return server.CreateCylinder(this.Number, points, this.HasTopCap, this.HasBottomCap, this.RadialDivisions, this.HeightDivisions, this.IsClosed);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace ZenviNia.Structure.Results
                     model.robM.FiniteElements.Add(new FiniteElement(i, 0, uids.ToArray()));
                 }
             }
-            ResultsExtract2dPrincipalStress psr = new ResultsExtract2dPrincipalStress(ids, mResultCase, ResultOptions, model);
+            ResultsExtract2dPrincipalStress psr = new ResultsExtract2dPrincipalStress(ids, mResultCase, ResultOptions, model) { mRobotNumbers = true };
             return psr.extractResult(a, b, c);
         }
     }

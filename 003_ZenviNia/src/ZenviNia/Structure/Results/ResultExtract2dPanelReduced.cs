@@ -26,9 +26,9 @@ namespace ZenviNia.Structure.Results
                 ROBOT.RobotPanel sa = mModel.mPanels[mIDs[i]];
                 // Panels with no reduced result are left out, so the returned list can be shorter
                 // than mIDs and its order follows mIDs.
-                RobotOM.IRobotFeResultReduced r = (rs.FiniteElems as RobotOM.IRobotFeResultServer).Reduced(sa.mIndex, mPosition, mCase);
+                RobotOM.IRobotFeResultReduced r = (rs.FiniteElems as RobotOM.IRobotFeResultServer).Reduced(sa.Number, mPosition, mCase);
                 if(r != null)
-                    lo.Add(new ResultPanelReduced(sa.mIndex, mCase, r));
+                    lo.Add(new ResultPanelReduced(sa.mIndex, mCase, r) { mCutPosition = mPosition });
             }
             return lo;
         }

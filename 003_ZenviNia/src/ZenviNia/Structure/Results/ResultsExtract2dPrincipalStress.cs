@@ -15,6 +15,8 @@ namespace ZenviNia.Structure.Results
     /// </summary>
     public class ResultsExtract2dPrincipalStress : ResultsExtract2d
     {
+        /// <summary>The ids are Robot's element numbers read back by the panel query, not the model's.</summary>
+        internal bool mRobotNumbers;
         public ResultsExtract2dPrincipalStress() : base() { }
         public ResultsExtract2dPrincipalStress(List<int> elements, int resultcase, Results2DOption opt, StructureAnalysisModel mb) : base(elements, resultcase, opt, mb) { }
         internal override List<object> extractResult(IRobotApplication a, RobotResultServer b, RobotObjObjectServer c)
@@ -35,7 +37,7 @@ namespace ZenviNia.Structure.Results
                 param.LayerArbitraryValue = ResultOptions.mArbitraryValue;
             for (int i = 0; i < indices.Count; i++)
             {
-                FiniteElement re = model.robM.FiniteElements[indices[i]];
+                SurfaceElement re = mRobotNumbers ? model.robM.FiniteElements[indices[i]] : model.robM.Surfaces[indices[i]];
                 // Null elements are skipped entirely, so the point and value lists can be shorter
                 // than indices.
                 if (re != null)

@@ -50,7 +50,7 @@ namespace ZenviNia.Structure.Results
 					footData.Add(rf);
 				}
 			}
-			return new List<object>() { new ResultSetFootfall(footData) };
+			return new List<object>() { new ResultSetFootfall(footData) { mCase = mResultCase.ToString() } };
 		}
 	}
 }
