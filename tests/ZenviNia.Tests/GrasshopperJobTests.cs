@@ -168,7 +168,7 @@ namespace ZenviNia.Tests
         {
             // ggGHUtil.allocateMaterial once its licence check has passed: number 0 asks for the next free one.
             StructMaterial Allocate(StructMaterial m) { if (m.crk == 0) m.crk = d.Materials.byq(1); d.Materials.Add(m); return m; }
-            var concrete = Allocate(new StructMaterial(0, "C30/37", 3.3e10, 0.2, 1.4e10, 2500, 1e-5, 0, StructMaterial.MaterialTypes.Concrete));
+            var concrete = Allocate(new StructMaterial(0, "C30/37", 3.3e10, 0.2, 1.4e10, 2500, 1e-5, 0, StructMaterial.MaterialTypes.CONCRETE));
             var steel = Allocate(new StructMaterial(0, "S355", 2.1e11, 0.3, 8.1e10, 7850, 1.2e-5, 0, StructMaterial.MaterialTypes.STEEL));
             var named = Allocate(new StructMaterial(7, "Kept"));
             Assert.Equal(new[] { 1, 2, 7 }, new[] { concrete.ID, steel.ID, named.ID });
@@ -189,7 +189,7 @@ namespace ZenviNia.Tests
             var column = Comp<ggCreateRCCOLUMNSection>(box, "C", "C30/37");
             var timber = Comp<ggCreateTimberBEAMSection>(box, "T", "GL24");
             var cable = Comp<ggCreateCableSection>("K", "S355", 0.001, 0, 2, 100.0);
-            var concreteCable = Comp<ggCreateCableSection>("K2", new GH_StructMaterial(new StructMaterial(0, "C", 3e10, 0.2, 0, 2500, 0, 0, StructMaterial.MaterialTypes.Concrete)), 0.001, 0, 2, 100.0);
+            var concreteCable = Comp<ggCreateCableSection>("K2", new GH_StructMaterial(new StructMaterial(0, "C", 3e10, 0.2, 0, 2500, 0, 0, StructMaterial.MaterialTypes.CONCRETE)), 0.001, 0, 2, 100.0);
             Solve(tee, box, beam, column, timber, cable, concreteCable);
             var t = Assert.IsType<StructTapTeeProperties>(One<GH_StructProfileShape>(tee).Value);
             Assert.Equal(0.3 * GGRhino.GGRhino.mScaleFromCAD, t.Depth);

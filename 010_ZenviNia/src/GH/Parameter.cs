@@ -38,7 +38,7 @@ namespace ZenviNia.GH
     /// <summary>
     /// The default unit when none is given is kN/m.
     /// </summary>
-    public GH_ForcePerLength() : base(Units.ForcePerLength.kn_per_m) { }
+    public GH_ForcePerLength() : base(Units.ForcePerLength.KN_M) { }
     public GH_ForcePerLength(Units.ForcePerLength a) : base(a) { }
   }
   public class GH_Stress : GH_BRASATECEnum<Units.Stress>

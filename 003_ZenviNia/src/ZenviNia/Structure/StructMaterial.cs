@@ -21,8 +21,7 @@ namespace ZenviNia.Structure
             CONCRETE = 2,
             ALUMINIUM = 3,
             TIMBER = 4,
-            OTHER = 5,
-            Default = ALL, Generic = OTHER, Steel = STEEL, Concrete = CONCRETE, I_E_MAT_GENERIC_STEEL = STEEL, I_E_MAT_STEEL_EN1993 = STEEL, TimberString = TIMBER, GG_Timber = TIMBER, TE_ROBOT_MAT_NONE = ALL, CUSTOM = OTHER
+            OTHER = 5
         }
         /// <summary>
         /// Standard <see cref="StructMaterial"/>s

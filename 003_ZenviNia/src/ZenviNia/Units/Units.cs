@@ -10,9 +10,9 @@ namespace ZenviNia
 	/// </summary>
 	public class Units
 	{
-		public enum Force { N, kN, Pound, kip, Kip = kip }
-		public enum ForcePerLength { N_M, KN_M, kn_per_m = KN_M }
-		public enum Stress { Pa, kPa, mPa, MEGA_PASCAL = mPa, KN_PER_M2 }
+		public enum Force { N, kN, Pound, kip }
+		public enum ForcePerLength { N_M, KN_M }
+		public enum Stress { Pa, kPa, mPa, KN_PER_M2 }
 		public enum Moment { N_m, kN_m }
 		public enum MomentPerLength { NEWTON_METRE_PER_METRE, KN_M_PER_M }
 		public enum Length { m, mm, cm }

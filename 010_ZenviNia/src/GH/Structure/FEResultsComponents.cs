@@ -259,11 +259,11 @@ namespace ZenviNia.GH.Structure
             ToolStripMenuItem result = new ToolStripMenuItem("Result2d Layer");
             ZenviNia.Forms.Result2dLayerUI userInterface = new ZenviNia.Forms.Result2dLayerUI();
             // The editor is seeded with the stored layer only when exactly one value is held. With
-            // none or several, it falls back to Average.
+            // none or several, it falls back to MIDDLE.
             if (PersistentData.DataCount == 1)
                 userInterface.setArgs(PersistentData.get_FirstItem(true).Value);
             else
-                userInterface.setArgs(Result2dLayer.Average);
+                userInterface.setArgs(Result2dLayer.MIDDLE);
             // Snapshot the persistent data each time the menu is built, so Escape restores the
             // values from when this menu was opened, not from an earlier session.
             m_old_options = new List<GH_Result2dLayer>();

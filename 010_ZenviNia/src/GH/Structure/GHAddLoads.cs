@@ -541,7 +541,7 @@ namespace ZenviNia.GH.Structure
 
     public class GH_CableAssemType : GH_BRASATECEnum<ROBOT.RobotCableAssembling>
     {
-        public GH_CableAssemType() : base(ROBOT.RobotCableAssembling.I_E_CABLE_ASSEMBLING_FORCE) { }
+        public GH_CableAssemType() : base(ROBOT.RobotCableAssembling.FORCE_FO) { }
         public GH_CableAssemType(ROBOT.RobotCableAssembling a) : base(a) { }
     }
     public class GH_MeshingParameters : GH_Goo<ROBOT.RobotMeshing>
@@ -919,7 +919,7 @@ namespace ZenviNia.GH.Structure
     }
     public class GH_Result2dLayer : GH_BRASATECEnum<Results.Result2dLayer>
     {
-        public GH_Result2dLayer() : base(Results.Result2dLayer.MEMBRANE_BOTTOM) { }
+        public GH_Result2dLayer() : base(Results.Result2dLayer.LOWER) { }
         public GH_Result2dLayer(Results.Result2dLayer a) : base(a) { }
     }
 

@@ -84,7 +84,7 @@ namespace ZenviNia.GH.Structure
     public class GH_StructMaterialType : GH_BRASATECEnum<StructMaterial.MaterialTypes>
     {
         public GH_StructMaterialType()
-            : base(ZenviNia.Structure.StructMaterial.MaterialTypes.CUSTOM) { }
+            : base(ZenviNia.Structure.StructMaterial.MaterialTypes.OTHER) { }
         public GH_StructMaterialType(StructMaterial.MaterialTypes a)
             : base(a) { }
     }

@@ -902,7 +902,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class GH_BarType : GH_BRASATECEnum<ROBOT.RobotBar.BARTYPE>
     {
-        public GH_BarType() : base(ROBOT.RobotBar.BARTYPE.Default) { }
+        public GH_BarType() : base(ROBOT.RobotBar.BARTYPE.FLEXURE) { }
         public GH_BarType(ROBOT.RobotBar.BARTYPE a) : base(a) { }
     }
     /// <summary>

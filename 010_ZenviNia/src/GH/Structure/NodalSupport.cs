@@ -285,7 +285,7 @@ namespace ZenviNia.GH.Structure
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             var names = Enum.GetNames(typeof(RobotSupport.RIGIDSUPPORTUPLIFT));
-            pManager.AddIntegerParameter("Uplift", "U", "Uplift For Given Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT);
+            pManager.AddIntegerParameter("Uplift", "U", "Uplift For Given Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.NONE);
             ggGHBasic.setIntParameterWithEnum(pManager[0] as Param_Integer, names);
             pManager.AddNumberParameter("Stiffness", "Ke", "Effective stiffness for direction or rotation axis." +
                 " Used for Linear Analysis Cases", GH_ParamAccess.item, 0);
@@ -297,8 +297,8 @@ namespace ZenviNia.GH.Structure
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             double stiffness = 0;
-            int upliftIndex = (int)RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT;
-            RobotSupport.RIGIDSUPPORTUPLIFT bActive = RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT;
+            int upliftIndex = (int)RobotSupport.RIGIDSUPPORTUPLIFT.NONE;
+            RobotSupport.RIGIDSUPPORTUPLIFT bActive = RobotSupport.RIGIDSUPPORTUPLIFT.NONE;
 
             DA.GetData(0, ref upliftIndex);
             try
@@ -346,22 +346,22 @@ namespace ZenviNia.GH.Structure
                 " Restraint Fixity takes Precedence. Default is all Free", GH_ParamAccess.item);
 
             var names = Enum.GetNames(typeof(RobotSupport.RIGIDSUPPORTUPLIFT));
-            pManager.AddIntegerParameter("Uplift X", "X", "Uplift X Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT);
+            pManager.AddIntegerParameter("Uplift X", "X", "Uplift X Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.NONE);
             ggGHBasic.setIntParameterWithEnum(pManager[2] as Param_Integer, names);
 
-            pManager.AddIntegerParameter("Uplift Y", "Y", "Uplift Y Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT);
+            pManager.AddIntegerParameter("Uplift Y", "Y", "Uplift Y Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.NONE);
             ggGHBasic.setIntParameterWithEnum(pManager[3] as Param_Integer, names);
 
-            pManager.AddIntegerParameter("Uplift Z", "Z", "Uplift Z Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT);
+            pManager.AddIntegerParameter("Uplift Z", "Z", "Uplift Z Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.NONE);
             ggGHBasic.setIntParameterWithEnum(pManager[4] as Param_Integer, names);
 
-            pManager.AddIntegerParameter("Uplift XX", "XX", "Uplift XX Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT);
+            pManager.AddIntegerParameter("Uplift XX", "XX", "Uplift XX Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.NONE);
             ggGHBasic.setIntParameterWithEnum(pManager[5] as Param_Integer, names);
 
-            pManager.AddIntegerParameter("Uplift YY", "YY", "Uplift YY Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT);
+            pManager.AddIntegerParameter("Uplift YY", "YY", "Uplift YY Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.NONE);
             ggGHBasic.setIntParameterWithEnum(pManager[6] as Param_Integer, names);
 
-            pManager.AddIntegerParameter("Uplift ZZ", "ZZ", "Uplift ZZ Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT);
+            pManager.AddIntegerParameter("Uplift ZZ", "ZZ", "Uplift ZZ Direction " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)RobotSupport.RIGIDSUPPORTUPLIFT.NONE);
             ggGHBasic.setIntParameterWithEnum(pManager[7] as Param_Integer, names);
             pManager[1].Optional = true;
         }
@@ -389,7 +389,7 @@ namespace ZenviNia.GH.Structure
 
             int index = 0, index1 = 0, index2 = 0, index3 = 0, index4 = 0, index5 = 0;
 
-            RobotSupport.RIGIDSUPPORTUPLIFT upliftX = RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT;
+            RobotSupport.RIGIDSUPPORTUPLIFT upliftX = RobotSupport.RIGIDSUPPORTUPLIFT.NONE;
             DA.GetData(2, ref index);
             try
             {
@@ -400,7 +400,7 @@ namespace ZenviNia.GH.Structure
             }
             RxParams.mUpliftCondition = upliftX;
 
-            RobotSupport.RIGIDSUPPORTUPLIFT upliftY = RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT;
+            RobotSupport.RIGIDSUPPORTUPLIFT upliftY = RobotSupport.RIGIDSUPPORTUPLIFT.NONE;
             DA.GetData(3, ref index1);
             try
             {
@@ -411,7 +411,7 @@ namespace ZenviNia.GH.Structure
             }
             RyParams.mUpliftCondition = upliftY;
 
-            RobotSupport.RIGIDSUPPORTUPLIFT upliftZ = RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT;
+            RobotSupport.RIGIDSUPPORTUPLIFT upliftZ = RobotSupport.RIGIDSUPPORTUPLIFT.NONE;
             DA.GetData(4, ref index2);
             try
             {
@@ -422,7 +422,7 @@ namespace ZenviNia.GH.Structure
             }
             RzParams.mUpliftCondition = upliftZ;
 
-            RobotSupport.RIGIDSUPPORTUPLIFT upliftXX = RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT;
+            RobotSupport.RIGIDSUPPORTUPLIFT upliftXX = RobotSupport.RIGIDSUPPORTUPLIFT.NONE;
             DA.GetData(5, ref index3);
             try
             {
@@ -433,7 +433,7 @@ namespace ZenviNia.GH.Structure
             }
             XXparams.mUpliftCondition = upliftXX;
 
-            RobotSupport.RIGIDSUPPORTUPLIFT upliftYY = RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT;
+            RobotSupport.RIGIDSUPPORTUPLIFT upliftYY = RobotSupport.RIGIDSUPPORTUPLIFT.NONE;
             DA.GetData(6, ref index4);
             try
             {
@@ -444,7 +444,7 @@ namespace ZenviNia.GH.Structure
             }
             YYparams.mUpliftCondition = upliftYY;
 
-            RobotSupport.RIGIDSUPPORTUPLIFT upliftZZ = RobotSupport.RIGIDSUPPORTUPLIFT.UPLIFT;
+            RobotSupport.RIGIDSUPPORTUPLIFT upliftZZ = RobotSupport.RIGIDSUPPORTUPLIFT.NONE;
             DA.GetData(7, ref index5);
             try
             {

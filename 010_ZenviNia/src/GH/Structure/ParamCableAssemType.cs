@@ -33,11 +33,11 @@ namespace ZenviNia.GH.Structure
             ToolStripMenuItem m = new ToolStripMenuItem("Cable Assembly");
             CableAssemTypeUI ui = new CableAssemTypeUI();
             // The editor only starts from the stored value when there is exactly one item;
-            // otherwise it shows the rope assembly default.
+            // otherwise it shows the force assembly default.
             if(PersistentData.DataCount==1)
                 ui.setArgs(PersistentData.get_FirstItem(true).Value);
             else
-                ui.setArgs(RobotCableAssembling.ASSEMBLING_ROPE);
+                ui.setArgs(RobotCableAssembling.FORCE_FO);
             // Copies the current items so a cancelled edit can put them back; the list is emptied
             // again when the dropdown closes.
             m_old_options = new List<GH_CableAssemType>() { };

@@ -498,11 +498,11 @@ namespace ZenviNia.GH.Structure
             ToolStripMenuItem item = new ToolStripMenuItem("BarType");
             Forms.BarTypeUI menu = new Forms.BarTypeUI();
             // With anything other than exactly one stored value, the editor starts from
-            // RobotBar.BARTYPE.DEFAULT.
+            // RobotBar.BARTYPE.FLEXURE.
             if (PersistentData.DataCount == 1)
                 menu.setArgs(PersistentData.get_FirstItem(true).Value);
             else
-                menu.setArgs(RobotBar.BARTYPE.DEFAULT);
+                menu.setArgs(RobotBar.BARTYPE.FLEXURE);
             // Unlike the other pickers, this snapshot keeps the stored GH_BarType objects
             // themselves rather than new copies.
             m_old_options = new List<GH_BarType>();

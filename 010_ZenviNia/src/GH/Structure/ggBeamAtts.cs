@@ -28,7 +28,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddIntegerParameter("Low Beam ID", "BID", "Generated beam id lowest number", GH_ParamAccess.item, 1);
             pManager.AddNumberParameter("Coincident Node Tol", "T", "Generated nodes coincidence tolerance for existing, negative to force creation, zero rhino plugin default", GH_ParamAccess.item, 0);
             string[] names = Enum.GetNames(typeof(ZenviNia.Structure.ROBOT.RobotBar.BARTYPE));
-            pManager.AddIntegerParameter("BarType", "T", "Bar Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)ZenviNia.Structure.ROBOT.RobotBar.BARTYPE.Default);
+            pManager.AddIntegerParameter("BarType", "T", "Bar Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)ZenviNia.Structure.ROBOT.RobotBar.BARTYPE.FLEXURE);
             // Index 6 must stay the position of the BarType input, or the enum value list attaches
             // to the wrong parameter.
             ggGHBasic.setIntParameterWithEnum(pManager[6] as Param_Integer, names);
@@ -64,8 +64,8 @@ namespace ZenviNia.GH.Structure
             double coincidentTol = 0;
             DA.GetData(j++, ref coincidentTol);
             int i_bar = 0;
-            ZenviNia.Structure.ROBOT.RobotBar.BARTYPE barType = ZenviNia.Structure.ROBOT.RobotBar.BARTYPE.Default;
-            // barType stays Default when no integer is supplied.
+            ZenviNia.Structure.ROBOT.RobotBar.BARTYPE barType = ZenviNia.Structure.ROBOT.RobotBar.BARTYPE.FLEXURE;
+            // barType stays FLEXURE when no integer is supplied.
             if (DA.GetData(j++, ref i_bar))
             { try { barType = (ZenviNia.Structure.ROBOT.RobotBar.BARTYPE)i_bar; } catch { } }
             Grasshopper.Kernel.Types.GH_Boolean shear = new Grasshopper.Kernel.Types.GH_Boolean(false);

@@ -32,8 +32,8 @@ namespace ZenviNia.GH.Structure
     protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
     {
       string[] types = Enum.GetNames(typeof(ProjectType));
-      // The default of 18 is an index into the enum names, offset by one in SolveInstance.
-      pManager.AddIntegerParameter("Project Type", "P", "Project Type" + ggGHBasic.summarizeEnum(types), GH_ParamAccess.item, 18);
+      // The default is the position of BUILDING among the enum names.
+      pManager.AddIntegerParameter("Project Type", "P", "Project Type" + ggGHBasic.summarizeEnum(types), GH_ParamAccess.item, Array.IndexOf(types, ProjectType.BUILDING.ToString()));
       ggGHBasic.setIntParameterWithEnum(pManager[0] as Param_Integer, types);
       pManager.AddTextParameter("Template", "T", "Template file path as basis of import", GH_ParamAccess.item);
       pManager.AddBooleanParameter("Imperial Units", "U", "Export to Imperial Units", GH_ParamAccess.item, false);
@@ -53,10 +53,9 @@ namespace ZenviNia.GH.Structure
       DA.GetData(0, ref typeInt);
       try
       {
-        // The input index is shifted up by one, so index 0 maps to enum value 1, which skips the
-        // first enum member. Casting an int to an enum never throws, so an out-of-range index
-        // gives an undefined ProjectType value rather than Undefined.
-        type = (ProjectType)(typeInt + 1);
+        // The input index is a position among the enum's values, which are Robot's project type
+        // numbers; an out-of-range index throws and keeps Undefined.
+        type = (ProjectType)Enum.GetValues(typeof(ProjectType)).GetValue(typeInt);
       }
       catch (Exception) { }
       basis.ProjectType = type;
@@ -90,7 +89,7 @@ namespace ZenviNia.GH.Structure
     protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
     {
       string[] types = Enum.GetNames(typeof(ProjectType));
-      pManager.AddIntegerParameter("Project Type", "P", "Project Type" + ggGHBasic.summarizeEnum(types), GH_ParamAccess.item, 18);
+      pManager.AddIntegerParameter("Project Type", "P", "Project Type" + ggGHBasic.summarizeEnum(types), GH_ParamAccess.item, Array.IndexOf(types, ProjectType.BUILDING.ToString()));
       ggGHBasic.setIntParameterWithEnum(pManager[0] as Param_Integer, types);
       pManager.AddBooleanParameter("Imperial Units", "U", "Export to Imperial Units", GH_ParamAccess.item, false);
     }
@@ -103,8 +102,8 @@ namespace ZenviNia.GH.Structure
       DA.GetData(0, ref typeInt);
       try
       {
-        // Same offset-by-one mapping from input index to enum value as the current component.
-        type = (ProjectType)(typeInt + 1);
+        // Same mapping from input position to enum value as the current component.
+        type = (ProjectType)Enum.GetValues(typeof(ProjectType)).GetValue(typeInt);
       }
       catch (Exception) { }
       basis.ProjectType = type;

@@ -44,8 +44,8 @@ namespace ZenviNia.GH.Structure
             ggGHBasic.setIntParameterWithEnum(pManager[3] as Param_Integer, names);
             names = Enum.GetNames(typeof(Robot.RobotCableAssembling));
             // The assembly dropdown uses zero-based enum names, while the value read back is
-            // shifted by one when it is solved.
-            pManager.AddIntegerParameter("CableAssembly", "C", "Cable Assembly " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)Robot.RobotCableAssembling.I_E_CABLE_ASSEMBLING_FORCE);
+            // shifted by one when it is solved, so the default is the position of FORCE_FO.
+            pManager.AddIntegerParameter("CableAssembly", "C", "Cable Assembly " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)Robot.RobotCableAssembling.FORCE_FO - 1);
             ggGHBasic.setIntParameterWithEnum(pManager[4] as Param_Integer, names);
             pManager.AddNumberParameter("Assembly Value", "V", "Assembly Value, Stress (Sigma) Pa, Force (Fo) N, Length (L) m, Elongation dl m", GH_ParamAccess.item);
         }
@@ -68,7 +68,7 @@ namespace ZenviNia.GH.Structure
                     GH_StructMaterial gm = ghMat as GH_StructMaterial;
                     // Only generic steel and EN1993 steel are accepted; any other typed material
                     // stops the solve with a warning.
-                    if (gm.Value.mMaterialType != StructMaterial.MaterialTypes.I_E_MAT_GENERIC_STEEL && gm.Value.mMaterialType != StructMaterial.MaterialTypes.I_E_MAT_STEEL_EN1993)
+                    if (gm.Value.mMaterialType != StructMaterial.MaterialTypes.STEEL)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Material must be Steel!");
                         return;
@@ -104,7 +104,7 @@ namespace ZenviNia.GH.Structure
                             areaFactor = Units.getAreaUnitFactor(areaUnit);
                         if (DA.GetData(4, ref unitInt))
                         {
-                            Robot.RobotCableAssembling assemblag = Robot.RobotCableAssembling.I_E_CABLE_ASSEMBLING_FORCE;
+                            Robot.RobotCableAssembling assemblag = Robot.RobotCableAssembling.FORCE_FO;
                             try
                             {
                                 // The value is shifted by one to map the zero-based dropdown index

@@ -45,7 +45,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddParameter(paramArea, "Area Units", "U", "Area Units", GH_ParamAccess.item);
 
             var paramAssemble = new ParamCableAssemType();
-            paramAssemble.SetPersistentData(new GH_CableAssemType(Robot.RobotCableAssembling.I_E_CABLE_ASSEMBLING_FORCE));
+            paramAssemble.SetPersistentData(new GH_CableAssemType(Robot.RobotCableAssembling.FORCE_FO));
             pManager.AddParameter(paramAssemble, "Cable Assembly", "C", "Cable Assembly", GH_ParamAccess.item);
             pManager.AddNumberParameter("Assembly Value", "V", "Assembly Value, Stress (Sigma) Pa, Force (Fo) N, Length (L) m, Elongation dl m", GH_ParamAccess.item);
         }
@@ -65,7 +65,7 @@ namespace ZenviNia.GH.Structure
                 if (ghMat is GH_StructMaterial)
                 {
                     GH_StructMaterial gm = ghMat as GH_StructMaterial;
-                    if (gm.Value.mMaterialType != StructMaterial.MaterialTypes.I_E_MAT_GENERIC_STEEL && gm.Value.mMaterialType != StructMaterial.MaterialTypes.I_E_MAT_STEEL_EN1993)
+                    if (gm.Value.mMaterialType != StructMaterial.MaterialTypes.STEEL)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Material must be Steel!");
                         return;

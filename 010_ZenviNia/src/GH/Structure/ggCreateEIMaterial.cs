@@ -30,7 +30,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddNumberParameter("Damping Ratio", "%", "Damping Ratio", GH_ParamAccess.item, 0.0);
             pManager.AddNumberParameter("Yield Stress Pa", "Y", "Yield Stress Pa", GH_ParamAccess.item, 0);
             string[] names = Enum.GetNames(typeof(M.MaterialTypes));
-            pManager.AddIntegerParameter("MaterialType", "T", "Material Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)M.MaterialTypes.Default);
+            pManager.AddIntegerParameter("MaterialType", "T", "Material Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)M.MaterialTypes.ALL);
             // Index 9 must stay the position of the MaterialType input, or the enum value list
             // attaches to the wrong parameter.
             ggGHBasic.setIntParameterWithEnum(pManager[9] as Param_Integer, names);
@@ -70,9 +70,9 @@ namespace ZenviNia.GH.Structure
                 DA.GetData(5, ref density);
                 DA.GetData(6, ref coefT);
                 DA.GetData(7, ref dampingRatio);
-                M.MaterialTypes mType = M.MaterialTypes.Default;
+                M.MaterialTypes mType = M.MaterialTypes.ALL;
                 int i = 0;
-                // The integer is cast to the material type. Without data the type stays Default.
+                // The integer is cast to the material type. Without data the type stays ALL.
                 if (DA.GetData(9, ref i))
                 {  try{ mType = (M.MaterialTypes)i; } catch{}
                 }
@@ -108,7 +108,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddNumberParameter("Coefficient of Thermal expansion", "α", "Coefficient of Thermal expansion / degree celsius", GH_ParamAccess.item, 1.2e-5);
             pManager.AddNumberParameter("Damping Ratio", "%", "Damping Ratio", GH_ParamAccess.item, 0.0);
             string[] names = Enum.GetNames(typeof(M.MaterialTypes));
-            pManager.AddIntegerParameter("MaterialType", "T", "Material Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)M.MaterialTypes.Default);
+            pManager.AddIntegerParameter("MaterialType", "T", "Material Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)M.MaterialTypes.ALL);
             // Index 8 here because this variant registers no yield input.
             ggGHBasic.setIntParameterWithEnum(pManager[8] as Param_Integer, names);
         }
@@ -140,7 +140,7 @@ namespace ZenviNia.GH.Structure
                 DA.GetData(5, ref density);
                 DA.GetData(6, ref coefT);
                 DA.GetData(7, ref dampingRatio);
-                M.MaterialTypes mType = M.MaterialTypes.Default;
+                M.MaterialTypes mType = M.MaterialTypes.ALL;
                 int i = 0;
                 if (DA.GetData(8, ref i))
                 {  try{ mType = (M.MaterialTypes)i; } catch{}

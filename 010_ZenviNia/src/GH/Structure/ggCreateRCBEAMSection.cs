@@ -77,7 +77,7 @@ namespace ZenviNia.GH.Structure
                     if (goo != null)
                     {                        
                         // Only Concrete or Generic materials are accepted as typed materials.
-                        if (goo.Value.mMaterialType != (StructMaterial.MaterialTypes.Concrete) && goo.Value.mMaterialType != StructMaterial.MaterialTypes.Generic)
+                        if (goo.Value.mMaterialType != (StructMaterial.MaterialTypes.CONCRETE) && goo.Value.mMaterialType != StructMaterial.MaterialTypes.OTHER)
                         {
                             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Material must be Concrete!");
                             return;

@@ -57,8 +57,7 @@ namespace ZenviNia.GH.Structure
                     if (ggTimberMat != null)
                     {
 
-                        if (ggTimberMat.Value.mMaterialType != StructMaterial.MaterialTypes.TimberString 
-                            && ggTimberMat.Value.mMaterialType != StructMaterial.MaterialTypes.GG_Timber)
+                        if (ggTimberMat.Value.mMaterialType != StructMaterial.MaterialTypes.TIMBER)
                         {
                             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Material must be Timber!");
                             return;

@@ -105,7 +105,7 @@ namespace ZenviNia.GH.Structure
                     {
                         // Only Steel or Generic materials pass this check. Any other material type
                         // stops the solve with an error and produces no output.
-                        if (goo.Value.mMaterialType != (ZenviNia.Structure.StructMaterial.MaterialTypes.Steel) && goo.Value.mMaterialType != (ZenviNia.Structure.StructMaterial.MaterialTypes.Generic))
+                        if (goo.Value.mMaterialType != (ZenviNia.Structure.StructMaterial.MaterialTypes.STEEL) && goo.Value.mMaterialType != (ZenviNia.Structure.StructMaterial.MaterialTypes.OTHER))
                         {
                             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Material must be Steel!");
                             return;

@@ -47,9 +47,9 @@ namespace ZenviNia.GH.Structure
                     {
                         try
                         {
-                            // Casting an int to an enum never throws, so an out-of-range index
-                            // passes through as an undefined enum value instead of being caught.
-                            typ = (ZenviNia.Structure.StructLoads.StructLoadCase.TYPE)iType;
+                            // The index is a position in the enum's values (NONE, -1, is last);
+                            // an out-of-range index throws and keeps the default.
+                            typ = (ZenviNia.Structure.StructLoads.StructLoadCase.TYPE)Enum.GetValues(typeof(ZenviNia.Structure.StructLoads.StructLoadCase.TYPE)).GetValue(iType);
                         }
                         catch (Exception) { }
                     }
@@ -60,7 +60,7 @@ namespace ZenviNia.GH.Structure
                     {
                         try
                         {
-                            nature = (ZenviNia.Structure.StructLoads.StructLoadCase.NATURE)iType;
+                            nature = (ZenviNia.Structure.StructLoads.StructLoadCase.NATURE)Enum.GetValues(typeof(ZenviNia.Structure.StructLoads.StructLoadCase.NATURE)).GetValue(iType);
                         }
                         catch (Exception) { }
                     }

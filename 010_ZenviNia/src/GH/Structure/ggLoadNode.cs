@@ -117,11 +117,11 @@ namespace ZenviNia.GH.Structure
                     Vector3d mom2 = mom / d;
                     switch (unit)
                     {
-                        // Pound and Kip moments are multiplied by 0.3048, the metres in one foot.
+                        // Pound and kip moments are multiplied by 0.3048, the metres in one foot.
                         // For example, a moment of 10 after the force scaling becomes 3.048. Other
                         // units keep their length scale.
                         case Units.Force.Pound:
-                        case Units.Force.Kip:
+                        case Units.Force.kip:
                             mom = mom2 * 0.3048;
                             break;
                         default:

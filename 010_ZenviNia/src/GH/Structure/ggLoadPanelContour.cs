@@ -29,7 +29,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddBooleanParameter("Local Axis", "L", "Local Axis", GH_ParamAccess.item, false);
             pManager.AddBooleanParameter("Projected", "P", "Projected Loads", GH_ParamAccess.item, false);
             Param_Integer pressureParam = new ParameterPressure();
-            pressureParam.SetPersistentData((int)Units.Stress.MEGA_PASCAL);
+            pressureParam.SetPersistentData((int)Units.Stress.mPa);
             ggGHBasic.setIntParameterWithEnum(pressureParam, Enum.GetNames(typeof(Units.Stress)));
             pManager.AddParameter(pressureParam, "Pressure Unit", "U", "Pressure Unit", GH_ParamAccess.item);
         }
@@ -65,7 +65,7 @@ namespace ZenviNia.GH.Structure
                     bool bLocal = false;
                     DA.GetData(5, ref bLocal);
                     DA.GetData(6, ref bProjected);
-                    Units.Stress u = Units.Stress.MEGA_PASCAL;
+                    Units.Stress u = Units.Stress.mPa;
                     int i = 0;
                     if (DA.GetData(7, ref i))
                     {
@@ -107,7 +107,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddBooleanParameter("Local Axis", "L", "Local Axis", GH_ParamAccess.item, false);
             pManager.AddBooleanParameter("Projected", "P", "Projected Loads", GH_ParamAccess.item, false);
             Param_Integer pressureParam = new ParameterPressure();
-            pressureParam.SetPersistentData((int)Units.Stress.MEGA_PASCAL);
+            pressureParam.SetPersistentData((int)Units.Stress.mPa);
             ggGHBasic.setIntParameterWithEnum(pressureParam, Enum.GetNames(typeof(Units.Stress)));
             pManager.AddParameter(pressureParam, "Pressure Unit", "U", "Pressure Unit", GH_ParamAccess.item);
         }
@@ -138,7 +138,7 @@ namespace ZenviNia.GH.Structure
                         GH_Boolean bLocal = new GH_Boolean(false);
                         DA.GetData(3, ref bLocal);
                         DA.GetData(4, ref bProjected);
-                        Units.Stress u = Units.Stress.MEGA_PASCAL;
+                        Units.Stress u = Units.Stress.mPa;
                         int i = 0;
                         if (DA.GetData(5, ref i))
                         {

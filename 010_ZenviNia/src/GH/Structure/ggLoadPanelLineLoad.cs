@@ -177,7 +177,7 @@ namespace ZenviNia.GH.Structure
                             Vector3d vb = new Vector3d(v);
                             DA.GetData(5, ref va);
                             DA.GetData(7, ref vb);
-                            Units.Stress u = Units.Stress.MEGA_PASCAL;
+                            Units.Stress u = Units.Stress.mPa;
                             int i = 0;
                             if (DA.GetData(9, ref i))
                             {

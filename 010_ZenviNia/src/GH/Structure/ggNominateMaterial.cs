@@ -12,7 +12,7 @@ using ZenviNia.Structure;
 namespace ZenviNia.GH.Structure
 {
     /// <summary>
-    /// Nominates a catalogue material by name; the type defaults to TE_ROBOT_MAT_NONE.
+    /// Nominates a catalogue material by name; the type defaults to ALL.
     /// </summary>
     public class ggNominateMaterial : ggGHCompStructureAttributes
     {
@@ -25,7 +25,7 @@ namespace ZenviNia.GH.Structure
         {
             pManager.AddTextParameter("Name", "N", "Name for Property", GH_ParamAccess.item);
             string[] names = Enum.GetNames(typeof(StructMaterial.MaterialTypes));
-            pManager.AddIntegerParameter("Type", "T", "Material Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)StructMaterial.MaterialTypes.TE_ROBOT_MAT_NONE);
+            pManager.AddIntegerParameter("Type", "T", "Material Type " + ggGHBasic.summarizeEnum(names), GH_ParamAccess.item, (int)StructMaterial.MaterialTypes.ALL);
             ggGHBasic.setIntParameterWithEnum(pManager[1] as Param_Integer, names);
 
         }

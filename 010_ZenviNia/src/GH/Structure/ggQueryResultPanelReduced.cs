@@ -36,9 +36,9 @@ namespace ZenviNia.GH.Structure
             pManager[0].DataMapping = GH_DataMapping.Flatten;
             pManager.AddGenericParameter("Case", "C", "Analysis Case, Load Case or Combination", GH_ParamAccess.list);
             string[] cutOptions = Enum.GetNames(typeof(ResultPanelReduced.PanelResultReducedCutPosition));
-            // Position is an integer input offered with the enum names. Its default is the integer
-            // value of MidTop.
-            pManager.AddIntegerParameter("Position", "P", "Position" + ggGHBasic.summarizeEnum(cutOptions), GH_ParamAccess.item, (int)ResultPanelReduced.PanelResultReducedCutPosition.MidTop);
+            // Position is an integer input offered with the enum names. Its default is the position
+            // of HORIZONTAL_TOP, one less than its value.
+            pManager.AddIntegerParameter("Position", "P", "Position" + ggGHBasic.summarizeEnum(cutOptions), GH_ParamAccess.item, (int)ResultPanelReduced.PanelResultReducedCutPosition.HORIZONTAL_TOP - 1);
             ggGHBasic.setIntParameterWithEnum(pManager[2] as Grasshopper.Kernel.Parameters.Param_Integer, cutOptions);
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
@@ -62,8 +62,8 @@ namespace ZenviNia.GH.Structure
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No valid cases found!");
                         return;
                     }
-                    // MidMid applies only when input 2 yields no value.
-                    ResultPanelReduced.PanelResultReducedCutPosition cutPosition = ResultPanelReduced.PanelResultReducedCutPosition.MidMid;
+                    // HORIZONTAL_MIDDLE applies only when input 2 yields no value.
+                    ResultPanelReduced.PanelResultReducedCutPosition cutPosition = ResultPanelReduced.PanelResultReducedCutPosition.HORIZONTAL_MIDDLE;
                     int index = 0;
                     if (DA.GetData(2, ref index))
                     {

@@ -169,7 +169,6 @@ namespace ZenviNia.Structure.StructLists
                 switch (mType)
                 {
                     case StructListType.NODE: o = d.RobotNodes[i]; break;
-                    case StructListType.Element2D: o = d.Surfaces[i]; break;
                     case StructListType.REGION: case StructListType.GuidPanel: o = d.Panels[i]; break;
                     case StructListType.CASE: o = d.LoadCases[i]; break;
                     case StructListType.LINE: o = d.Lines[i]; break;

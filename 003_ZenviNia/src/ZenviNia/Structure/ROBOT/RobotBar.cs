@@ -16,7 +16,7 @@ namespace ZenviNia.Structure.ROBOT
         /// <summary>
         /// Bar Type
         /// </summary>
-        public enum BARTYPE { FLEXURE, TRUSS, COMPRESSION, TENSION, Default = FLEXURE, DEFAULT = FLEXURE };
+        public enum BARTYPE { FLEXURE, TRUSS, COMPRESSION, TENSION };
         public enum StructuralType { UNDEFINED = 0, BEAM = 1, COLUMN = 2, SLAB = 4, WALL = 5 };
         internal BARTYPE BarKind = BARTYPE.FLEXURE;
         internal StructuralType StructuralKind = StructuralType.UNDEFINED;

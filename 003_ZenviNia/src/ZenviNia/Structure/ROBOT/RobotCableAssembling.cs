@@ -9,7 +9,6 @@ namespace ZenviNia.Structure.ROBOT
         FORCE_FO = 2,
         LENGTH_L = 3,
         ELONGATION_DL_RELATIVE = 4,
-        ELONGATION_DL = 5,
-        I_E_CABLE_ASSEMBLING_FORCE = FORCE_FO, ASSEMBLING_ROPE = FORCE_FO
+        ELONGATION_DL = 5
     }
 }

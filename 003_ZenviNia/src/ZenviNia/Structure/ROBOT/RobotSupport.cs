@@ -20,7 +20,7 @@ namespace ZenviNia.Structure.ROBOT
       NEGATIVE = 0,
       NONE = 1,
       POSITIVE = 2,
-      UPLIFT = NONE, RESTRAINT = 3
+      RESTRAINT = 3
     };
     public class RobotSupportDirParams
     {

@@ -31,7 +31,7 @@ namespace ZenviNia.Structure.Results
             // The enum is shifted by one to map onto the API layer type. Reordering Result2dLayer
             // would shift every layer.
             param.Layer = (RobotOM.IRobotFeLayerType)((int)ResultOptions.mLayer + 1);
-            if (ResultOptions.mLayer == Result2dLayer.Arbitrary)
+            if (ResultOptions.mLayer == Result2dLayer.ARBITRARY)
                 param.LayerArbitraryValue = ResultOptions.mArbitraryValue;
             for (int i = 0; i < indices.Count; i++)
             {

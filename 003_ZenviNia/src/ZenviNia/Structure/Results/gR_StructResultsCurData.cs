@@ -14,8 +14,7 @@ namespace ZenviNia.Structure.Results
         UPPER,
         MIDDLE,
         LOWER,
-        ARBITRARY,
-        Arbitrary = ARBITRARY, Average, MEMBRANE_BOTTOM
+        ARBITRARY
     }
     public class ResultPanelReduced : Result
     {
@@ -29,8 +28,7 @@ namespace ZenviNia.Structure.Results
             HORIZONTAL_TOP = 3,
             VERTICAL_LEFT = 4,
             VERTICAL_MIDDLE = 5,
-            VERTICAL_RIGHT = 6,
-            MidTop = HORIZONTAL_TOP, MidMid = HORIZONTAL_MIDDLE
+            VERTICAL_RIGHT = 6
         }
 
         public PanelResultReducedCutPosition mCutPosition;

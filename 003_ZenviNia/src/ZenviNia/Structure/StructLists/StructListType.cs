@@ -15,7 +15,7 @@ namespace ZenviNia.Structure.StructLists
         LINE,
         AREA,
         REGION,
-        Element2D, FEMeshIDs, GuidPanel, MISC, Node = NODE, Element = ELEMENT, Elements = ELEMENT, Elements1d = ELEMENT, BeamIDs = ELEMENT, Elements2d = Element2D, Panel = Element2D
+        Element2D, FEMeshIDs, MISC, Node = NODE, Element = ELEMENT, Elements = ELEMENT, Elements1d = ELEMENT, BeamIDs = ELEMENT, Elements2d = Element2D, Panel = Element2D, GuidPanel = Element2D
     }
 
 }
