@@ -79,15 +79,18 @@ namespace ZenviNia.Tests
                 var modal = Pick(L.Comp<ggLoadCase>("Modal", 1), 3, "MODAL");
                 var footfall = Pick(L.Comp<ggLoadCase>("Footfall", 2), 3, "DYNAMIC_FOOTFALL");
                 var none = Pick(Pick(L.Comp<ggLoadCase>("None", 3), 2, "NONE"), 3, "NONE");
+                var footfallNone = Pick(L.Comp<ggLoadCaseFootfall>("Walk", 4), 2, "NONE");
+                var modalNone = Pick(L.Comp<ggLoadCaseModal>("Modes", 5), 2, "NONE");
                 var frame = Pick(new ggBakeModelRobot(), 0, "FRAME_3D");
                 var building = new ggBakeModelRobot();
                 var (material, thickness, panel) = Panel();
                 var query = L.Comp<ggQueryResultPanelReduced>(panel, modal);
-                L.Solve(modal, footfall, none, frame, building, material, thickness, panel, query);
+                L.Solve(modal, footfall, none, footfallNone, modalNone, frame, building, material, thickness, panel, query);
                 Assert.Equal(StructLoadCase.NATURE.MODAL, ((StructLoadCase)L.One<GH_LoadCase>(modal).Value).Nature);
                 Assert.Equal(StructLoadCase.NATURE.DYNAMIC_FOOTFALL, ((StructLoadCase)L.One<GH_LoadCase>(footfall).Value).Nature);
                 var lc = (StructLoadCase)L.One<GH_LoadCase>(none).Value;
                 Assert.Equal((StructLoadCase.TYPE.NONE, StructLoadCase.NATURE.NONE), (lc.mType, lc.Nature));
+                Assert.All(new GH_Component[] { footfallNone, modalNone }, c => Assert.Equal(StructLoadCase.TYPE.NONE, ((StructLoadCase)L.One<GH_LoadCase>(c).Value).mType));
                 Assert.Equal(ResultPanelReduced.PanelResultReducedCutPosition.HORIZONTAL_TOP, ((ResultExtract2dPanelReduced)L.One<GH_ResultsExtract>(query).Value).mPosition);
                 try
                 {
