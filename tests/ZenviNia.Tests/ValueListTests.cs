@@ -101,6 +101,13 @@ namespace ZenviNia.Tests
                         typeof(ZenviNia.GH.ggBakeAbstract).GetMethod("Menu_Clicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bake, new object[] { null, EventArgs.Empty });
                         Assert.Equal((RobotOM.IRobotProjectType)type, robot.Structure.Type);
                     }
+                    // the bake param's project type list ticks the type in force
+                    var menu = new System.Windows.Forms.ToolStripDropDown();
+                    var param = new ZenviNia.GH.GH_GGBakeStructure();
+                    building.OnPingDocument().AddObject(param, false);
+                    param.AppendAdditionalMenuItems(menu);
+                    var types = menu.Items.OfType<System.Windows.Forms.ToolStripMenuItem>().Single(i => i.Text == "ProjectType").DropDownItems.OfType<System.Windows.Forms.ToolStripMenuItem>();
+                    Assert.Equal("BUILDING", types.Single(i => i.Checked).Text);
                 }
                 finally { ggGHUtil.RobotApplication = savedApp; new RobotOM.RobotApplicationClass().Project.Close(); }
             }

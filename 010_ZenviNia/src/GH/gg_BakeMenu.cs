@@ -207,10 +207,8 @@ namespace ZenviNia.GH
         System.Windows.Forms.ToolStripMenuItem menuPT = Grasshopper.Kernel.GH_DocumentObject.Menu_AppendItem(menu, "ProjectType");
         string[] ptNames = System.Enum.GetNames(typeof(ZenviNia.Structure.ProjectType));
         System.EventHandler updatePT = new System.EventHandler(UpdateProjectType);
-        // The menu index assumes the project type enum starts at 1 and its names are in value
-        // order, so value 1 maps to the first menu entry (index 0). If the enum is renumbered, the
-        // wrong item shows as checked.
-        int ptIndex = ((int)dos.BakeOptions.ProjectType) - 1;
+        // The entry checked is the one named as the project type.
+        int ptIndex = System.Array.IndexOf(ptNames, dos.BakeOptions.ProjectType.ToString());
         for (int i = 0; i < ptNames.Length; i++)
           Grasshopper.Kernel.GH_DocumentObject.Menu_AppendItem(menuPT.DropDown, ptNames[i], updatePT, true, ptIndex == i);
 
