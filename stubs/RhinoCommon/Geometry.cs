@@ -347,7 +347,7 @@ namespace Rhino.Geometry
       for (int i = 0; i < 3; i++) { for (int j = 0; j < 3; j++) r[i, j] = b[i] * a[j]; r[i, 3] = b[i] * d; }
       return r;
     }
-    public static Transform PlaneToPlane(Plane plane0, Plane plane1) => ChangeBasis(Plane.WorldXY, plane1) * ChangeBasis(plane0, Plane.WorldXY);
+    public static Transform PlaneToPlane(Plane plane0, Plane plane1) => ChangeBasis(plane1, Plane.WorldXY) * ChangeBasis(Plane.WorldXY, plane0);
     public static Transform PlanarProjection(Plane plane)
     {
       var r = Identity; var x = plane.XAxis; var y = plane.YAxis; var o = new Vector3d(plane.Origin);

@@ -25,6 +25,7 @@ namespace RobotOM
     public interface IRobotSimpleCase : IRobotCase
     {
         RobotLoadRecordMngr Records { get; }
+        IRobotCaseAnalizeType AnalizeType { get; }
         int ModesCount { get; }
         IRobotDataObject GetAnalysisParams();
         void SetAnalysisParams(IRobotDataObject prms);

@@ -2,15 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Grasshopper.Kernel;
+using Karamba.CrossSections;
+using Karamba.Elements;
+using Karamba.GHopper.Models;
+using Karamba.Materials;
 using Rhino.Geometry;
+using RobotOM;
 using Xunit;
+using ZenviNia.GH;
+using ZenviNia.GH.Structure;
 using ZenviNia.Ifc;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Props;
 using ZenviNia.Structure.ROBOT;
 using ZenviNia.Structure.StructLoads;
 using RobotBar = ZenviNia.Structure.ROBOT.RobotBar;
+using K = Karamba.Geometry;
 
 namespace ZenviNia.Tests
 {
@@ -150,6 +159,117 @@ namespace ZenviNia.Tests
             var bake = new ZenviNia.GH.Structure.ggBakeModelRobot();
             foreach (string item in new[] { "BakeToIFC4", "BakeToIFC2x3" })
                 Assert.Contains("failed to initialise", Assert.ThrowsAny<Exception>(() => ((EventHandler)Delegate.CreateDelegate(typeof(EventHandler), bake, item))(null, EventArgs.Empty)).Message);
+        }
+
+        // Issue 23: a 6 x 4 x 3.5 m frame and a wall of finite elements from the components (the thickness property names its material
+        // only), to IFC (physical members by ggStreamBakeIfc, IFC2x3 with analysis by what it runs) and back by ggConvertIfcToDatabase, behind
+        // the licence check: the release asked for, the wall's members with their material, the physical members in place.
+        [Fact]
+        public void FrameWithAWallOfFiniteElementsGoesToIfc2x3AndBackInPlace()
+        {
+            using (new Licensed())
+            {
+                var concrete = Licensed.Comp<ggCreateEIMaterial>("C30", "", 3.3e10, 0.2, 0.0, 2500.0, 1e-5, 0.0, 0.0, 2);
+                var box = Licensed.Comp<ggGenerateWeldedBox>(0.4, 0.2, 0.0, 0.01, 0.015);
+                var section = Licensed.Comp<ggCreateRCCOLUMNSection>(box, "B400", concrete);
+                var wall = Licensed.Comp<ggROBOTCreateProp2d>("Wall", 0.2, concrete);
+                var comps = new List<GH_Component> { concrete, box, section, wall };
+                Point3d[] feet = { new Point3d(0, 0, 0), new Point3d(6, 0, 0), new Point3d(6, 4, 0), new Point3d(0, 4, 0) };
+                Vector3d up = new Vector3d(0, 0, 3.5);
+                for (int i = 0; i < 4; i++)
+                    comps.Add(Licensed.Comp<ggCreateBeam>(section, feet[i], feet[i] + up));
+                for (int i = 0; i < 4; i++)
+                    comps.Add(Licensed.Comp<ggCreateBeam>(section, feet[i] + up, feet[(i + 1) % 4] + up));
+                var mesh = new Mesh();
+                foreach (double x in new[] { 0.0, 3, 6 }) { mesh.Vertices.Add(new Point3d(x, 0, 0)); mesh.Vertices.Add(new Point3d(x, 0, 3.5)); }
+                mesh.Faces.AddFace(0, 2, 3, 1); mesh.Faces.AddFace(2, 4, 5, 3);
+                comps.Add(Licensed.Comp<ggFEConvMesh>(wall, mesh));
+                comps.Add(Licensed.Comp<ggLoadCase>("Live", 1, 1, 0));
+                string analysis = Path.Combine(dir, "analysis.ifc"), physical = Path.Combine(dir, "physical.ifc");
+                comps.Add(Licensed.Comp<ggStreamBakeIfc>(true, true, physical, false));   // IFC4, physical members only
+                Licensed.Solve(comps.ToArray());
+                // what ggStreamBakeIfc runs, with a view no component offers: IFC2x3 not assigned, with the analysis model
+                Assert.True(ggGHUtil.ExportToIFC(ModelView.Ifc2x3NotAssigned, analysis, new StructureAnalysisModel.ConvertToIfcOptions()));
+                var bars = ggGHUtil.ActiveModel.Data.Bars.Select(b => Ends(ggGHUtil.ActiveModel, b)).ToList();
+                Assert.Equal(ReleaseVersion.IFC2x3, new DatabaseIfc(analysis).Release);
+                foreach (string path in new[] { analysis, physical })
+                {
+                    StructureAnalysisModel back = ggGHUtil.ActiveModel = new StructureAnalysisModel();
+                    var import = Licensed.Comp<ggConvertIfcToDatabase>(true, path);
+                    Licensed.Solve(import);
+                    Assert.Equal("Succeeded", Licensed.One<Grasshopper.Kernel.Types.GH_String>(import).Value);
+                    Assert.Equal(bars, back.Data.Bars.Select(b => Ends(back, b)));
+                    if (path == analysis)
+                    {
+                        Assert.Equal(2, back.Data.Panels.Count());
+                        Assert.Equal("Live", Assert.Single(back.Data.LoadCases).Name);
+                    }
+                }
+            }
+        }
+        static string Ends(StructureAnalysisModel m, RobotBar b) => m.Data.RobotNodes[b.NodeA].ModelPoint + " " + m.Data.RobotNodes[b.NodeB].ModelPoint;
+
+        // The Karamba components' IFC menus: the file is the one the save prompt is answered with.
+        [Fact]
+        public void KarambaExportMenusWriteTheFileNamedAtThePrompt()
+        {
+            var m = new Karamba.Models.Model();
+            var steel = new FemMaterial_Isotrop("Steel", "S235", 2.1e8, 8.1e7, 8.1e7, 78.5, 2.35e5, -2.35e5, FemMaterial.FlowHypothesis.von_Mises, 1.2e-5, System.Drawing.Color.Empty);
+            var sec = new CroSec_I("HEA", "HEA200", "", System.Drawing.Color.Empty, steel, 19, 20, 20, 1, 1, 0.65, 1.8, 0, 0);
+            m.materials.Add(steel); m.crosecs.Add(sec);
+            m.nodes.Add(new Karamba.Nodes.Node(0, new K.Point3(0, 0, 0))); m.nodes.Add(new Karamba.Nodes.Node(1, new K.Point3(5, 0, 0)));
+            m.elems.Add(new ModelBeam { id = "B0", ind = 0, crosec = sec, node_inds = new List<int> { 0, 1 } });
+            string ifc4 = Path.Combine(dir, "karamba4.ifc"), ifc2x3 = Path.Combine(dir, "karamba2x3.ifc");
+            Console.SetIn(new StringReader(ifc4 + "\n" + ifc2x3 + "\n"));
+            var export = new ggGHExportKaramba { mKarambaModel = new GH_Model(m) };
+            var robot = new ggGHExportKarambaSSRobot { mKarambaModel = new GH_Model(m) };
+            foreach (var (c, item) in new (GH_Component, string)[] { (export, "Export to IFC4"), (robot, "Export to IFC2x3") })
+            {
+                var menu = new ContextMenuStrip();
+                c.AppendAdditionalMenuItems(menu);
+                menu.Items.OfType<ToolStripMenuItem>().Single(x => x.Text == item).PerformClick();
+                Assert.Empty(Licensed.Errors(c));
+            }
+            Assert.Equal(ReleaseVersion.IFC4, new DatabaseIfc(ifc4).Release);
+            Assert.Equal(ReleaseVersion.IFC2x3, new DatabaseIfc(ifc2x3).Release);
+            Assert.Single(new DatabaseIfc(ifc4).Objects.OfType<IfcStructuralCurveMember>());
+        }
+
+        // ggRobotConvertToIFC on Robot's open project as Robot holds it: I-section columns, an RHS beam, bars and sections in S355, a Live case.
+        [Fact]
+        public void RobotConvertToIfcWritesProfilesWithTheirMaterialTheHollowSectionAndTheCaseType()
+        {
+            var app = new RobotApplicationClass();
+            app.Project.Close(); app.Project.New(IRobotProjectType.I_PT_FRAME_3D);
+            try
+            {
+                RobotStructure s = app.Project.Structure;
+                var mat = s.Labels.Create(IRobotLabelType.I_LT_MATERIAL, "S355"); var md = (IRobotMaterialData)mat.Data;
+                md.Name = "S355"; md.E = 2.1e11; md.NU = 0.3; md.GMean = 8.1e10; md.RO = 77000; md.Type = IRobotMaterialType.I_MT_STEEL; s.Labels.Store(mat);
+                foreach (var (name, shape, d, b, t) in new[] { ("HEA 200", IRobotBarSectionShapeType.I_BSST_STD_I_A, 0.19, 0.2, 0.0065), ("RHS 200x100x8", IRobotBarSectionShapeType.I_BSST_STD_RHSC_PR, 0.2, 0.1, 0.008) })
+                {
+                    var label = s.Labels.Create(IRobotLabelType.I_LT_BAR_SECTION, name); var data = (RobotBarSectionData)label.Data;
+                    data.ShapeType = shape; data.MaterialName = "S355";
+                    data.SetValue(IRobotBarSectionDataValue.I_BSDV_D, d); data.SetValue(IRobotBarSectionDataValue.I_BSDV_BF, b); data.SetValue(IRobotBarSectionDataValue.I_BSDV_TW, t); data.SetValue(IRobotBarSectionDataValue.I_BSDV_TF, 0.01);
+                    s.Labels.Store(label);
+                }
+                foreach (var (n, x, z) in new[] { (1, 0.0, 0.0), (2, 6.0, 0.0), (3, 0.0, 3.5), (4, 6.0, 3.5) }) s.Nodes.Create(n, x, 0, z);
+                foreach (var (n, a, e, name) in new[] { (1, 1, 3, "HEA 200"), (2, 2, 4, "HEA 200"), (3, 3, 4, "RHS 200x100x8") })
+                {
+                    var bar = s.Bars.Create(n, a, e); bar.SetLabel(IRobotLabelType.I_LT_BAR_SECTION, name); bar.SetLabel(IRobotLabelType.I_LT_MATERIAL, "S355");
+                }
+                s.Cases.CreateSimple(1, "Live", IRobotCaseNature.I_CN_EXPLOATATION, IRobotCaseAnalizeType.I_CAT_STATIC_LINEAR);
+                string path = Path.Combine(dir, "robot.ifc");
+                using (new Licensed())
+                    Assert.True(Rhino.RhinoApp.RunScript("ggRobotConvertToIFC " + path, true));
+                var db = new DatabaseIfc(path);
+                Assert.All(db.Objects.OfType<IfcMaterialProfile>(), p => Assert.Equal("S355", p.Material?.Name));
+                var rhs = Assert.IsType<IfcRectangleHollowProfileDef>(db.Objects.OfType<IfcMaterialProfile>().First(p => p.Name.StartsWith("RHS")).Profile);
+                Assert.Equal(new[] { 0.1, 0.2, 0.008 }, new[] { rhs.XDim, rhs.YDim, rhs.WallThickness });
+                IfcStructuralLoadCase live = db.Objects.OfType<IfcStructuralLoadCase>().Single();
+                Assert.Equal(new[] { "VARIABLE_Q", "LIVE_LOAD_Q" }, new[] { live.ActionType.ToString(), live.ActionSource.ToString() });
+            }
+            finally { app.Project.Close(); }
         }
     }
 }

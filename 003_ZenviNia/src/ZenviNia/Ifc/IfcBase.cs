@@ -13,7 +13,7 @@ using ZenviNia.STEP;
 namespace ZenviNia.Ifc
 {
     public enum ReleaseVersion { IFC2x3, IFC4, IFC4X1, IFC4X2, IFC4X3 }
-    public enum ModelView { Ifc4Reference, Ifc4DesignTransfer, Ifc4NotAssigned, Ifc2x3Coordination, Ifc2x3NotAssigned, If2x3NotAssigned = Ifc2x3NotAssigned, Ifc4DesignTransferView = Ifc4DesignTransfer, DesignTransfer = Ifc4DesignTransfer, DesignTransferView = Ifc2x3Coordination, CoordinationView_V2 = Ifc2x3Coordination }
+    public enum ModelView { Ifc4Reference, Ifc4DesignTransfer, Ifc4NotAssigned, Ifc2x3Coordination = 5, Ifc2x3NotAssigned, If2x3NotAssigned = Ifc2x3NotAssigned, Ifc4DesignTransferView = Ifc4DesignTransfer, DesignTransfer = Ifc4DesignTransfer, DesignTransferView = Ifc2x3Coordination, CoordinationView_V2 = Ifc2x3Coordination }
 
     public class DuplicateOptions
     {
@@ -402,7 +402,8 @@ namespace ZenviNia.Ifc
             File.WriteAllText(fileName, ToSTEP(fileName));
             return true;
         }
-        public bool WriteFile() { return WriteFile(FileName); }
+        /// <summary>Writes to the file name set, else to the one the user is asked for (nothing is written when none is given).</summary>
+        public bool WriteFile() { return WriteFile(string.IsNullOrEmpty(FileName) ? UtilityIFC.SeekSavePath() : FileName); }
 
         // ---- JSON / XML lookups used by the entity readers
         internal T ParseJsonObject<T>(JObject obj) where T : BaseClassIfc

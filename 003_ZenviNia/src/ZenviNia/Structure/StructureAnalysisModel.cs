@@ -1611,7 +1611,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
       else if (caseObject is IRobotSimpleCase irobotSimpleCase)
       {
-        this.chb.LoadCases.Add(new StructLoadCase(irobotSimpleCase.Number, irobotSimpleCase.Name, (StructLoadCase.TYPE) irobotSimpleCase.Type, (StructLoadCase.NATURE) irobotSimpleCase.Nature));
+        this.chb.LoadCases.Add(new StructLoadCase(irobotSimpleCase.Number, irobotSimpleCase.Name, (StructLoadCase.TYPE) irobotSimpleCase.Nature, (StructLoadCase.NATURE) (irobotSimpleCase.AnalizeType - 1)));
         int count = irobotSimpleCase.Records.Count;
         for (int index4 = 1; index4 <= count; ++index4)
         {

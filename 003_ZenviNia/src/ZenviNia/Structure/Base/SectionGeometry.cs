@@ -258,6 +258,16 @@ namespace ZenviNia.Structure.Props
             }
         }
         protected override void genGeomXSectWorker(bool forceSecCentroid, double tol) => mGeom = calcXSectFromCurve(SectionOutlines.Curves(Outer, Inner), null, forceSecCentroid, tol);
+        /// <summary>A hollow rectangle; IFC gives it one wall thickness, the web's. Radii at or below 1e-6 are left unset.</summary>
+        internal override IfcProfileDef CreateIfcProfile(DatabaseIfc db, string name, double scale, List<int> ids)
+        {
+            IfcRectangleHollowProfileDef profile = new IfcRectangleHollowProfileDef(db, name, b * scale, h * scale, tw * scale);
+            if (r1 > 0.000001)
+                profile.OuterFilletRadius = r1 * scale;
+            if (r2 > 0.000001)
+                profile.InnerFilletRadius = r2 * scale;
+            return profile;
+        }
         public override StructBaseProperties scale(double s) => new StructRHSProperties("", h * s, b * s, tw * s, tf * s, r1 * s, r2 * s);
         public override StructBaseProperties extrapSect2d(double s) => scale(s);
         public override StructBaseProperties extrapSect2d(StructBaseProperties sect2, double s)

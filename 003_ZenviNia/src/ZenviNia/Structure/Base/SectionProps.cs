@@ -120,9 +120,9 @@ namespace ZenviNia.Structure.Props
             IfcProfileDef pd = mProperties?.GetIFC(db, 1);
             if (pd == null)
                 return null;
-            // Without an element material the section's own material goes with its profile.
-            if (material == null && mMatIndex > 0)
-                material = model?.chb.Materials[mMatIndex]?.ToIfcMaterial(db, objs);
+            // Without an element material the section's own material goes with its profile: by index, else by its name (as read from Robot).
+            if (material == null)
+                material = (mMatIndex > 0 ? model?.chb.Materials[mMatIndex] : model?.chb.Materials.getByName(mStrMaterial))?.ToIfcMaterial(db, objs);
             pd.Name = mName;
             return new IfcMaterialProfile(mName, material, pd);
         }

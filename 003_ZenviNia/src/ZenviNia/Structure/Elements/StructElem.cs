@@ -2554,6 +2554,9 @@ namespace ZenviNia.Structure.Elements
                     return null;
                 if (matStruct == null && prop.mMatIndex > 0)
                     matStruct = mStructureModel.mData.mStructMaterials[prop.mMatIndex];
+                // A property that names its material only (as the Grasshopper thickness property does) finds it by name.
+                if (matStruct == null)
+                    matStruct = mStructureModel.mData.mStructMaterials.getByName(prop.mMaterialName);
                 // Thickness falls back first to the property depth, then to its thickness.
                 if (thickness < tolerance)
                     thickness = prop.mDepth;
