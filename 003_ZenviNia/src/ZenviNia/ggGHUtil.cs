@@ -629,12 +629,12 @@ namespace ZenviNia
         #region Elements
         public static RobotBar allocateBeam(StructElem.StructCurveElemAtts atts, int prop, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, int nodeIDOrient, Point3d ptOrient, double angle)
         {
-            ValidateLicense();
             RobotBar sb = AllocateBeamCore(atts, prop, nodeIDOne, nodeIDTwo, nPt1, nPt2, cl, nodeIDOrient, ptOrient, angle);
             return sb;
         }
         internal static RobotBar AllocateBeamCore(StructElem.StructCurveElemAtts atts, int prop, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, int nodeIDOrient, Point3d ptOrient, double angle)
         {
+            ValidateLicense();
             double UL = GGRhino.GGRhino.alx();
             // The node IDs -1, -2 and -3 act as placeholders until the real end and orientation
             // nodes are set further down.
