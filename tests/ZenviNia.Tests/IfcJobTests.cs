@@ -73,39 +73,45 @@ namespace ZenviNia.Tests
         public void StreamBakeIfcFileConvertsBackIntoTheDatabaseWithTheSameModel(bool ifc4)
         {
             string path = Path.Combine(dir, "portal.ifc");
-            StructureAnalysisModel m = ggGHUtil.ActiveModel = Portal();
-            // ggStreamBakeIfc -> ggGHUtil.ExportToIFC(view, path, options) from its licence check on, with the component's inputs
-            ModelView view = ifc4 ? ModelView.Ifc4DesignTransferView : ModelView.DesignTransferView;
-            Assert.True(ggGHUtil.ActiveModel.ConvertToIfc(view, new StructureAnalysisModel.ConvertToIfcOptions { MergeAdjacentCurveElements = true, GenerateStructureAnalysis = true }).WriteFile(path));
-            // ggConvertIfcToDatabase (default options, Database Insert) -> ggGHUtil.ConvertFromIFC from its licence check on
-            var db = new DatabaseIfc(path);
-            var options = new IfcStructuralAnalysisModel.ConvertFromIfcOptions(db.ScaleSI) { AnalysisMembersOnly = false };
-            StructureAnalysisModel sam = ggGHUtil.ActiveModel = new StructureAnalysisModel();
-            sam.chb.cmi = 0.001;
-            var prj = Assert.IsType<IfcProject>(db.Context);
-            prj.extractStructureAnalysis(sam, options);
-            Assert.Equal("Portal", prj.Name); // ConvertFromIFC's model title
-            Assert.Equal(Describe(m), Describe(sam));
+            using (new Licensed())
+            {
+                StructureAnalysisModel m = ggGHUtil.ActiveModel = Portal();
+                var export = Licensed.Comp<ZenviNia.GH.ggStreamBakeIfc>(true, ifc4, path);
+                Licensed.Solve(export);
+                Assert.Equal(path, Licensed.One<Grasshopper.Kernel.Types.GH_String>(export).Value);
+                StructureAnalysisModel sam = ggGHUtil.ActiveModel = new StructureAnalysisModel();
+                var import = Licensed.Comp<ZenviNia.GH.ggConvertIfcToDatabase>(true, path); // default options, Database Insert
+                Licensed.Solve(import);
+                Assert.Equal("Succeeded", Licensed.One<Grasshopper.Kernel.Types.GH_String>(import).Value);
+                Assert.Equal("Portal", sam.modelInformation.Title); // ConvertFromIFC's model title
+                Assert.Equal(Describe(m), Describe(sam));
+            }
         }
 
         [Fact]
         public void RhinoConvertCommandsWriteAndReadTheFileNamedOnTheCommandLine()
         {
             string name = Path.Combine(dir, "portal");
-            Console.SetIn(new StringReader(name + "\n" + name + ".ifc\n"));
-            StructureAnalysisModel m = Portal();
-            // ggRobotConvertToIFC -> GGRhinoUtil.ConvertToIFC from its licence check on (the model read from Robot is built here)
-            string fileName = UtilityIFC.SeekSavePath();
-            Assert.Equal(name + ".ifc", fileName);
-            Assert.True(m.ConvertToIfc(ModelView.Ifc4DesignTransfer, new StructureAnalysisModel.ConvertToIfcOptions()).WriteFile(fileName));
-            // ggRobotConvertFromIFC -> GGRhinoUtil.convertFromIFC from its licence check on, up to the bake (which checks again)
-            var database = new DatabaseIfc(UtilityIFC.SeekOpenPath());
-            var project = Assert.IsType<IfcProject>(database.Context);
-            IfcSpatialElement spatial = project.RootElement();
-            Assert.NotNull(spatial.FindStructAnalysisModel(false));
-            var structModel = new StructureAnalysisModel();
-            project.extractStructureAnalysis(structModel, new IfcStructuralAnalysisModel.ConvertFromIfcOptions(database.ScaleSI) { AnalysisMembersOnly = true });
-            Assert.Equal(Describe(m), Describe(structModel));
+            Console.SetIn(new StringReader(name + "\n" + name + ".ifc\n\n"));
+            using (new Licensed())
+            {
+                // ggRobotConvertToIFC reads its model from Robot: the portal baked there first
+                ggGHUtil.ActiveModel = Portal();
+                var robot = new RobotOM.RobotApplicationClass();
+                Assert.True(ggGHUtil.bakeVirtual(new StructureAnalysisModel.BakeOptions()));
+                var before = new StructureAnalysisModel();
+                Assert.True(before.LoadRobotProject(""));
+                Assert.True(Rhino.RhinoApp.RunScript("ggRobotConvertToIFC", true));
+                Assert.Equal(3, new DatabaseIfc(name + ".ifc").Objects.OfType<IfcStructuralCurveMember>().Count());
+                robot.Project.Close();
+                // ggRobotConvertFromIFC reads the file named and bakes it into Robot (Enter: analysis members only)
+                Assert.True(Rhino.RhinoApp.RunScript("ggRobotConvertFromIFC", true));
+                var after = new StructureAnalysisModel();
+                Assert.True(after.LoadRobotProject(""));
+                robot.Project.Close();
+                // Robot gives its sections back without profile or material: nodes, supports, cases and loads are compared
+                Assert.Equal(Describe(before).Where(l => !l.StartsWith("bar ")), Describe(after).Where(l => !l.StartsWith("bar ")));
+            }
         }
 
         [Fact]

@@ -66,27 +66,32 @@ namespace ZenviNia.Tests
             Assert.Equal(10000, ((IfcStructuralLoadSingleForce)actions.OfType<IfcStructuralPointAction>().Single().AppliedLoad).ForceX);
             Assert.Equal(-5000, ((IfcStructuralLoadLinearForce)actions.OfType<IfcStructuralCurveAction>().Single().AppliedLoad).LinearForce.Z);
 
-            // ... and, once BakeFromIFC's licence check has passed, the IFC project to a ZenviNia model with exportFromKaramba's options.
-            var detect = new IfcStructuralAnalysisModel.DetectOptions(db.ScaleSI) { NodeSeekTolerance = db.Tolerance, FlexTolerance = 0.000001, VerticalTolerance = db.Tolerance, BraceNodeSeekTolerance = 0.005 };
+            // ... and the export component behind the licence check: BakeFromIFC makes it a ZenviNia model and bakes that to Robot.
+            using (new Licensed())
+            {
+                var export = Licensed.Comp<ggGHExportKaramba>(true, KarambaPortal());
+                Licensed.Solve(export);
+                Assert.Equal("Succeeded", Licensed.One<Grasshopper.Kernel.Types.GH_String>(export).Value);
+            }
+            var robot = new RobotOM.RobotApplicationClass();
             StructureAnalysisModel model = new StructureAnalysisModel();
-            model.chb.cmi = 0.001;
-            ((IfcProject)db.Context).extractStructureAnalysis(model, new IfcStructuralAnalysisModel.ConvertFromIfcOptions(detect) { GenerateFiniteElements = true });
+            Assert.True(model.LoadRobotProject(""));
             ModelData d = model.Data;
             var nodes = d.RobotNodes.ToList();
             var bars = d.Bars.ToList();
             Assert.Equal(4, nodes.Count);
             Assert.Equal(2, nodes.Count(x => x.Restraint != null && x.Restraint.X && x.Restraint.ZZ));
             Assert.Equal(3, bars.Count);
-            var sec = d.Sections[bars[0].dwa];
-            Assert.Equal("HEA200", sec.Name);
-            var mat = (StructMaterialElasticIso)d.Materials[sec.mMatIndex];
-            Assert.Equal("S235", mat.Name);
+            Assert.Equal("HEA200", d.Sections[bars[0].dwa].Name);
+            Assert.Equal("S235", robot.Project.Structure.Bars.Get(1).GetLabelName(RobotOM.IRobotLabelType.I_LT_MATERIAL));
+            var mat = (RobotOM.RobotMaterialData)robot.Project.Structure.Labels.Get(RobotOM.IRobotLabelType.I_LT_MATERIAL, "S235").Data;
             Assert.Equal(2.1e11, mat.E);
-            Assert.Equal(78.5 * 1000 / 9.806, mat.ρ, 6); // kN/m³ unit weight to kg/m³
+            Assert.Equal(78.5 * 1000, mat.RO, 6); // 78.5 kN/m³: the model's kg/m³ baked back as a unit weight
             var loads = d.Loads.ToList();
             Assert.Equal(10000, loads.OfType<StructLoadNode>().Single().Load.X);
             Assert.Equal(-5000, loads.OfType<StructLoadBeamUDL>().Single().Direction.Z);
             Assert.Equal("LC0", d.LoadCases[1].Name);
+            robot.Project.Close();
         }
 
         [Fact]
@@ -128,19 +133,24 @@ namespace ZenviNia.Tests
         [Fact]
         public void IfcStructuralModelBecomesKarambaModel()
         {
-            // What the import component runs once ggGHUtil.ExportToIFC's licence check has passed: the model as an IFC structural model, then to Karamba.
-            DatabaseIfc db = ZenviNiaPortal().ConvertToIfc(ModelView.Ifc4DesignTransfer, new StructureAnalysisModel.ConvertToIfcOptions());
-            ggKarambaModel k = ggKaramba.importKarambaIFC(db.Objects.OfType<IfcStructuralAnalysisModel>().First());
-            Assert.Equal(4, k.mPoints.Count);
-            var beams = k.mElements.Select(x => (BuilderBeam)((GH_Element)x).Value).ToList();
-            Assert.Equal(3, beams.Count);
-            Assert.Equal(new[] { 3.0, 3, 5 }, beams.Select(b => k.mPoints[b.node_inds[0]].DistanceTo(k.mPoints[b.node_inds[1]])).OrderBy(x => x));
-            var supports = k.mSupports.Select(x => ((GH_Support)x).Value).ToList();
-            Assert.Equal(2, supports.Count);
-            Assert.All(supports, x => { Assert.True(x.Condition.All(c => c)); Assert.Equal(0, k.mPoints[x.node_ind].Z); });
-            Assert.Equal(0.08, ((CroSec_Beam)((GH_CrossSection)k.mSections.Single()).Value).A, 9); // from Pset_ProfileMechanical
-            Assert.Equal(2.1e8, ((FemMaterial_Isotrop)((GH_FemMaterial)k.mMaterials.Single()).Value)._E);
-            Assert.Equal(-5, k.mLoads.Select(x => ((GH_Load)x).Value).OfType<DistributedForce>().Single().Direction.Z); // IFC4 CONST curve action
+            // The import component behind the licence check: the active model as an IFC structural model, then to Karamba.
+            using (new Licensed())
+            {
+                ggGHUtil.ActiveModel = ZenviNiaPortal();
+                var import = Licensed.Comp<ggGHImportKaramba>(true);
+                Licensed.Solve(import);
+                var points = Licensed.Out(import).Select(x => ((Grasshopper.Kernel.Types.GH_Point)x).Value).ToList();
+                Assert.Equal(4, points.Count);
+                var beams = Licensed.Out(import, 1).Select(x => (BuilderBeam)((GH_Element)x).Value).ToList();
+                Assert.Equal(3, beams.Count);
+                Assert.Equal(new[] { 3.0, 3, 5 }, beams.Select(b => points[b.node_inds[0]].DistanceTo(points[b.node_inds[1]])).OrderBy(x => x));
+                var supports = Licensed.Out(import, 2).Select(x => ((GH_Support)x).Value).ToList();
+                Assert.Equal(2, supports.Count);
+                Assert.All(supports, x => { Assert.True(x.Condition.All(c => c)); Assert.Equal(0, points[x.node_ind].Z); });
+                Assert.Equal(0.08, ((CroSec_Beam)Licensed.One<GH_CrossSection>(import, 4).Value).A, 9); // from Pset_ProfileMechanical
+                Assert.Equal(2.1e8, ((FemMaterial_Isotrop)Licensed.One<GH_FemMaterial>(import, 5).Value)._E);
+                Assert.Equal(-5, Licensed.Out(import, 3).Select(x => ((GH_Load)x).Value).OfType<DistributedForce>().Single().Direction.Z); // IFC4 CONST curve action
+            }
         }
     }
 }

@@ -9,30 +9,18 @@ using ZenviNia.Structure.StructLists;
 
 namespace ZenviNia.Tests
 {
-    /// <summary>The model core: node lookup by tolerance, numbered stores and list text, through ggGHUtil's active model.</summary>
+    /// <summary>The model core: node lookup by tolerance, numbered stores and list text, through ggGHUtil's active model, behind the licence check.</summary>
     public class ModelCoreTests : IDisposable
     {
-        readonly StructureAnalysisModel saved = ggGHUtil.ActiveModel;
-        readonly ModelData data;
+        readonly Licensed licensed = new Licensed();
+        readonly ModelData data = ggGHUtil.ActiveModel.chb;
 
-        public ModelCoreTests()
-        {
-            ggGHUtil.ActiveModel = new StructureAnalysisModel();
-            data = ggGHUtil.ActiveModel.chb;
-        }
-        public void Dispose() => ggGHUtil.ActiveModel = saved;
+        public void Dispose() => licensed.Dispose();
 
         static StructNode Node(double x, double y = 0, double tol = 0, int lo = 1) => ggGHUtil.allocateNode(new Point3d(x, y, 0), null, lo, tol, true);
 
-        // What ggGHUtil.allocateList does once its licence check has passed.
-        StructList AddList(StructListType type, string name, params string[] ids)
-        {
-            var li = new DelimitedStructList(data.cnj.byq(1), name, string.Join(" ", ids), type);
-            li.dqy();
-            data.cnj.Add(li);
-            return li;
-        }
-        List<int> Expand(StructList li) => li.drf(data.cnj);   // ggGHUtil.expandList past its licence check
+        static StructList AddList(StructListType type, string name, params string[] ids) => ggGHUtil.allocateList(type, 1, name, ids.ToList(), System.Drawing.Color.Empty);
+        static List<int> Expand(StructList li) => ggGHUtil.expandList(li);
 
         [Fact]
         public void AllocateNodeTakesTheNearestNodeWithinToleranceElseMakesOne()
@@ -144,13 +132,7 @@ namespace ZenviNia.Tests
         [Fact]
         public void ReleasingTheHighestSectionFreesItsNumberOthersKeepAPlaceholder()
         {
-            // What allocateSection stores once its licence check has passed.
-            RobotSect Section(string name)
-            {
-                var s = new RobotSect(data.cmc.bzd(1), name);
-                data.cmc.Add(s);
-                return s;
-            }
+            RobotSect Section(string name) => ggGHUtil.allocateSection("", name, null, new ZenviNia.Structure.Props.StructPropSec.Parameters());
             Section("A"); Section("B");
             ggGHUtil.releaseSectionProperty(2);
             Assert.Null(data.cmc[2]);
