@@ -94,12 +94,15 @@ namespace ZenviNia.Tests
                 var panel = Licensed.Comp<ggFEConvMeshPanel>(prop, Mesh4());
                 var query = Licensed.Comp<ggQueryResult2dPrincipalStressPanel>(panel, dead);
                 var solve = Solve(query);
-                cs.AddRange(new GH_Component[] { panel, Loose(prop), Licensed.Comp<ggLoad2dFace>(dead, panel, new Vector3d(0, 0, -2)), query, solve });
+                var storeys = new[] { Licensed.Comp<ggCreateBuildingStorey>("Roof", 6.0), Licensed.Comp<ggCreateBuildingStorey>("Ground", 0.0) }; // Robot's 2 and 1
+                cs.AddRange(storeys.Concat(new GH_Component[] { panel, Loose(prop), Licensed.Comp<ggLoad2dFace>(dead, panel, new Vector3d(0, 0, -2)), query, solve }));
                 for (int fe = 3; fe <= 10; fe++) StandInResults.SetFeStress(fe, 1, fe * 1e6, 0, 0);
                 var doc = Licensed.Solve(cs.ToArray());
                 for (int run = 0; run < 2; run++, doc.NewSolution(true))
                 {
                     Assert.Equal(Enumerable.Range(1, 8), ggGHUtil.ActiveModel.chb.Surfaces.Select(s => s.ID));
+                    Assert.Equal(2, app.Project.Structure.Storeys.Count);
+                    Assert.Equal(new[] { "Roof 1", "Ground 2" }, ggGHUtil.ActiveModel.chb.cmk.Where(s => s != null).Select(s => s.crm + " " + s.ID));
                     Assert.Equal(Enumerable.Range(3, 8), app.Project.Structure.FiniteElems.Items.Keys);
                     Assert.Equal("2", Case(1).Records.Get(1).Objects.ToText()); // the model's panel 1 is Robot's 2
                     var stress = Result<ResultSet2dElementsPrincipalStress>(solve);

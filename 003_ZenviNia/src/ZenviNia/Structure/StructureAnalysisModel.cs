@@ -589,13 +589,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     for (int index2 = 0; index2 < buildingStoryList.Count - 1; ++index2)
     {
       BuildingStory buildingStory = buildingStoryList[index2];
-      buildingStory.crk = robotStoreyMngr.Create2(buildingStory.crm, buildingStory.mElevation);
-      robotStoreyMngr.Get(buildingStory.crk).AutomaticSelection = true;
+      buildingStory.Number = robotStoreyMngr.Create2(buildingStory.crm, buildingStory.mElevation);
+      robotStoreyMngr.Get(buildingStory.Number).AutomaticSelection = true;
     }
     BuildingStory buildingStory1 = buildingStoryList[buildingStoryList.Count - 1];
     // The highest storey is created 3.0 above its own elevation. For example, 12.0 becomes 15.0.
     // The stored elevation is unchanged.
-    buildingStory1.crk = robotStoreyMngr.Create2(buildingStory1.crm, buildingStory1.mElevation + 3.0);
+    buildingStory1.Number = robotStoreyMngr.Create2(buildingStory1.crm, buildingStory1.mElevation + 3.0);
   }
 
   /// <summary>
