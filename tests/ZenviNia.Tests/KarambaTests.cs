@@ -30,8 +30,13 @@ using K = Karamba.Geometry;
 namespace ZenviNia.Tests
 {
     /// <summary>Issue 16, the Karamba link: Karamba model to IFC and a ZenviNia model, IFC structural model to Karamba model.</summary>
-    public class KarambaTests
+    public class KarambaTests : IDisposable
     {
+        // The export asks for a file name to write its IFC file to: no answer, no file.
+        readonly System.IO.TextReader savedIn = Console.In;
+        public KarambaTests() { Console.SetIn(new System.IO.StringReader("")); }
+        public void Dispose() { Console.SetIn(savedIn); }
+
         /// <summary>A Karamba portal (m, kN, cm): 4 nodes, 3 beams of one I section and material, 2 fixed supports, gravity, a node load and a beam load.</summary>
         static GH_Model KarambaPortal()
         {
