@@ -34,6 +34,8 @@ namespace ZenviNia.GH
             for (int i = 0; i < enumStrings.Length; i++)
                 p.AddNamedValue(enumStrings[i], i);
         }
+        /// <summary>The value named at this position of such a list (its names in Enum.GetNames order); throws outside it.</summary>
+        internal static T enumAtPosition<T>(int position) { return (T)Enum.GetValues(typeof(T)).GetValue(position); }
 
         internal static string filePathInfo(string extension)
         { return "Provide direct FilePath (with extension " + extension + ") or folder directory OR just provide Name to save to Grasshopper File Directory."; }

@@ -71,7 +71,7 @@ namespace ZenviNia.GH.Structure
             int iIn = 0;
             // The type is a position in the enum's values (NONE, -1, is last); an index outside it
             // throws and keeps NONE. The other casts below take the value as it is.
-            if (DA.GetData(2, ref iIn)) { try { type = (StructLoadCase.TYPE)Enum.GetValues(typeof(StructLoadCase.TYPE)).GetValue(iIn); } catch (Exception) { } }
+            if (DA.GetData(2, ref iIn)) { try { type = ggGHBasic.enumAtPosition<StructLoadCase.TYPE>(iIn); } catch (Exception) { } }
 
             // Footfall cases are always tagged NATURE.DYNAMIC_FOOTFALL, whatever type is chosen.
             StructLoadCase.NATURE nature = StructLoadCase.NATURE.DYNAMIC_FOOTFALL;
@@ -206,7 +206,7 @@ namespace ZenviNia.GH.Structure
             
             StructLoadCase.TYPE type = StructLoadCase.TYPE.NONE;
             int iIn = 0;
-            if (DA.GetData(2, ref iIn)) { try { type = (StructLoadCase.TYPE)Enum.GetValues(typeof(StructLoadCase.TYPE)).GetValue(iIn); } catch (Exception) { } }
+            if (DA.GetData(2, ref iIn)) { try { type = ggGHBasic.enumAtPosition<StructLoadCase.TYPE>(iIn); } catch (Exception) { } }
 
             // Modal cases are always tagged NATURE.MODAL, whatever type is chosen.
             StructLoadCase.NATURE nature = StructLoadCase.NATURE.MODAL;

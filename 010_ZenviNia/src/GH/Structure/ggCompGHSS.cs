@@ -55,7 +55,7 @@ namespace ZenviNia.GH.Structure
       {
         // The input index is a position among the enum's values, which are Robot's project type
         // numbers; an out-of-range index throws and keeps Undefined.
-        type = (ProjectType)Enum.GetValues(typeof(ProjectType)).GetValue(typeInt);
+        type = ggGHBasic.enumAtPosition<ProjectType>(typeInt);
       }
       catch (Exception) { }
       basis.ProjectType = type;
@@ -103,7 +103,7 @@ namespace ZenviNia.GH.Structure
       try
       {
         // Same mapping from input position to enum value as the current component.
-        type = (ProjectType)Enum.GetValues(typeof(ProjectType)).GetValue(typeInt);
+        type = ggGHBasic.enumAtPosition<ProjectType>(typeInt);
       }
       catch (Exception) { }
       basis.ProjectType = type;

@@ -49,7 +49,7 @@ namespace ZenviNia.GH.Structure
                         {
                             // The index is a position in the enum's values (NONE, -1, is last);
                             // an out-of-range index throws and keeps the default.
-                            typ = (ZenviNia.Structure.StructLoads.StructLoadCase.TYPE)Enum.GetValues(typeof(ZenviNia.Structure.StructLoads.StructLoadCase.TYPE)).GetValue(iType);
+                            typ = ggGHBasic.enumAtPosition<ZenviNia.Structure.StructLoads.StructLoadCase.TYPE>(iType);
                         }
                         catch (Exception) { }
                     }
@@ -60,7 +60,7 @@ namespace ZenviNia.GH.Structure
                     {
                         try
                         {
-                            nature = (ZenviNia.Structure.StructLoads.StructLoadCase.NATURE)Enum.GetValues(typeof(ZenviNia.Structure.StructLoads.StructLoadCase.NATURE)).GetValue(iType);
+                            nature = ggGHBasic.enumAtPosition<ZenviNia.Structure.StructLoads.StructLoadCase.NATURE>(iType);
                         }
                         catch (Exception) { }
                     }
