@@ -166,9 +166,9 @@ namespace Grasshopper.Kernel
         public override bool Read(GH_IReader reader)
         {
             base.Read(reader);
+            m_persistent.Clear();
             var pd = reader.FindChunk("PersistentData");
             if (pd == null) return true;
-            m_persistent.Clear();
             int count = pd.GetInt32("Count");
             for (int i = 0; i < count; i++)
             {

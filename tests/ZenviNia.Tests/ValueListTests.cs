@@ -114,6 +114,31 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void SavedNaturesReadBackFromEachFileLayout()
+        {
+            using (new L())
+            {
+                // the param's own layout, from a picked label
+                var own = new GH_IO.Serialization.GH_Chunk("Object");
+                Pick(L.Comp<ggLoadCase>("Modal", 1), 3, "MODAL").Write(own);
+                // older layouts: a lone item under Data, and the enum's chunk in a persistent item
+                var lone = new GH_IO.Serialization.GH_Chunk("Object");
+                lone.CreateChunk("param_input", 3).CreateChunk("Data").CreateChunk("Item").SetString("NATURE", "MODAL");
+                var named = new GH_IO.Serialization.GH_Chunk("Object");
+                var data = named.CreateChunk("param_input", 3).CreateChunk("PersistentData");
+                data.SetInt32("Count", 1);
+                var branch = data.CreateChunk("Branch", 0);
+                branch.SetString("Path", "{0}");
+                branch.SetInt32("Count", 1);
+                branch.CreateChunk("Item", 0).CreateChunk("NATURE").SetString("NATURE", "DYNAMIC_FOOTFALL");
+                var cases = new[] { own, lone, named }.Select((chunk, i) => { var c = L.Comp<ggLoadCase>("Case", i + 1); c.Read(chunk); return c; }).ToArray();
+                L.Solve(cases);
+                Assert.Equal(new[] { StructLoadCase.NATURE.MODAL, StructLoadCase.NATURE.MODAL, StructLoadCase.NATURE.DYNAMIC_FOOTFALL },
+                    cases.Select(c => ((StructLoadCase)L.One<GH_LoadCase>(c).Value).Nature).ToArray());
+            }
+        }
+
+        [Fact]
         public void PanelLoadsTakeAGroupOfPanels()
         {
             using (new L())

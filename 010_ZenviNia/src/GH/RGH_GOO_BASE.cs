@@ -69,9 +69,9 @@ namespace ZenviNia.GH
 									TEnum tenum;
 									if (Enum.TryParse(valstr, true, out tenum))
 									{
-										// Convert.ToInt32 gives the enum's numeric value, e.g. a
-										// member declared as 2 is stored as integer 2.
-										perst.Add(Convert.ToInt32(tenum));
+										// The name is kept as its position among the enum's values,
+										// as the value lists number their labels.
+										perst.Add(Array.IndexOf(Enum.GetValues(typeof(TEnum)), tenum));
 									}
 								}
 							}
@@ -131,7 +131,7 @@ namespace ZenviNia.GH
                                 string valstr = p.GetString(mChunkName);
                                 TEnum tenum;
                                 if (Enum.TryParse(valstr, true, out tenum))
-                                    tvolList.Add(new Grasshopper.Kernel.Types.GH_Integer(Convert.ToInt32(tenum)));
+                                    tvolList.Add(new Grasshopper.Kernel.Types.GH_Integer(Array.IndexOf(Enum.GetValues(typeof(TEnum)), tenum)));
                                 else
                                     tvolList.Add(null);
                             }
@@ -143,7 +143,7 @@ namespace ZenviNia.GH
                                 {
                                     TEnum tenum;
                                     if (Enum.TryParse(item._string, true, out tenum))
-                                        tvolList.Add(new Grasshopper.Kernel.Types.GH_Integer(Convert.ToInt32(tenum)));
+                                        tvolList.Add(new Grasshopper.Kernel.Types.GH_Integer(Array.IndexOf(Enum.GetValues(typeof(TEnum)), tenum)));
                                     else
                                         tvolList.Add(new GH_Integer(item._int32));
                                 }
