@@ -104,9 +104,9 @@ internal static partial class CurveApproximation
         PolyCurve simplified = SimplifyPolyCurve(polyCurve, false, false, tolerance, angleTolerance);
         Curve[] segments = simplified.Explode();
         int index = 0;
-        // The running start point is taken from the input end, so for a closed poly curve the
+        // The running start point is taken from the input start, so for a closed poly curve the
         // first segment begins at the seam point.
-        Point3d start = polyCurve.PointAtEnd;
+        Point3d start = polyCurve.PointAtStart;
         for (; index < segments.Length - 1; index++)
         {
             Curve segment = segments[index];
