@@ -234,7 +234,7 @@ static class BrepExtrusionTools
 										// example, a 200-unit diagonal grows by 10 in each
 										// direction.
 										bb.Inflate(bb.Diagonal.Length / 20);
-										localPlane = new Plane(bb.Min, localPlane.Normal);
+										localPlane = new Plane(localPlane.PointAt(bb.Min.X, bb.Min.Y, bb.Min.Z), localPlane.Normal);
 										if (loopCrv.Transform(Transform.PlanarProjection(localPlane)))
 										{
 											Surface s = Surface.CreateExtrusion(loopCrv, localPlane.Normal * (bb.Max.Z - bb.Min.Z));
@@ -248,6 +248,7 @@ static class BrepExtrusionTools
 						}
 						if (capped ==null)
 							return null;
+						result_Brep = capped;
 					}
 					else
 						result_Brep = capped;
@@ -370,7 +371,7 @@ static class BrepExtrusionTools
 						{
 							if (adjFaces.Count == 1)
 							{
-								BrepFace sub = brep.Faces[adjFaces[0]];
+								BrepFace sub = modifiedBrep.Faces[adjFaces[0]];
 								int d1 = sub.Degree(0);
 								int d2 = sub.Degree(1);
 								if (d1 == 1 || d2 == 1)
@@ -806,11 +807,11 @@ static class BrepExtrusionTools
 						joinIndices.AddRange(endFace.AdjacentEdges());
 						// Each straight edge not on either end face is tried as the path, pointed
 						// away from the base face origin.
-						for (int qj = 0; qj < brep.Edges.Count; qj++)
+						for (int qj = 0; qj < modifiedBrep.Edges.Count; qj++)
 						{
 							if (!joinIndices.Contains(qj))
 							{
-								BrepEdge e = brep.Edges[qj];
+								BrepEdge e = modifiedBrep.Edges[qj];
 								if (e.IsLinear(tol))
 								{
 									Line alternateEdge = new Line(e.PointAtStart, e.PointAtEnd);
@@ -892,17 +893,17 @@ static class BrepExtrusionTools
 												// pair runs along the path.
 												if (joinIndices.Contains(adjFaceEdges[0]))
 												{
-													edge3 = brep.Edges[adjFaceEdges[1]].DuplicateCurve();	//parallel
-													edge5 = brep.Edges[adjFaceEdges[3]].DuplicateCurve();
-													edge2 = brep.Edges[adjFaceEdges[0]].DuplicateCurve();	//same as profile edges
-													edge4 = brep.Edges[adjFaceEdges[2]].DuplicateCurve();
+													edge3 = modifiedBrep.Edges[adjFaceEdges[1]].DuplicateCurve();	//parallel
+													edge5 = modifiedBrep.Edges[adjFaceEdges[3]].DuplicateCurve();
+													edge2 = modifiedBrep.Edges[adjFaceEdges[0]].DuplicateCurve();	//same as profile edges
+													edge4 = modifiedBrep.Edges[adjFaceEdges[2]].DuplicateCurve();
 												}
 												else
 												{
-													edge3 = brep.Edges[adjFaceEdges[0]].DuplicateCurve();
-													edge5 = brep.Edges[adjFaceEdges[2]].DuplicateCurve(); 
-													edge2 = brep.Edges[adjFaceEdges[1]].DuplicateCurve();
-													edge4 = brep.Edges[adjFaceEdges[3]].DuplicateCurve();
+													edge3 = modifiedBrep.Edges[adjFaceEdges[0]].DuplicateCurve();
+													edge5 = modifiedBrep.Edges[adjFaceEdges[2]].DuplicateCurve(); 
+													edge2 = modifiedBrep.Edges[adjFaceEdges[1]].DuplicateCurve();
+													edge4 = modifiedBrep.Edges[adjFaceEdges[3]].DuplicateCurve();
 												}
 												if (!CurveApproximation.IsNearlyLinear(edge3, tol) || !CurveApproximation.IsNearlyLinear(edge5, tol))
 												{
@@ -1284,7 +1285,7 @@ static class BrepExtrusionTools
 																	}
 																}
 																Curve outer = profiles[index2].DuplicateCurve();
-																Transform globData = Transform.ChangeBasis(Plane.WorldXY, allPlanes[j]);
+																Transform globData = Transform.ChangeBasis(Plane.WorldXY, new Plane(start, allPlanes[j].XAxis, allPlanes[j].YAxis));
 																outer.Transform(globData);
 																extrusion.SetOuterProfile(outer, true);
 																for (int l = 1; l < profiles.Length; l++)
@@ -1300,7 +1301,7 @@ static class BrepExtrusionTools
 															else
 															{
 																Curve outer = profiles[0].DuplicateCurve();
-																Transform globData = Transform.ChangeBasis(Plane.WorldXY, allPlanes[j]);
+																Transform globData = Transform.ChangeBasis(Plane.WorldXY, new Plane(start, allPlanes[j].XAxis, allPlanes[j].YAxis));
 																outer.Transform(globData);
 																extrusion.SetOuterProfile(outer, true);
 															}
