@@ -39,7 +39,12 @@ class BrepSolidObject : StructObj
     }
     internal virtual BrepSolidObject Duplicate()
     {
-        return new BrepSolidObject(crk, crm);
+        BrepSolidObject copy = new BrepSolidObject(crk, crm);
+        copy.brep = brep == null ? null : brep.DuplicateBrep();
+        copy.label = label;
+        copy.typeCode = typeCode;
+        copy.sortOrder = sortOrder;
+        return copy;
     }
     internal Rhino.Geometry.GeometryBase ToGeometry(double length)
     {
@@ -67,36 +72,44 @@ class BrepSolidObject : StructObj
                 int nTrims = loop.Trims.Count;
 
                 // The first trim supplies both of its endpoints, following the trim's direction;
-                // each later trim adds only its start point.
+                // each later trim adds only its end point.
                 BrepTrim trim = loop.Trims[0];
                 Curve edge = trim.Edge;
                 RobotPointsArray pointsArr = (RobotPointsArray)factory.Create(IRobotComponentType.I_CT_POINTS_ARRAY);
-                // The array holds nTrims + 1 points, so the last point repeats the first and the
-                // contour closes.
+                // The array holds nTrims + 1 points, counted from 1, so the last point repeats the
+                // first and the contour closes.
                 pointsArr.SetSize(nTrims + 1);
-                if (trim.IsReversed())
+                if (edge == null)
+                {
+                    temp = trim.StartVertex.Location;
+                    pointsArr.Set(1, temp.X, temp.Y, temp.Z);
+                    pointsArr.Set(2, temp.X, temp.Y, temp.Z);
+                }
+                else if (trim.IsReversed())
                 {
                     temp = edge.PointAtEnd;
-                    pointsArr.Set(0, temp.X, temp.Y, temp.Z);
-                    temp = edge.PointAtStart;
                     pointsArr.Set(1, temp.X, temp.Y, temp.Z);
+                    temp = edge.PointAtStart;
+                    pointsArr.Set(2, temp.X, temp.Y, temp.Z);
                 }
                 else
                 {
                     temp = edge.PointAtStart;
-                    pointsArr.Set(0, temp.X, temp.Y, temp.Z);
-                    temp = edge.PointAtEnd;
                     pointsArr.Set(1, temp.X, temp.Y, temp.Z);
+                    temp = edge.PointAtEnd;
+                    pointsArr.Set(2, temp.X, temp.Y, temp.Z);
                 }
                 for (int i1 = 1; i1 < nTrims; i1++)
                 {
                     trim = loop.Trims[i1];
                     edge = trim.Edge;
-                    if (trim.IsReversed())
-                        temp = edge.PointAtEnd;
-                    else
+                    if (edge == null)
+                        temp = trim.EndVertex.Location;
+                    else if (trim.IsReversed())
                         temp = edge.PointAtStart;
-                    pointsArr.Set(i1 + 1, temp.X, temp.Y, temp.Z);
+                    else
+                        temp = edge.PointAtEnd;
+                    pointsArr.Set(i1 + 2, temp.X, temp.Y, temp.Z);
                 }
                 int tNo = objectServer.FreeNumber;
                 objectServer.CreateContour(tNo, pointsArr);

@@ -329,6 +329,10 @@ namespace Rhino.Geometry
     internal BrepFace Face => Loop.Face;
     public BrepTrimType TrimType { get => _type; set => _type = value; }
     public bool IsReversed() => _rev;
+    /// <summary>A trim with no edge (a singular trim) sits where its neighbours in the loop meet.</summary>
+    public BrepVertex StartVertex => Edge != null ? (_rev ? Edge.EndVertex : Edge.StartVertex) : Neighbour(-1).EndVertex;
+    public BrepVertex EndVertex => Edge != null ? (_rev ? Edge.StartVertex : Edge.EndVertex) : Neighbour(1).StartVertex;
+    BrepTrim Neighbour(int step) { var t = Loop._trims; return _b._trims[t[(t.IndexOf(_i) + step + t.Count) % t.Count]]; }
     /// <summary>The trim's curve in the face's parameter space (u, v, 0), pulled from the edge.</summary>
     public Curve TrimCurve { get { if (_uv == null) { var f = Face; var c = DuplicateCurve(); var pts = c.Sample(16).Select(s => { f.ClosestPoint(c.Eval(s), out double u, out double v); return new Point3d(u, v, 0); }); _uv = new PolylineCurve(pts); } return _uv; } }
     internal void Invalidate() => _uv = null;

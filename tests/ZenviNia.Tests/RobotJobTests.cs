@@ -176,6 +176,16 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void SolidFacesGoToRobotAsClosedContoursOfTheirCorners()
+        {
+            var app = new RobotApplicationClass();
+            var square = Brep.CreateFromCornerPoints(new Point3d(0, 0, 0), new Point3d(2, 0, 0), new Point3d(2, 2, 0), new Point3d(0, 2, 0), 0.001);
+            new BrepSolidObject(1, square, "S").CreateRobotSolid(app.Project.Structure.Objects, app.CmpntFactory);
+            var contour = app.Project.Structure.Objects.Items.Values.Single(o => o.Main.Geometry != null).Main.Geometry.Segments.Items;
+            Assert.Equal(new[] { "0,0", "2,0", "2,2", "0,2", "0,0" }, contour.Select(s => s.P1.X + "," + s.P1.Y));
+        }
+
+        [Fact]
         public void RtdToIfcAndIfcToRtdCarryTheFrameAcross()
         {
             string rtd = Path.Combine(dir, "frame.rtd"), ifc = Path.Combine(dir, "frame.ifc"), back = Path.Combine(dir, "back.rtd");
