@@ -359,7 +359,7 @@ internal static partial class CurveApproximation
                 }
 
                 if (!bestPlane.IsValid)
-                    return bestPlane;
+                    continue;
                 if (polyline.IsClosed)
                 {
                     var area = PolygonSignedArea(planarPoints);
