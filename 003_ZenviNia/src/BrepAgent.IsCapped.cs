@@ -312,6 +312,8 @@ internal static partial class CurveApproximation
                     simpilier = SampleCurveToPolyline(copy, curveToPolyline, curveToPolyline, polylineAngleTol * 2);
                 else
                     simpilier = SampleCurveToPolyline(copy, i * curveToPolyline, curveToPolyline, polylineAngleTol * 5);
+                if (simpilier == null)
+                    continue;
                 test = Curve.CreateInterpolatedCurve(simpilier, 3, style);
                 bool failedChecking = false;
                 // The first polyline point is skipped because the interpolated curve starts on it.

@@ -120,6 +120,8 @@ static class BrepExtrusionTools
 				return Plane.Unset;
 			// The angle argument is 0.17453292519943295 radians, which is 10 degrees.
 			Polyline pOuter = CurveApproximation.bdd(outer, h, tol, h, 0.17453292519943295);
+			if (pOuter == null)
+				return Plane.Unset;
 			brepFacePlane = CurveApproximation.FindPolylinePlane(pOuter, tol, -1);
 			if (!brepFacePlane.IsValid)
 				return Plane.Unset;

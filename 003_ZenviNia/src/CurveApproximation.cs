@@ -144,6 +144,8 @@ internal static partial class CurveApproximation
     internal static Polyline SampleCurveToPolyline(Curve nc, double prec, double minLength, double maxAngle)
     {
         Polyline pl = TryBuildPolyline(nc, prec, minLength, maxAngle);
+        if (pl == null)
+            return null;
         double minSpacing = double.MaxValue;
         Point3d first = pl[0];
         Point3d prev = first;
@@ -303,7 +305,13 @@ internal static partial class CurveApproximation
                     Arc arc1 = new Arc(prevPt, segment.PointAt(segment.Domain.Mid),
                       segment.PointAtEnd);
                     if (!double.IsNaN(maxRadius) && arc1.Radius > maxRadius)
-                        return SplitCurveIntoArcs(segment, prec, maxRadius);
+                    {
+                        PolyCurve pcSplit = SplitCurveIntoArcs(segment, prec, maxRadius);
+                        for (int j = 0; j < pcSplit.SegmentCount; j++)
+                            nws.Add(pcSplit.SegmentCurve(j));
+                        prevPt = segment.PointAtEnd;
+                        continue;
+                    }
                     nws.Add(new ArcCurve(arc1));
                     prevPt = segment.PointAtEnd;
                     continue;
@@ -388,8 +396,8 @@ internal static partial class CurveApproximation
                     }
                     m = crvl.PointAtStart.DistanceTo(crvl.PointAtEnd);
                 }
-                crvl = nc.Trim(transitionTime, t2);
-                double m1 = crvl.GetLength();
+                crvl = next ? nc.Trim(transitionTime, t2) : null;
+                double m1 = crvl == null ? 0 : crvl.GetLength();
                 if (next && m1 > prec)
                 {
                     Vector3d v3 = nc.TangentAt(transitionTime - k), v3a = nc.TangentAt(transitionTime + k);
