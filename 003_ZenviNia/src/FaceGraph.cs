@@ -513,7 +513,7 @@ internal class FaceGraph
 			}
 		}
 		//3) Check pairs of non adjacent faces
-		for(int i = 0; i<3; i++)
+		for(int i = 0; i<3 && i<edgeAfc.Count; i++)
 		{
 			Face current = edgeAfc[i];
 			Face next = edgeAfc.Skip(i + 1).Where(x => x.Index != current.Index && !current.AdjacentFaces.Contains(x)).FirstOrDefault();
@@ -693,8 +693,8 @@ internal class FaceGraph
 						foreach(Loop loop in secondFace.Contours)
 						{
 							Polyline outPl = new Polyline(loop.Points);
-							outPl.Transform(Transform.ChangeBasis(Plane.WorldXY, testPlane));
 							outPl.Transform(t2D);
+							outPl.Transform(Transform.ChangeBasis(Plane.WorldXY, testPlane));
 							contoursOut.Add(outPl);
 						}
 						contourTop = contourBottom;
@@ -867,6 +867,8 @@ internal class FaceGraph
 							if(plIn.Count > 2)
 							{
 								PolyCurve pc = CurveApproximation.GetProfileCurve(plIn, splitTolerance, deviation, maxAngle);
+								if(pc == null)
+									return null;
 								pc.Transform(Transform.ChangeBasis(Plane.WorldXY, plBottom));
 								pc = CurveApproximation.Extend(pc, CurveEnd.Both, plIn.Length / 20, CurveExtensionStyle.Smooth, tolerance);
 								CurveApproximation.ExtendToBoundingBox(pc, Vector3d.XAxis, tolerance, bb);
@@ -1291,13 +1293,13 @@ internal class FaceGraph
 		// edge1, the walk begins at edge0's end and heads back through its start.
 		if(index0 == edge1.Start.Index || index0 == edge1.End.Index)
 		{
-			current = edge1.Start;
+			current = edge0.Start;
 			indices.Add(index1);
 			indices.Add(index0);
 		}
 		else
 		{
-			current = edge1.End;
+			current = edge0.End;
 			indices.Add(index0);
 			indices.Add(index1);
 		}
