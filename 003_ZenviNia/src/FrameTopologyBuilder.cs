@@ -96,16 +96,22 @@ internal class FrameTopologyBuilder
     { GetObject go1 = new GetObject();
       go1.SetCommandPrompt(StringTable.qtp(20842));
       go1.GeometryFilter = ObjectType.Point;
-      go1.Get();
-      // Assumes a point was picked that carries the element key; a cancelled pick leaves Object(0)
-      // without a value.
+      if (go1.Get() != GetResult.Object)
+      { BuildTopology();
+        return;
+      }
+      // Assumes the picked point carries the element key; a cancelled pick builds the topology
+      // without node picks.
       string id = go1.Object(0).Object().Attributes.GetUserString(StructureAnalysisModel.ElementKey);
       ROBOTNode n = ROBOTNode.Parse(Model, id);
       ider.Add(n.crk);
 
       go1.DisablePreSelect();
       go1.SetCommandPrompt(StringTable.qtp(20745));
-      go1.Get();
+      if (go1.Get() != GetResult.Object)
+      { BuildTopology();
+        return;
+      }
       id = go1.Object(0).Object().Attributes.GetUserString(StructureAnalysisModel.ElementKey);
       n = ROBOTNode.Parse(Model, id);
       ider.Add(n.crk);
@@ -404,6 +410,8 @@ internal class FrameTopologyBuilder
       if ((e0 != null) && (!e0.cqj))
       { Point3d pt0 = e0.ModelPoint;
         AnalysisNode e1 = FindNearestBoundaryNode(pt0);
+        if (e1 == null)
+          return false;
         Point3d pt1 = e1.ModelPoint;
         double d = pt1.DistanceTo(pt0);
         e0.cqt = d;
