@@ -215,7 +215,8 @@ internal partial class ModelData {
             created = true;
             return CreateStructNode(p, ref iRef);
         }
-        StructNode n = FindStructNode(p);
+        int sIndex = structNodeIndex.getIndex(p, distToSnap);
+        StructNode n = (sIndex < 1 ? null : StructNodes[sIndex]);
         created = false;
         if (n == null) {
             created = true;
@@ -446,7 +447,7 @@ internal partial class ModelData {
 
             foreach (StructLine line in ns.Lines)
                 struc.Lines.Add(line);
-            robotNodeIndex.removePoint(ns);
+            structNodeIndex.removePoint(ns);
         }
         structNodeIndex.addPoint(struc, structNodeIndex.mIntersectionTol1);
         return StructNodes.Add(struc);
