@@ -91,6 +91,8 @@ internal class RobotExporter
 		StructureModel.mConfig.defaultGroup = iGroupIndex.CurrentValue;
 		StructureModel.mConfig.dLenTol = iAngleTol.CurrentValue * FromCAD;
 		StructureModel.mConfig.bConnCurves = iCurves.CurrentValue;
+		nextBarId = iBarIndex.CurrentValue;
+		nextNodeId = iFaceIndex.CurrentValue;
 		if (go.CommandResult() != Rhino.Commands.Result.Success)
 			return (int)go.CommandResult();
 		List<Curve> otherCurves = new List<Curve>();
@@ -115,7 +117,7 @@ internal class RobotExporter
 		GGRhinoUtil.Instance.eventWatcher.Suspend();
 		// The curves and points were moved into model space with xformFromCAD. The tolerance is
 		// scaled the same way so distances are compared in the same units.
-		TolLen = TolLen * FromCAD;
+		TolLen = iNodeTol.CurrentValue * FromCAD;
 		double AbsTol = doc.ModelAbsoluteTolerance;
 		string sLog = analysisModel.GetSecondaryCategory();
 		StructureModel.mStructureDisplay.AddModelAttributes(doc, analysisModel, true, true);
@@ -235,7 +237,7 @@ internal class RobotExporter
 				curNode.AddToDocument(doc);
 				sLog += curNode.ToString() + System.Environment.NewLine;
 			}
-			int prop = defaultProperty, group = defaultGroup;
+			int prop = iPropertyIndex.CurrentValue, group = iGroupIndex.CurrentValue;
 			double rotate = 0;
 			int orientNode = 0;
 			// Stored element data on the source curve supplies the property, group, rotation and
@@ -440,7 +442,7 @@ internal class RobotExporter
 				ptsRight.Add(po);
 		}
 		PointSequence ptCloudRight = new PointSequence(ptsRight);
-		List<Point3d> ptsA = ptCloudLeft.getPoints(StructureModel.mConfig.dNodeTol), ptsB = ptCloudRight.getPoints(StructureModel.mConfig.dNodeTol);
+		List<Point3d> ptsA = ptCloudLeft.getPoints(StructureModel.mConfig.dNodeTol * SolviFen.mScaleToCAD), ptsB = ptCloudRight.getPoints(StructureModel.mConfig.dNodeTol * SolviFen.mScaleToCAD);
 		if (ptsA.Count != ptsB.Count)
 		{
 			ggBasic.printMessage("Select the same number of points in second selection, must match the first selection");
@@ -471,7 +473,9 @@ internal class RobotExporter
 				prev = ROBOTNode.Parse(analysisModel, nUserStr);
 			if (prev == null)
 			{
-				prev = new ROBOTNode(localNodeIndex++, ptsA[i]);
+				Point3d ptA = ptsA[i];
+				ptA.Transform(SolviFen.mXformFromCAD);
+				prev = new ROBOTNode(localNodeIndex++, ptA);
 				analysisModel.robotModel.addNode(prev);
 				sLog += prev.ToString() + System.Environment.NewLine;
 			}
@@ -486,7 +490,9 @@ internal class RobotExporter
 				prev = ROBOTNode.Parse(analysisModel, nUserStr);
 			if (prev == null)
 			{
-				prev = new ROBOTNode(localNodeIndex++, ptsB[i]);
+				Point3d ptB = ptsB[i];
+				ptB.Transform(SolviFen.mXformFromCAD);
+				prev = new ROBOTNode(localNodeIndex++, ptB);
 				analysisModel.robotModel.addNode(prev);
 				sLog += prev.ToString() + System.Environment.NewLine;
 			}
@@ -563,6 +569,7 @@ internal class RobotExporter
 			if (nd == null)
 			{
 				nd = new ROBOTNode(curIndex, p);
+				analysisModel.robotModel.addNode(nd);
 				// The next free index is searched from one past the current index, so numbers
 				// already in use are skipped.
 				curIndex = analysisModel.robotModel.nodes.NextFreeIndex(curIndex + 1);
@@ -611,18 +618,22 @@ internal class RobotExporter
 					if (B.DistanceTo(D) < A.DistanceTo(C))
 					{
 						rf = new SurfaceElement(curIndex, defaultProperty, new int[] { indices[0], indices[1], indices[3] });
+						rf.nGroup = defaultGroup;
 						sLog += rf.ToString() + System.Environment.NewLine;
 						curIndex = analysisModel.robotModel.elements.NextFreeIndex(curIndex + 1);
 						rf = new SurfaceElement(curIndex, defaultProperty, new int[] { indices[1], indices[2], indices[3] });
+						rf.nGroup = defaultGroup;
 						sLog += rf.ToString() + System.Environment.NewLine;
 						curIndex = analysisModel.robotModel.elements.NextFreeIndex(curIndex + 1);
 					}
 					else
 					{
 						rf = new SurfaceElement(curIndex, defaultProperty, new int[] { indices[0], indices[1], indices[2] });
+						rf.nGroup = defaultGroup;
 						sLog += rf.ToString() + System.Environment.NewLine;
 						curIndex = analysisModel.robotModel.elements.NextFreeIndex(curIndex + 1);
 						rf = new SurfaceElement(curIndex, defaultProperty, new int[] { indices[2], indices[3], indices[0] });
+						rf.nGroup = defaultGroup;
 						sLog += rf.ToString() + System.Environment.NewLine;
 						curIndex = analysisModel.robotModel.elements.NextFreeIndex(curIndex + 1);
 					}
