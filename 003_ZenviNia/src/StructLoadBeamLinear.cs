@@ -60,8 +60,8 @@ internal class StructLoadBeamLinear : StructLoadDist
         List<int> ids = getIDs(ZenviNia.Structure.StructLists.StructListType.ELEMENT);
         if (ids == null)
             return;
-        bool isglobal = true;
-        bool isprojected = false;
+        bool isglobal = mAxisRef != AxisReference.LOCAL;
+        bool isprojected = mProjected;
         Vector3d v1 = Direction, v2 = Vector3d.Zero, v3 = endForce, v4 = Vector3d.Zero;
         IfcStructuralLoadLinearForce llf = new IfcStructuralLoadLinearForce(m.ehg) { Name = StringTable.qtp(22097) + LoadCaseId.ToString() + StringTable.qtp(22109) + crm };
         if (!v1.IsZero)
@@ -69,10 +69,9 @@ internal class StructLoadBeamLinear : StructLoadDist
         if (!v2.IsZero)
             llf.LinearMoment = v2;
         IfcStructuralLoadLinearForce llf2 = null;
-        // When start and end forces have the same length (within 1e-9), one IFC load object is
-        // shared for both ends. Only lengths are compared, so two vectors of equal length but
-        // different direction also share one object.
-        if (Math.Abs(v1.Length - v3.Length) < 1e-9 && Math.Abs(v2.Length - v4.Length) < 1e-9)
+        // When start and end forces are equal (within 1e-9), one IFC load object is
+        // shared for both ends.
+        if ((v1 - v3).Length < 1e-9 && (v2 - v4).Length < 1e-9)
             llf2 = llf;
         else
         {
