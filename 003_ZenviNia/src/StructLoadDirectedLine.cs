@@ -25,9 +25,9 @@ internal class StructLoadDirectedLine : StructLoad
         if (string.Compare(keyword, StringTable.qtp(22513), true) != 0)
             return load;
         DIRECTION2d direction = DIRECTION2d.BOTH;
-        // If index 4 parses as a direction, the fields include a name; otherwise the name is
-        // absent and every index moves down by one.
-        if (Enum.TryParse(fields[4], out direction))
+        // If index 4 is a direction name (not a number, which would be the load value), the fields
+        // include a name; otherwise the name is absent and every index moves down by one.
+        if (!double.TryParse(fields[4], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, ggBasic.ni, out _) && Enum.TryParse(fields[4], out direction))
         {
             load = new StructLoadDirectedLine(fields[2], int.Parse(fields[3]), direction, double.Parse(fields[5], ggBasic.ni)) { crn = FieldTextUtil.ccd(fields[0]), Name = fields[1] };
             // A seventh field, if present, holds the offset.
