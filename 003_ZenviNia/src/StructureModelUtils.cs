@@ -108,7 +108,7 @@ internal static class StructureModelUtils
                 else
                 {
                     // After a hit, k stays on the matching slot. Without a hit the loop leaves k
-                    // equal to el.Count, and the k++ below moves it past that.
+                    // equal to el.Count, and below it is set to the newly added slot.
                     for (k = 0; k < el.Count; k++)
                     {
                         if (el[k] == elem.dst)
@@ -123,7 +123,7 @@ internal static class StructureModelUtils
                     {
                         el.Add(elem.dst);
                         typesStr[elem.dwa].Add("");
-                        k++;
+                        k = el.Count - 1;
                     }
                 }
                 List<string> l = typesStr[elem.dwa];
@@ -292,17 +292,16 @@ internal static class StructureModelUtils
                             int nodeId = bElem.dwc[0];
                             if (newModel.chb.cml[nodeId] == null)
                             {
-                                // The start point is used as it stands, while the other branch
-                                // scales points by mScaleFromCAD, so the two branches can give
-                                // nodes in different units.
-                                Point3d pt = c.PointAtStart;
+                                // The start point is scaled by mScaleFromCAD, as in the other
+                                // branch, so both branches give nodes in the same units.
+                                Point3d pt = c.PointAtStart * mScaleFromCAD;
                                 ROBOTNode node = new ROBOTNode(nodeId, pt);
                                 newModel.chb.con(node);
                             }
                             nodeId = bElem.dwc[1];
                             if (newModel.chb.cml[nodeId] == null)
                             {
-                                Point3d pt = c.PointAtEnd;
+                                Point3d pt = c.PointAtEnd * mScaleFromCAD;
                                 ROBOTNode node = new ROBOTNode(nodeId, pt);
                                 newModel.chb.con(node);
                             }
@@ -683,7 +682,7 @@ internal static class StructureModelUtils
                 Transform scale = Transform.Scale(Plane.WorldXY, length, 1, 1);
                 Plane plane = elem.BuildOrientationPlane(curve.PointAtStart, curve.PointAtEnd, orientPoint);
                 Transform orient = Transform.ChangeBasis(plane, Plane.WorldXY);
-                return doc.Objects.AddInstanceObject(definition.Index, orient * scale);
+                return doc.Objects.AddInstanceObject(definition.Index, orient * scale, blockAttributes);
             }
         }
         brep = StructPropSec.dfr(section, curve, orientPoint, rotation, tolerance, cardinalPoint, option1, option2);

@@ -198,7 +198,7 @@ namespace Rhino.DocObjects.Tables
     public Guid AddTextDot(string text, Point3d location, ObjectAttributes attributes) => AddObj(new TextDot(text, location), attributes);
     public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => AddObj(dot, attributes);
     public Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform) => AddInstanceObject(instanceDefinitionIndex, instanceXform, null);
-    internal Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform, ObjectAttributes attributes)
+    public Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform, ObjectAttributes attributes)
     {
       var def = _doc.InstanceDefinitions[instanceDefinitionIndex]; if (def == null) return Guid.Empty; var at = attributes?.Duplicate() ?? _doc.CreateDefaultAttributes(); at.ObjectId = Guid.NewGuid();
       var o = new InstanceObject(_doc, def, instanceXform, at); _objs.Add(o); return at.ObjectId;
