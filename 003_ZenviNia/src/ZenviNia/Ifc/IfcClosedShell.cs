@@ -158,7 +158,7 @@ namespace ZenviNia.Ifc
 		}
 		internal Extrusion CreateExtrusion(double scale, Transform transform, ref Brep brep, GeometryGenerateOptions options, IfcProduct.GeometryCache geomCache)
 		{
-			SET<IfcFace> faces2 = CfsFaces;
+			List<IfcFace> faces2 = CfsFaces.ToList();
 
 			GeometryOptimizeOptions opt = new GeometryOptimizeOptions(options);
 			NodeOctree set = new NodeOctree(ehg.Tolerance);
@@ -172,7 +172,8 @@ namespace ZenviNia.Ifc
 			Extrusion ex = mCfsFaces != null && mCfsFaces.Count > 2 ? handlePrism(scale, transform, ref brep, options, geomCache) : null;
 			// The original face list is restored and the optimised flag cleared, because the
 			// optimised faces were only needed to build the extrusion.
-			mCfsFaces = faces2;
+			CfsFaces.Clear();
+			CfsFaces.AddRange(faces2);
 			mOptimized = false;
 			return ex;
 		}
@@ -555,7 +556,7 @@ namespace ZenviNia.Ifc
 					if (Math.Abs(inner[i].DistanceTo(maina.Center) - main2.Radius) > options.DeviationTolerance)
 						return null;
 				}
-				ex.AddInnerProfile(new ArcCurve(new Circle(Plane.WorldXY, main2.Radius)));
+				ex.AddInnerProfile(new ArcCurve(new Circle(Plane.WorldXY, main2.Radius * scale)));
 			}
 
 			for (int j = 0; j < innerLoops.Count; j++)
