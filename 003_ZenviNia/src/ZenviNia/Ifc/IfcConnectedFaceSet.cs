@@ -294,7 +294,7 @@ namespace ZenviNia.Ifc
                             locBrepS = ocTreeVertex.add(ifcV.StepId, seg.PointAtEnd);
                         }
                         IfcVertexPoint end = db[locBrepS.nodeIndex] as IfcVertexPoint;
-                        dictBrepEdges[end.StepId] = new IfcEdgeCurve(start, end, curv, ifcEdgeOptions);
+                        dictBrepEdges[end.StepId] = new IfcEdgeCurve(start, end, seg, ifcEdgeOptions);
                         start = end;
                     }
                 }
@@ -436,7 +436,7 @@ namespace ZenviNia.Ifc
 
         /// <summary>
         /// One cartesian point is made per brep vertex, and the search tree index equals its
-        /// position in pts. Loop points come from each trim edge's start. Every entity created has
+        /// position in pts. Loop points come from each trim's start (its edge's end when reversed). Every entity created has
         /// its StepId appended to resultingEntities.
         /// </summary>
         internal static List<IfcFace> CreateFacesFromBrepWithPoints(DatabaseIfc db, Rhino.Geometry.Brep brep, List<int> resultingEntities)
@@ -469,7 +469,7 @@ namespace ZenviNia.Ifc
                         {
                             Rhino.Geometry.BrepEdge edge = l.Trims[j].Edge;
                             if (edge != null)
-                                loopPts.Add(pts[searchTree.checkDuplicate(edge.PointAtStart).nodeIndex]);
+                                loopPts.Add(pts[searchTree.checkDuplicate(l.Trims[j].IsReversed() ? edge.PointAtEnd : edge.PointAtStart).nodeIndex]);
                         }
                         IfcPolyLoop loop = new IfcPolyLoop(loopPts);
                         resultingEntities.Add(loop.StepId);
@@ -785,7 +785,7 @@ namespace ZenviNia.Ifc
             {
                 plane = CurveApproximation.FindPolylinePlane(polyline, deviation, -1);
                 Rhino.Geometry.BoundingBox box = face.GetBoundingBox(plane);
-                double height = Math.Max(box.Max.Z, box.Min.Z);
+                double height = box.Max.Z - box.Min.Z;
                 Rhino.Geometry.Vector2d extent = new Rhino.Geometry.Vector2d(box.Max.X - box.Min.X, box.Max.Y - box.Min.Y);
                 // A best-fit plane is kept only if 25 times the height does not exceed the
                 // in-plane diagonal. Example: a diagonal of 10 accepts a height of 0.3 (7.5) but
@@ -1161,20 +1161,20 @@ namespace ZenviNia.Ifc
                                     circleIndices.Add(startIndex);
                                     for (int i = 1; i < circle.Count - 1; i++)
                                     {
-                                        CacheVertex vertex = new CacheVertex(cache.Vertices.Count + 1, circle[i]);
+                                        CacheVertex vertex = new CacheVertex(maxVertexIndex++, circle[i]);
                                         cache.Vertices[vertex.Index] = vertex;
                                         segments.Add(new EdgeSegment(face, previous, vertex));
                                         circleIndices.Add(vertex.Index);
                                         previous = vertex;
                                     }
-                                    segments.Add(new EdgeSegment(face, previous, cache.Vertices[seam.EndVertex.VertexIndex]));
+                                    segments.Add(new EdgeSegment(face, previous, cache.Vertices[startIndex]));
                                     // The whole circle is cached under the first edge and every
                                     // other edge of the loop gets an empty list. When the
                                     // neighbouring face parses the same loop, the reuse branch
                                     // above rebuilds the circle from the first edge and skips the
                                     // empty entries.
                                     edgeUses[firstEdge.EdgeIndex] = segments;
-                                    foreach (Rhino.Geometry.BrepEdge edge in edges.Skip(1))
+                                    foreach (Rhino.Geometry.BrepEdge edge in edges.Skip(first + 1))
                                     {
                                         if (edge != null)
                                             edgeUses[edge.EdgeIndex] = new List<EdgeSegment>();
@@ -1264,7 +1264,7 @@ namespace ZenviNia.Ifc
             if (mOriginalBrep == null)
             {
                 mOriginalBrep = new BrepCache(this);
-                mOriginalFaces = CfsFaces;
+                mOriginalFaces = new STEP.SET<IfcFace>(CfsFaces.ToList());
             }
             ZenviNia.Geometry.NodeOctree ocTree = new ZenviNia.Geometry.NodeOctree(mDatabase.Tolerance);
             List<IfcFace> faces = OptimizeFaces(options, ocTree);
