@@ -94,12 +94,18 @@ namespace ZenviNia.Ifc
 			{
 				if (base.isDuplicate(si, tol))
 				{
-					// Wall thickness must match within tol before the Y dimension is compared.
-					if (Math.Abs(mWallThickness - si.mWallThickness) < tol)
+					// Wall thickness and fillet radii must match within tol before the Y dimension is compared.
+					if (Math.Abs(mWallThickness - si.mWallThickness) < tol && sameRadius(mInnerFilletRadius, si.mInnerFilletRadius, tol) && sameRadius(mOuterFilletRadius, si.mOuterFilletRadius, tol))
 						return Math.Abs(mYDim - si.mYDim) < tol;
 				}
 			}
 			return false;
+		}
+		private static bool sameRadius(double a, double b, double tol)
+		{
+			if (double.IsNaN(a) || double.IsNaN(b))
+				return double.IsNaN(a) && double.IsNaN(b);
+			return Math.Abs(a - b) < tol;
 		}
 		internal IfcRectangleHollowProfileDef(DatabaseIfc m, string name, double xDim, double yDim, double wallThickness, List<int> reps) : base(m, name, xDim, yDim, reps) { mWallThickness = wallThickness; }
 
