@@ -515,13 +515,13 @@ namespace ZenviNia.Ifc
         }
 
         /// <summary>
-        /// The adjusted mesh is worked on in place, and the result of adjustMesh is not used.
+        /// The mesh returned by adjustMesh replaces the built mesh.
         /// </summary>
         internal virtual Mesh CreateMesh(GeometryGenerateOptions options, IfcProduct.GeometryCache cache)
         {
             Mesh mesh = getMeshWorker(options, cache);
             if (mesh != null)
-                adjustMesh(mesh, options);
+                mesh = adjustMesh(mesh, options);
             return mesh;
         }
         protected virtual Mesh getMeshWorker(GeometryGenerateOptions options, IfcProduct.GeometryCache cache)
@@ -557,7 +557,7 @@ namespace ZenviNia.Ifc
             Dictionary<int, int> byCartesianPoints = new Dictionary<int, int>();
             foreach (IfcFace face in faces)
                 face.GetMesh(mesh, options, dict, byCartesianPoints, octree);
-            adjustMesh(mesh, options);
+            mesh = adjustMesh(mesh, options);
             return mesh;
         }
         internal Mesh ConvertToBrepMesh(MeshingParameters parameters)
@@ -662,27 +662,13 @@ namespace ZenviNia.Ifc
             IfcCartesianPointList2D cpl2d = this as IfcCartesianPointList2D;
             while (cpl2d != null)
             {
-                List<Tuple<double, double>> points = new List<Tuple<double, double>>();
-                foreach (Tuple<double, double> t in cpl2d.CoordList)
-                {
-                    Point3d p = new Point3d(t.Item1, t.Item2, 0);
-                    p.Transform(offsets.transform);
-                    points.Add(new Tuple<double, double>(p.X, p.Y));
-                }
-                cpl2d.CoordList.Clear(); cpl2d.CoordList.AddRange(points);
+                offsets.TransformPointList(cpl2d);
                 return;
             }
             IfcCartesianPointList3D cpl3d = this as IfcCartesianPointList3D;
             while (cpl3d != null)
             {
-                List<Tuple<double, double, double>> points = new List<Tuple<double, double, double>>();
-                foreach (Tuple<double, double, double> t in cpl3d.CoordList)
-                {
-                    Point3d p = new Point3d(t.Item1, t.Item2, t.Item3);
-                    p.Transform(offsets.transform);
-                    points.Add(new Tuple<double, double, double>(p.X, p.Y, p.Z));
-                }
-                cpl3d.CoordList.Clear(); cpl3d.CoordList.AddRange(points);
+                offsets.TransformPointList(cpl3d);
                 return;
             }
 
@@ -1376,6 +1362,20 @@ namespace ZenviNia.Ifc
                 }
                 cpl.CoordList.Clear();
                 cpl.CoordList.AddRange(copylist);
+            }
+            internal void TransformPointList(IfcCartesianPointList2D cpl)
+            {
+                if (mipl.ContainsKey(cpl.StepId))
+                    return;
+                mipl[cpl.StepId] = cpl;
+                List<Tuple<double, double>> points = new List<Tuple<double, double>>();
+                foreach (Tuple<double, double> t in cpl.CoordList)
+                {
+                    Point3d p = new Point3d(t.Item1, t.Item2, 0);
+                    p.Transform(transform);
+                    points.Add(new Tuple<double, double>(p.X, p.Y));
+                }
+                cpl.CoordList.Clear(); cpl.CoordList.AddRange(points);
             }
         }
 
