@@ -92,7 +92,7 @@ namespace ZenviNia.Ifc
                 // mPredefinedType to the enum's zero value.
                 jto = jsonObj[BaseClassIfcJson._JSON_Thickness];
                 if (jto != null)
-                    double.TryParse(jto.GetValue<string>(), out ThicknessValue);
+                    double.TryParse(jto.GetValue<string>(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out ThicknessValue);
             }
         }
 
@@ -406,7 +406,7 @@ namespace ZenviNia.Ifc
                     Polyline pol = bound.Bound.Polyline(tol);
                     pol.Transform(Transform.Scale(Point3d.Origin, Database.ScaleSI));
 
-                    RobotPanel robotPanel = new RobotPanel(matOffset, pol, new List<Polyline>(), prop2d.Name, RobotPanel.Type.UNDEFINED, new List<RobotPanel.RobotEdgeSupport>(), new List<StructElementRelease>(), null, model, Vector3d.Unset, new RobotMeshing());
+                    RobotPanel robotPanel = new RobotPanel(matOffset, pol, new List<Polyline>(), prop2d == null ? "" : prop2d.Name, RobotPanel.Type.UNDEFINED, new List<RobotPanel.RobotEdgeSupport>(), new List<StructElementRelease>(), null, model, Vector3d.Unset, new RobotMeshing());
 
                     model.Data.Panels.Add(robotPanel);
                     return true;
@@ -453,11 +453,12 @@ namespace ZenviNia.Ifc
                         if (pl1 != null && pl1.Count < 6)
                         {
                             List<int> vertexOffset = new List<int>();
-                            for (int i = 0; i < pl1.Count; i++)
+                            for (int i = 0; i < pl1.Count - 1; i++)
                             {
-                                vertexOffset.Add(ild.GetOrAddRobotNode(pl1[i]).Id);
+                                vertexOffset.Add(ild.GetOrAddRobotNode(Database.ScaleSI * pl1[i]).Id);
                             }
                             FaceIndexes.Add(plateIndex);
+                            ild.Surfaces.Add(new SurfaceElement(plateIndex, prop, vertexOffset.ToArray()));
                             plateIndex = ild.Surfaces.Available(plateIndex);
                         }
                     }
