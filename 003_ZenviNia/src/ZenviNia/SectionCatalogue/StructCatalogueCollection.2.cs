@@ -312,9 +312,9 @@ namespace ZenviNia.SectionCatalogue
             if (strTitle.EndsWith("DEG"))
                 strTitle = "DEG" + strTitle.Substring(0, strTitle.Length - 3);
             else if (strTitle.EndsWith("DEG/M"))
-                strTitle = "DEG/M" + strTitle.Substring(0, strTitle.Length - 3);
+                strTitle = "DEG/M" + strTitle.Substring(0, strTitle.Length - 5);
             else if (strTitle.EndsWith("DEG/M"))
-                strTitle = "DEG/M" + strTitle.Substring(0, strTitle.Length - 3);
+                strTitle = "DEG/M" + strTitle.Substring(0, strTitle.Length - 5);
             else if (strTitle[0] == 'U' && char.IsDigit(strTitle[1]))
                 strTitle = "UKP" + strTitle.Substring(1);
             else if (strTitle.StartsWith("210-"))
@@ -424,7 +424,7 @@ namespace ZenviNia.SectionCatalogue
             {
                 // A title containing exactly one bracketed part, such as "A(B)", splits into two
                 // pieces and is searched in AS/NZS3679; any other count stays in AS/NZS1163.
-                string[] parts = strTitle.Split("()".ToCharArray());
+                string[] parts = strTitle.Split("()".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
                 if (parts != null)
                 {
                     if (parts.Length == 2)
