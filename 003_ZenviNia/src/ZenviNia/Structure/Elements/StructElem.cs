@@ -115,7 +115,9 @@ namespace ZenviNia.Structure.Elements
                     return;
                 }
                 mAxisCurve = value.DuplicateCurve();
-                mAxisCurve.Transform(GGRhino.GGRhino.mXformToCAD);
+                Transform fromCAD;
+                if (GGRhino.GGRhino.mXformToCAD.TryGetInverse(out fromCAD))
+                    mAxisCurve.Transform(fromCAD);
             }
         }
         public Mesh MeshRep
@@ -667,7 +669,7 @@ namespace ZenviNia.Structure.Elements
                 Vector3d vNorm = Vector3d.CrossProduct(vQ1, vQ2);
                 Point3d origin = GetReferencePoint();
                 double ang = BasicOpenNurbs.calcAngleBetweenVectors(Vector3d.XAxis, vNorm);
-                if (Math.Cos(ang) > mStructureModel.mTol)
+                if (Math.Abs(Math.Cos(ang)) > mStructureModel.mTol)
                 {
                     Vector3d vy = Vector3d.CrossProduct(vNorm, Vector3d.ZAxis);
                     vy.Unitize();
@@ -790,9 +792,9 @@ namespace ZenviNia.Structure.Elements
                     return new Plane(origin, vx, vy);
                 }
                 double ang = BasicOpenNurbs.calcAngleBetweenVectors(Vector3d.XAxis, vNorm);
-                // With orientX the local axes follow a world axis. When the normal is close to X,
-                // the world X axis is used instead of Z.
-                if (Math.Cos(ang) > mStructureModel.mTol)
+                // With orientX the local axes follow a world axis. When the normal has a component
+                // along X, the world Z axis is used instead of X.
+                if (Math.Abs(Math.Cos(ang)) > mStructureModel.mTol)
                 {
                     Vector3d vy = Vector3d.CrossProduct(vNorm, Vector3d.ZAxis);
                     vy.Unitize();
@@ -962,7 +964,7 @@ namespace ZenviNia.Structure.Elements
                 mesh.Transform(mSectTransform);
             Brep b = mesh as Brep;
             // The solid is flipped so its normals point outward.
-            if (b.SolidOrientation == BrepSolidOrientation.Inward)
+            if (b != null && b.SolidOrientation == BrepSolidOrientation.Inward)
                 b.Flip();
             return mesh as Brep;
         }
@@ -1444,6 +1446,7 @@ namespace ZenviNia.Structure.Elements
                 int count = nodeCount > 0 ? nodeCount : mNodeIndicies.GetUpperBound(0) + 1;
                 for (int i = 0; i < count; i++)
                     points.Add(mStructureModel.mData.mStructNodes[mNodeIndicies[i]].ModelPoint);
+                points.Add(points[0]);
                 Brep[] planar = Brep.CreatePlanarBreps(new PolylineCurve(points), tol);
                 Brep brep = planar != null && planar.Length > 0 ? planar[0] : null;
                 if (brep != null)
@@ -1454,10 +1457,13 @@ namespace ZenviNia.Structure.Elements
                     mXRef = doc.Objects.AddBrep(brep, atts);
                     // The analytic object keeps the guid of its solid in its user strings.
                     RhinoObject obj = doc.Objects.Find(Guid);
-                    ObjectAttributes objAtts = obj.Attributes;
-                    objAtts.SetUserString(UserStrings.ObjectKey, mXRef.ToString());
-                    objAtts.LayerIndex = objAtts.LayerIndex;
-                    doc.Objects.ModifyAttributes(obj, objAtts, true);
+                    if (obj != null)
+                    {
+                        ObjectAttributes objAtts = obj.Attributes;
+                        objAtts.SetUserString(UserStrings.ObjectKey, mXRef.ToString());
+                        objAtts.LayerIndex = objAtts.LayerIndex;
+                        doc.Objects.ModifyAttributes(obj, objAtts, true);
+                    }
                     return mId;
                 }
                 ggBasic.printMessage(StringTable.Get(23280) + mId.ToString() + StringTable.Get(22662));
@@ -1529,10 +1535,10 @@ namespace ZenviNia.Structure.Elements
                             if (section.mDrawSettings.mMiterStart)
                                 startCut = GetEndMiter(true, tol);
                             StructPropSec lastSection = mStructureModel.mData.mROBOTSects[mStructureModel.mData.mRobotBars[lastIndex].mPropIndex];
-                            // This calls GetEndMiter on this element, not on the last bar of the
-                            // run, unlike the loft branch.
+                            // This calls GetEndMiter on the last bar of the run, as in the loft
+                            // branch.
                             if (lastSection.mDrawSettings.mMiterEnd)
-                                endCut = GetEndMiter(false, tol);
+                                endCut = mStructureModel.mData.mRobotBars[lastIndex].GetEndMiter(false, tol);
                             DrawChainedElement(doc, lastIndex, startCut, endCut);
                             drawn = true;
                         }
@@ -1621,10 +1627,13 @@ namespace ZenviNia.Structure.Elements
                 if (doc.Objects.Find(mXRef) == null)
                     return false;
                 RhinoObject meshObj = doc.Objects.Find(Guid);
-                ObjectAttributes meshAtts = meshObj.Attributes.Duplicate();
-                meshAtts.SetUserString(UserStrings.ObjectKey, mXRef.ToString());
-                meshAtts.LayerIndex = meshAtts.LayerIndex;
-                doc.Objects.ModifyAttributes(meshObj, meshAtts, true);
+                if (meshObj != null)
+                {
+                    ObjectAttributes meshAtts = meshObj.Attributes.Duplicate();
+                    meshAtts.SetUserString(UserStrings.ObjectKey, mXRef.ToString());
+                    meshAtts.LayerIndex = meshAtts.LayerIndex;
+                    doc.Objects.ModifyAttributes(meshObj, meshAtts, true);
+                }
                 return true;
             }
             MiterCut startCut = null;
@@ -1633,7 +1642,7 @@ namespace ZenviNia.Structure.Elements
                 startCut = GetEndMiter(true, tol);
             if (section.mDrawSettings.mMiterEnd)
                 endCut = GetEndMiter(false, tol);
-            mXRef = AddExtrudedProfile(doc, length, startCut, endCut, atts, CardinalPoint);
+            mXRef = AddExtrudedProfile(doc, axis.GetLength(), startCut, endCut, atts, CardinalPoint);
             if (doc.Objects.Find(mXRef) == null)
                 return false;
             RhinoObject analytic = doc.Objects.Find(Guid);
@@ -1695,7 +1704,7 @@ namespace ZenviNia.Structure.Elements
             double spacing = axis.PointAt(axis.Domain.Mid).DistanceTo(neighbourMid);
             Point3d railStart = rail.PointAtStart;
             Curve neighbourAxis = mStructureModel.mData.mRobotBars[mId + 1].NodeCurve;
-            neighbourMid = neighbourAxis.PointAt(0.5);
+            neighbourMid = neighbourAxis.PointAt(neighbourAxis.Domain.Mid);
             double distance = railStart.DistanceTo(neighbourMid);
             StructBaseProperties otherProperties;
             StructBaseProperties properties = section.mProperties;
@@ -1771,10 +1780,10 @@ namespace ZenviNia.Structure.Elements
             xform = Transform.ChangeBasis(plane, Plane.WorldXY);
             Point3d railEnd = rail.PointAtEnd;
             neighbourAxis = lastElem.NodeCurve;
-            neighbourMid = neighbourAxis.PointAt(0.5);
+            neighbourMid = neighbourAxis.PointAt(neighbourAxis.Domain.Mid);
             StructElem previousElem = mStructureModel.mData.mRobotBars[lastIndex - 1];
             neighbourAxis = previousElem.NodeCurve;
-            Point3d previousMid = neighbourAxis.PointAt(0.5);
+            Point3d previousMid = neighbourAxis.PointAt(neighbourAxis.Domain.Mid);
             spacing = neighbourMid.DistanceTo(previousMid);
             distance = railEnd.DistanceTo(previousMid);
             properties = section.mProperties;
@@ -2212,6 +2221,8 @@ namespace ZenviNia.Structure.Elements
                 return null;
             Vector3d normal = Vector3d.CrossProduct(v1, v2);
             Vector3d bisector = v1 + v2;
+            if (bisector.IsTiny(tol))
+                return null;
             // The cut angle is half the supplement of the angle between the outward tangents. Two
             // bars meeting at 90 degrees give (180-90)/2 = 45 degrees in radians.
             double angle = (Math.PI - Math.Acos(Vector3d.Multiply(v1, v2))) / 2;
