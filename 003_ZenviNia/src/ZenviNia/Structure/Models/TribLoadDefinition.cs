@@ -33,6 +33,8 @@ namespace ZenviNia.Structure.Models
         public TribLoadByBrep(Brep brep, Plane sRef, Plane lRef)
         {
             mBrep = brep;
+            mSurfaceRef = sRef;
+            mLoadRef = lRef;
         }
         /// <summary>
         /// Projects the point onto the surface plane, rebuilds it in the load plane and fires a
