@@ -302,7 +302,7 @@ namespace ZenviNia.Structure.Props
 			nz.Dimensions.b = Width * scale;
 			nz.Dimensions.h = Depth * scale;
 			nz.Dimensions.tf = FlangeThickness * scale;
-			nz.Dimensions.tw = WebThickness * scale;
+			nz.Dimensions.tw = WebThickTop * scale;
 		}
 		internal override bool SetRobotSectionValue(RobotOM.RobotBarSectionData bsd, int ioType, double scale)
 		{
@@ -381,9 +381,9 @@ namespace ZenviNia.Structure.Props
 			pts.Add(new Point3d(0, -mWidth, BackingFlangeThickness));
 			pts.Add(new Point3d(0, -WebThickBot, BackingFlangeThickness));
 			pts.Add(new Point3d(0, -WebThickTop, mHeight));
-			// Two groups of four corners, both sharing corners 1 and 4: the vertical leg (0,1,4,5)
-			// and the horizontal leg (4,1,2,3).
-			List<int> flangeIndices = new List<int>(new int[] { 0, 1, 4, 5, 4, 1, 2, 3 });
+			// Two groups of four corners, both sharing corners 2 and 5: the vertical leg (0,1,2,5)
+			// and the horizontal leg (5,2,3,4).
+			List<int> flangeIndices = new List<int>(new int[] { 0, 1, 2, 5, 5, 2, 3, 4 });
 			List<int> perimIndices = new List<int>(new int[] { 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 0 });
 			m = GeomXsect.extendMesh(new StructSectMesh(pts, flangeIndices, perimIndices), 1);
 			Mesh myPlus = GeomXsect.extendMesh(new StructSectMesh(pts, new List<int>(), perimIndices), 1);
