@@ -287,7 +287,7 @@ namespace ZenviNia.Structure.Props
 			qm2 = new List<int>(new int[] { 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 6, 6, 7, 7, 0 });
 			// Outline-only mesh of the outer octagon, with no faces.
 			StructSectMesh smsh = new StructSectMesh(pts, new List<int>(), qm2);
-			Mesh mshHole = GeomXsect.adjustSectMesh(smsh, 1.0);
+			Mesh mshHole = GeomXsect.adjustSectMesh(smsh, lengthFactor);
 			msh2 = mshHole;
 			Mesh tempInner = msh2.DuplicateMesh();
 			mshSolid2 = tempInner;
@@ -316,7 +316,7 @@ namespace ZenviNia.Structure.Props
 			qm = new List<int>(new int[] { 0, 1, 9, 8, 1, 2, 10, 9, 2, 3, 11, 10, 3, 4, 12, 11, 4, 5, 13, 12, 5, 6, 14, 13, 6, 7, 15, 14, 7, 0, 8, 15 });
 			qm2 = new List<int>(new int[] { 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 6, 6, 7, 7, 0, 8, 9, 9, 10, 10, 11, 11, 12, 12, 13, 13, 14, 14, 15, 15, 8 });
 			smsh = new StructSectMesh(pts, qm, qm2);
-			msh = GeomXsect.adjustSectMesh(smsh, 1.0);
+			msh = GeomXsect.adjustSectMesh(smsh, lengthFactor);
 			mshSolid = msh.DuplicateMesh();
 			return true;
 		}
