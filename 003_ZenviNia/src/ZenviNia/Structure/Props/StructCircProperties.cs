@@ -155,7 +155,7 @@ namespace ZenviNia.Structure.Props
         internal override void ResetRobotSectionData(RobotBarSectionData barSection)
         {
             barSection.Type = IRobotBarSectionType.I_BST_NONSTD_USER;
-            barSection.ShapeType = IRobotBarSectionShapeType.I_BSST_PIPE_INT_NONSTD;
+            barSection.ShapeType = IRobotBarSectionShapeType.I_BSST_USER_CIRC_FILLED;
         }
     }
 }
