@@ -17,12 +17,12 @@ namespace ZenviNia.Structure.ROBOT
         {
             RobotOM.IRobotLabel lab = ls.Create(RobotOM.IRobotLabelType.I_LT_LINEAR_RELEASE, LinearReleaseLabel);
             RobotOM.IRobotLinearReleaseData rel = (RobotOM.IRobotLinearReleaseData)lab.Data;
-            // A released freedom maps to rigid and a fixed one to flexible.
-            rel.UX = x ? RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_RIGID : RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_FLEXIBLE;
-            rel.UY = y ? RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_RIGID : RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_FLEXIBLE;
-            rel.UZ = z ? RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_RIGID : RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_FLEXIBLE;
+            // A released freedom maps to flexible and a fixed one to rigid.
+            rel.UX = x ? RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_FLEXIBLE : RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_RIGID;
+            rel.UY = y ? RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_FLEXIBLE : RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_RIGID;
+            rel.UZ = z ? RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_FLEXIBLE : RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_RIGID;
 
-            rel.RX = xx ? RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_RIGID : RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_FLEXIBLE;
+            rel.RX = xx ? RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_FLEXIBLE : RobotOM.IRobotLinearReleaseDefinitionType.I_LRDT_RIGID;
             // NaN marks an unset stiffness and is left out; set values are multiplied by 1000
             // before being sent.
             if (!double.IsNaN(Sx))
