@@ -89,7 +89,7 @@ namespace ZenviNia.Structure.ROBOT
           pMeshParams.SurfaceParams.Method.Method = IRobotMeshMethodType.IRMMT_DELAUNAY;
           IRobotMeshDelaunayParams pDelaunayParams = pMeshParams.SurfaceParams.Delaunay;
           pDelaunayParams.RegularMesh = RegularMesh;
-          pDelaunayParams.Type = DelaunayType;
+          pDelaunayParams.Type = (IRobotMeshDelaunayType)DelaunayType;
           pDelaunayParams.H0 = H0;
           pDelaunayParams.H_max = HMax;
           pDelaunayParams.Q = Q;
@@ -101,8 +101,8 @@ namespace ZenviNia.Structure.ROBOT
         {
           pMeshParams.SurfaceParams.Method.Method = IRobotMeshMethodType.IRMMT_COONS;
           IRobotMeshCoonsParams pCoonsParams = pMeshParams.SurfaceParams.Coons;
-          pCoonsParams.PanelDivisionType = PanelDivision;
-          pCoonsParams.ForcingRatio = ForcingRatio;
+          pCoonsParams.PanelDivisionType = (IRobotMeshPanelDivType)PanelDivision;
+          pCoonsParams.ForcingRatio = (IRobotMeshForcingRatio)ForcingRatio;
         }
         // A size of zero or less leaves Robot's default element size in use instead of an absolute
         // size.
