@@ -215,7 +215,7 @@ namespace ZenviNia.Structure.ROBOT
                                 // When edge numbering differs from perimeter order, every edge is
                                 // searched for the segment; the message is printed whether or not
                                 // a match was found.
-                                for (int j = 0; j < this.mPerimeter.Count - 2; j++)
+                                for (int j = 0; j < edgeCount; j++)
                                 {
                                     edge = obj.Main.Edges.Get(j + 1) as IRobotObjEdge;
                                     q1 = edge.Path.Get(1) as RobotGeoPoint3D;
