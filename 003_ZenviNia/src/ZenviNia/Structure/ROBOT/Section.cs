@@ -185,19 +185,19 @@ namespace ZenviNia.Structure.ROBOT
                 return "";
             for (int i = index, icount = items.Count; i < icount; i++)
             {
-                string name = items[index];
+                string name = items[i];
                 if (string.Compare(name, "COMM__WIDTH", true) == 0)
-                    return "SECT" + ";WIDTH=" + name + ";W=" + name + items[index + 1];
+                    return "SECT" + ";WIDTH=" + name + ";W=" + name + items[i + 1];
                 if (string.Compare(name, "COMM__HEIGHT", true) == 0)
-                    return "SECT" + ";WIDTH=" + name + ";W=" + name + items[index + 1];
+                    return "SECT" + ";WIDTH=" + name + ";W=" + name + items[i + 1];
                 if (string.Compare(name, "COMM__RADIUS_R2", true) == 0)
-                    return "SECT" + ";RADR2=" + items[index + 1];
+                    return "SECT" + ";RADR2=" + items[i + 1];
                 if (string.Compare(name, "COMM__FLANGE_THICK", true) == 0)
-                    return "SECT" + ";WIDTH=" + name + ";W=" + name + items[index + 1];
+                    return "SECT" + ";WIDTH=" + name + ";W=" + name + items[i + 1];
                 if (string.Compare(name, "COMM__WEB_THICK", true) == 0)
-                    return "SECT" + ";WIDTH=" + name + ";W=" + name + items[index + 1];
+                    return "SECT" + ";WIDTH=" + name + ";W=" + name + items[i + 1];
                 if (string.Compare(name, "COMM__NONSTD_SET", true) == 0)
-                    return "SECT_PROP" + ";WIDTH=COMM__NONSTD_SET $ NS_BAR_SECTION;W=" + items[index + 1] + ";W=" + items[index + 3];
+                    return "SECT_PROP" + ";WIDTH=COMM__NONSTD_SET $ NS_BAR_SECTION;W=" + items[i + 1] + ";W=" + items[i + 3];
             }
             return "";
         }
