@@ -150,6 +150,7 @@ namespace ZenviNia.Tests
                     ggGHUtil.createResultPanelReduced(new List<int> { 1 }, 1, ResultPanelReduced.PanelResultReducedCutPosition.VERTICAL_MIDDLE),
                     new ResultsExtractModalFreq((StructLoadCaseModal)ggGHUtil.ActiveModel.chb.cmw[3]),
                     ggGHUtil.createResultFootfall(new List<int> { 5 }, new List<int>(), 3),
+                    ggGHUtil.createResultForce1d(new List<int> { 2 }, 2, true, false, false, false, false, false, new Results1DOption(true)),
                 };
                 var solve = Comp<ggSolveWithoutBake>(true, rtd, queries.Select(q => new GH_ResultsExtract(q)).ToArray<object>());
                 Solve(solve);
@@ -172,6 +173,7 @@ namespace ZenviNia.Tests
                 Assert.Equal(20, ((ResultPanelReduced)results[6].Single()).mMomentZ);
                 Assert.Equal(new[] { 0, 4.5 }, ((ResultSetModalFreq)results[7].Single()).mFreqs);
                 Assert.Equal(1.5, ((ResultSetFootfall)results[8].Single()).mFootfallResults.Single().RF_Overall);
+                Assert.Equal(100, ((ResultSet1dElements)results[9].Single()).mMin);   // absolute: |-100| at both ends
             }
         }
 

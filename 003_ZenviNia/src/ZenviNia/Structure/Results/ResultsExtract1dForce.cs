@@ -42,14 +42,13 @@ namespace ZenviNia.Structure.Results
             // With mMidPointOnly set, only the value at relative position 0.5 is read. Otherwise
             // both ends, 0 and 1, are read.
             double d = mOptions1d.mMidPointOnly ? 0.5 : 0;
-            // The range is seeded from the first bar's raw values, not its absolute values. With
-            // mAbsolute set, a negative seed can stay as the minimum even though no stored value
-            // is negative.
+            // The range is seeded from the first bar's values, taken as absolute values when
+            // mAbsolute is set.
             RobotBarForceData initial = b.Bars.Forces.Value(uid, mResultCase, d);
-            Vector3d maxF = new Vector3d(initial.FX, initial.FY, initial.FZ);
-            Vector3d minF = new Vector3d(initial.FX, initial.FY, initial.FZ);
-            Vector3d maxM = new Vector3d(initial.MX, initial.MY, initial.MZ);
-            Vector3d minM = new Vector3d(initial.MX, initial.MY, initial.MZ);
+            Vector3d maxF = new Vector3d(SeedValue(initial.FX), SeedValue(initial.FY), SeedValue(initial.FZ));
+            Vector3d minF = maxF;
+            Vector3d maxM = new Vector3d(SeedValue(initial.MX), SeedValue(initial.MY), SeedValue(initial.MZ));
+            Vector3d minM = maxM;
 
             for (int i = 0; i < indices.Count; i++)
             {
@@ -105,6 +104,10 @@ namespace ZenviNia.Structure.Results
             if (ExtractMzz)
                 output.Add(new ResultSet1dElements(indices, loadType, CommonStrings.sMomentZZ, "", distances, a_mz, maxM.Z, minM.Z));
             return output;
+        }
+        private double SeedValue(double v)
+        {
+            return mOptions1d.mAbsolute ? Math.Abs(v) : v;
         }
         /// <summary>
         /// Only enabled components are appended and compared. The ref vectors carry the running
