@@ -27,6 +27,7 @@ namespace ZenviNia.Structure.Results
             List<Vector3d> minima = new List<Vector3d>();
             List<double> maxV = new List<double>();
             List<double> minV = new List<double>();
+            List<int> found = new List<int>();
             RobotFeResultParams param = new RobotFeResultParamsClass();
             param.Case = mResultCase;
             param.LayerArbitraryValue = ResultOptions.mArbitraryValue;
@@ -38,8 +39,8 @@ namespace ZenviNia.Structure.Results
             for (int i = 0; i < indices.Count; i++)
             {
                 SurfaceElement re = mRobotNumbers ? model.robM.FiniteElements[indices[i]] : model.robM.Surfaces[indices[i]];
-                // Null elements are skipped entirely, so the point and value lists can be shorter
-                // than indices.
+                // Null elements are skipped entirely, so only the indices that yield results are
+                // kept in found, matching the point and value lists.
                 if (re != null)
                 {
                     // Because re is already known to be non-null here, the element Number is
@@ -50,6 +51,7 @@ namespace ZenviNia.Structure.Results
                     {
                         Plane pl = re.OrientationPlane();
                         points.Add(pl.Origin);
+                        found.Add(indices[i]);
                         Vector3d v1 = pl.XAxis, v2 = pl.YAxis;
                         v1.Unitize();
                         v2.Unitize();
@@ -94,7 +96,7 @@ namespace ZenviNia.Structure.Results
                         ggBasic.printMessage(Resources.NoResultsElement + re.Id);
                 }
             }
-            return new List<object>() { new ResultSet2dElementsPrincipalStress(indices, loadType, points, maxima, minima, maxV, minV) };
+            return new List<object>() { new ResultSet2dElementsPrincipalStress(found, loadType, points, maxima, minima, maxV, minV) };
         }
     }
 }
