@@ -26,13 +26,13 @@ namespace ZenviNia.Structure.Results
             Vector3d max = new Vector3d();
             Vector3d min = new Vector3d();
             string resultClass = GetDescription();
-            // The first node must have results, or the whole extraction returns null. Its raw
-            // index is stored as its id, while later nodes store nd.Number.
+            // The first node must have results, or the whole extraction returns null. Every node
+            // stores nd.Number as its id.
             StructNode nd = model.robM.Nodes[indices[0]];
             IRobotDisplacementData tmpD = b.Nodes.Displacements.Value(nd.Number, mResultCase);
             if (tmpD == null)
                 return null;
-            ids.Add(indices[0]);
+            ids.Add(nd.Number);
             max = new Vector3d(tmpD.UX, tmpD.UY, tmpD.UZ);
             min = max;
             values.Add(max);
@@ -40,11 +40,11 @@ namespace ZenviNia.Structure.Results
             {
                 nd = model.robM.Nodes[indices[i]];
                 tmpD = b.Nodes.Displacements.Value(nd.Number, mResultCase);
-                ids.Add(nd.Number);
-                // A node's id is added before the null check. If results are missing, ids can
-                // become longer than values, and the two lists lose positional alignment.
+                // A node's id is added after the null check, so ids and values stay aligned
+                // when results are missing.
                 if (tmpD == null)
                     continue;
+                ids.Add(nd.Number);
                 Vector3d val = new Vector3d(tmpD.UX, tmpD.UY, tmpD.UZ);
                 if (val.Length > max.Length)
                     max = val;
