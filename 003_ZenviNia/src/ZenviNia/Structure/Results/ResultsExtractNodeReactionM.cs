@@ -34,6 +34,7 @@ namespace ZenviNia.Structure.Results
             // compared against a real value rather than zero.
             empty = (empty2 = new Vector3d(robotReactionData.MX, robotReactionData.MY, robotReactionData.MZ));
             values.Add(empty);
+            list.Add(this.ctf[0]);
             for (int j = 1; j < this.ctf.Count; j++)
             {
                 structNode = cth.cfd.ckj[this.ctf[j]];
@@ -50,6 +51,7 @@ namespace ZenviNia.Structure.Results
                     if (vector3d.Length < empty2.Length)
                         empty2 = vector3d;
                     values.Add(vector3d);
+                    list.Add(this.ctf[j]);
                 }
             }
             return new List<object>
