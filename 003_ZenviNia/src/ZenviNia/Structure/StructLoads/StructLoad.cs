@@ -276,18 +276,25 @@ namespace ZenviNia.Structure.StructLoads
         {
             bool ultimate = (Kind == Type.ULTIMATE);
             List<IfcStructuralLoadGroup> loadgroups = new List<IfcStructuralLoadGroup>(CaseIds.Count);
+            List<double> factors = new List<double>(CaseIds.Count);
+            int n = 0;
             foreach (int i in CaseIds)
             {
                 StructLoadCase sg = ModelContext.Model.LoadCases[i];
                 if (sg != null)
+                {
                     loadgroups.Add((IfcStructuralLoadGroup)sg.IfcLoadCase);
+                    if (n < Factors.Count)
+                        factors.Add(Factors[n]);
+                }
                 else
                     valleBex.printMessage(StringTable.Get(20627) + i);
+                ++n;
             }
 
-            // Factors are passed whole even when a case was skipped, so factors and groups can
-            // fall out of step.
-            IfcStructuralLoadGroup grp = new IfcStructuralLoadGroup(model, mTitle, Factors, loadgroups, ultimate);
+            // Only the factors of the cases kept are passed, so factors and groups stay in
+            // step.
+            IfcStructuralLoadGroup grp = new IfcStructuralLoadGroup(model, mTitle, factors, loadgroups, ultimate);
             grp.Description = mID.ToString();
         }
 
@@ -398,11 +405,13 @@ namespace ZenviNia.Structure.StructLoads
         { }
 
         /// <summary>
-        /// getIDs can return null, which would throw at ids.Count; IDs with no node are skipped.
+        /// getIDs can return null, in which case an empty list is returned; IDs with no node are skipped.
         /// </summary>
         internal List<IfcStructuralPointConnection> GetPointConnections()
         {
             List<int> ids = getIDs(GetListType());
+            if (ids == null)
+                return new List<IfcStructuralPointConnection>();
             List<IfcStructuralPointConnection> retVal = new List<IfcStructuralPointConnection>(ids.Count);
             foreach (int i in ids)
             {
