@@ -13,12 +13,12 @@ namespace ZenviNia.Structure.StructLoads
     public abstract class StructLoadDist : StructLoad, IStructLoadDirected, IStructDistributedLoad
     {
         /// <summary>
-        /// Only LOCAL uses a model axis, by AxisIndex; every other reference gets a fresh global
+        /// LOCAL and AXIS use a model axis, by AxisIndex; every other reference gets a fresh global
         /// Cartesian axis on world XY.
         /// </summary>
         public StructAxis StructAxis()
         {
-            if (mAxisRef == AxisReference.LOCAL)
+            if (mAxisRef == AxisReference.LOCAL || mAxisRef == AxisReference.AXIS)
                 return ModelContext.Model.Axes[AxisIndex];
             return new StructAxis(0, StringTable.Get(22283), STRUCTAXISTYPE.CART, Plane.WorldXY);
         }
