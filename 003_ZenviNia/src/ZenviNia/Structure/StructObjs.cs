@@ -587,9 +587,9 @@ namespace ZenviNia.Structure
                             // An unknown span name leaves span at its default, since the TryParse
                             // result is not checked.
                             Enum.TryParse(split[0], true, out surf.span);
-                            // A field 7 with no underscore makes split[1] run past the end of the
-                            // array.
-                            if (String.Compare(split[1], "G") == 0)
+                            // A field 7 with no underscore has no flag and keeps simple tributary
+                            // areas on.
+                            if (split.Length > 1 && String.Compare(split[1], "G") == 0)
                                 surf.mSimpleTribAreas = false;
                             surf.Angle = double.Parse(str[8], ggBasic.ni);
                             Enum.TryParse(str[9], true, out surf.gridType);
