@@ -207,6 +207,11 @@ namespace ZenviNia
 		    // Conversion options carry the file's SI scale so lengths are converted on import.
 		    IfcStructuralAnalysisModel.ConvertFromIfcOptions converOptions = new IfcStructuralAnalysisModel.ConvertFromIfcOptions(database.ScaleSI);
             IfcProject project = context as IfcProject;
+            if (project == null)
+            {
+                ggBasic.printMessage("File contains no IFC project information");
+                return false;
+            }
 		    IfcStructuralAnalysisModel sam = null;
 		    // The analysis model is searched first under the root spatial element, then among the
 		    // project's declared definitions, then among the spatial element's children.
@@ -236,6 +241,8 @@ namespace ZenviNia
                 go.SetCommandPrompt("Select IFC-Products IFC Set");
                 if (sam != null)
                     go.AddOptionToggle("AnalysisModel", ref key);
+                while (go.Get() == Rhino.Input.GetResult.Option)
+                    continue;
             }
 		    converOptions.AnalysisMembersOnly = key.CurrentValue;
 
