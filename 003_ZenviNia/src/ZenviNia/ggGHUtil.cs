@@ -867,7 +867,7 @@ namespace ZenviNia
             ret.DrawObject(rhinoDoc, ZenviNia.Structure.StructureModel.cha.cpp.LayerIndex);
             if (ZenviNia.Structure.StructureModel.cgz.optDraw3D)
             {
-                if (ActiveModel.chb.cmc[ret.dwa] == null)
+                if (ActiveModel.chb.cmc[ret.dwa] != null && !(ActiveModel.chb.cmc[ret.dwa] is RobotSect))
                 {
                     RobotSect sec = new RobotSect((StructPropSec)ActiveModel.chb.cmc[ret.dwa]);
                     ActiveModel.chb.cmc.Add(sec);
@@ -1083,7 +1083,8 @@ namespace ZenviNia
             for (int i = 0; i <= ret.dwc.GetUpperBound(0); i++)
             {
                 ROBOTNode node = ActiveModel.chb.cml[ret.dwc[i]];
-                bakeNode(rhinoDoc, node);
+                if (node != null)
+                    bakeNode(rhinoDoc, node);
             }
             if (ZenviNia.Structure.StructureModel.cgz.optExtrude2d)
                 ret.DrawElement(rhinoDoc);
@@ -2463,8 +2464,8 @@ namespace ZenviNia
             atts.mCoincTol = tol;
             List<IStructFiniteElement> finElems = MeshGenFE(new List<int>() { prop2d.crk }, m, atts, out outNodes, triangulate, new List<Vector3d>(), new List<double>(), null, out reshapedFaces);
             int iid = ActiveModel.chb.cnt.byq(1);
-            // The cast assumes every returned element is a SurfaceElement.
-            List<SurfaceElement> pans = finElems.ConvertAll(p => (SurfaceElement)p);
+            // Rejected faces (null) are skipped; the cast assumes every other element is a SurfaceElement.
+            List<SurfaceElement> pans = finElems.Where(p => p != null).ToList().ConvertAll(p => (SurfaceElement)p);
             for (int i = 0; i < pans.Count; i++) pans[i].LocalIndex = iid;
             RobotPanel pan = new RobotPanel(iid, pans, prop, type, ActiveModel);
             ActiveModel.chb.cnt.Add(pan);
@@ -2565,7 +2566,9 @@ namespace ZenviNia
             {
                 // The elements are fetched from the model by ID and tagged with the panel ID as
                 // their LocalIndex.
+                if (finElems[i] == null) continue;
                 SurfaceElement pan = ActiveModel.chb.cne[finElems[i].ID];
+                if (pan == null) continue;
                 pans.Add(pan);
                 pan.LocalIndex = iid;
             }
