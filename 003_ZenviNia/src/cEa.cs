@@ -32,6 +32,7 @@ internal class AnalysisSettingsInput : GetObject
 		PlateNumberOption = new OptionInteger(Math.Max(analysis.chb.cmr.Last + 1, 1));
 		GroupNumberOption = new OptionInteger(1);
 		ColorOption = new OptionInteger(1);
+		PropertyNumberOption = new OptionInteger(1);
 
 		SetCommandPrompt(prompt);
 		// Only surfaces can be picked; options are added after the filter so they show with the
@@ -43,8 +44,7 @@ internal class AnalysisSettingsInput : GetObject
 		NodeNumberIndex = AddOptionInteger(StringTable.qtp(29823), ref NodeNumberOption);
 		BeamNumberIndex = AddOptionInteger(StringTable.qtp(29750), ref BeamNumberOption);
 		PlateNumberIndex = AddOptionInteger(StringTable.qtp(29935), ref PlateNumberOption);
-		// PropertyNumberOption is passed without being set here, so it keeps whatever value it
-		// already holds.
+		// PropertyNumberOption starts at 1, like the group and color options.
 		PropertyNumberIndex = AddOptionInteger(StringTable.qtp(29829), ref PropertyNumberOption);
 	}
 
