@@ -938,10 +938,10 @@ namespace Autodesk.SMX.RSA.ElementUtils
         {
             var labelServer = Import.Structure.Labels;
             string labelName = "";
-            // A concrete column gets the predefined truss member type, and every other concrete
+            // A concrete column gets the predefined column member type, and every other concrete
             // bar gets the beam member type.
             if (barStructuralType == BarStructuralType.Column)
-                labelName = labelServer.GetPredefinedName(IRobotPredefinedLabel.I_PL_CMEMB_TYP_TRUSS);
+                labelName = labelServer.GetPredefinedName(IRobotPredefinedLabel.I_PL_CMEMB_TYP_COLUMN);
             else
                 labelName = labelServer.GetPredefinedName(IRobotPredefinedLabel.I_PL_CMEMB_TYP_BEAM);
             return labelName;
@@ -951,12 +951,12 @@ namespace Autodesk.SMX.RSA.ElementUtils
         {
             var labelServer = Import.Structure.Labels;
             string labelName = "";
-            // The wood mapping is Column to the rafter type, Beam or Brace to the pillar type, and
+            // The wood mapping is Column to the pillar type, Beam or Brace to the rafter type, and
             // anything else to the beam type.
             if (barStructuralType == BarStructuralType.Column)
-                labelName = labelServer.GetPredefinedName(IRobotPredefinedLabel.I_PL_TMEMB_TYP_RAFTER);
-            else if (barStructuralType == BarStructuralType.Beam || barStructuralType == BarStructuralType.Brace)
                 labelName = labelServer.GetPredefinedName(IRobotPredefinedLabel.I_PL_TMEMB_TYP_PILLAR);
+            else if (barStructuralType == BarStructuralType.Beam || barStructuralType == BarStructuralType.Brace)
+                labelName = labelServer.GetPredefinedName(IRobotPredefinedLabel.I_PL_TMEMB_TYP_RAFTER);
             else
                 labelName = labelServer.GetPredefinedName(IRobotPredefinedLabel.I_PL_TMEMB_TYP_BEAM);
             return labelName;
