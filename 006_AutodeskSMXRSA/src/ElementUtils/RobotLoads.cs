@@ -2077,7 +2077,7 @@ namespace Autodesk.SMX.RSA.ElementUtils
                     IRobotLoadRecord rec = loadRecords.Get(i);
                     if (IsLoadTypeSupportedInSmx(rec.Type))
                     {
-                        System.Tuple<int, int> loadIndex = new Tuple<int, int>(icase, i);
+                        System.Tuple<int, int> loadIndex = new Tuple<int, int>(((IRobotCase)rsaCase).Number, i);
                         RobotSelection hostObjSelection = rec.Objects;
                         // A record with no selected objects is keyed with host 0. That matches the
                         // id given on export to loads placed in space or on a 3D line.
@@ -2217,6 +2217,15 @@ namespace Autodesk.SMX.RSA.ElementUtils
                 if (loadUpdate is PointLoad)
                 {
                     RobotLoadRecord rec = rsaCase.Records.Get(mapExistingLoadRobotId2Record[loadId].Item2) as RobotLoadRecord;
+                    double offset;
+                    Bar bar;
+                    if (rec.Type != IRobotLoadRecordType.I_LRT_POINT_AUXILIARY && !FindStraightBarTheNodeIsOn(((PointLoad)loadUpdate).Node, smx, out bar, out offset))
+                    {
+                        // The record type cannot change, so it is replaced by a point load in space.
+                        DeleteLoadFromSmxAction(plan, action, mapExistingLoadRobotId2Record);
+                        CreateRsaPointLoad(sessionData, smx, rsaCase, loadUpdate as PointLoad);
+                        return;
+                    }
                     UpdateRsaPointLoad(sessionData, smx, rec, loadUpdate as PointLoad);
                 }
                 else if (loadUpdate is LineLoad)
