@@ -58,8 +58,8 @@ namespace ZenviNia
                 errorMessage = "Exception " + mName + " " + e.Message;
             }
 
-            // An exception fills errorMessage, yet loading still reports Success.
-            return Rhino.PlugIns.LoadReturnCode.Success;
+            // An exception fills errorMessage and loading reports an error.
+            return Rhino.PlugIns.LoadReturnCode.ErrorShowDialog;
         }
         protected override void OnShutdown()
         {
