@@ -95,6 +95,14 @@ namespace Autodesk.SMX.Tools.Validation
                             if ((db.RODim1 < eps && db.RODim2 < eps && db.RODim3 < eps) || db.Database == "")
                             {
                                 valid = false;
+                                if (!snapshotSectionsIds.ContainsKey(sec.Id))
+                                {
+                                    var sections = new List<Schema.Element>();
+                                    sections.Add(sec);
+                                    snapshotSectionsIds.Add(sec.Id, sections);
+                                }
+
+                                snapshotSectionsIds[sec.Id].Add(bar);
                             }
                         }
                         else
@@ -1111,7 +1119,7 @@ namespace Autodesk.SMX.Tools.Validation
                                 IEnumerable<Schema.Bar> barsIntersection = model.Data.GetElementsIntersectBox<Schema.Bar>(model.Data.BarsById[barsToFind[m]].GetBox3D(model.Data));
                                 foreach (Schema.Bar bar in barsIntersection)
                                 {
-                                    if (barsToSearch.BinarySearch(bar.Id) >= 0)
+                                    if (barsToSearch.Contains(bar.Id))
                                     {
                                         var intersectionPoints = Geometry.GetIntersectionsWithContour3D(nodes, bar.GetAllNodesWithTessallation(), false, false, model.Data);
 
@@ -1138,7 +1146,7 @@ namespace Autodesk.SMX.Tools.Validation
                                 foreach (Schema.Panel panel in panelsIntersection)
                                 {
                                     FaceInfo curFaceInfo = new FaceInfo(panel.Id);
-                                    if (panelsToSearch.BinarySearch(curFaceInfo) >= 0)
+                                    if (panelsToSearch.Exists(f => f.panel == curFaceInfo.panel))
                                     {
                                         PanelGeometry curPanelGeometry = GetPanelGeometry(model.Data.PanelsById[curFaceInfo.panel], model.Data);
                                         var intersectionPoints = panelThis.GetIntersectionWithPanel(curPanelGeometry);
@@ -1161,7 +1169,7 @@ namespace Autodesk.SMX.Tools.Validation
                                 foreach (Schema.Panel panel in panelsIntersection)
                                 {
                                     FaceInfo curFaceInfo = new FaceInfo(panel.Id);
-                                    if (panelsToSearch.BinarySearch(curFaceInfo) >= 0)
+                                    if (panelsToSearch.Exists(f => f.panel == curFaceInfo.panel))
                                     {
                                         PanelGeometry curPanelGeometry = GetPanelGeometry(model.Data.PanelsById[curFaceInfo.panel], model.Data);
                                         if (curPanelGeometry.GetIntersectionWithExternalEdge(nodesDouble).Count > 0)
@@ -1181,7 +1189,7 @@ namespace Autodesk.SMX.Tools.Validation
                                 IEnumerable<Schema.Bar> barsIntersection = model.Data.GetElementsIntersectBox<Schema.Bar>(model.Data.PanelsById[panelsToFind[m].panel].GetBox3D(model.Data));
                                 foreach (Schema.Bar bar in barsIntersection)
                                 {
-                                    if (barsToSearch.BinarySearch(bar.Id) >= 0)
+                                    if (barsToSearch.Contains(bar.Id))
                                     {
                                         double[] nodesDouble = Geometry.GetDoubleArray(bar.GetAllNodesWithTessallation().ToList(), model.Data);
 
