@@ -298,7 +298,7 @@ namespace ZenviNia.GH
                 System.Drawing.RectangleF rec = ButtonOneBounds;
                 // Empty when there is no second button, so it never contains a point.
                 System.Drawing.RectangleF recTwo = ButtonTwoBounds;
-                if (rec.Contains(e.CanvasLocation))
+                if (Activate && rec.Contains(e.CanvasLocation))
                 {
                     // The solution is expired while Activate is still true, so it can be read
                     // during the solve that follows.
@@ -307,12 +307,19 @@ namespace ZenviNia.GH
                     sender.Refresh();
                     return Grasshopper.GUI.Canvas.GH_ObjectResponse.Handled;
                 }
-                else if (recTwo.Contains(e.CanvasLocation))
+                else if (Activate2 && recTwo.Contains(e.CanvasLocation))
                 {
                     Owner.ExpireSolution(true);
                     Activate2 = false;
                     sender.Refresh();
                     return Grasshopper.GUI.Canvas.GH_ObjectResponse.Handled;
+                }
+                else if (Activate || Activate2)
+                {
+                    Activate = false;
+                    Activate2 = false;
+                    sender.Refresh();
+                    return Grasshopper.GUI.Canvas.GH_ObjectResponse.Release;
                 }
             }
             return base.RespondToMouseUp(sender, e);
