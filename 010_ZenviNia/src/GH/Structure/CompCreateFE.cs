@@ -166,7 +166,7 @@ namespace ZenviNia.GH.Structure
                             // Both are then output and both ids are tracked for release.
                             IStructFiniteElement newStructElem2 = null;
                             StructElem.StructFiniteElemAtts attributes = new StructElem.StructFiniteElemAtts() { mDummy = dummy.Value };
-                            IStructFiniteElement elem = ggGHUtil.allocateFE(structID,nodeStructID, nodeStructID2, nodeStructID3, nodeStructID4, p1, p2, p3, p4, null, Vector3d.Unset, angle.Value, ref newStructElem2, attributes, dummy.Value);
+                            IStructFiniteElement elem = ggGHUtil.allocateFE(structID,nodeStructID, nodeStructID2, nodeStructID3, nodeStructID4, p1, p2, p3, p4, null, Vector3d.Unset, angle.Value, ref newStructElem2, attributes, CompliantQuads.Value);
                             if (elem != null)
                             {
                                 List<GH_FiniteElem> elements = new List<GH_FiniteElem>();
