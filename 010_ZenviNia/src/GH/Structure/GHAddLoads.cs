@@ -86,12 +86,11 @@ namespace ZenviNia.GH.Structure
         }
 
         /// <summary>
-        /// Clearing drops Value but keeps mMesh, so preview and bounds continue while ToString and
-        /// Write, which read Value, would fail.
+        /// Clearing keeps Value and reads the cached mesh again from the element's face.
         /// </summary>
         public override void ClearCaches()
         {
-            Value = null;
+            mMesh = Value?.Face;
         }
 
         public override bool IsGeometryLoaded
@@ -134,7 +133,7 @@ namespace ZenviNia.GH.Structure
         /// <typeparam name="T">Type to convert to.</typeparam>
         /// <param name="target">Target object instance.</param>
         /// <returns>True on success, false on failure.</returns>
-        public override bool CastTo<T>(out T target)
+        public override bool CastTo<T>(ref T target)
         {
             // Wrapper types are tested before the RhinoCommon mesh, so a target of object or
             // IGH_Goo receives a GH_Mesh. The mesh is passed without null check, so an element
@@ -680,12 +679,11 @@ namespace ZenviNia.GH.Structure
         }
 
         /// <summary>
-        /// Clearing drops Value; IsValid then turns false, but the cached Brep still previews and
-        /// bakes.
+        /// Clearing keeps Value and reads the cached Brep again from the panel.
         /// </summary>
         public override void ClearCaches()
         {
-            Value = null;
+            mBRep = Value?.Brep;
         }
 
         public override bool IsGeometryLoaded
@@ -728,7 +726,7 @@ namespace ZenviNia.GH.Structure
         /// <typeparam name="T">Type to convert to.</typeparam>
         /// <param name="target">Target object instance.</param>
         /// <returns>True on success, false on failure.</returns>
-        public override bool CastTo<T>(out T target)
+        public override bool CastTo<T>(ref T target)
         {
             // Order matters where T accepts several types (for example object or IGH_Goo): the
             // first branch that matches and has data wins, so a Brep is preferred over the

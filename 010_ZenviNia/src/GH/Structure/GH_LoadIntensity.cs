@@ -73,7 +73,7 @@ namespace ZenviNia.GH.Structure
         /// Offers the mesh either wrapped as GH_Mesh or as the bare RhinoCommon Mesh; any other
         /// target yields default(T) and false.
         /// </summary>
-        public override bool CastTo<T>(out T target)
+        public override bool CastTo<T>(ref T target)
         {
             if (typeof(T).IsAssignableFrom(GH_TypeLib.t_gh_mesh))
             {

@@ -88,9 +88,8 @@ namespace ZenviNia.GH.Structure
 
         public override void ClearCaches()
         {
-            // Only the element is dropped; mCentLine survives, so preview and bounds still work
-            // while IsValid turns false.
-            Value = null; ;
+            // The element is kept and its face mesh is copied again.
+            mCentLine = Value?.Face?.DuplicateMesh();
         }
 
         public override bool IsGeometryLoaded
@@ -118,7 +117,7 @@ namespace ZenviNia.GH.Structure
             return false;
         }
 
-        public override bool CastTo<T>(out T target)
+        public override bool CastTo<T>(ref T target)
         {
             // The Grasshopper mesh check comes first, so a request for a common base type receives
             // a GH_Mesh rather than the bare mesh.

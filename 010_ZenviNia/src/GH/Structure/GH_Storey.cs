@@ -73,7 +73,7 @@ namespace ZenviNia.GH.Structure
         {
             return false;
         }
-        public override bool CastTo<T>(out T target)
+        public override bool CastTo<T>(ref T target)
         {
             if (typeof(T).IsAssignableFrom(GH_TypeLib.t_gh_plane))
             {

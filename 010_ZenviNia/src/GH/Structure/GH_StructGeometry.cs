@@ -86,12 +86,11 @@ namespace ZenviNia.GH.Structure
             }
         }
         /// <summary>
-        /// Clears Value but not mCurve, so afterwards IsValid is false while the preview and
-        /// bounding box still use the old curve.
+        /// Keeps Value and reads the cached curve again from its centre line.
         /// </summary>
         public override void ClearCaches()
         {
-            Value = null;
+            mCurve = Value?.CentLine;
         }
         public override bool IsGeometryLoaded
         {
@@ -133,7 +132,7 @@ namespace ZenviNia.GH.Structure
         /// Both curve branches pass mCurve by reference, not a copy; a receiver that changes it
         /// also changes this goo's preview. mCurve can be null when the value has no centre line.
         /// </summary>
-        public override bool CastTo<T>(out T target)
+        public override bool CastTo<T>(ref T target)
         {
             if (typeof(T).IsAssignableFrom(GH_TypeLib.t_gh_curve))
             {
@@ -296,7 +295,7 @@ namespace ZenviNia.GH.Structure
         }
         public override void ClearCaches()
         {
-            Value = null;
+            mCentLine = Value == null ? null : new PolylineCurve(Value.Polyline);
         }
         public override bool IsGeometryLoaded
         {
@@ -332,7 +331,7 @@ namespace ZenviNia.GH.Structure
             }
             return false;
         }
-        public override bool CastTo<T>(out T target)
+        public override bool CastTo<T>(ref T target)
         {
             if (typeof(T).IsAssignableFrom(GH_TypeLib.t_gh_curve))
             {
