@@ -17,8 +17,8 @@ namespace ZenviNia.GH.Structure
     internal class GH_Beam : GH_GeometricGoo<IStructBeam>, IGH_BakeAwareData, IGH_PreviewData
     {
         /// <summary>
-        /// Cached copies of the beam geometry, filled once by getGeom; mInit records that the cache
-        /// was filled, even when both copies stayed null.
+        /// Cached copies of the beam geometry, filled once by getGeom (again after ClearCaches);
+        /// mInit records that the cache was filled, even when both copies stayed null.
         /// </summary>
         internal Mesh mMeshRep = null;
         internal Curve mCentLineRep = null;
@@ -41,8 +41,8 @@ namespace ZenviNia.GH.Structure
         }
         /// <summary>
         /// Duplicates the mesh and the curve so that transforming or drawing the cached copies
-        /// never changes the beam's own geometry. It runs at most once, so later changes to the
-        /// beam are not seen.
+        /// never changes the beam's own geometry. It runs once until ClearCaches, so later changes
+        /// to the beam are not seen before then.
         /// </summary>
         private void getGeom()
         {
@@ -126,7 +126,9 @@ namespace ZenviNia.GH.Structure
         }
         public override void ClearCaches()
         {
-            Value = null;
+            mMeshRep = null;
+            mCentLineRep = null;
+            mInit = false;
         }
         public override bool IsGeometryLoaded { get { return true; } }
         public override bool IsReferencedGeometry { get { return false; } }
@@ -147,7 +149,7 @@ namespace ZenviNia.GH.Structure
         /// Each check asks whether T can hold the given type, so a request for a base type is
         /// answered by the first matching branch; the order of the branches decides the result.
         /// </summary>
-        public override bool CastTo<T>(out T target)
+        public override bool CastTo<T>(ref T target)
         {
             if (typeof(T).IsAssignableFrom(GH_TypeLib.t_gh_curve))
             {
@@ -171,6 +173,11 @@ namespace ZenviNia.GH.Structure
             }
             // The Brep, ID, mesh and plane branches read Value directly, so they expect a non-null
             // beam.
+            if (Value is null)
+            {
+                target = default(T);
+                return false;
+            }
             if (typeof(T).IsAssignableFrom(GH_TypeLib.t_rc_brep))
             {
                 Brep c = Value.GetBrep(true);
