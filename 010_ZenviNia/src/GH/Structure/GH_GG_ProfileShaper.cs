@@ -130,10 +130,10 @@ namespace ZenviNia.GH.Structure
             return false;
         }
         /// <summary>
-        /// Declared virtual rather than override, so a call through the base class does not reach
-        /// this method and cannot return the face or outline.
+        /// Overrides the base cast, so a call through the base class reaches this method and can
+        /// return the face or outline.
         /// </summary>
-        public virtual bool CastTo<Q>(ref Q target)
+        public override bool CastTo<Q>(ref Q target)
         {
             // The face wins over the outline; curve casts are tried only when no face exists or Q
             // is not a brep type.
@@ -184,11 +184,11 @@ namespace ZenviNia.GH.Structure
         }
 
         /// <summary>
-        /// Both names use Value.ToString and throw when Value is null.
+        /// Both names use Value.ToString and omit it when Value is null.
         /// </summary>
-        public override String TypeDescription { get => "GH_StructProfile" + Value.ToString(); }
+        public override String TypeDescription { get => "GH_StructProfile" + Value?.ToString(); }
 
-        public override string TypeName { get => "GH_StructProfile" + Value.ToString(); }
+        public override string TypeName { get => "GH_StructProfile" + Value?.ToString(); }
 
         public override bool Read(GH_IReader reader)
         {
