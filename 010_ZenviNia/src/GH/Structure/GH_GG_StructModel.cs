@@ -34,7 +34,7 @@ namespace ZenviNia.GH.Structure
     public class GH_StructModel : GH_Goo<StructModelContainer>
     {
         /// <summary>
-        /// Not passed on by the copy constructor, so Duplicate gives a goo without the model.
+        /// Passed on by the copy constructor, so Duplicate gives a goo with the same model.
         /// </summary>
         internal StructureAnalysisModel mModel = null;
         public GH_StructModel()
@@ -42,11 +42,18 @@ namespace ZenviNia.GH.Structure
         public GH_StructModel(StructModelContainer a)
             : base(a) { }
         /// <summary>
-        /// Shares the container instead of copying it, so the original and the duplicate see the
-        /// same options and flags.
+        /// Copies the container instead of sharing it, so the original and the duplicate keep
+        /// their own flags.
         /// </summary>
         public GH_StructModel(GH_StructModel a)
-            : base(a.Value) { }
+            : base(a.Value == null ? null : new StructModelContainer(a.Value.mBaked, a.Value.mBakeOptions)
+            {
+                mSolveOptions = a.Value.mSolveOptions,
+                mAnalysed = a.Value.mAnalysed
+            })
+        {
+            mModel = a.mModel;
+        }
         public override bool CastTo<Q>(ref Q target)
         {
             target = default(Q);
