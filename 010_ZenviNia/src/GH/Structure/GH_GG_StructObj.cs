@@ -40,9 +40,9 @@ namespace ZenviNia.GH.Structure
             }
             if (typeof(Q).IsAssignableFrom(GH_TypeLib.t_int16))
             {
-                // The boxed ID is cast straight to Q, so the cast only succeeds when Q can hold
-                // the boxed ID's type; a short target fails the unboxing.
-                object obj = Value.ID;
+                // The ID is converted to a short before boxing, so the cast to Q unboxes the
+                // matching type.
+                object obj = Convert.ToInt16(Value.ID);
                 target = (Q)obj;
                 return true;
             }
@@ -54,7 +54,7 @@ namespace ZenviNia.GH.Structure
             }
             if (typeof(Q).IsAssignableFrom(GH_TypeLib.t_int64))
             {
-                object obj = Value.ID;
+                object obj = (long)Value.ID;
                 target = (Q)obj;
                 return true;
             }
