@@ -158,6 +158,8 @@ namespace ZenviNia.GH.Structure
         internal GH_NodeRestraint(GH_NodeRestraint restr) : base(restr) { }
         public GH_NodeRestraint DuplicateNodeRestraint()
         {
+            if (this is GH_Constraint)
+                return new GH_Constraint(this);
             return new GH_NodeRestraint(this);
         }
         /// <summary>
