@@ -145,6 +145,11 @@ namespace ZenviNia.Tests
                 Assert.Same(D.Materials[3], One<GH_StructMaterial>(nominated).Value);
                 Assert.Equal(1, Assert.IsType<RobotRCBeamRect>(D.Sections[1]).mMatIndex);
                 Assert.Contains("Material must be Concrete!", Errors(notConcrete));
+                var saved = new GH_IO.Serialization.GH_Chunk("Item");   // a material read back from a file saves again
+                One<GH_StructMaterial>(nominated).Write(saved);
+                var read = new GH_StructMaterial();
+                read.Read(saved);
+                Assert.True(read.Write(new GH_IO.Serialization.GH_Chunk("Item")));
             }
         }
 

@@ -33,7 +33,7 @@ namespace ZenviNia.GH.Structure
         }
         public override string ToString()
         {
-            return Value.ToString();
+            return Value == null ? string.Empty : Value.ToString();
         }
         public override IGH_Goo Duplicate()
         { return new GH_StructMaterial(this); }
