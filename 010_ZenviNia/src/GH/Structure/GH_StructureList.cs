@@ -254,11 +254,11 @@ namespace ZenviNia.GH.Structure
             bool inc = true;
             if(mSuffix<0)
             {
-                // start stays null if GetData fails, and reading start.Value then throws; input 3
+                // start stays null if GetData fails, which turns suffixing off; input 3
                 // has a default of -1.
                 GH_Integer start = null;
                 DA.GetData(3, ref start);
-                if (start.Value >= 0)
+                if (start != null && start.Value >= 0)
                     mSuffix = start.Value;
                 else
                     inc = false;
