@@ -324,7 +324,7 @@ namespace ZenviNia.GH.Structure
       }
       return false;
     }
-    public override bool CastTo<T>(out T target)
+    public override bool CastTo<T>(ref T target)
     {
       // Point targets are checked before integer targets, so a request that accepts both receives
       // the point and not the node ID.
@@ -485,7 +485,7 @@ namespace ZenviNia.GH.Structure
       set { }
     }
     
-    public override bool CastTo<T>(out T target)
+    public override bool CastTo<T>(ref T target)
     {
       // A curve cast builds a new PolylineCurve each time, so the receiver can edit it without
       // touching mPolyline.
@@ -559,7 +559,7 @@ namespace ZenviNia.GH.Structure
     /// Duplication goes through duplicateNode, so the copy wraps its own node instead of sharing
     /// the source's.
     /// </summary>
-    internal GH_SPoint(GH_SPoint node) : base(ggGHUtil.duplicateNode(node.Value)) {    }
+    internal GH_SPoint(GH_SPoint node) : base(ggGHUtil.duplicateNode(node.Value)) { mPoint = node.mPoint; }
     
     public override BoundingBox GetBoundingBox(Transform xform)
     {
@@ -619,14 +619,17 @@ namespace ZenviNia.GH.Structure
       if (GH_Convert.ToGHPoint(source, GH_Conversion.Secondary, ref p))
       {
         // The cast updates both the previewed point and the wrapped node so that they stay equal.
-        // There is no null check on Value here, unlike in GH_Node.
-        mPoint = p.Value;
-        Value.Point = mPoint;
-        return true;
+        // As in GH_Node, the point is taken only when a node is already wrapped.
+        if (Value != null)
+        {
+          mPoint = p.Value;
+          Value.Point = mPoint;
+          return true;
+        }
       }
       return false;
     }
-    public override bool CastTo<T>(out T target)
+    public override bool CastTo<T>(ref T target)
     {
       // Only point targets are supported; a cast to an integer fails for this type.
       if (typeof(T).IsAssignableFrom(GH_TypeLib.t_gh_point))
