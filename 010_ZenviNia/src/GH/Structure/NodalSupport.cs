@@ -85,7 +85,7 @@ namespace ZenviNia.GH.Structure
             if (DA.GetData<GH_NodeRestraint>(1, ref ghResta))
                 att = new StructNodeAttributes() { Restraint = ghResta.Value };
             GH_Integer id = new GH_Integer(1);
-            if (DA.GetData<GH_Integer>(2, ref id))
+            if (!DA.GetData<GH_Integer>(2, ref id))
                 if (att != null)
                     id.Value = att.mLowID;
             GH_Number ghTol = null;

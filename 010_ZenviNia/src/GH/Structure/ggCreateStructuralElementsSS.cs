@@ -73,9 +73,8 @@ namespace ZenviNia.GH.Structure
 
           GH_Integer lowID = new GH_Integer(1);
           GH_Number nodeDetectTol = null;
-          // When both an ID and attributes are present, the input value is replaced by the
-          // attributes' mLowID.
-          if (DA.GetData(3, ref lowID))
+          // The attributes' mLowID is used only when no ID is supplied.
+          if (!DA.GetData(3, ref lowID))
           {
             if (att != null)
               lowID.Value = att.mLowID;
@@ -150,9 +149,8 @@ namespace ZenviNia.GH.Structure
 
           GH_Integer lowID = new GH_Integer(1);
           GH_Number nodeDetectTol = null;
-          // As in the newer hidden version, connected attributes override the supplied lowest ID
-          // with mLowID.
-          if (DA.GetData(2, ref lowID))
+          // The attributes' mLowID is used only when no lowest ID is supplied.
+          if (!DA.GetData(2, ref lowID))
           {
             if (att != null)
               lowID.Value = att.mLowID;
