@@ -271,6 +271,7 @@ namespace ZenviNia.GH.Structure
                 m_old_options.Add(goo);
             Menu_AppendCustomItem(result.DropDown, userInterface, new GH_MenuCustomControl.KeyDownEventHandler(Menu_LoftOptionsKeyDown), true, 150, true);
             result.DropDownClosed += new EventHandler(Menu_LoftOptionsClosed);
+            result.DropDownOpening += (s, e) => m_old_options = new List<GH_Result2dLayer>(PersistentData);
             return result;
         }
         /// <summary>

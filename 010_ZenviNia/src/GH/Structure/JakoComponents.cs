@@ -153,6 +153,7 @@ namespace ZenviNia.GH.Structure
         m_old_options.Add(new GH_StructMaterialType(d.Value));
       Menu_AppendCustomItem(item.DropDown, ui, new GH_MenuCustomControl.KeyDownEventHandler(Menu_LoftOptionsKeyDown), true, 150, true);
       item.DropDownClosed += Menu_LoftOptionsClosed;
+      item.DropDownOpening += (s, e) => { m_old_options = new List<GH_StructMaterialType>(); foreach (GH_StructMaterialType d in PersistentData) m_old_options.Add(new GH_StructMaterialType(d.Value)); };
       return item;
     }
     protected void Menu_LoftOptionsClosed(object sender, EventArgs e)
@@ -359,6 +360,7 @@ namespace ZenviNia.GH.Structure
         m_old_options.Add(d.DuplicateElemRelease());
       Menu_AppendCustomItem(item.DropDown, ui, new GH_MenuCustomControl.KeyDownEventHandler(Menu_LoftOptionsKeyDown), true, 150, true);
       item.DropDownClosed += Menu_LoftOptionsClosed;
+      item.DropDownOpening += (s, e) => { m_old_options = new List<GH_ElemRelease>(); foreach (GH_ElemRelease d in PersistentData) m_old_options.Add(d.DuplicateElemRelease()); };
       return item;
     }
     protected void Menu_LoftOptionsClosed(object sender, EventArgs e)

@@ -45,7 +45,14 @@ namespace ZenviNia.GH.Structure
                 m_old_options.Add(cat);
             GH_DocumentObject.Menu_AppendCustomItem(m.DropDown, ui, new GH_MenuCustomControl.KeyDownEventHandler(Menu_LoftOptionsKeyDown), true, 150, true);
             m.DropDownClosed += new EventHandler(Menu_LoftOptionsClosed);
+            m.DropDownOpening += new EventHandler(Menu_LoftOptionsOpening);
             return m;
+        }
+        private void Menu_LoftOptionsOpening(object sender, EventArgs e)
+        {
+            m_old_options = new List<GH_CableAssemType>() { };
+            foreach (GH_CableAssemType cat in this.PersistentData)
+                m_old_options.Add(cat);
         }
         protected void Menu_LoftOptionsClosed(object sender, EventArgs e) { this.m_old_options.Clear(); }
         protected override GH_GetterResult Prompt_Plural(ref List<GH_CableAssemType> values) { return GH_GetterResult.cancel; }

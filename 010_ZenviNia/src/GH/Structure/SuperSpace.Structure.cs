@@ -111,9 +111,9 @@ namespace ZenviNia.GH.Structure
             foreach (GH_CladdingLoadDistType m in PersistentData)
                 m_old_options.Add(new GH_CladdingLoadDistType(m.Value));
             GH_DocumentObject.Menu_AppendCustomItem(item.DropDown, menu, Menu_LoftOptionsKeyDown);
-            // The snapshot is dropped once the drop-down closes, so Escape pressed after that
-            // restores nothing.
+            // The snapshot is dropped once the drop-down closes and taken again when it reopens.
             item.DropDownClosed += new EventHandler(Menu_LoftOptionsClosed);
+            item.DropDownOpening += (s, e) => { m_old_options = new List<GH_CladdingLoadDistType>(); foreach (GH_CladdingLoadDistType m in PersistentData) m_old_options.Add(new GH_CladdingLoadDistType(m.Value)); };
             return item;
         }
         protected void Menu_LoftOptionsClosed(object sender, EventArgs e)
@@ -191,6 +191,7 @@ namespace ZenviNia.GH.Structure
                 m_old_options.Add(new GH_StructPanelType(m.Value));
             GH_DocumentObject.Menu_AppendCustomItem(item.DropDown, menu, Menu_LoftOptionsKeyDown);
             item.DropDownClosed += new EventHandler(Menu_LoftOptionsClosed);
+            item.DropDownOpening += (s, e) => { m_old_options = new List<GH_StructPanelType>(); foreach (GH_StructPanelType m in PersistentData) m_old_options.Add(new GH_StructPanelType(m.Value)); };
             return item;
         }
         protected void Menu_LoftOptionsClosed(object sender, EventArgs e)
@@ -510,6 +511,7 @@ namespace ZenviNia.GH.Structure
                 m_old_options.Add(m);
             GH_DocumentObject.Menu_AppendCustomItem(item.DropDown, menu, Menu_LoftOptionsKeyDown);
             item.DropDownClosed += new EventHandler(Menu_LoftOptionsClosed);
+            item.DropDownOpening += (s, e) => m_old_options = new List<GH_BarType>(PersistentData);
             return item;
         }
         protected void Menu_LoftOptionsClosed(object sender, EventArgs e)
