@@ -43,9 +43,9 @@ namespace ZenviNia.GH.Structure
             pManager.AddTextParameter("Name", "N", "Name for Property", GH_ParamAccess.item);
             pManager.AddGenericParameter("Material", "M", "Property Material", GH_ParamAccess.item);
 
-            // Material is flagged optional, yet the body below only produces output when a
-            // material is supplied.
-            pManager[2].Optional = true;
+            // Material is required; the body below only produces output when a material is
+            // supplied.
+            pManager[2].Optional = false;
         }
 
         /// <summary>

@@ -43,9 +43,9 @@ namespace ZenviNia.GH.Structure
             pManager.AddTextParameter("Name", "N", "Name for Property", GH_ParamAccess.item);
             pManager.AddGenericParameter("Material", "M", "Property Material", GH_ParamAccess.item);
 
-            // Material is flagged optional, yet output is only produced when a material is
+            // Material is required; output is only produced when a material is
             // supplied.
-            pManager[2].Optional = true;
+            pManager[2].Optional = false;
         }
 
         /// <summary>
