@@ -156,7 +156,7 @@ namespace ZenviNia.GH.Structure
             }
             DA.SetDataList(0, newOBJs);
             List<GH_Curve> lst = new List<GH_Curve>(tribPerimeters.Count);
-            for (int i = 1; i < tribPerimeters.Count; i++)
+            for (int i = 0; i < tribPerimeters.Count; i++)
             {
                 Curve item = tribPerimeters[i];
                 // A null perimeter is kept as a null entry so the curve output keeps its slots
