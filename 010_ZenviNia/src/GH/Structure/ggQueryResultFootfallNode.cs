@@ -50,6 +50,11 @@ namespace ZenviNia.GH.Structure
             {
                 // The cast gives null for any case value that is not a StructLoadCase.
                 StructLoadCase loadCase = ghlc.Value is StructLoadCase ? ghlc.Value as StructLoadCase : null;
+                if (loadCase == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Case must be a load case");
+                    return;
+                }
                 List<GH_RobotPanel> ghPanels = new List<GH_RobotPanel>();
                 List<GH_Node> ghNodes = new List<GH_Node>();
                 DA.GetDataList(1, ghPanels);
