@@ -350,6 +350,7 @@ namespace ZenviNia.GH
                         // After a read, mStoredMax equals mMax, so Write keeps the loaded list
                         // unchanged until more ids are used.
                         mActiveIds.mStoredMax = mActiveIds.mMax = mActiveIds.mIds.Count;
+                        mActiveIds.mSaveList = string.Join(";", mActiveIds.mIds);
                     }
                 }
             }
@@ -555,9 +556,10 @@ namespace ZenviNia.GH
         {
             if (mOpeningSettings != null)
             {
-                if (FindSettings(doc) == null)
-                    doc.AddObject(mOpeningSettings, false, int.MaxValue);
+                ggGHSettingsDocObject opening = mOpeningSettings;
                 mOpeningSettings = null;
+                if (FindSettings(doc) == null)
+                    doc.AddObject(opening, false, int.MaxValue);
             }
         }
         /// <summary>
