@@ -42,8 +42,8 @@ namespace ZenviNia.GH
         internal List<GH_Component> mSolvers = new List<GH_Component>();
         private bool mIsRunningOnTrustedService = false;
         /// <summary>
-        /// RuntimeID of the document whose database is selected; zero until DocumentChangedHandler
-        /// first runs.
+        /// RuntimeID of the document whose database is selected; zero until SetupDocument or
+        /// DocumentChangedHandler first runs.
         /// </summary>
         internal ulong mActiveId = 0;
         internal ggGHEventHandler()
@@ -336,6 +336,7 @@ namespace ZenviNia.GH
             }
             ulong id = doc.RuntimeID;
             ggGHUtil.changeDatabase(id);
+            mActiveId = id;
             doc.SolutionStart += OnSolutionStart;
             doc.SolutionEnd += OnSolutionEnd;
             GH_GGBakeStructure b = GH_GGBakeStructure.mBake;
