@@ -16,7 +16,7 @@ using static ZenviNia.Tests.Licensed;
 namespace ZenviNia.Tests
 {
     /// <summary>
-    /// The Grasshopper model-building jobs (issue 12): each job's components placed in a document and solved, licensed
+    /// The Grasshopper model-building jobs: each job's components placed in a document and solved, licensed
     /// ones behind the check (Licensed), reading the outputs and ggGHUtil.ActiveModel.
     /// </summary>
     public class GrasshopperJobTests
@@ -31,7 +31,7 @@ namespace ZenviNia.Tests
         }
         static readonly PolylineCurve Outline = new PolylineCurve(new[] { new Point3d(0, 0, 3), new Point3d(4, 0, 3), new Point3d(4, 4, 3), new Point3d(0, 4, 3), new Point3d(0, 0, 3) });
 
-        [Fact] // job 1
+        [Fact]
         public void NodesAreFoundWithinToleranceElseCreated()
         {
             using (new Licensed())
@@ -47,7 +47,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // jobs 2 and 3
+        [Fact]
         public void BarsJoinTheirNodesWithTheAttributesAndReleasesGiven()
         {
             using (new Licensed())
@@ -75,7 +75,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 4
+        [Fact]
         public void BarsDecomposeIntoTheirPartsAndTransformIntoCopies()
         {
             using (new Licensed())
@@ -93,7 +93,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 5
+        [Fact]
         public void SupportsFixTheDirectionsOfTheirNodes()
         {
             using (new Licensed())
@@ -113,7 +113,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 6
+        [Fact]
         public void RigidLinksTieSlavesToTheirMaster()
         {
             using (new Licensed())
@@ -128,7 +128,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 7
+        [Fact]
         public void MaterialsTakeTheNextNumberAndServeTheirSections()
         {
             using (new Licensed())
@@ -153,7 +153,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // jobs 8 and 9
+        [Fact]
         public void SectionsAreMadeFromProfileShapes()
         {
             using (new Licensed())
@@ -177,7 +177,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 10
+        [Fact]
         public void ShellPropertiesCarryThicknessAndModifiers()
         {
             using (new Licensed())
@@ -193,7 +193,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 11
+        [Fact]
         public void PanelsKeepTheirOutlineAndMeshingOptions()
         {
             using (new Licensed())
@@ -210,7 +210,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 12
+        [Fact]
         public void MeshFacesBecomeFiniteElementsOnSharedNodes()
         {
             using (new Licensed())
@@ -229,7 +229,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 13
+        [Fact]
         public void RevolutionsKeepTheirProfileAndMakeASurface()
         {
             using (new Licensed())
@@ -242,7 +242,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 14
+        [Fact]
         public void GroupsListTheirMembers()
         {
             using (new Licensed())
@@ -260,7 +260,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 15
+        [Fact]
         public void StoreysTakeTheFirstFreeNumber()
         {
             using (new Licensed())
@@ -272,7 +272,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 16
+        [Fact]
         public void CombinationsTakeACaseNumberOfTheirOwn()
         {
             using (new Licensed())
@@ -291,7 +291,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 17
+        [Fact]
         public void NodeLoadsActOnTheirNodeInTheirCase()
         {
             using (new Licensed())
@@ -308,7 +308,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 18
+        [Fact]
         public void BarLoadsActOnTheirBars()
         {
             using (new Licensed())
@@ -323,7 +323,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 19
+        [Fact]
         public void PanelLoadsActOnTheirPanel()
         {
             using (new Licensed())
@@ -339,7 +339,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 20
+        [Fact]
         public void GravityActsOnAllOrOnAListOfElements()
         {
             using (new Licensed())
@@ -356,7 +356,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // job 27
+        [Fact]
         public void ResultSetsDecomposeIntoTheirValues()
         {
             var set = new ResultSetNode(new List<int> { 1, 2 }, "Live", "Displacement", "m", new List<Vector3d> { new Vector3d(0, 0, -1), new Vector3d(0, 0, -2) }, Vector3d.Zero, new Vector3d(0, 0, -2));
@@ -370,7 +370,7 @@ namespace ZenviNia.Tests
             Assert.Equal(5, One<GH_Vector>(reaction, 4).Value.Z);
         }
 
-        [Fact] // job 32
+        [Fact]
         public void ModelDecomposeListsWhatTheModelHolds()
         {
             using (new Licensed())

@@ -12,7 +12,7 @@ using ZenviNia.GH.Structure;
 
 namespace ZenviNia.Tests
 {
-    // The Grasshopper start (issue 19): ggGH loaded through the component server, its document from the document server.
+    // The Grasshopper start: ggGH loaded through the component server, its document from the document server.
     public class GrasshopperStartTests
     {
         [Fact]

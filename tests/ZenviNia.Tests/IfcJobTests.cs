@@ -23,7 +23,7 @@ using K = Karamba.Geometry;
 
 namespace ZenviNia.Tests
 {
-    // IFC jobs (issues 10 and 14): model -> .ifc file -> model, from Grasshopper and from the Rhino commands.
+    // IFC jobs: model -> .ifc file -> model, from Grasshopper and from the Rhino commands.
     public class IfcJobTests : IDisposable
     {
         readonly StructureAnalysisModel savedModel = ggGHUtil.ActiveModel;
@@ -167,7 +167,7 @@ namespace ZenviNia.Tests
                 Assert.Contains("failed to initialise", Assert.ThrowsAny<Exception>(() => ((EventHandler)Delegate.CreateDelegate(typeof(EventHandler), bake, item))(null, EventArgs.Empty)).Message);
         }
 
-        // Issue 23: a 6 x 4 x 3.5 m frame and a wall of finite elements from the components (the thickness property names its material
+        // A 6 x 4 x 3.5 m frame and a wall of finite elements from the components (the thickness property names its material
         // only), to IFC (physical members by ggStreamBakeIfc, IFC2x3 with analysis by what it runs) and back by ggConvertIfcToDatabase, behind
         // the licence check: the release asked for, the wall's members with their material, the physical members in place.
         [Fact]

@@ -16,7 +16,7 @@ using ZenviNia.Structure.StructLoads;
 
 namespace ZenviNia.Tests
 {
-    // IFC import options (issue 24) and self weight on import (issue 23, item 2): ggConvertIfcOptions -> ggConvertIfcToDatabase.
+    // IFC import options and self weight on import: ggConvertIfcOptions -> ggConvertIfcToDatabase.
     public class IfcOptionsTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "ifcoptions_" + Guid.NewGuid().ToString("N"));

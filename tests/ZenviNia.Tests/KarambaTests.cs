@@ -29,7 +29,7 @@ using K = Karamba.Geometry;
 
 namespace ZenviNia.Tests
 {
-    /// <summary>Issue 16, the Karamba link: Karamba model to IFC and a ZenviNia model, IFC structural model to Karamba model.</summary>
+    /// <summary>The Karamba link: Karamba model to IFC and a ZenviNia model, IFC structural model to Karamba model.</summary>
     public class KarambaTests : IDisposable
     {
         // The export asks for a file name to write its IFC file to: no answer, no file.
@@ -158,7 +158,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        /// <summary>Issue 25's truss in Karamba's units (m, kN, sections in cm): RHS 20x10x0.8 chords B1-B3, CHS 11.4x0.6 diagonals B4-B7, a pin and a roller,
+        /// <summary>A truss in Karamba's units (m, kN, sections in cm): RHS 20x10x0.8 chords B1-B3, CHS 11.4x0.6 diagonals B4-B7, a pin and a roller,
         /// gravity, a node load and a line load in LC0, a second line load in LC1.</summary>
         static GH_Model KarambaTruss()
         {

@@ -11,7 +11,7 @@ using ZenviNia.Structure.Results;
 namespace ZenviNia.Tests
 {
     /// <summary>
-    /// Loads, the model summary and Robot results (issue 22): components in a document behind the licence check, baked
+    /// Loads, the model summary and Robot results: components in a document behind the licence check, baked
     /// by ggSolve into the Robot stand-in, with results put into the stand-in beforehand per Robot number and case.
     /// </summary>
     public class LoadsAndResultsTests : IDisposable
@@ -45,7 +45,7 @@ namespace ZenviNia.Tests
         static T Result<T>(GH_Component solve) => ((GH_Goo<T>)Assert.Single(Licensed.Out(solve))).Value;
         RobotSimpleCase Case(int n) => (RobotSimpleCase)app.Project.Structure.Cases.Get(n);
 
-        [Fact] // item 1
+        [Fact]
         public void PointForceOnABarIsBakedOnTheAxisAsked()
         {
             using (new Licensed())
@@ -64,7 +64,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // item 2
+        [Fact]
         public void ModelSummaryShowsEachBarOnceAndTheMaterials()
         {
             using (new Licensed())
@@ -85,7 +85,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // item 3
+        [Fact]
         public void BakeKeepsTheModelsIdsAndThePanelQueryReadsItsOwnElements()
         {
             using (new Licensed())
@@ -112,7 +112,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // item 4
+        [Fact]
         public void ElementStressQueryReadsTheElementsAsked()
         {
             using (new Licensed())
@@ -132,7 +132,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // item 5
+        [Fact]
         public void PanelReducedResultKeepsItsCut()
         {
             using (new Licensed())
@@ -150,7 +150,7 @@ namespace ZenviNia.Tests
             }
         }
 
-        [Fact] // item 6
+        [Fact]
         public void FootfallCaseBakesWithTheOtherCasesAndItsResultsNameTheCase()
         {
             using (new Licensed())

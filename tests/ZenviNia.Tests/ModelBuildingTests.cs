@@ -11,7 +11,7 @@ using ZenviNia.Structure.Props;
 
 namespace ZenviNia.Tests
 {
-    /// <summary>Grasshopper model building (issue 21): the components solved in a document behind the licence check.</summary>
+    /// <summary>Grasshopper model building: the components solved in a document behind the licence check.</summary>
     public class ModelBuildingTests
     {
         [Fact]

@@ -14,7 +14,7 @@ using L = ZenviNia.Tests.Licensed;
 
 namespace ZenviNia.Tests
 {
-    // Value lists and defaults (issue 20): a label as picked, or an input left at its default, gives the model the named value.
+    // Value lists and defaults: a label as picked, or an input left at its default, gives the model the named value.
     public class ValueListTests
     {
         /// <summary>Picks a label of an integer input's value list, as a user does.</summary>
