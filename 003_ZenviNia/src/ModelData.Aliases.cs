@@ -12,73 +12,29 @@ using RobotBar = ZenviNia.Structure.ROBOT.RobotBar;
 
 /// <summary>The other names under which callers reach the tables and operations of ModelData.</summary>
 internal partial class ModelData {
-    internal BindListStructProp<RobotSect> cmc => Sections;
     internal BindListStructProp<RobotSect> sectionList => Sections;
     internal BindListStructProp<RobotSect> mROBOTSects => Sections;
-    internal StructureArrayAdvanced<Struct2DProp> cmd => Profiles;
     internal StructureArrayAdvanced<Struct2DProp> Properties2D => Profiles;
     internal StructureArrayAdvanced<Struct2DProp> panelProps => Profiles;
     internal StructureArrayAdvanced<Struct2DProp> mStruct2DProps => Profiles;
-    internal StructureArray<RobotBar> cmh => Bars;
     internal StructureArray<RobotBar> elements => Bars;
     internal StructureArray<RobotBar> mBars => Bars;
     internal StructureArray<RobotBar> mRobotBars => Bars;
     internal StructureArray<RobotBar> CurveElements => Bars;
-    internal double cmi { get => PointTolerance; set => PointTolerance = value; }
-    internal StructureArray<BuildingStory> cmk => Stories;
-    internal StructureArrayAdvanced<ROBOTNode> cml => RobotNodes;
-    internal StructureArrayAdvanced<ROBOTNode> ckj => RobotNodes;
     internal StructureArrayAdvanced<ROBOTNode> nodes => RobotNodes;
     internal StructureArrayAdvanced<ROBOTNode> Nodes => RobotNodes;
     internal StructureArrayAdvanced<ROBOTNode> mStructNodes => RobotNodes;
-    internal StructureArray<StructLine> cmm => Lines;
-    internal StructureArray<StructNode> cmn => StructNodes;
-    internal StructureArray<StructPropSpring> cmo => Springs;
-    internal StructureArray<StructAxis> cmp => Axes;
-    internal StructureArray<StructArea> cmr => Areas;
-    internal StructureArrayAdvanced<StructMaterial> cms => Materials;
     internal StructureArrayAdvanced<StructMaterial> materials => Materials;
     internal StructureArrayAdvanced<StructMaterial> matList => Materials;
     internal StructureArrayAdvanced<StructMaterial> mStructMaterials => Materials;
-    internal StructureArray<StructLoadCase> cmw => LoadCases;
-    internal StructureArray<StructLoadCase> cku => LoadCases;
-    internal StructureArray<StructLoad> cmx => Loads;
-    internal StructureArrayAdvanced<StructLoadCaseCombination> cmy => LoadCaseCombinations;
-    internal StructureArray<SurfaceElement> cne => Surfaces;
     internal StructureArray<SurfaceElement> surfaces => Surfaces;
     internal StructureArray<SurfaceElement> SurfaceElements => Surfaces;
-    internal StructureArray<BrepSolidObject> cni => ListItems;
-    internal StructList.StructListCollection cnj => Lists;
-    internal StructureArray<RobotSupport> cnm => Supports;
-    internal StructureArray<RigidLinkConstraint> cnn => Joints;
-    internal StructureArray<StructBeamGroup> cno => Connections;
-    internal Dictionary<string, RobotLinearRelease> cnr => LinearReleases;
-    internal StructureArray<StructLathe> cns => SurfaceLoads;
-    internal StructureArray<RobotPanel> cnt => Panels;
     /// <summary>Finite elements read back from Robot (made by the constructor), and Robot's element numbers to the model's.</summary>
     internal StructureArray<FiniteElement> FiniteElements;
     internal Dictionary<int, int> FiniteElementMap = new Dictionary<int, int>();
 
-    internal ROBOTNode cnw(Point3d p, ref int iRef, out bool created) => GetOrAddRobotNodeIndexed(p, ref iRef, out created);
-    internal ROBOTNode cnx(Point3d p, ref int iRef, double distToSnap, out bool created) => GetOrAddRobotNodeWithTolerance(p, ref iRef, distToSnap, out created);
-    internal StructNode coc(Point3d p, ref int iRef, double distToSnap, out bool created) => GetOrAddStructNodeWithTolerance(p, ref iRef, distToSnap, out created);
     internal ROBOTNode FindNode(Point3d p) => FindRobotNode(p);
     internal bool addNode(ROBOTNode n) => AddRobotNode(n);
-    internal bool con(ROBOTNode n) => AddRobotNode(n);
-    internal bool coo(StructNode n) => AddStructNode(n);
     internal bool addBar(RobotBar bar) => AddBar(bar);
-    internal bool com(RobotBar bar) => AddBar(bar);
-    internal bool coj(SurfaceElement element) => AddSurface(element);
-    internal bool cok(StructLine line) => AddLine(line);
-    internal void cou(ROBOTNode n) => RemoveRobotNodeIfUnused(n);
-    internal bool cor(StructNode node, bool createNew) => SetStructNodeEnabled(node, createNew);
     internal bool removeNodeObj(int index, bool createNew) => SetRobotNodeEnabledById(index, createNew);
-    internal void cov(int index) => RemoveLine(index);
-    internal bool cpe(SurfaceElement element, bool createNew) => RemoveSurface(element, createNew);
-    internal bool cpf(RobotBar bar, bool createNew) => RemoveBar(bar, createNew);
-    internal bool cpa(RhinoDoc doc, System.Guid guid) => DeleteRhinoObject(doc, guid);
-    internal void cnu(bool resetAll) => ResetArrays(resetAll);
-    internal string coh(StructElementRelease start, StructElementRelease end, IRobotLabelServer labServer) => GetOrAddElementRelease(start, end, labServer);
-    internal string coi(StructElementRelease release, IRobotLabelServer labServer) => GetOrAddLinearRelease(release, labServer);
-    internal string cog(Vector3d u1, Vector3d u2, IRobotLabelServer labServer) => CreateOffsetLabel(u1, u2, labServer);
 }

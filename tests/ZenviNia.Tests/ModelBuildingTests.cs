@@ -37,7 +37,7 @@ namespace ZenviNia.Tests
                 doc.AddObject(again, false);
                 doc.NewSolution(true);
                 Assert.Same(ggGHUtil.findSection("T300"), Licensed.One<GH_StructPropSec>(again).Value);
-                Assert.Equal(4, ggGHUtil.ActiveModel.chb.cmc.Count(s => s != null && !s.crp));
+                Assert.Equal(4, ggGHUtil.ActiveModel.chb.Sections.Count(s => s != null && !s.crp));
             }
         }
 
@@ -56,7 +56,7 @@ namespace ZenviNia.Tests
                 var lc = Licensed.Comp<ggLoadCase>("Live", 1, 0, 0);
                 var one = Licensed.Comp<brasatecLoadBeamLackOfFit>(lc, bar, 0.001);
                 var group = Licensed.Comp<brasatecLoadBeamLackOfFit>(lc, list, 0.001);
-                Func<int[]> counts = () => new[] { d.cms.Count(x => x != null), d.cmc.Count(x => x != null && !x.crp), d.cmx.Count(x => x != null) };
+                Func<int[]> counts = () => new[] { d.Materials.Count(x => x != null), d.Sections.Count(x => x != null && !x.crp), d.Loads.Count(x => x != null) };
                 int[] before = counts();
                 var doc = Licensed.Solve(material, numeric, n1, n2, bar, list, lc, one, group);
                 // one material, one section and two loads more, and no more on the next solution

@@ -78,7 +78,7 @@ namespace ZenviNia.Tests
             var a = AddList(StructListType.ELEMENT, "A", "1to5 7", "9to13by2");
             Assert.Equal(new[] { 1, 2, 3, 4, 5, 7, 9, 11, 13 }, Expand(a));
             Assert.Equal("1to5 7to13by2", a.dpy);
-            Assert.True(a.dqg(data.cnj));
+            Assert.True(a.dqg(data.Lists));
             var b = AddList(StructListType.ELEMENT, "B", "<13to9by2,", "3;1 2 2>");
             Assert.Equal(new[] { 1, 2, 3, 9, 11, 13 }, Expand(b));
             Assert.Equal("1to3 9to13by2", b.dpy);
@@ -107,7 +107,7 @@ namespace ZenviNia.Tests
         {
             var m = AddList(StructListType.NODE, "M", "Col* 4 1to x9");
             Assert.Equal(new[] { 4 }, Expand(m));
-            Assert.False(m.dqg(data.cnj));
+            Assert.False(m.dqg(data.Lists));
             Assert.Equal("4", m.dpy);
             Assert.Equal(StructList.SectionFlag.Selected, m.dqs(new[] { "COL12" }, null, 0));
             Assert.Equal(StructList.SectionFlag.Selected, m.dqs(new[] { "4" }, null, 0));
@@ -135,11 +135,11 @@ namespace ZenviNia.Tests
             RobotSect Section(string name) => ggGHUtil.allocateSection("", name, null, new ZenviNia.Structure.Props.StructPropSec.Parameters());
             Section("A"); Section("B");
             ggGHUtil.releaseSectionProperty(2);
-            Assert.Null(data.cmc[2]);
+            Assert.Null(data.Sections[2]);
             Assert.Equal(2, Section("B").ID);                 // a re-solve keeps the number
             ggGHUtil.releaseSectionProperty(1);
-            Assert.True(data.cmc[1].crp);
-            Assert.Equal("B", data.cmc[2].Name);
+            Assert.True(data.Sections[1].crp);
+            Assert.Equal("B", data.Sections[2].Name);
             Assert.Equal(3, Section("C").ID);
         }
     }

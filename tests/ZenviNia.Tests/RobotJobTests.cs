@@ -148,7 +148,7 @@ namespace ZenviNia.Tests
                     ggGHUtil.createResultForces1d(new List<int> { 2 }, 2, new Results1DOption()),
                     ggGHUtil.createResult2dPanelPrincipalStress(1, 1, new Results2DOption()),
                     ggGHUtil.createResultPanelReduced(new List<int> { 1 }, 1, ResultPanelReduced.PanelResultReducedCutPosition.VERTICAL_MIDDLE),
-                    new ResultsExtractModalFreq((StructLoadCaseModal)ggGHUtil.ActiveModel.chb.cmw[3]),
+                    new ResultsExtractModalFreq((StructLoadCaseModal)ggGHUtil.ActiveModel.chb.LoadCases[3]),
                     ggGHUtil.createResultFootfall(new List<int> { 5 }, new List<int>(), 3),
                     ggGHUtil.createResultForce1d(new List<int> { 2 }, 2, true, false, false, false, false, false, new Results1DOption(true)),
                 };

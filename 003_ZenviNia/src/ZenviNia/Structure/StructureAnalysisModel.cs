@@ -392,7 +392,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   }
 
   /// <summary>
-  /// Writes bar sections and then panel thicknesses (cmd), then stores linear release labels.
+  /// Writes bar sections and then panel thicknesses (Profiles), then stores linear release labels.
   /// Section labels are written inside their own multi-operation.
   /// </summary>
   private void BakeSections(StructureAnalysisModel.BakeOptions a_options, StructureAnalysisModel.BakeFactory a_factory)
@@ -436,10 +436,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       if (num1 > 0)
         a_options.summaryBuilder.Append(StringTable.qtp(17406) + num1.ToString());
       int num2 = 0;
-      int last3 = this.chb.cmd.Last + 1;
+      int last3 = this.chb.Profiles.Last + 1;
       for (int index = 1; index < last3; ++index)
       {
-        Struct2DProp cmd = this.chb.cmd[index];
+        Struct2DProp cmd = this.chb.Profiles[index];
         if (cmd != null && (a_options.BakeAll || cmd.Status == StructObj.STATUS.ACTIVE))
         {
           string str = cmd.ToString();
@@ -811,9 +811,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   /// </summary>
   private void BakePanels(StructureAnalysisModel.BakeOptions a_options, StructureAnalysisModel.BakeFactory a_factory)
   {
-    // cmd holds panel thicknesses. intListList has one list of finite element numbers per
+    // Profiles holds panel thicknesses. intListList has one list of finite element numbers per
     // thickness slot.
-    int last1 = this.chb.cmd.Last + 1;
+    int last1 = this.chb.Profiles.Last + 1;
     List<List<int>> intListList = new List<List<int>>(last1);
     for (int index = 0; index < last1; ++index)
       intListList.Add(new List<int>());
@@ -892,7 +892,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             try
             {
               // Object type 5 is used for the full finite element selection. The single thickness
-              // comes from cmd[1].
+              // comes from Profiles[1].
               RobotSelection selection = robotSelectionFactory.CreateFull((IRobotObjectType) 5);
               string str1 = selection.ToText().Trim();
               int num5 = robotObjObjectServer.FreeNumber;
@@ -901,7 +901,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               if (robotObjObject1 != null)
               {
                 ((IRobotObjMesh) robotObjObject1.Mesh).Freeze = true;
-                Struct2DProp cmd = this.chb.cmd[1];
+                Struct2DProp cmd = this.chb.Profiles[1];
                 if (cmd != null)
                   robotObjObject1.SetLabel(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.crm);
                 robotObjObject1.Update();
@@ -933,7 +933,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                 {
                   iRobotObjObject1 = iRobotDataObject as IRobotObjObject;
                   ((IRobotObjMesh) iRobotObjObject1.Mesh).Freeze = true;
-                  Struct2DProp cmd = this.chb.cmd[index];
+                  Struct2DProp cmd = this.chb.Profiles[index];
                   if (cmd != null)
                     iRobotObjObject1.SetLabel(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.crm);
                   iRobotObjObject1.Update();
@@ -946,13 +946,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     List<Polyline> polylineList = new List<Polyline>();
-    int last4 = this.chb.cnt.Last + 1;
+    int last4 = this.chb.Panels.Last + 1;
     if (clr == null)
     {
       Model targetModel = a_options.targetModel;
       for (int index = 1; index < last4; ++index)
       {
-        RobotPanel robotPanel = this.chb.cnt[index];
+        RobotPanel robotPanel = this.chb.Panels[index];
         if (robotPanel != null && (robotPanel.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll))
           robotPanel.CreateSchemaPanel(targetModel);
       }
@@ -961,7 +961,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     {
       for (int index = 1; index < last4; ++index)
       {
-        RobotPanel robotPanel = this.chb.cnt[index];
+        RobotPanel robotPanel = this.chb.Panels[index];
         if (robotPanel != null && (robotPanel.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll))
         {
           // Opening contours that a panel produces are added to polylineList and created after all
@@ -1100,7 +1100,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           string str = "";
           foreach (int index2 in intList3)
           {
-            RobotPanel robotPanel = cnj.qyq.chb.cnt[index2];
+            RobotPanel robotPanel = cnj.qyq.chb.Panels[index2];
             if (robotPanel != null)
               str = str + StringTable.qtp(17434) + robotPanel.Number.ToString();
           }
@@ -1580,7 +1580,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           List<RobotPanel.RobotEdgeSupport> sp_support = new List<RobotPanel.RobotEdgeSupport>();
           List<StructElementRelease> edge_releases = new List<StructElementRelease>();
           RobotPanel robotPanel = new RobotPanel(index, new Polyline((IEnumerable<Point3d>) point3dList), (List<Polyline>) null, "", RobotPanel.Type.UNDEFINED, sp_support, edge_releases, (RobotSupport) null, this, Vector3d.Unset, new RobotMeshing());
-          this.chb.cnt.Add(robotPanel);
+          this.chb.Panels.Add(robotPanel);
         }
       }
     }
@@ -3101,11 +3101,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     stringListList.Add(values3);
-    int last6 = this.chb.cmd.Last;
+    int last6 = this.chb.Profiles.Last;
     List<string> values4 = new List<string>(last6 + 1);
     for (int index = 1; index <= last6; ++index)
     {
-      Struct2DProp struct2DProp = this.chb.cmd[index];
+      Struct2DProp struct2DProp = this.chb.Profiles[index];
       if (struct2DProp != null)
       {
         v2DProperties.Add(struct2DProp);
@@ -3371,7 +3371,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         containerObject = (IfcSpatialElement) building;
       foreach (KeyValuePair<int, IfcConnectedFaceSet> keyValuePair in acx.iym)
       {
-        Struct2DProp cmd = this.chb.cmd[keyValuePair.Key];
+        Struct2DProp cmd = this.chb.Profiles[keyValuePair.Key];
         StructMaterial? structMaterial = cmd == null ? (StructMaterial?) null : this.chb.Materials[cmd.mMatIndex];
         if (structMaterial != null)
         {
@@ -3558,7 +3558,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             Struct2DProp struct2DProp = Struct2DProp.Parse(this, A_0);
             if (struct2DProp != null)
             {
-              this.chb.cmd.Add(struct2DProp);
+              this.chb.Profiles.Add(struct2DProp);
               continue;
             }
             StructMaterial structMaterial = StructMaterial.parseFields(A_0_1);

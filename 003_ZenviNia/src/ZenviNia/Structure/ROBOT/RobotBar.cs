@@ -191,7 +191,7 @@ namespace ZenviNia.Structure.ROBOT
                     || relEnd.x || relEnd.y || relEnd.z
                     || relEnd.xx || relEnd.yy || relEnd.zz)
                 {
-                    string strLabel = model.chb.coh(relStart, relEnd, ls);
+                    string strLabel = model.chb.GetOrAddElementRelease(relStart, relEnd, ls);
                     bar.SetLabel(RobotOM.IRobotLabelType.I_LT_BAR_RELEASE, strLabel);
                 }
             }
@@ -206,7 +206,7 @@ namespace ZenviNia.Structure.ROBOT
                         x = offset[0];
                     if (offset[1].IsValid)
                         y = offset[1];
-                    string strLabel = model.chb.cog(x, y, ls);
+                    string strLabel = model.chb.CreateOffsetLabel(x, y, ls);
                     bar.SetOffset(strLabel, false);
                 }
             }
