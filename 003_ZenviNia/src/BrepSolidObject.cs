@@ -39,7 +39,7 @@ class BrepSolidObject : StructObj
     }
     internal virtual BrepSolidObject Duplicate()
     {
-        BrepSolidObject copy = new BrepSolidObject(crk, crm);
+        BrepSolidObject copy = new BrepSolidObject(ID, Name);
         copy.brep = brep == null ? null : brep.DuplicateBrep();
         copy.label = label;
         copy.typeCode = typeCode;

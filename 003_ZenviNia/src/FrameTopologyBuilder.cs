@@ -51,12 +51,12 @@ internal class FrameTopologyBuilder
       r = new RobotBar(r);
       // Only nodes not already present in the copy are added, so nodes shared by several selected
       // bars appear once.
-      int index = r.dwc[0];
+      int index = r.NodeIndices[0];
       if (Model.chb.RobotNodes[index] == null)
       { ROBOTNode bb = new ROBOTNode(b.chb.RobotNodes[index]);
         Model.chb.RobotNodes.Add(bb);
       }
-      index = r.dwc[1];
+      index = r.NodeIndices[1];
       if (Model.chb.RobotNodes[index] == null)
       { ROBOTNode bb = new ROBOTNode(b.chb.RobotNodes[index]);
         Model.chb.RobotNodes.Add(bb);
@@ -104,7 +104,7 @@ internal class FrameTopologyBuilder
       // without node picks.
       string id = go1.Object(0).Object().Attributes.GetUserString(StructureAnalysisModel.ElementKey);
       ROBOTNode n = ROBOTNode.Parse(Model, id);
-      ider.Add(n.crk);
+      ider.Add(n.ID);
 
       go1.DisablePreSelect();
       go1.SetCommandPrompt(StringTable.qtp(20745));
@@ -114,7 +114,7 @@ internal class FrameTopologyBuilder
       }
       id = go1.Object(0).Object().Attributes.GetUserString(StructureAnalysisModel.ElementKey);
       n = ROBOTNode.Parse(Model, id);
-      ider.Add(n.crk);
+      ider.Add(n.ID);
     }
     BuildTopology();
   }
@@ -125,7 +125,7 @@ internal class FrameTopologyBuilder
     for(int i = 0; i <= nVert; i++)
     { StructNode bb = Model.chb.RobotNodes[i];
       if (bb != null)
-        TopologyNodes[i] = new AnalysisNode(bb.crk, bb.ModelPoint);
+        TopologyNodes[i] = new AnalysisNode(bb.ID, bb.ModelPoint);
     }
 
     int nBeam = Model.chb.Bars.Last;
@@ -140,20 +140,20 @@ internal class FrameTopologyBuilder
           { j = 1;
           }
           else
-          { for (j = 0; j < bar.dwc.Length - 1; j++)
-            { AnalysisNode n0 = TopologyNodes[bar.dwc[j]];
-              AnalysisNode n1 = TopologyNodes[bar.dwc[j + 1]];
+          { for (j = 0; j < bar.NodeIndices.Length - 1; j++)
+            { AnalysisNode n0 = TopologyNodes[bar.NodeIndices[j]];
+              AnalysisNode n1 = TopologyNodes[bar.NodeIndices[j + 1]];
               if (n0 != null && n1 != null)
-              { n0.cqx(n1, bar.crk);
-                n1.cqx(n0, bar.crk);
+              { n0.cqx(n1, bar.ID);
+                n1.cqx(n0, bar.ID);
               }
             }
           }
-          AnalysisNode from = TopologyNodes[bar.dwc[0]];
-          AnalysisNode to = TopologyNodes[bar.dwc[j]];
+          AnalysisNode from = TopologyNodes[bar.NodeIndices[0]];
+          AnalysisNode to = TopologyNodes[bar.NodeIndices[j]];
           if (from != null && to != null)
-          { from.cqx(to, bar.crk);
-            to.cqx(from, bar.crk);
+          { from.cqx(to, bar.ID);
+            to.cqx(from, bar.ID);
           }
         }
       }
@@ -957,7 +957,7 @@ internal class FrameTopologyBuilder
             for(int k = 0; k < numRes; k++)
             { if(!conn.Contains(res[k]))
               { conn.Add(res[k]);
-                conn2.Add(bar.crk);
+                conn2.Add(bar.ID);
               }
             }
           }
@@ -1101,10 +1101,10 @@ internal class FrameTopologyBuilder
       areas.Add(area);
       // Load definitions beyond the number of load cases reuse the last load case index, so lcs
       // must hold at least one entry or this line throws.
-      int iLC = lcs[0].crk;
+      int iLC = lcs[0].ID;
       for (int j = 0; j < tribDefs.Count; j++)
       { if(j < lcs.Count)
-          iLC = lcs[j].crk;
+          iLC = lcs[j].ID;
         double d0 = tribDefs[j].calcSlabSurfaceLoad(origin, tol);
         // Definitions whose surface load at this node is effectively zero add no nodal load, so a
         // zero load never yields an empty StructLoadNode.
@@ -1221,7 +1221,7 @@ internal class FrameTopologyBuilder
       Segment = l;
     }
     public override string ToString()
-    { return Bar.crk.ToString();
+    { return Bar.ID.ToString();
     }
   }
 }

@@ -29,7 +29,7 @@ internal class StructBeamGroup : StructObj
     /// <summary>
     /// Material must not be null, since its name is read directly.
     /// </summary>
-    internal StructBeamGroup(int id, string name, StructMaterial material, List<IStructBeam> beams, string notes, string tag) : base(id, name) { this.MaterialName = material.crm; this.BeamIds = beams.ConvertAll(o => o.ID); this.Notes = notes; this.Tag = tag; }
+    internal StructBeamGroup(int id, string name, StructMaterial material, List<IStructBeam> beams, string notes, string tag) : base(id, name) { this.MaterialName = material.Name; this.BeamIds = beams.ConvertAll(o => o.ID); this.Notes = notes; this.Tag = tag; }
     internal void ConfigureApplication(IRobotApplication application)
     {
     }
@@ -85,13 +85,13 @@ internal class RigidLinkConstraint : StructConstraint
         this.cdf = master.ID;
         string key = slaves[0].ID.ToString();
         for (int i = 1; i < slaves.Count; i++) key += StringTable.qtp(24487) + slaves[i].ID.ToString();
-        this.LinkKey = new DelimitedStructList(key).dpy; this.crm = name; this.cdg = restraint;
+        this.LinkKey = new DelimitedStructList(key).dpy; this.Name = name; this.cdg = restraint;
     }
     internal void WriteRigidLink(RobotLabelServer labels, RobotNodeRigidLinkServer links)
     {
         // A rigid link label is created from the restraint's six degrees of freedom, stored, then
         // assigned from the master node to the slave list.
-        var label = labels.Create(IRobotLabelType.I_LT_NODE_RIGID_LINK, this.crm);
+        var label = labels.Create(IRobotLabelType.I_LT_NODE_RIGID_LINK, this.Name);
         var data = label.Data as RobotNodeRigidLinkData;
         data.UX = this.cdg.X;
         data.UY = this.cdg.Y;
@@ -100,10 +100,10 @@ internal class RigidLinkConstraint : StructConstraint
         data.RY = this.cdg.YY;
         data.RZ = this.cdg.ZZ;
         labels.Store(label);
-        links.Set(this.cdf, this.LinkKey, this.crm);
+        links.Set(this.cdf, this.LinkKey, this.Name);
     }
     public override string ToString()
     {
-        return this.crm + StringTable.qtp(24146) + this.cdf.ToString() + StringTable.qtp(24146) + this.LinkKey + StringTable.qtp(24146) + this.cdg.ToString();
+        return this.Name + StringTable.qtp(24146) + this.cdf.ToString() + StringTable.qtp(24146) + this.LinkKey + StringTable.qtp(24146) + this.cdg.ToString();
     }
 }

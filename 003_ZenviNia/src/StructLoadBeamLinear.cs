@@ -63,7 +63,7 @@ internal class StructLoadBeamLinear : StructLoadDist
         bool isglobal = mAxisRef != AxisReference.LOCAL;
         bool isprojected = mProjected;
         Vector3d v1 = Direction, v2 = Vector3d.Zero, v3 = endForce, v4 = Vector3d.Zero;
-        IfcStructuralLoadLinearForce llf = new IfcStructuralLoadLinearForce(m.ehg) { Name = StringTable.qtp(22097) + LoadCaseId.ToString() + StringTable.qtp(22109) + crm };
+        IfcStructuralLoadLinearForce llf = new IfcStructuralLoadLinearForce(m.ehg) { Name = StringTable.qtp(22097) + LoadCaseId.ToString() + StringTable.qtp(22109) + Name };
         if (!v1.IsZero)
             llf.LinearForce = v1;
         if (!v2.IsZero)
@@ -75,7 +75,7 @@ internal class StructLoadBeamLinear : StructLoadDist
             llf2 = llf;
         else
         {
-            llf2 = new IfcStructuralLoadLinearForce(m.ehg) { Name = StringTable.qtp(22097) + LoadCaseId.ToString() + StringTable.qtp(22109) + crm };
+            llf2 = new IfcStructuralLoadLinearForce(m.ehg) { Name = StringTable.qtp(22097) + LoadCaseId.ToString() + StringTable.qtp(22109) + Name };
             if (!v3.IsZero)
                 llf2.LinearForce = v3;
             if (!v4.IsZero)

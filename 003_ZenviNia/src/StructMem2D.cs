@@ -32,7 +32,7 @@ internal class SurfaceElement : ZenviNia.Structure.ROBOT.RobotElement, ZenviNia.
         // Runs even when the element is null, so the type is always area.
         InitializeSurface();
     }
-    internal SurfaceElement(int ind, int sectionID, int[] nodes) { Index = ind; dwa = sectionID; cIndex = nodes; InitializeSurface(); }
+    internal SurfaceElement(int ind, int sectionID, int[] nodes) { Index = ind; PropID = sectionID; cIndex = nodes; InitializeSurface(); }
 
     internal static string DefaultSurfaceLabel = StringTable.qtp(23227);
     internal void InitializeSurface()
@@ -89,7 +89,7 @@ internal class SurfaceElement : ZenviNia.Structure.ROBOT.RobotElement, ZenviNia.
         IfcFace loop = new IfcFace(vertices, void_list);
         // Looked up by section index; the result is not used, because thickness comes from
         // areaThickness.
-        ZenviNia.Structure.Props.Struct2DProp prop = model.chb.panelProps[dwa];
+        ZenviNia.Structure.Props.Struct2DProp prop = model.chb.panelProps[PropID];
         // dst is used as the material index with no range check.
         IfcMaterial mat = model.chb.matList[dst].ConstructDB(owner.OwnerHistory, est);
         IfcStructuralSurfaceMember panel = new IfcStructuralSurfaceMember(sam, loop, IfcStructuralSurfaceMemberTypeEnum.SHELL, areaThickness, mat, Index, void_list) { Name = tagger };

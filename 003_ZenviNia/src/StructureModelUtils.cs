@@ -97,12 +97,12 @@ internal static class StructureModelUtils
 
                 // elem.dwa indexes typesInt and typesStr directly, so it must lie in 1..Sections.Last
                 // or the lookup fails or hits the unfilled slot 0.
-                List<int> el = typesInt[elem.dwa];
+                List<int> el = typesInt[elem.PropID];
                 bool bFound = false;
                 int k = 0;
                 if (el.Count == 0)
                 {
-                    typesStr[elem.dwa].Add("");
+                    typesStr[elem.PropID].Add("");
                     el.Add(elem.dst);
                 }
                 else
@@ -122,14 +122,14 @@ internal static class StructureModelUtils
                     if (!bFound)
                     {
                         el.Add(elem.dst);
-                        typesStr[elem.dwa].Add("");
+                        typesStr[elem.PropID].Add("");
                         k = el.Count - 1;
                     }
                 }
-                List<string> l = typesStr[elem.dwa];
+                List<string> l = typesStr[elem.PropID];
                 // Each bar number is followed by the separator cm, so a group with bars 3 and 7
                 // becomes "3" + cm + "7" + cm.
-                l[k] += elem.crk.ToString() + cm;
+                l[k] += elem.ID.ToString() + cm;
 
                 strData += elem.ToRobot() + str("");
             }
@@ -143,7 +143,7 @@ internal static class StructureModelUtils
             {
                 // Each group becomes one profile line. typesInt[j][k] is the dst value of that
                 // group, used as an index into Materials.
-                strData += str("BPRO LIBR CENT TPL NAME=") + sm.chb.Materials[typesInt[j][k]].crm + str(" AXIS=X,Y IDX=");
+                strData += str("BPRO LIBR CENT TPL NAME=") + sm.chb.Materials[typesInt[j][k]].Name + str(" AXIS=X,Y IDX=");
                 strData += l[k] + str("");
             }
         }
@@ -183,7 +183,7 @@ internal static class StructureModelUtils
             ROBOTNode nod = sm.chb.RobotNodes[i];
             if (nod != null)
             {
-                nodes[i] = new AnalysisNode(nod.crk, nod.ModelPoint);
+                nodes[i] = new AnalysisNode(nod.ID, nod.ModelPoint);
                 nodes[i].Guid = nod.Guid;
             }
         }
@@ -194,18 +194,18 @@ internal static class StructureModelUtils
             if (bar == null)
                 continue;
             // Every index in dwc is counted, so a node shared by three bar ends gets cqr 3.
-            for (int j = 0; j <= bar.dwc.GetUpperBound(0); j++)
+            for (int j = 0; j <= bar.NodeIndices.GetUpperBound(0); j++)
             {
-                int ind = bar.dwc[j];
+                int ind = bar.NodeIndices[j];
                 // A reference past the node range or to an empty slot is reported and skipped
                 // instead of throwing.
                 if (ind > lastNode)
-                    printMessage(StructResultText(33) + ind.ToString() + StructResultText(34) + bar.crk.ToString() + StructResultText(35));
+                    printMessage(StructResultText(33) + ind.ToString() + StructResultText(34) + bar.ID.ToString() + StructResultText(35));
                 else
                 {
                     AnalysisNode nod = nodes[ind];
                     if (nod == null)
-                        printMessage(StructResultText(33) + ind.ToString() + StructResultText(34) + bar.crk.ToString() + StructResultText(35));
+                        printMessage(StructResultText(33) + ind.ToString() + StructResultText(34) + bar.ID.ToString() + StructResultText(35));
                     else
                         nod.cqr++;
                 }
@@ -239,10 +239,10 @@ internal static class StructureModelUtils
             if ((bar != null) && (bar.crx()))
             {
                 smNew.chb.AddBar(bar);
-                int numNodes = bar.dwc.GetUpperBound(0);
+                int numNodes = bar.NodeIndices.GetUpperBound(0);
                 for (int j = 0; j <= numNodes; j++)
                 {
-                    int ind = bar.dwc[j];
+                    int ind = bar.NodeIndices[j];
                     // Only missing nodes are added, so a node shared by several bars is added
                     // once.
                     if (smNew.chb.RobotNodes[ind] == null)
@@ -289,7 +289,7 @@ internal static class StructureModelUtils
 
                             // A node taken from the first bar that mentions it keeps that bar's
                             // geometry. Later bars that share the index do not move it.
-                            int nodeId = bElem.dwc[0];
+                            int nodeId = bElem.NodeIndices[0];
                             if (newModel.chb.RobotNodes[nodeId] == null)
                             {
                                 // The start point is scaled by mScaleFromCAD, as in the other
@@ -298,7 +298,7 @@ internal static class StructureModelUtils
                                 ROBOTNode node = new ROBOTNode(nodeId, pt);
                                 newModel.chb.AddRobotNode(node);
                             }
-                            nodeId = bElem.dwc[1];
+                            nodeId = bElem.NodeIndices[1];
                             if (newModel.chb.RobotNodes[nodeId] == null)
                             {
                                 Point3d pt = c.PointAtEnd * mScaleFromCAD;
@@ -391,8 +391,8 @@ internal static class StructureModelUtils
                     {
                         // maxNumId tracks the largest selected node number but is not used after
                         // this branch.
-                        if (nod.crk > maxNumId)
-                            maxNumId = nod.crk;
+                        if (nod.ID > maxNumId)
+                            maxNumId = nod.ID;
                         if (ro.Geometry is Rhino.Geometry.Point pt)
                         {
                             Point3d pt3d = pt.Location;
@@ -475,7 +475,7 @@ internal static class StructureModelUtils
                 ROBOTNode nd = ROBOTNode.Parse(sm, str);
                 if (nd != null)
                 {
-                    int ii = nd.crk;
+                    int ii = nd.ID;
                     // A number past the model's range grows the flag array to fit, keeping the
                     // flags already set. Number 0 is never marked.
                     if (ii > nodeLast)
@@ -494,7 +494,7 @@ internal static class StructureModelUtils
                 RobotElement elem = RobotElement.Parse(str, sm);
                 if (elem != null)
                 {
-                    int ii = elem.crk;
+                    int ii = elem.ID;
                     if (ii > barLast)
                     {
                         StructList.SectionFlag[] temp = new StructList.SectionFlag[ii + 1];
@@ -659,7 +659,7 @@ internal static class StructureModelUtils
         {
             // The StructElem has placeholder ids. It only carries the rotation into
             // BuildOrientationPlane.
-            StructElem elem = new StructElem(0, -1, -2, -3) { qyx = rotation };
+            StructElem elem = new StructElem(0, -1, -2, -3) { RotationAngle = rotation };
             if (curve.IsLinear(tolerance))
             {
                 InstanceDefinition definition = doc.InstanceDefinitions.Find(blockName, false);

@@ -65,10 +65,10 @@ namespace ZenviNia.Tests
                 Assert.Contains("Existing linear release with name Hinge", sameName.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
                 RobotBar b = Assert.IsType<RobotBar>(One<GH_Beam>(bar).Value);
                 Assert.Same(b, D.Bars[1]);
-                Assert.Equal(new[] { 1, 2 }, b.dwc);
+                Assert.Equal(new[] { 1, 2 }, b.NodeIndices);
                 Assert.True(b.mRelease[0].yy && b.mRelease[0].zz);
                 Assert.Equal(new Vector3d(0, 0, 0.1 * GGRhino.GGRhino.mScaleFromCAD), b.mOffsets[0]);
-                Assert.Equal(new[] { 2, 3 }, ((RobotBar)One<GH_Beam>(fromPoints).Value).dwc);
+                Assert.Equal(new[] { 2, 3 }, ((RobotBar)One<GH_Beam>(fromPoints).Value).NodeIndices);
                 Assert.Empty(Out(sameNode));
                 Assert.Contains("Duplicate Node IDs", Errors(sameNode));
                 Assert.Equal(3, D.RobotNodes[2].Reserved);    // its node holds the two bars and its own allocation, no more
@@ -89,7 +89,7 @@ namespace ZenviNia.Tests
                 Assert.Equal(Vector3d.XAxis, One<GH_Plane>(decompose, 4).Value.XAxis);
                 var copy = (RobotBar)One<GH_Beam>(move).Value;
                 Assert.Same(copy, D.Bars[2]);
-                Assert.Equal(new Point3d(4, 5, 0), D.RobotNodes[copy.dwc[1]].ModelPoint);
+                Assert.Equal(new Point3d(4, 5, 0), D.RobotNodes[copy.NodeIndices[1]].ModelPoint);
             }
         }
 

@@ -52,7 +52,7 @@ namespace ZenviNia.Tests
             for (int i = 0; i < 3; i++) d.AddBar(new RobotBar(d.Bars.NextIndex(1), sec.Index, n[i].Id, n[i + 1].Id));
             d.LoadCases.Add(new StructLoadCase(1, "Live", StructLoadCase.TYPE.LIVE, StructLoadCase.NATURE.LINEAR));
             StructLoad[] loads = { new StructLoadNode(n[1].Id, 1, 0, new Vector3d(10000, 0, 0), new Vector3d(0, 2000, 0)), new StructLoadBeamUDL("2", 1, false, true, new Vector3d(0, 0, -5000)) };
-            foreach (StructLoad l in loads) { l.crk = d.Loads.byq(1); d.Loads.Add(l); }
+            foreach (StructLoad l in loads) { l.ID = d.Loads.NextIndex(1); d.Loads.Add(l); }
             return m;
         }
 
@@ -65,11 +65,11 @@ namespace ZenviNia.Tests
                 r.Add($"node {n.Id} {n.ModelPoint} " + (n.Restraint == null ? "free" : $"{n.Restraint.X}{n.Restraint.Y}{n.Restraint.Z}{n.Restraint.XX}{n.Restraint.YY}{n.Restraint.ZZ}"));
             foreach (RobotBar b in d.Bars)
             {
-                RobotSect s = d.Sections[b.dwa];
+                RobotSect s = d.Sections[b.PropID];
                 var mat = d.Materials[s.mMatIndex] as StructMaterialElasticIso;
                 r.Add($"bar {b.Index} {b.NodeA}-{b.NodeB} {s.Name} {s.mProperties?.GetType().Name} {s.mProperties?.mHeight}x{s.mProperties?.mWidth} {mat?.Name} E={mat?.E}");
             }
-            foreach (StructLoadCase c in d.LoadCases) r.Add($"case {c.crk} {c.Name} {c.mType}");
+            foreach (StructLoadCase c in d.LoadCases) r.Add($"case {c.ID} {c.Name} {c.mType}");
             foreach (StructLoad l in d.Loads)
                 r.Add(l is StructLoadNode ln ? $"node load {ln.ListExpression} case {ln.LoadCaseId} {ln.Load} {ln.Moment}"
                     : l is StructLoadBeamUDL u ? $"bar load {u.ListExpression} case {u.LoadCaseId} {u.Direction} {u.mAxisRef} {u.mProjected}" : l.GetType().Name);

@@ -87,7 +87,7 @@ namespace ZenviNia.Tests
             Assert.Equal(4, nodes.Count);
             Assert.Equal(2, nodes.Count(x => x.Restraint != null && x.Restraint.X && x.Restraint.ZZ));
             Assert.Equal(3, bars.Count);
-            Assert.Equal("HEA200", d.Sections[bars[0].dwa].Name);
+            Assert.Equal("HEA200", d.Sections[bars[0].PropID].Name);
             Assert.Equal("S235", robot.Project.Structure.Bars.Get(1).GetLabelName(RobotOM.IRobotLabelType.I_LT_MATERIAL));
             var mat = (RobotOM.RobotMaterialData)robot.Project.Structure.Labels.Get(RobotOM.IRobotLabelType.I_LT_MATERIAL, "S235").Data;
             Assert.Equal(2.1e11, mat.E);
@@ -131,7 +131,7 @@ namespace ZenviNia.Tests
             for (int i = 0; i < 3; i++) d.AddBar(new RobotBar(d.Bars.NextIndex(1), sec.Index, n[i].Id, n[i + 1].Id));
             d.LoadCases.Add(new StructLoadCase(1, "Live", StructLoadCase.TYPE.PERMANENT, StructLoadCase.NATURE.LINEAR));
             StructLoad[] loads = { new StructLoadNode(n[1].Id, 1, 0, new Vector3d(10000, 0, 0), Vector3d.Zero), new StructLoadBeamUDL("2", 1, true, false, new Vector3d(0, 0, -5000)) };
-            foreach (StructLoad l in loads) { l.crk = d.Loads.byq(1); d.Loads.Add(l); }
+            foreach (StructLoad l in loads) { l.ID = d.Loads.NextIndex(1); d.Loads.Add(l); }
             return m;
         }
 

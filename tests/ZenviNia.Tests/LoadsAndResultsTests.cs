@@ -102,7 +102,7 @@ namespace ZenviNia.Tests
                 {
                     Assert.Equal(Enumerable.Range(1, 8), ggGHUtil.ActiveModel.chb.Surfaces.Select(s => s.ID));
                     Assert.Equal(2, app.Project.Structure.Storeys.Count);
-                    Assert.Equal(new[] { "Roof 1", "Ground 2" }, ggGHUtil.ActiveModel.chb.Stories.Where(s => s != null).Select(s => s.crm + " " + s.ID));
+                    Assert.Equal(new[] { "Roof 1", "Ground 2" }, ggGHUtil.ActiveModel.chb.Stories.Where(s => s != null).Select(s => s.Name + " " + s.ID));
                     Assert.Equal(Enumerable.Range(3, 8), app.Project.Structure.FiniteElems.Items.Keys);
                     Assert.Equal("2", Case(1).Records.Get(1).Objects.ToText()); // the model's panel 1 is Robot's 2
                     var stress = Result<ResultSet2dElementsPrincipalStress>(solve);

@@ -464,7 +464,7 @@ namespace ZenviNia
                     int tmp = a;
                     // Each support is removed with false as the second argument. An exception
                     // stops the remaining IDs from being processed.
-                    ActiveModel.chb.Joints.bys(tmp, false);
+                    ActiveModel.chb.Joints.Remove(tmp, false);
                 }
             }
             catch (Exception e)
@@ -480,7 +480,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Joints.bys(id, false);
+                ActiveModel.chb.Joints.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -638,7 +638,7 @@ namespace ZenviNia
             double UL = GGRhino.GGRhino.alx();
             // The node IDs -1, -2 and -3 act as placeholders until the real end and orientation
             // nodes are set further down.
-            RobotBar sb = new RobotBar(ActiveModel.chb.Bars.byq(Math.Max(1, atts.mLowID)), -1, -2, -3);
+            RobotBar sb = new RobotBar(ActiveModel.chb.Bars.NextIndex(Math.Max(1, atts.mLowID)), -1, -2, -3);
             sb.Guid = atts.mGlobalID;
             int i1 = nodeIDOne, id = nodeIDTwo, oi = nodeIDOrient;
             Point3d s = Point3d.Unset;
@@ -659,7 +659,7 @@ namespace ZenviNia
                 {
                     Point3d pt = UL * nPt1;
                     node1 = (ROBOTNode)allocateNode(nPt1, null, lo, tol, true);
-                    i1 = node1.crk;
+                    i1 = node1.ID;
                     Point3d np = node1.ModelPoint;
                     // When the merged node is more than 0.001 from the requested point, the
                     // difference is kept as an end offset. The second end compares against tol
@@ -682,7 +682,7 @@ namespace ZenviNia
                 {
                     Point3d pt = UL * nPt2;
                     node2 = (ROBOTNode)allocateNode(nPt2, null, lo, tol, true);
-                    id = node2.crk;
+                    id = node2.ID;
                     Point3d np = node2.ModelPoint;
                     if (np.DistanceTo(pt) > tol)
                         v2 = pt - np;
@@ -702,7 +702,7 @@ namespace ZenviNia
             {
                 s = cl.PointAtStart;
                 node1 = (ROBOTNode)allocateNode(s, null, lo, tol, true);
-                i1 = node1.crk;
+                i1 = node1.ID;
                 Point3d np = node1.ModelPoint;
                 // s is converted to model units only after allocation, because allocateNode does
                 // the scaling itself.
@@ -711,7 +711,7 @@ namespace ZenviNia
                     v1 = s - np;
                 s = cl.PointAtEnd;
                 node2 = (ROBOTNode)allocateNode(s, null, lo, tol, true);
-                id = node2.crk;
+                id = node2.ID;
                 np = node2.ModelPoint;
                 s *= GGRhino.GGRhino.mScaleFromCAD;
                 if (np.DistanceTo(s) > tol)
@@ -720,42 +720,42 @@ namespace ZenviNia
             // Both ends resolving to the same node is an error. Both reservations are undone
             // before throwing.
             if (i1 == id) { StructNode sn = ActiveModel.chb.RobotNodes[i1]; string p = ""; if (sn != null) p = sn.ModelPoint.ToString(); node1.Reserved--;  node2.Reserved--;  throw new Exception("Duplicate Node IDs in allocateBeam --> " + i1.ToString() + " @ " + p); }
-            sb.dwa = prop; sb.dwb = oi;
+            sb.PropID = prop; sb.dwb = oi;
             // Offsets no longer than the model's cgu are ignored. When dwf already holds offsets,
             // new ones are added to the existing valid values.
             if (v1.IsValid && v1.Length > ActiveModel.cgu)
                 if (v2.IsValid && v2.Length > ActiveModel.cgu)
                 {
-                    if (sb.dwf == null)
-                        sb.dwf = new Vector3d[] { v1, v2 };
+                    if (sb.offset == null)
+                        sb.offset = new Vector3d[] { v1, v2 };
                     else
                     {
-                        sb.dwf[0] = v1 + (sb.dwf[0].IsValid ? sb.dwf[0] : Vector3d.Zero);
-                        sb.dwf[1] = v2 + (sb.dwf[1].IsValid ? sb.dwf[1] : Vector3d.Zero);
+                        sb.offset[0] = v1 + (sb.offset[0].IsValid ? sb.offset[0] : Vector3d.Zero);
+                        sb.offset[1] = v2 + (sb.offset[1].IsValid ? sb.offset[1] : Vector3d.Zero);
                     }
                 }
                 else
                 {
-                    if (sb.dwf == null)
-                        sb.dwf = new Vector3d[] { v1, Vector3d.Zero };
+                    if (sb.offset == null)
+                        sb.offset = new Vector3d[] { v1, Vector3d.Zero };
                     else
-                        sb.dwf[0] = v1 + (sb.dwf[0].IsValid ? sb.dwf[0] : Vector3d.Zero);
+                        sb.offset[0] = v1 + (sb.offset[0].IsValid ? sb.offset[0] : Vector3d.Zero);
                 }
             else if (v2.IsValid && v2.Length > ActiveModel.cgu)
             {
-                if (sb.dwf == null)
-                    sb.dwf = new Vector3d[] { Vector3d.Zero, v2 };
+                if (sb.offset == null)
+                    sb.offset = new Vector3d[] { Vector3d.Zero, v2 };
                 else
-                    sb.dwf[1] = v2 + (sb.dwf[1].IsValid ? sb.dwf[1] : Vector3d.Zero);
+                    sb.offset[1] = v2 + (sb.offset[1].IsValid ? sb.offset[1] : Vector3d.Zero);
             }
-            sb.dwc = new int[] { i1, id };
+            sb.NodeIndices = new int[] { i1, id };
             ActiveModel.chb.AddBar(sb);
             // When an orientation point is given it is scaled to model units and sets the
             // orientation together with the angle. Otherwise only the roll angle is stored.
             if (ptOrient.IsValid)                    
                 sb.UpdateOrientation(ptOrient * UL, angle);                    
             else                    
-                sb.qyx = angle;
+                sb.RotationAngle = angle;
             sb.setAtts(atts);
             return sb;
         }
@@ -784,7 +784,7 @@ namespace ZenviNia
                 // The point is moved to CAD units, transformed there, and moved back, because
                 // xform is expressed in CAD units.
                 pt.Transform(GGRhino.GGRhino.mXformToCAD); pt.Transform(xform); pt.Transform(GGRhino.GGRhino.mXformFromCAD);
-                StructNodeAttributes atts = new StructNodeAttributes(no.crq, no.RestraintData, no.SupportData, no.crm, no.ConstraintAxis, loNode);
+                StructNodeAttributes atts = new StructNodeAttributes(no.mColor, no.RestraintData, no.SupportData, no.Name, no.ConstraintAxis, loNode);
                 // The copied node keeps the original's restraints, support and constraint axis but
                 // gets a new location.
                 return allocateNode(pt, atts, loNode, tol, false);
@@ -804,19 +804,19 @@ namespace ZenviNia
                 RobotBar newbe = new RobotBar(be);
                 // The copy takes a fresh ID at or above loId. A group of zero or less keeps the
                 // original group.
-                newbe.crk = ActiveModel.chb.Bars.byq(loId);
-                if (group > 0) newbe.crl = group;
+                newbe.ID = ActiveModel.chb.Bars.NextIndex(loId);
+                if (group > 0) newbe.nGroup = group;
                 ROBOTNode node;
-                node = ActiveModel.chb.RobotNodes[newbe.dwc[0]];
+                node = ActiveModel.chb.RobotNodes[newbe.NodeIndices[0]];
                 if(node == null)
                     return null;
                 // Each end is replaced by a transformed copy of its node, so the original beam
                 // keeps its own nodes.
-                newbe.dwc[0] = TransformNode(node, loNode, xform, tol).ID;
-                node = ActiveModel.chb.RobotNodes[newbe.dwc[1]];
+                newbe.NodeIndices[0] = TransformNode(node, loNode, xform, tol).ID;
+                node = ActiveModel.chb.RobotNodes[newbe.NodeIndices[1]];
                 if (node == null)
                     return null;
-                newbe.dwc[1] = TransformNode(node, loNode, xform, tol).ID;
+                newbe.NodeIndices[1] = TransformNode(node, loNode, xform, tol).ID;
                 ActiveModel.chb.AddBar(newbe);
                 if (newbe.dwb > 0)
                 {
@@ -858,18 +858,18 @@ namespace ZenviNia
                 ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
             // End nodes not yet synced with the document are baked first, so the element can be
             // drawn between them.
-            ROBOTNode n = ActiveModel.chb.RobotNodes[ret.dwc[0]];
+            ROBOTNode n = ActiveModel.chb.RobotNodes[ret.NodeIndices[0]];
             if (n != null && !n.IsSynced)
                 bakeNode(rhinoDoc, n);
-            n = ActiveModel.chb.RobotNodes[ret.dwc[1]];
+            n = ActiveModel.chb.RobotNodes[ret.NodeIndices[1]];
             if (n != null && !n.IsSynced)
                 bakeNode(rhinoDoc, n);
             ret.DrawObject(rhinoDoc, ZenviNia.Structure.StructureModel.cha.cpp.LayerIndex);
             if (ZenviNia.Structure.StructureModel.cgz.optDraw3D)
             {
-                if (ActiveModel.chb.Sections[ret.dwa] != null && !(ActiveModel.chb.Sections[ret.dwa] is RobotSect))
+                if (ActiveModel.chb.Sections[ret.PropID] != null && !(ActiveModel.chb.Sections[ret.PropID] is RobotSect))
                 {
-                    RobotSect sec = new RobotSect((StructPropSec)ActiveModel.chb.Sections[ret.dwa]);
+                    RobotSect sec = new RobotSect((StructPropSec)ActiveModel.chb.Sections[ret.PropID]);
                     ActiveModel.chb.Sections.Add(sec);
                 }
                 ret.DrawElement(rhinoDoc);
@@ -891,7 +891,7 @@ namespace ZenviNia
                 {
                     // The node IDs are copied before the element is removed. Each node is then
                     // released as well.
-                    nodes.AddRange(be.dwc);
+                    nodes.AddRange(be.NodeIndices);
                     ActiveModel.chb.RemoveBar(be, false);
                 }
                 foreach (int i in nodes)
@@ -916,7 +916,7 @@ namespace ZenviNia
                 int i1 = nodeIDOne, id = nodeIDTwo, oi = 0;
                 Point3d pt = Point3d.Unset;
                 // New nodes for the line start at the first free node ID at or above mLoNodeID.
-                int lo = ActiveModel.chb.RobotNodes.byq(atts.mLoNodeID);
+                int lo = ActiveModel.chb.RobotNodes.NextIndex(atts.mLoNodeID);
                 double tol = ZenviNia.Structure.StructureModel.cgz.pointTol;
                 Vector3d v1 = Vector3d.Unset, v2 = Vector3d.Unset;
                 StructLine.LINETYPE type = StructLine.LINETYPE.LINE;
@@ -925,14 +925,14 @@ namespace ZenviNia
                 {
                     Point3d pt2 = new Point3d(nPt1.X * UL, nPt1.Y * UL, nPt1.Z * UL);                    
                     ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt2, ref lo, out b);
-                    i1 = node.crk;                    
+                    i1 = node.ID;                    
                     node.Reserved++;
                 }
                 if (nodeIDTwo <= 0 && nPt2 != Point3d.Unset)
                 {
                     Point3d pt2 = new Point3d(nPt2.X * UL, nPt2.Y * UL, nPt2.Z * UL);                    
                     ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt2, ref lo, out b);
-                    id = node.crk;                    
+                    id = node.ID;                    
                     node.Reserved++;
                 }
                 // A curve overrides both end IDs. It is converted to model units first, and only
@@ -943,10 +943,10 @@ namespace ZenviNia
                     c.Transform(GGRhino.GGRhino.mXformFromCAD);
                     PolylineCurve pc = c as PolylineCurve;
                     ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(c.PointAtStart, ref lo, out b);
-                    i1 = node.crk;                    
+                    i1 = node.ID;                    
                     node.Reserved++;
                     node = ActiveModel.chb.GetOrAddRobotNodeIndexed(c.PointAtEnd, ref lo, out b);
-                    id = node.crk;                    
+                    id = node.ID;                    
                     node.Reserved++;
                 }
                 // A line from a node to itself is not created.
@@ -958,9 +958,9 @@ namespace ZenviNia
                 StructLine st = s1.FindLine(id);
                 if (st != null)
                     return st;
-                lo = ActiveModel.chb.Lines.byq(Math.Max(1, atts.mLoID));
+                lo = ActiveModel.chb.Lines.NextIndex(Math.Max(1, atts.mLoID));
                 st = new StructLine(lo);
-                st.cdt = new int[] { i1, id };
+                st.Indices = new int[] { i1, id };
                 ActiveModel.chb.AddLine(st);
                 return st;
             }
@@ -1002,10 +1002,10 @@ namespace ZenviNia
                 ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
             ret.ceh(rhinoDoc);
             // Both end nodes are baked with the line, whether or not they are synced already.
-            ROBOTNode n = ActiveModel.chb.RobotNodes[ret.cdt[0]];
+            ROBOTNode n = ActiveModel.chb.RobotNodes[ret.Indices[0]];
             if (n != null)
                 bakeNode(rhinoDoc, n);            
-            n = ActiveModel.chb.RobotNodes[ret.cdt[1]];
+            n = ActiveModel.chb.RobotNodes[ret.Indices[1]];
             if (n != null)
                 bakeNode(rhinoDoc, n);
             GGRhinoUtil.Instance.eventWatcher.aol = eventsNodesEnabled;
@@ -1040,7 +1040,7 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             // Storeys always take the first free ID from 1.
-            int z = ActiveModel.chb.Stories.byq(1);
+            int z = ActiveModel.chb.Stories.NextIndex(1);
             BuildingStory bsty=new BuildingStory(z, name, elevation);
             ActiveModel.chb.Stories.Add(bsty);
             return bsty;
@@ -1053,7 +1053,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Stories.bys(id, true);
+                ActiveModel.chb.Stories.Remove(id, true);
             }
             catch (Exception e)
             {
@@ -1080,9 +1080,9 @@ namespace ZenviNia
             if (!ZenviNia.Structure.StructureModel.cha.cpv)
                 ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
             ret.DrawObject(rhinoDoc, ZenviNia.Structure.StructureModel.cha.cpp.LayerIndex);
-            for (int i = 0; i <= ret.dwc.GetUpperBound(0); i++)
+            for (int i = 0; i <= ret.NodeIndices.GetUpperBound(0); i++)
             {
-                ROBOTNode node = ActiveModel.chb.RobotNodes[ret.dwc[i]];
+                ROBOTNode node = ActiveModel.chb.RobotNodes[ret.NodeIndices[i]];
                 if (node != null)
                     bakeNode(rhinoDoc, node);
             }
@@ -1097,7 +1097,7 @@ namespace ZenviNia
             Struct2DProp prop2d = ActiveModel.chb.Profiles.establishByName(prop);
             StructElem.StructFiniteElemAtts atts = new StructElem.StructFiniteElemAtts(1, "", 1, Color.Empty, false, 1, (StructElementRelease[])null, (Vector3d[])null, tol, 0);
 
-            return MeshGenFE(new List<int>() { prop2d.crk }, mesh, atts, out nodes, triangulate, null, null, null, out reshapedFaces);
+            return MeshGenFE(new List<int>() { prop2d.ID }, mesh, atts, out nodes, triangulate, null, null, null, out reshapedFaces);
         }
         public static List<IStructFiniteElement> MeshGenFE(List<int> propIDs, Mesh mesh, StructElem.StructFiniteElemAtts atts, out List<StructNode> nodes, bool triangulate, List<Vector3d> orientations, List<double> rotAngles, IStructNode orientNode, out Mesh reshapedFaces)
         {
@@ -1246,7 +1246,7 @@ namespace ZenviNia
                     {
                         Point3d pt = new Point3d(pt1.X * sf, pt1.Y * sf, pt1.Z * sf);
                         ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
-                        i1 = node.crk; node.Reserved++;
+                        i1 = node.ID; node.Reserved++;
                         pt1 = node.ModelPoint;
                     }
                 }
@@ -1263,7 +1263,7 @@ namespace ZenviNia
                     {
                         Point3d pt = new Point3d(pt2.X * sf, pt2.Y * sf, pt2.Z * sf);
                         ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
-                        i2 = node.crk; node.Reserved++;
+                        i2 = node.ID; node.Reserved++;
                         pt2 = node.ModelPoint;
                     }
                 }
@@ -1280,7 +1280,7 @@ namespace ZenviNia
                     {
                         Point3d pt = new Point3d(pt3.X * sf, pt3.Y * sf, pt3.Z * sf);
                         ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
-                        i3 = node.crk; node.Reserved++;
+                        i3 = node.ID; node.Reserved++;
                         pt3 = node.ModelPoint;
                     }
                 }
@@ -1297,7 +1297,7 @@ namespace ZenviNia
                     {
                         Point3d pt = new Point3d(pt4.X * sf, pt4.Y * sf, pt4.Z * sf);
                         ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
-                        i4 = node.crk; node.Reserved++;
+                        i4 = node.ID; node.Reserved++;
                         pt4 = node.ModelPoint;
                     }
                 }
@@ -1317,35 +1317,35 @@ namespace ZenviNia
                     // A triangle with repeated nodes is rejected with null rather than stored as a
                     // degenerate element.
                     if (i1 == i2 || i1 == i3 || i2 == i3) return null;
-                    ActiveModel.chb.AddSurface(p2 = new SurfaceElement(ActiveModel.chb.Surfaces.byq(lowElem), propID, new int[] { i1, i2, i3 }));
+                    ActiveModel.chb.AddSurface(p2 = new SurfaceElement(ActiveModel.chb.Surfaces.NextIndex(lowElem), propID, new int[] { i1, i2, i3 }));
                     if (orientNode != null)
                     {
                         p2.dwb = orientNode.ID;
-                        p2.qyx = orientAngle;
+                        p2.RotationAngle = orientAngle;
                     }
                     else if (direction.IsValid)
                         p2.SetOrientationVector(direction, orientAngle);
                     else 
-                        p2.qyx = orientAngle;
-                    p2.crl = atts.mGroup; p2.crp = atts.mDummy;
+                        p2.RotationAngle = orientAngle;
+                    p2.nGroup = atts.mGroup; p2.crp = atts.mDummy;
                 } else if (!triangulate)
                 {
-                    int i = ActiveModel.chb.Surfaces.byq(lowElem);
+                    int i = ActiveModel.chb.Surfaces.NextIndex(lowElem);
                     ActiveModel.chb.AddSurface(p2 = new SurfaceElement(i, propID, new int[] { i1, i2, i3, i4 }));
                     if (orientNode != null)
                     {
                         p2.dwb = orientNode.ID;
-                        p2.qyx = orientAngle;
+                        p2.RotationAngle = orientAngle;
                     }
                     else if (direction.IsValid)
                         p2.SetOrientationVector(direction, orientAngle);
                     else 
-                        p2.qyx = orientAngle;
-                    p2.crl = atts.mGroup; p2.crp = atts.mDummy;
+                        p2.RotationAngle = orientAngle;
+                    p2.nGroup = atts.mGroup; p2.crp = atts.mDummy;
                 }
                 else
                 {
-                    int iNew = ActiveModel.chb.Surfaces.byq(lowElem);
+                    int iNew = ActiveModel.chb.Surfaces.NextIndex(lowElem);
                     // shared is false when a given node ID was not found in the model. Its
                     // coordinates are then unknown, so the quad is kept whole and no split is
                     // measured.
@@ -1355,13 +1355,13 @@ namespace ZenviNia
                         if (orientNode != null)
                         {
                             p2.dwb = orientNode.ID;
-                            p2.qyx = orientAngle;
+                            p2.RotationAngle = orientAngle;
                         }
                         else if (direction.IsValid)
                             p2.SetOrientationVector(direction, orientAngle);
                         else 
-                            p2.qyx = orientAngle;
-                        p2.crl = atts.mGroup; p2.crp = atts.mDummy;
+                            p2.RotationAngle = orientAngle;
+                        p2.nGroup = atts.mGroup; p2.crp = atts.mDummy;
                         return p2;
                     }
                     else
@@ -1413,7 +1413,7 @@ namespace ZenviNia
                             // The search for the second triangle's ID starts at iNew + 1, because
                             // p2 has not yet been added under iNew and would otherwise be handed
                             // the same ID.
-                            int i = ActiveModel.chb.Surfaces.byq(iNew + 1);
+                            int i = ActiveModel.chb.Surfaces.NextIndex(iNew + 1);
                             // The quad is split along its shorter diagonal. When 2-4 is shorter
                             // than 1-3 the triangles are (1,2,4) and (2,3,4); otherwise they are
                             // (1,2,3) and (3,4,1).
@@ -1431,16 +1431,16 @@ namespace ZenviNia
                             if (orientNode != null)
                             {
                                 pa.dwb = orientNode.ID;
-                                pa.qyx = orientAngle;
+                                pa.RotationAngle = orientAngle;
                             }
                             else if (direction.IsValid)
                                 pa.SetOrientationVector(direction, orientAngle);
                             else 
-                                pa.qyx = orientAngle;
+                                pa.RotationAngle = orientAngle;
                             // The second triangle goes back through triAdditional, and p2 is the
                             // first one. MeshGenFE adds both to its result.
                             triAdditional = pa;
-                            pa.crl = atts.mGroup; pa.crp = atts.mDummy;
+                            pa.nGroup = atts.mGroup; pa.crp = atts.mDummy;
                         }
                         else
                         {
@@ -1450,13 +1450,13 @@ namespace ZenviNia
                     if (orientNode != null)
                     {
                         p2.dwb = orientNode.ID;
-                        p2.qyx = orientAngle;
+                        p2.RotationAngle = orientAngle;
                     }
                     else if (direction.IsValid)
                         p2.SetOrientationVector(direction, orientAngle);
                     else 
-                        p2.qyx = orientAngle;
-                    p2.crl = atts.mGroup; p2.crp = atts.mDummy;
+                        p2.RotationAngle = orientAngle;
+                    p2.nGroup = atts.mGroup; p2.crp = atts.mDummy;
                 }
                 return p2;
             }
@@ -1488,7 +1488,7 @@ namespace ZenviNia
                 {
                     // The node IDs are copied before the element is removed. After the nodes are
                     // released, RemoveSurface is called again with true.
-                    List<int> ids = fe.dwc.ToList();
+                    List<int> ids = fe.NodeIndices.ToList();
                     ActiveModel.chb.RemoveSurface(fe, false);
                     foreach (int i in ids)
                         releaseNode(i);
@@ -1515,7 +1515,7 @@ namespace ZenviNia
             int nn = ids.Count;
             // An empty definition creates no list and returns null.
             if (nn == 0) return null;
-            int z = ActiveModel.chb.Lists.byq(Math.Max(1, loiD));
+            int z = ActiveModel.chb.Lists.NextIndex(Math.Max(1, loiD));
             string n = name;
             // An empty name becomes "List" followed by the new ID.
             if (name == "")
@@ -1525,7 +1525,7 @@ namespace ZenviNia
             string def = string.Join(" ", ids);
             DelimitedStructList li = new DelimitedStructList(z, n, def, type);
             li.dqy();
-            li.crq = col;
+            li.mColor = col;
             ActiveModel.chb.Lists.Add(li);
             return li;
         }
@@ -1542,7 +1542,7 @@ namespace ZenviNia
             {
                 // The list is stored again as a new StructList built from the same ID, name, type
                 // and definition, bound to the active model.
-                ActiveModel.chb.Lists.Add(new StructList(li.crk, li.crm, li.Type, li.dpy, ActiveModel));
+                ActiveModel.chb.Lists.Add(new StructList(li.ID, li.Name, li.Type, li.dpy, ActiveModel));
             }
         }
         /// <summary>
@@ -1553,7 +1553,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Lists.bys(id, false);
+                ActiveModel.chb.Lists.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -1597,7 +1597,7 @@ namespace ZenviNia
             for (int i = 0; i < loads.Count; i++)
             {
                 var oi = loads[i];
-                oi.crk = iid++;
+                oi.ID = iid++;
                 ActiveModel.chb.Loads.Add(oi);
                 ret.Add(oi);
             }
@@ -1625,10 +1625,10 @@ namespace ZenviNia
             StructLoadCase lcNew = lc;
             // The case's own ID is used as the lower bound for the search, so a case with no ID
             // gets the first free one from 1.
-            lcNew.crk = ActiveModel.chb.LoadCases.byq(Math.Max(lc.crk, 1));
+            lcNew.ID = ActiveModel.chb.LoadCases.NextIndex(Math.Max(lc.ID, 1));
             ActiveModel.chb.LoadCases.Add(lc);
 
-            return lc.crk;
+            return lc.ID;
         }
         /// <summary>
         /// Release the StructLoadCase
@@ -1638,7 +1638,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.LoadCases.bys(id, false);
+                ActiveModel.chb.LoadCases.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -1655,11 +1655,11 @@ namespace ZenviNia
         /// <returns>The Load Case Combination object</returns>
         public static StructLoadCaseCombination allocateCaseCombination(int loID, string name, StructLoadCaseCombination.Type type, List<int> cases, List<double> factors)
         {
-            int iid = ActiveModel.chb.LoadCaseCombinations.byq(Math.Max(1, loID));
+            int iid = ActiveModel.chb.LoadCaseCombinations.NextIndex(Math.Max(1, loID));
             // A combination shares its ID with a load case. If that ID is already taken by a case,
             // the next free case ID is used instead.
             if (ActiveModel.chb.LoadCases[iid] != null)
-                iid = ActiveModel.chb.LoadCases.byq(iid);
+                iid = ActiveModel.chb.LoadCases.NextIndex(iid);
             // A placeholder accidental case named "Auto" is stored under the combination's ID and
             // flagged with crp.
             ActiveModel.chb.LoadCases[iid] = new StructLoadCase(iid, "Auto", StructLoadCase.TYPE.ACCIDENTAL, false); ActiveModel.chb.LoadCases[iid].crp = true;
@@ -1677,8 +1677,8 @@ namespace ZenviNia
             {
                 // The combination and its placeholder case are removed together, because they
                 // share the ID.
-                ActiveModel.chb.LoadCaseCombinations.bys(id, false);
-                ActiveModel.chb.LoadCases.bys(id, false);
+                ActiveModel.chb.LoadCaseCombinations.Remove(id, false);
+                ActiveModel.chb.LoadCases.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -1700,7 +1700,7 @@ namespace ZenviNia
                 foreach (int i in existing)
                 {
                     int tmp = i;
-                    ActiveModel.chb.Loads.bys(tmp, false);
+                    ActiveModel.chb.Loads.Remove(tmp, false);
                 }
             }
             catch (Exception e)
@@ -1735,7 +1735,7 @@ namespace ZenviNia
                 StructBaseProperties p3 = StructBaseProperties.Parse(name);
                 if (p3 != null) name = p3.Title;
             }
-            int iid = ActiveModel.chb.Sections.bzd(prms.dfs);
+            int iid = ActiveModel.chb.Sections.NextIndex(prms.dfs);
             RobotSect rs = new RobotSect(iid, name, material);
             StructBaseProperties prof = profile;
             // A given profile is stored as it is. Only a null profile goes through dfl, which can
@@ -1756,7 +1756,7 @@ namespace ZenviNia
         public static RobotSect allocateSection(string profile, string name, StructMaterial material, StructPropSec.Parameters prms)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Sections.bzd(prms.dfs);
+            int iid = ActiveModel.chb.Sections.NextIndex(prms.dfs);
             StructBaseProperties type = null;
             
                 // An empty profile string builds the properties from the name. Otherwise the
@@ -1792,7 +1792,7 @@ namespace ZenviNia
         public static RobotSect allocateSection(GeometryBase profile, string name, StructMaterial material, StructPropSec.Parameters prms)
         {
             ValidateLicenseWithFallback();
-            int iid = ActiveModel.chb.Sections.bzd(prms.dfs);
+            int iid = ActiveModel.chb.Sections.NextIndex(prms.dfs);
             RobotSect ps = new RobotSect(iid, name, material);
             GeometryBase g = profile.Duplicate();
             double tol = prms.dfx;
@@ -1875,7 +1875,7 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, StructSpringMatrix matrix, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.byq(loid);
+            int iid = ActiveModel.chb.Springs.NextIndex(loid);
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "SID" + iid.ToString() : name, col, axis, matrix, damping);
             ActiveModel.chb.Springs.Add(sp);
             return sp;
@@ -1890,7 +1890,7 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, double posLockUP, double negLockUp, double stiffness, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.byq(loid);
+            int iid = ActiveModel.chb.Springs.NextIndex(loid);
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "LID" + iid.ToString() : name, col, axis, StructPropSpring.TYPE.LOCKUP, posLockUP, negLockUp, stiffness, damping);
             ActiveModel.chb.Springs.Add(sp);
             return sp;
@@ -1905,7 +1905,7 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, StructPropSpring.AXIALTYPE type, double stiffness, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.byq(loid); StructPropSpring.TYPE t = type == StructPropSpring.AXIALTYPE.TENSION ? StructPropSpring.TYPE.AXIAL_GAP_TENSION : type == StructPropSpring.AXIALTYPE.COMPRESSION ? StructPropSpring.TYPE.AXIAL_GAP_COMPRESSION : StructPropSpring.TYPE.AXIAL;
+            int iid = ActiveModel.chb.Springs.NextIndex(loid); StructPropSpring.TYPE t = type == StructPropSpring.AXIALTYPE.TENSION ? StructPropSpring.TYPE.AXIAL_GAP_TENSION : type == StructPropSpring.AXIALTYPE.COMPRESSION ? StructPropSpring.TYPE.AXIAL_GAP_COMPRESSION : StructPropSpring.TYPE.AXIAL;
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "TCSID" + iid.ToString() : name, col, axis, t, stiffness, damping);
             ActiveModel.chb.Springs.Add(sp);
             return sp;
@@ -1924,7 +1924,7 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, bool translational, double x, double y, double z, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.byq(loid);
+            int iid = ActiveModel.chb.Springs.NextIndex(loid);
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "SPID" + iid.ToString() : name, col, axis, translational, 0, x, 0, y, 0, z, damping);
             ActiveModel.chb.Springs.Add(sp);
             return sp;
@@ -1940,7 +1940,7 @@ namespace ZenviNia
         public static StructObj allocateSpringPropGeneral(int loid, string name, System.Drawing.Color col, int axis, double x, double y, double z, double xx, double yy, double zz, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.byq(loid);
+            int iid = ActiveModel.chb.Springs.NextIndex(loid);
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "GSID" + iid.ToString() : name, col, axis, StructPropSpring.TYPE.GENERAL, x, 0, y, 0, z, 0, xx, 0, yy, 0, zz, 0, damping);
             ActiveModel.chb.Springs.Add(sp);
             return sp;
@@ -1957,8 +1957,8 @@ namespace ZenviNia
             StructPropSpring sp = spring;
             // A spring with no ID gets the first free one from 1. The passed object itself is
             // stored and returned.
-            int iid = ActiveModel.chb.Springs.byq(Math.Max(1, spring.crk));  
-            sp.crk = iid;
+            int iid = ActiveModel.chb.Springs.NextIndex(Math.Max(1, spring.ID));  
+            sp.ID = iid;
             ActiveModel.chb.Springs.Add(spring);
             return spring;
         }
@@ -1969,7 +1969,7 @@ namespace ZenviNia
         public static void releaseSpringProperty(int id)
         {
             try {
-                ActiveModel.chb.Springs.bys(id, false);
+                ActiveModel.chb.Springs.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -1987,12 +1987,12 @@ namespace ZenviNia
         {
             ValidateLicense();
             StructMaterial sn = sm;
-            int iid2 = sm.crk;
+            int iid2 = sm.ID;
             // Only an ID of zero gets a new ID. Any other ID is kept as given.
-            if (iid2 == 0) sn.crk = ActiveModel.chb.Materials.byq(1);
+            if (iid2 == 0) sn.ID = ActiveModel.chb.Materials.NextIndex(1);
             // A referenced material is marked EXTERNAL after it is added.
             ActiveModel.chb.Materials.Add(sm); if (isReference) sm.Status = StructObj.STATUS.EXTERNAL;
-            return sm.crk;
+            return sm.ID;
         }
         /// <summary>
         /// Release the Material
@@ -2002,7 +2002,7 @@ namespace ZenviNia
         {
 
             try {
-                ActiveModel.chb.Materials.bys(id, false);}
+                ActiveModel.chb.Materials.Remove(id, false);}
             catch (Exception e){ ggBasic.printMessage("Failed releaseMaterial Point " + id.ToString() + ": " + e.Message + ": " + e.StackTrace);}
         }
         #endregion
@@ -2016,8 +2016,8 @@ namespace ZenviNia
         public static int allocate2dProp(Struct2DProp p, int loID)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Profiles.byq(loID);
-            p.crk = iid;
+            int iid = ActiveModel.chb.Profiles.NextIndex(loID);
+            p.ID = iid;
             ActiveModel.chb.Profiles.Add(p);
             return iid;
         }
@@ -2028,10 +2028,10 @@ namespace ZenviNia
         public static void allocate2dProp(Struct2DProp p)
         {
             ValidateLicense();
-            int iid = p.crk;
+            int iid = p.ID;
             // A zero ID gets the first free ID; a non-zero ID is kept.
             if(iid == 0)
-                p.crk = ActiveModel.chb.Profiles.byq(1);
+                p.ID = ActiveModel.chb.Profiles.NextIndex(1);
             ActiveModel.chb.Profiles.Add(p);
         }
         /// <summary>
@@ -2041,7 +2041,7 @@ namespace ZenviNia
         public static Struct2DProp allocate2dPropByRef(string name)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Profiles.byq(1);
+            int iid = ActiveModel.chb.Profiles.NextIndex(1);
             // A property allocated by reference is marked EXTERNAL.
             var prop = new Struct2DProp(iid, name); prop.Status = StructObj.STATUS.EXTERNAL;
             ActiveModel.chb.Profiles.Add(prop);
@@ -2055,7 +2055,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Profiles.bys(id, false);
+                ActiveModel.chb.Profiles.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -2067,8 +2067,8 @@ namespace ZenviNia
         public static StructLoad allocateLoadGravity(string elems, StructLoadCase lc, Vector3d grav)
         {
             StructLoad sload = new StructLoadGravity(elems, lc.ID, grav);
-            int z = ActiveModel.chb.Loads.byq(1);
-            sload.crk = z;
+            int z = ActiveModel.chb.Loads.NextIndex(1);
+            sload.ID = z;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2076,10 +2076,10 @@ namespace ZenviNia
         {
             ValidateLicense();
             List<StructLoadNode> ld = new List<StructLoadNode>();
-            int iid = ActiveModel.chb.Loads.byq(1);
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
 
-            StructLoadNode sl = new StructLoadNode(node.ID, lc.crk, 0, dir, moment);
-            sl.crk = iid;
+            StructLoadNode sl = new StructLoadNode(node.ID, lc.ID, 0, dir, moment);
+            sl.ID = iid;
             ld.Add(sl);
             ActiveModel.chb.Loads.Add(sl);
             return ld;
@@ -2088,24 +2088,24 @@ namespace ZenviNia
         {
             ValidateLicense();
             List<StructLoadNode> ld = new List<StructLoadNode>();
-            int iid = ActiveModel.chb.Loads.byq(1);
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
 
-            StructLoadNode sl = new StructLoadNode(nodes.Def, lc.crk, 0, dir, moment);
-            sl.crk = iid;
+            StructLoadNode sl = new StructLoadNode(nodes.Def, lc.ID, 0, dir, moment);
+            sl.ID = iid;
             ld.Add(sl);
             ActiveModel.chb.Loads.Add(sl);
             // This result is not stored anywhere.
-            iid = ActiveModel.chb.Loads.byq(iid);
+            iid = ActiveModel.chb.Loads.NextIndex(iid);
 
             return ld;
         }
 
         public static StructLoad allocateLoad2dFace(RobotPanel panel, StructLoadCase lc, bool local, bool proj, Vector3d val)
         {
-            StructLoad sload = new StructLoad2DFace(panel, lc.crk, local, proj, val);
+            StructLoad sload = new StructLoad2DFace(panel, lc.ID, local, proj, val);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.byq(1);
-            sl.crk = iid;
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            sl.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2122,8 +2122,8 @@ namespace ZenviNia
             // the model's lists into panel IDs.
             StructList pan = new StructList(panels.ID, panels.Name, panels.Type, panels.Def);
             List<int> pids = pan.drf(ActiveModel.chb.Lists);
-            StructLoad sload = new StructLoad2DFace(pids, lc.crk, local, proj, val);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoad sload = new StructLoad2DFace(pids, lc.ID, local, proj, val);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2133,9 +2133,9 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             List<StructLoad> load = new List<StructLoad>();
-            int iid = ActiveModel.chb.Loads.byq(1);
-            StructLoadNodeDisp sload = new StructLoadNodeDisp(nodes.Def, lc.crk, dir, rot);
-            sload.crk = iid;
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            StructLoadNodeDisp sload = new StructLoadNodeDisp(nodes.Def, lc.ID, dir, rot);
+            sload.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             load.Add(sload);
             return load;
@@ -2147,8 +2147,8 @@ namespace ZenviNia
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             List<StructLoad> load = new List<StructLoad>();
             int iid = node.ID;
-            StructLoadNodeDisp sload = new StructLoadNodeDisp(iid.ToString(), lc.crk, dir, rot);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoadNodeDisp sload = new StructLoadNodeDisp(iid.ToString(), lc.ID, dir, rot);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             load.Add(sload);
             return load;
@@ -2158,8 +2158,8 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoad sload = new StructLoadFlagged(StringTable.qtp(21492) + elems.Name + StringTable.qtp(21492), lc.crk, load, absolute);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoad sload = new StructLoadFlagged(StringTable.qtp(21492) + elems.Name + StringTable.qtp(21492), lc.ID, load, absolute);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2168,44 +2168,44 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoad sload = new StructLoadFlagged(beam.ID.ToString(), lc.crk, load, absolute);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoad sload = new StructLoadFlagged(beam.ID.ToString(), lc.ID, load, absolute);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPrestress(StructList elems, StructLoadCase lc, double load)
         {
             ValidateLicense();
-            StructLoad sload = new StructLoadBeamPrestress(StringTable.qtp(21076) + elems.Name + StringTable.qtp(21076), lc.crk, load);
+            StructLoad sload = new StructLoadBeamPrestress(StringTable.qtp(21076) + elems.Name + StringTable.qtp(21076), lc.ID, load);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.byq(1);
-            sl.crk = iid;
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            sl.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPrestress(IStructBeam beam, StructLoadCase lc, double load)
         {
             ValidateLicense();
-            int iid = beam.ID; StructLoad sload = new StructLoadBeamPrestress(iid.ToString(), lc.crk, load);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            int iid = beam.ID; StructLoad sload = new StructLoadBeamPrestress(iid.ToString(), lc.ID, load);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamStrain(StructList elems, StructLoadCase lc, double load)
         {
             ValidateLicense();
-            StructLoad sload = new StructLoadBeamStrain(StringTable.qtp(21085) + elems.Name + StringTable.qtp(21085), lc.crk, load);
+            StructLoad sload = new StructLoadBeamStrain(StringTable.qtp(21085) + elems.Name + StringTable.qtp(21085), lc.ID, load);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.byq(1);
-            sl.crk = iid;
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            sl.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamStrain(IStructBeam beam, StructLoadCase lc, double load)
         {
             ValidateLicense();
-            int iid = beam.ID; StructLoad sload = new StructLoadBeamStrain(iid.ToString(), lc.crk, load);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            int iid = beam.ID; StructLoad sload = new StructLoadBeamStrain(iid.ToString(), lc.ID, load);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2260,7 +2260,7 @@ namespace ZenviNia
             
                 try
                 {
-                    int i0 = ActiveModel.chb.SurfaceLoads.byq(1);
+                    int i0 = ActiveModel.chb.SurfaceLoads.NextIndex(1);
                     Polyline p = new Polyline(pl);
                     p.Transform(GGRhino.GGRhino.mXformFromCAD);
                     Line line = new Line(axis.From, axis.To);
@@ -2289,7 +2289,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.SurfaceLoads.bys(id,true);
+                ActiveModel.chb.SurfaceLoads.Remove(id,true);
             }
             catch (Exception e)
             {
@@ -2317,7 +2317,7 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Panels.byq(1);
+            int iid = ActiveModel.chb.Panels.NextIndex(1);
             Polyline p = new Polyline(pl);
             // The outline is closed before the panel is built.
             if (!p.IsClosed) p.Add(p[0]);
@@ -2388,7 +2388,7 @@ namespace ZenviNia
             ValidateLicense();
             try
             {             
-            int iid=ActiveModel.chb.Panels.byq(1);
+            int iid=ActiveModel.chb.Panels.NextIndex(1);
             double us = ZenviNia.GGRhino.GGRhino.mScaleFromCAD;
             double tol = 0.00001;
             Polyline p = new Polyline();
@@ -2462,8 +2462,8 @@ namespace ZenviNia
             Struct2DProp prop2d = ActiveModel.chb.Profiles.establishByName(prop);
             StructElem.StructFiniteElemAtts atts = new StructElem.StructFiniteElemAtts();
             atts.mCoincTol = tol;
-            List<IStructFiniteElement> finElems = MeshGenFE(new List<int>() { prop2d.crk }, m, atts, out outNodes, triangulate, new List<Vector3d>(), new List<double>(), null, out reshapedFaces);
-            int iid = ActiveModel.chb.Panels.byq(1);
+            List<IStructFiniteElement> finElems = MeshGenFE(new List<int>() { prop2d.ID }, m, atts, out outNodes, triangulate, new List<Vector3d>(), new List<double>(), null, out reshapedFaces);
+            int iid = ActiveModel.chb.Panels.NextIndex(1);
             // Rejected faces (null) are skipped; the cast assumes every other element is a SurfaceElement.
             List<SurfaceElement> pans = finElems.Where(p => p != null).ToList().ConvertAll(p => (SurfaceElement)p);
             for (int i = 0; i < pans.Count; i++) pans[i].LocalIndex = iid;
@@ -2484,7 +2484,7 @@ namespace ZenviNia
                     // The panel's finite elements, and through them their nodes, are released
                     // before the panel itself.
                     if (p != null) for (int i = 0; i < p.ElementIds.Count; i++) releaseFE(p.ElementIds[i]);
-                    ActiveModel.chb.Panels.bys(id, true);
+                    ActiveModel.chb.Panels.Remove(id, true);
                 }
             }
             catch (Exception e)
@@ -2505,7 +2505,7 @@ namespace ZenviNia
                 if (!br.Faces[q].IsPlanar(tol))  throw new Exception("Only planar faced solids supported");  
             for (int q = 0; q < br.Edges.Count; q++)
                 if (!br.Edges[q].IsLinear(tol)) linEdges = false;
-            int iid = ActiveModel.chb.ListItems.byq(1);
+            int iid = ActiveModel.chb.ListItems.NextIndex(1);
             BrepSolidObject ret=new BrepSolidObject(iid, br, prop);
             ActiveModel.chb.ListItems.Add(ret);
             return ret;
@@ -2518,7 +2518,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.ListItems.bys(id, true);
+                ActiveModel.chb.ListItems.Remove(id, true);
             }
             catch (Exception e)
             {
@@ -2531,7 +2531,7 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
           
-            int iid = ActiveModel.chb.Connections.byq(1);
+            int iid = ActiveModel.chb.Connections.NextIndex(1);
             StructBeamGroup ret = new StructBeamGroup(iid,name,mat,elems,family,profiles);
             ActiveModel.chb.Connections.Add(ret);
             return ret;
@@ -2544,7 +2544,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Connections.bys(id, true);
+                ActiveModel.chb.Connections.Remove(id, true);
             }
             catch (Exception e)
             {
@@ -2559,7 +2559,7 @@ namespace ZenviNia
             StructElem.StructFiniteElemAtts atts = new StructElem.StructFiniteElemAtts();
             atts.mCoincTol = tol; atts.mLowNodeID = lowNodeID; atts.mLowID = lowElemID;
             List<IStructFiniteElement> finElems = MeshGenFE(proplist, mesh, atts, out outNodes, triangulate, null, null, null, out reshapedFaces);
-            int iid = ActiveModel.chb.Panels.byq(1);
+            int iid = ActiveModel.chb.Panels.NextIndex(1);
             List<SurfaceElement> pans = new List<SurfaceElement>(finElems.Count);
             Struct2DProp prop = ActiveModel.chb.Profiles[propID];
             for (int i=0;i<finElems.Count;i++)
@@ -2590,7 +2590,7 @@ namespace ZenviNia
             try
             {
                 RigidLinkConstraint pConstraint = new RigidLinkConstraint(name, master, slaves, r);
-                pConstraint.crk = ActiveModel.chb.Joints.byq(1);
+                pConstraint.ID = ActiveModel.chb.Joints.NextIndex(1);
                 ActiveModel.chb.Joints.Add(pConstraint);
                 return pConstraint;
             }
@@ -2605,26 +2605,26 @@ namespace ZenviNia
             ValidateLicense();
             StructLoad sload = new LoadToMassConversion(lc.ID, coeficient, cart, massX, massY, massZ);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.byq(1);
-            sl.crk = iid;
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            sl.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dContourThreePoint(StructLoadCase lc, bool local, bool proj, Vector3d forceOne, Vector3d forceTwo, Vector3d forceThree, Polyline contour)
         {
             ValidateLicense();
-            StructLoad sload = new StructLoadInContour(lc.crk, local, proj, forceOne, forceTwo, forceThree, contour);
+            StructLoad sload = new StructLoadInContour(lc.ID, local, proj, forceOne, forceTwo, forceThree, contour);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.byq(1);
-            sl.crk = iid;
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            sl.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dContour(StructLoadCase lc, bool local, bool proj, Vector3d val, Polyline contour)
         {
             var u = LicenseManager.Instance.ValidateAndLog(); if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning(); throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoad sload = new StructLoadInContour(lc.crk, local, proj, val, contour);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoad sload = new StructLoadInContour(lc.ID, local, proj, val, contour);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2638,16 +2638,16 @@ namespace ZenviNia
             }
             StructList pan = new StructList(panels.ID, panels.Name, panels.Type, panels.Def);
             List<int> pids = pan.drf(ActiveModel.chb.Lists);
-            StructLoad sload = new StructLoadLinear3D(pids, lc.crk, p1, p2, l1, l2);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoad sload = new StructLoadLinear3D(pids, lc.ID, p1, p2, l1, l2);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dFaceLine(RobotPanel panel, StructLoadCase lc, Vector3d l1, Vector3d l2, Point3d p1, Point3d p2)
         {
             var u = LicenseManager.Instance.ValidateAndLog(); if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning(); throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoad sload = new StructLoadLinear3D(panel, lc.crk, p1, p2, l1, l2);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoad sload = new StructLoadLinear3D(panel, lc.ID, p1, p2, l1, l2);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2661,16 +2661,16 @@ namespace ZenviNia
             }
             StructList pan = new StructList(panels.ID, panels.Name, panels.Type, panels.Def);
             List<int> pids = pan.drf(ActiveModel.chb.Lists);
-            StructLoad sload = new StructLoad2DFace3Point(pids, lc.crk, local, p1, p2, p3, l1, l2, l3);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoad sload = new StructLoad2DFace3Point(pids, lc.ID, local, p1, p2, p3, l1, l2, l3);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dFace3Point(RobotPanel panel, StructLoadCase lc, bool local, Vector3d l1, Vector3d l2, Vector3d l3, Point3d p1, Point3d p2, Point3d p3)
         {
             var u = LicenseManager.Instance.ValidateAndLog(); if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning(); throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoad sload = new StructLoad2DFace3Point(panel, lc.crk, local, p1, p2, p3, l1, l2, l3);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoad sload = new StructLoad2DFace3Point(panel, lc.ID, local, p1, p2, p3, l1, l2, l3);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2679,8 +2679,8 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoadBeamUDL sload = new StructLoadBeamUDL(elems.Def, lc.crk, local, projected, load);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoadBeamUDL sload = new StructLoadBeamUDL(elems.Def, lc.ID, local, projected, load);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2689,10 +2689,10 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.byq(1);
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
             int maxelem = elem.ID;
-            StructLoadBeamUDL sload = new StructLoadBeamUDL(maxelem.ToString(), lc.crk, local, projected, load);
-            sload.crk = iid;
+            StructLoadBeamUDL sload = new StructLoadBeamUDL(maxelem.ToString(), lc.ID, local, projected, load);
+            sload.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2701,8 +2701,8 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoadBeamUDL sload = new StructLoadBeamUniformMoment(elems.Def, lc.crk, local, projected, load);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoadBeamUDL sload = new StructLoadBeamUniformMoment(elems.Def, lc.ID, local, projected, load);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2711,10 +2711,10 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.byq(1);
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
             int maxelem = elem.ID;
-            StructLoadBeamUDL sload = new StructLoadBeamUniformMoment(maxelem.ToString(), lc.crk, local, projected, load);
-            sload.crk = iid;
+            StructLoadBeamUDL sload = new StructLoadBeamUniformMoment(maxelem.ToString(), lc.ID, local, projected, load);
+            sload.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2723,8 +2723,8 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoadBeamPoint sload = new StructLoadBeamPoint(elems.Def, lc.crk, !local, pos, load);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoadBeamPoint sload = new StructLoadBeamPoint(elems.Def, lc.ID, !local, pos, load);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2733,11 +2733,11 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.byq(1);
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
             int maxelem = elem.ID;
 
-            StructLoadBeamPoint sload = new StructLoadBeamPoint(maxelem.ToString(), lc.crk, !local, pos, load);
-            sload.crk = iid;
+            StructLoadBeamPoint sload = new StructLoadBeamPoint(maxelem.ToString(), lc.ID, !local, pos, load);
+            sload.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2746,8 +2746,8 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            StructLoadBeamPoint sload = new StructLoadBeamPointMoment(elems.Def, lc.crk, local, pos, load);
-            sload.crk = ActiveModel.chb.Loads.byq(1);
+            StructLoadBeamPoint sload = new StructLoadBeamPointMoment(elems.Def, lc.ID, local, pos, load);
+            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2756,10 +2756,10 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.byq(1);
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
             int maxelem = elem.ID;
-            StructLoadBeamPoint sload = new StructLoadBeamPointMoment(maxelem.ToString(), lc.crk, local, pos, load);
-            sload.crk = iid;
+            StructLoadBeamPoint sload = new StructLoadBeamPointMoment(maxelem.ToString(), lc.ID, local, pos, load);
+            sload.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2768,9 +2768,9 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.byq(1);
-            StructLoadBeamLinear sload = new StructLoadBeamLinear(elems.Def, lc.crk, local, projected, pos1, load1, pos2, load2);
-            sload.crk = iid;
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            StructLoadBeamLinear sload = new StructLoadBeamLinear(elems.Def, lc.ID, local, projected, pos1, load1, pos2, load2);
+            sload.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2779,10 +2779,10 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.byq(1);
+            int iid = ActiveModel.chb.Loads.NextIndex(1);
             int maxelem = elem.ID;
-            StructLoadBeamLinear sload = new StructLoadBeamLinear(maxelem.ToString(), lc.crk, local, projected, pos1, load1, pos2, load2);
-            sload.crk = iid;
+            StructLoadBeamLinear sload = new StructLoadBeamLinear(maxelem.ToString(), lc.ID, local, projected, pos1, load1, pos2, load2);
+            sload.ID = iid;
             ActiveModel.chb.Loads.Add(sload);
             return sload;
         }
@@ -2794,7 +2794,7 @@ namespace ZenviNia
                 throw new Exception(msg + ", A ggRobot component failed to initialise" + PluginIds.ajo); }
             // Tapered sections take their ID from prms.dfs, the same way as the other section
             // allocators.
-            int iid = ActiveModel.chb.Sections.bzd(prms.dfs);
+            int iid = ActiveModel.chb.Sections.NextIndex(prms.dfs);
             RobotSectTapered rs = new RobotSectTapered(iid, name, material, start, end);
             ActiveModel.chb.Sections.Add(rs);
             return rs;
@@ -2803,7 +2803,7 @@ namespace ZenviNia
         public static RobotSupport allocateSupport(int loid, string name, RobotSupport.RobotSupportDirParams UX, RobotSupport.RobotSupportDirParams UY, RobotSupport.RobotSupportDirParams UZ, RobotSupport.RobotSupportDirParams RX, RobotSupport.RobotSupportDirParams RY,  RobotSupport.RobotSupportDirParams RZ, Plane supportAxis)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Supports.byq(loid);
+            int iid = ActiveModel.chb.Supports.NextIndex(loid);
             // A support with no name is called "J" followed by its ID.
             if(string.IsNullOrEmpty(name))
                 name = "J" + iid.ToString();
@@ -2815,7 +2815,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Supports.bys(id, false);
+                ActiveModel.chb.Supports.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -2825,7 +2825,7 @@ namespace ZenviNia
 
         public static void addSection(RobotSect rs)
         {
-            rs.crk = ActiveModel.chb.Sections.bzd(1);
+            rs.ID = ActiveModel.chb.Sections.NextIndex(1);
             ActiveModel.chb.Sections.Add(rs);
         }
         #endregion

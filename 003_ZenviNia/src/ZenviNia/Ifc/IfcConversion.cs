@@ -344,7 +344,7 @@ namespace ZenviNia.Ifc
         }
         private static void AddLoad(ModelData data, StructLoad load)
         {
-            load.crk = data.Loads.byq(1);
+            load.ID = data.Loads.NextIndex(1);
             data.Loads.Add(load);
         }
         /// <summary>Axis of a beam or column: its Axis representation, else its extrusion's path, in world coordinates.</summary>

@@ -35,7 +35,7 @@ namespace ZenviNia.Structure
                 // A load whose force and moment are both near zero adds nothing to the IFC load
                 // case.
                 if (Load.Length > 1e-6 || Moment.Length > 1e-6)
-                    loadCase.iwp(crm, GetPointConnections(), new IfcStructuralLoadSingleForce(model.ehg) { Force = Load, Moment = Moment }, true, new List<int>());
+                    loadCase.iwp(Name, GetPointConnections(), new IfcStructuralLoadSingleForce(model.ehg) { Force = Load, Moment = Moment }, true, new List<int>());
             }
             protected StructLoadNode(string list, int caseID) : base(list, caseID)
             { }

@@ -109,14 +109,14 @@ namespace ZenviNia.Structure
             c.Transform(GGRhino.GGRhino.mXformToCAD);
             ObjectAttributes attributes = doc.CreateDefaultAttributes();
             attributes.LayerIndex = StructureModel.cha.cpu.LayerIndex;
-            attributes.Name = crm;
+            attributes.Name = Name;
             attributes.SetUserString(StructureAnalysisModel.ElementKey, ToString());
             // The curve's id is kept in Guid and the label dot's id in TextDotId, so both can be
             // removed later.
             Guid = doc.Objects.AddCurve(c, attributes);
             // The label dot sits at the start of the transformed curve and shares its attributes
             // and layer.
-            Rhino.Geometry.TextDot tD = new Rhino.Geometry.TextDot(crm, c.PointAtStart);
+            Rhino.Geometry.TextDot tD = new Rhino.Geometry.TextDot(Name, c.PointAtStart);
             TextDotId = doc.Objects.AddTextDot(tD, attributes);
             return true;
         }
@@ -167,7 +167,7 @@ namespace ZenviNia.Structure
         /// </summary>
         internal StructPolyLine(int id, string name, Rhino.Geometry.Polyline pLine)
         {
-            crk = id;
+            ID = id;
             polyLineName = name;
             polyline = new Rhino.Geometry.Polyline();
             for (int i = 0; i < pLine.Count; i++)
@@ -182,11 +182,11 @@ namespace ZenviNia.Structure
         /// </summary>
         internal StructPolyLine(int id, string name, Rhino.Geometry.Polyline pLine, int assocSurf, System.Drawing.Color prevColor, PolyLineType lineType) 
         {
-            crk = id;
+            ID = id;
             polyLineName = name;
             lineWeight = assocSurf;
             this.lineType = lineType;
-            crq = prevColor;
+            mColor = prevColor;
             polyline = new Rhino.Geometry.Polyline();
             for (int i = 0; i < pLine.Count; i++)
             {
@@ -403,8 +403,8 @@ namespace ZenviNia.Structure
 
         internal StructGridPlane(int number, string name, int AxisNumber, double z)
         {
-            crk = number;
-            crm = name;
+            ID = number;
+            Name = name;
             axisIndex = AxisNumber;
             elevation = z;
         }
@@ -546,8 +546,8 @@ namespace ZenviNia.Structure
 
         internal StructGridSurface(int number, string name, int gridLineNumber)
         {
-            crk = number;
-            crm = name;
+            ID = number;
+            Name = name;
             gridIndex = gridLineNumber;
         }
         internal static StructGridSurface Parse(string str)

@@ -314,7 +314,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                 result = (Schema.MaterialType) 1;
               Schema.Material material = new Schema.Material()
               {
-                Name = cms.crm,
+                Name = cms.Name,
                 E = cms.ElasticModulus,
                 GMEAN = cms.ShearModulus,
                 RO = cms.DensityValue * 9.806,
@@ -341,15 +341,15 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               RobotLabelServer labels = a_options.robotStructure.Labels;
               // Existing material labels are left untouched, so a name already in the project
               // keeps its stored properties.
-              if (!Convert.ToBoolean(labels.Exist(IRobotLabelType.I_LT_MATERIAL, cms.crm)))
+              if (!Convert.ToBoolean(labels.Exist(IRobotLabelType.I_LT_MATERIAL, cms.Name)))
               {
-                IRobotLabel iRobotLabel = labels.Create(IRobotLabelType.I_LT_MATERIAL, cms.crm);
+                IRobotLabel iRobotLabel = labels.Create(IRobotLabelType.I_LT_MATERIAL, cms.Name);
                 RobotMaterialData data = (RobotMaterialData) iRobotLabel.Data;
                 // A catalogue material is loaded by name from the host database. All local
                 // property values are ignored in that case.
                 if (cms.IsCatalouge)
                 {
-                  data.LoadFromDBase(cms.crm);
+                  data.LoadFromDBase(cms.Name);
                 }
                 else
                 {
@@ -456,12 +456,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               model.Thickness = cmd.mThickness;
               // The SMX panel section keeps the local id (crk), which SMX panels reference through
               // PanelSectionId.
-              model.Id = cmd.crk;
+              model.Id = cmd.ID;
               a_options.targetModel.Data.PanelSections.Add(model);
             }
             else
             {
-              IRobotLabel iRobotLabel = lServer.Create(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.crm);
+              IRobotLabel iRobotLabel = lServer.Create(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.Name);
               IRobotThicknessData data1 = (IRobotThicknessData) iRobotLabel.Data;
               data1.MaterialName = cmd.Material;
               // Orthotropic and hollow-core thicknesses both use the orthotropic thickness type
@@ -589,13 +589,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     for (int index2 = 0; index2 < buildingStoryList.Count - 1; ++index2)
     {
       BuildingStory buildingStory = buildingStoryList[index2];
-      buildingStory.Number = robotStoreyMngr.Create2(buildingStory.crm, buildingStory.mElevation);
+      buildingStory.Number = robotStoreyMngr.Create2(buildingStory.Name, buildingStory.mElevation);
       robotStoreyMngr.Get(buildingStory.Number).AutomaticSelection = true;
     }
     BuildingStory buildingStory1 = buildingStoryList[buildingStoryList.Count - 1];
     // The highest storey is created 3.0 above its own elevation. For example, 12.0 becomes 15.0.
     // The stored elevation is unchanged.
-    buildingStory1.Number = robotStoreyMngr.Create2(buildingStory1.crm, buildingStory1.mElevation + 3.0);
+    buildingStory1.Number = robotStoreyMngr.Create2(buildingStory1.Name, buildingStory1.mElevation + 3.0);
   }
 
   /// <summary>
@@ -662,7 +662,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         {
           RobotSupport byId = this.chb.Supports.getByID(structNode.SupportPropertyIndex);
           if (byId != null)
-            dictionary.Add(index, byId.crm);
+            dictionary.Add(index, byId.Name);
         }
         else if (structNode.RestraintData != null || structNode.SupportData != null)
         {
@@ -673,7 +673,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           if (cem != null || cel != null && (cel.X || cel.Y || cel.Z || cel.XX || cel.YY || cel.ZZ))
           {
             string str1 = StringTable.qtp(16715);
-            int supportIndex = this.chb.Supports.byq(1);
+            int supportIndex = this.chb.Supports.NextIndex(1);
             // A node with a valid local plane always gets its own support, named with its ID,
             // because the rotation angles are per node.
             if (structNode.LocalPlane.IsValid)
@@ -682,14 +682,14 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               RobotSupport robotSupport = new RobotSupport(supportIndex, str2, structNode.RestraintData, structNode.SupportData);
               robotSupport.ComputeRotationAngles(structNode.LocalPlane);
               this.chb.Supports.Add(robotSupport);
-              dictionary.Add(index, robotSupport.crm);
+              dictionary.Add(index, robotSupport.Name);
             }
             else if (cem != null)
             {
               string str3 = str1 + StringTable.qtp(16749) + structNode.ID.ToString();
               RobotSupport robotSupport = new RobotSupport(supportIndex, str3, structNode.RestraintData, structNode.SupportData);
               this.chb.Supports.Add(robotSupport);
-              dictionary.Add(index, robotSupport.crm);
+              dictionary.Add(index, robotSupport.Name);
             }
             else
             {
@@ -699,17 +699,17 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               for (int index1 = 0; index1 < this.chb.Supports.Count; ++index1)
               {
                 RobotSupport robotSupport = this.chb.Supports[index1];
-                if (robotSupport != null && string.Compare(robotSupport.crm, cel.ToString()) == 0)
+                if (robotSupport != null && string.Compare(robotSupport.Name, cel.ToString()) == 0)
                 {
                   flag = true;
-                  dictionary.Add(index, robotSupport.crm);
+                  dictionary.Add(index, robotSupport.Name);
                 }
               }
               if (!flag)
               {
                 RobotSupport robotSupport = new RobotSupport(supportIndex, structNode.RestraintData);
                 this.chb.Supports.Add(robotSupport);
-                dictionary.Add(index, robotSupport.crm);
+                dictionary.Add(index, robotSupport.Name);
               }
             }
           }
@@ -850,8 +850,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           SurfaceElement surface = this.chb.Surfaces[index];
           if (surface != null && (a_options.BakeAll || surface.Status == StructObj.STATUS.ACTIVE))
           {
-            Schema.Panel panel = targetModel.Data.AddPanel((IEnumerable<int>) surface.dwc);
-            panel.PanelSectionId = surface.dwa;
+            Schema.Panel panel = targetModel.Data.AddPanel((IEnumerable<int>) surface.NodeIndices);
+            panel.PanelSectionId = surface.PropID;
           }
         }
       }
@@ -868,18 +868,18 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           {
             surface.Number = l++;
             RobotNumbersArray robotNumbersArray = new RobotNumbersArrayClass();
-            int upperBound = surface.dwc.Length;
+            int upperBound = surface.NodeIndices.Length;
             // Host number arrays are 1-based, so index2 - 1 maps to the 0-based dwc.
             robotNumbersArray.SetSize(upperBound);
             for (int index2 = 1; index2 <= upperBound; ++index2)
-              robotNumbersArray.Set(index2, surface.dwc[index2 - 1]);
+              robotNumbersArray.Set(index2, surface.NodeIndices[index2 - 1]);
             finiteElems?.Create(surface.Number, (IRobotNumbersArray) robotNumbersArray, false);
             // Only surfaces with LocalIndex <= 0 are gathered into panel objects.
             if (surface.LocalIndex <= 0)
             {
               flag2 = true;
               if (flag1)
-                intListList[surface.dwa].Add(surface.Number);
+                intListList[surface.PropID].Add(surface.Number);
             }
           }
         }
@@ -903,7 +903,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                 ((IRobotObjMesh) robotObjObject1.Mesh).Freeze = true;
                 Struct2DProp cmd = this.chb.Profiles[1];
                 if (cmd != null)
-                  robotObjObject1.SetLabel(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.crm);
+                  robotObjObject1.SetLabel(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.Name);
                 robotObjObject1.Update();
                 robotParamServer.SetParam(robotObjObject1.UniqueId, StringTable.qtp(18247), StringTable.qtp(18385));
               }
@@ -935,7 +935,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                   ((IRobotObjMesh) iRobotObjObject1.Mesh).Freeze = true;
                   Struct2DProp cmd = this.chb.Profiles[index];
                   if (cmd != null)
-                    iRobotObjObject1.SetLabel(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.crm);
+                    iRobotObjObject1.SetLabel(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.Name);
                   iRobotObjObject1.Update();
                   robotParamServer.SetParam(iRobotObjObject1.UniqueId, StringTable.qtp(18247), StringTable.qtp(18385));
                 }
@@ -1075,7 +1075,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       {
         if (cnj.Type == StructListType.NODE)
         {
-          robotGroupServer.Create(IRobotObjectType.I_OT_NODE, cnj.crm, cnj.dpy, ggBasic.ToRGB(cnj.crq));
+          robotGroupServer.Create(IRobotObjectType.I_OT_NODE, cnj.Name, cnj.dpy, ggBasic.ToRGB(cnj.mColor));
         }
         else if (cnj.Type == StructListType.ELEMENT)
         {
@@ -1086,12 +1086,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           {
             StructElem structElem = cnj.qyq.chb.Bars[index1];
             if (structElem != null)
-              str = str + StringTable.qtp(17434) + structElem.crk.ToString();
+              str = str + StringTable.qtp(17434) + structElem.ID.ToString();
           }
           // Substring(1) drops the delimiter in front of the first number. An empty list throws
           // here.
           DelimitedStructList list = new DelimitedStructList(0, "", str.Substring(1), StructListType.ELEMENT);
-          robotGroupServer.Create(IRobotObjectType.I_OT_BAR, cnj.crm, list.dpy, ggBasic.ToRGB(cnj.crq));
+          robotGroupServer.Create(IRobotObjectType.I_OT_BAR, cnj.Name, list.dpy, ggBasic.ToRGB(cnj.mColor));
         }
         else if (cnj.Type == StructListType.REGION)
         {
@@ -1105,7 +1105,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               str = str + StringTable.qtp(17434) + robotPanel.Number.ToString();
           }
           DelimitedStructList list = new DelimitedStructList(0, "", str.Substring(1), StructListType.REGION);
-          robotGroupServer.Create((IRobotObjectType) 4, cnj.crm, list.dpy, ggBasic.ToRGB(cnj.crq));
+          robotGroupServer.Create((IRobotObjectType) 4, cnj.Name, list.dpy, ggBasic.ToRGB(cnj.mColor));
         }
       }
     }
@@ -1164,7 +1164,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         if (cmw != null && !cmw.crp)
         {
           Schema.LoadCase loadCase = new Schema.LoadCase() { Name = cmw.Name };
-          loadCase.Id = cmw.crk;
+          loadCase.Id = cmw.ID;
           model.Data.LoadCases.Add(loadCase);
           ++num1;
         }
@@ -1204,17 +1204,17 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           {
             // Case names are compared ignoring case, so an existing host case of the same name
             // receives the loads instead of a duplicate.
-            if (string.Compare(robotSimpleCase.Name, cmw.crm, true) == 0)
+            if (string.Compare(robotSimpleCase.Name, cmw.Name, true) == 0)
             {
-              irobotSimpleCaseArray[cmw.crk] = robotSimpleCase;
+              irobotSimpleCaseArray[cmw.ID] = robotSimpleCase;
               break;
             }
           }
-          IRobotSimpleCase robotSimpleCase1 = irobotSimpleCaseArray[cmw.crk];
+          IRobotSimpleCase robotSimpleCase1 = irobotSimpleCaseArray[cmw.ID];
           if (robotSimpleCase1 == null)
-            robotSimpleCase1 = robotCaseServer.CreateSimple(cmw.crk, cmw.crm, cmw.mType, (IRobotCaseAnalizeType) (1 + (int) cmw.Nature));
+            robotSimpleCase1 = robotCaseServer.CreateSimple(cmw.ID, cmw.Name, cmw.mType, (IRobotCaseAnalizeType) (1 + (int) cmw.Nature));
           cmw.CanBake(robotSimpleCase1, a_options);
-          irobotSimpleCaseArray[cmw.crk] = robotSimpleCase1;
+          irobotSimpleCaseArray[cmw.ID] = robotSimpleCase1;
         }
       }
     }
@@ -1316,8 +1316,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
       else if (line.StartsWith(StringTable.qtp(18875), true, CultureInfo.CurrentCulture))
       {
-        int next1 = this.chb.Sections.bzd(1);
-        int next2 = this.chb.Materials.byq(1);
+        int next1 = this.chb.Sections.NextIndex(1);
+        int next2 = this.chb.Materials.NextIndex(1);
         int num5;
         for (num5 = index1 + 1; num5 < count1; ++num5)
         {
@@ -1340,20 +1340,20 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               RobotBar byId = this.chb.Bars.getByID(result);
               if (byId != null)
               {
-                byId.dwa = next1;
+                byId.PropID = next1;
                 byId.dst = next2;
               }
             }
             RobotSect robotSect = new RobotSect();
-            robotSect.crk = next1;
+            robotSect.ID = next1;
             robotSect.Def = RobotSect.FormatToken(splitStringParsedCleaned, index2);
-            next1 = this.chb.Sections.bzd(next1 + 1);
+            next1 = this.chb.Sections.NextIndex(next1 + 1);
             this.chb.Sections.Add(robotSect);
           }
           else
           {
             // Any other row defines a material. Later section rows then use the new material slot.
-            next2 = this.chb.Materials.byq(next2);
+            next2 = this.chb.Materials.NextIndex(next2);
             StructMaterial structMaterial = new StructMaterial(next2, splitStringParsedCleaned[0].Replace(StringTable.qtp(18879), ""));
             this.chb.Materials.Add(structMaterial);
           }
@@ -1469,7 +1469,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           RobotSect robotSect = new RobotSect(robotLabel.UserId, robotLabel.Name, data1);
           // A section name already in the model keeps its ID. Otherwise the first free slot is
           // used.
-          robotSect.crk = robotSect1 == null ? this.chb.Sections.bzd(1) : robotSect1.ID;
+          robotSect.ID = robotSect1 == null ? this.chb.Sections.NextIndex(1) : robotSect1.ID;
           this.chb.Sections.Add(robotSect);
           continue;
         }
@@ -1477,7 +1477,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         {
           IRobotMaterialData data2 = (IRobotMaterialData) robotLabel.Data;
           // RO / 9.806 turns unit weight back into density, which reverses BakeMaterials.
-          StructMaterial structMaterial = new StructMaterial(this.chb.Materials.byq(1), data2.Name, data2.E, data2.NU, data2.GMean, data2.RO / 9.806, data2.LX, data2.DumpCoef, (StructMaterial.MaterialTypes) data2.Type);
+          StructMaterial structMaterial = new StructMaterial(this.chb.Materials.NextIndex(1), data2.Name, data2.E, data2.NU, data2.GMean, data2.RO / 9.806, data2.LX, data2.DumpCoef, (StructMaterial.MaterialTypes) data2.Type);
           this.chb.Materials.Add(structMaterial);
         }
         else if (robotLabel.Type == (IRobotLabelType) 21)
@@ -1496,7 +1496,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           if (robotLabel.Type == IRobotLabelType.I_LT_BAR_CABLE)
           {
             IRobotBarCableData data6 = (IRobotBarCableData) robotLabel.Data;
-            RobotSect robotSect2 = new RobotSect(this.chb.Sections.bzd(1), robotLabel.Name, data6);
+            RobotSect robotSect2 = new RobotSect(this.chb.Sections.NextIndex(1), robotLabel.Name, data6);
             this.chb.Sections.Add(robotSect2);
           }
           else if (robotLabel.Type == IRobotLabelType.I_LT_BAR_RELEASE)
@@ -1623,7 +1623,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             int num;
             // byq gives the next free load slot from index1Load, so load numbers grow across all
             // cases.
-            structLoadNode.crk = num = this.chb.Loads.byq(index1Load);
+            structLoadNode.ID = num = this.chb.Loads.NextIndex(index1Load);
             index1Load = num;
             this.chb.Loads.Add(structLoadNode);
           }
@@ -1632,7 +1632,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             Vector3d udlVec = new Vector3d(record.GetValue((short) 0), record.GetValue((short) 1), record.GetValue((short) 2));
             StructLoadBeamUDL loadBeamUdl = new StructLoadBeamUDL(record.Objects.ToText(), irobotSimpleCase.Number, Convert.ToBoolean(record.GetValue((short) 11)), Convert.ToBoolean(record.GetValue((short) 12)), udlVec);
             int num;
-            loadBeamUdl.crk = num = this.chb.Loads.byq(index1Load);
+            loadBeamUdl.ID = num = this.chb.Loads.NextIndex(index1Load);
             index1Load = num;
             this.chb.Loads.Add(loadBeamUdl);
           }
@@ -1644,7 +1644,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             {
               StructLoadBeamStrain loadBeamStrain = new StructLoadBeamStrain(record.Objects.ToText(), irobotSimpleCase.Number, record.GetValue((short) 0));
               int num;
-              loadBeamStrain.crk = num = this.chb.Loads.byq(index1Load);
+              loadBeamStrain.ID = num = this.chb.Loads.NextIndex(index1Load);
               index1Load = num;
               this.chb.Loads.Add(loadBeamStrain);
             }
@@ -1654,7 +1654,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             Vector3d strain1 = new Vector3d(record.GetValue((short) 0), record.GetValue((short) 1), record.GetValue((short) 2));
             StructLoadBeamTemp structLoadBeamTemp = new StructLoadBeamTemp(record.Objects.ToText(), irobotSimpleCase.Number, strain1);
             int num;
-            structLoadBeamTemp.crk = num = this.chb.Loads.byq(index1Load);
+            structLoadBeamTemp.ID = num = this.chb.Loads.NextIndex(index1Load);
             index1Load = num;
             this.chb.Loads.Add(structLoadBeamTemp);
           }
@@ -1740,7 +1740,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       {
         try
         {
-          IRobotLabel iRobotLabel = labels.Create(IRobotLabelType.I_LT_SUPPORT, robotSupport.crm);
+          IRobotLabel iRobotLabel = labels.Create(IRobotLabelType.I_LT_SUPPORT, robotSupport.Name);
           IRobotNodeSupportData data = (IRobotNodeSupportData) iRobotLabel.Data;
           if (Math.Abs(robotSupport.mUXSupportCondition.mElasticStiffness) > 0.0)
             data.KX = robotSupport.mUXSupportCondition.mElasticStiffness;
@@ -1973,20 +1973,20 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       {
         if (robotElement.crp && !StructureModel.cgz.optDrawDummyNodes)
         {
-          int upperBound = robotElement.dwc.GetUpperBound(0);
+          int upperBound = robotElement.NodeIndices.GetUpperBound(0);
           for (int num7 = 0; num7 <= upperBound; ++num7)
           {
-            int index1 = robotElement.dwc[num7];
+            int index1 = robotElement.NodeIndices[num7];
             if (index1 <= last2 && index1 >= 0)
               flagArray2[index1] = true;
           }
         }
         else
         {
-          int num8 = robotElement.dwc.GetUpperBound(0);
+          int num8 = robotElement.NodeIndices.GetUpperBound(0);
           for (int index3 = 0; index3 <= num8; ++index3)
           {
-            int index4 = robotElement.dwc[index3];
+            int index4 = robotElement.NodeIndices[index3];
             if (index4 <= last2 && index4 >= 0)
               flagArray1[index4] = true;
           }
@@ -2089,7 +2089,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         if (structElem != null)
         {
           // Bars without a section go to layer 0.
-          StructPropSec structPropSec = this.chb.Sections[structElem.dwa];
+          StructPropSec structPropSec = this.chb.Sections[structElem.PropID];
           int num4 = 0;
           if (structPropSec != null)
             num4 = structPropSec.get3DLayer(rDoc);
@@ -2113,7 +2113,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         StructElem structElem = this.chb.Bars[index];
         if (structElem != null)
         {
-          StructPropSec structPropSec = this.chb.Sections[structElem.dwa];
+          StructPropSec structPropSec = this.chb.Sections[structElem.PropID];
           int num5 = 0;
           if (structPropSec != null)
             num5 = structPropSec.get3DLayer(rDoc);
@@ -2184,11 +2184,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           // The named construction plane stands on the grid line. Its X axis follows the start
           // tangent and its Y axis is world Z.
           Plane Plane0 = new Plane(point3d, point3d + curve.TangentAt(curve.Domain.Min), point3d + new Vector3d(0.0, 0.0, 1.0));
-          string constructionPlane = StringTable.qtp(8852) + structGridLine2.crm;
+          string constructionPlane = StringTable.qtp(8852) + structGridLine2.Name;
           int num2 = rDoc.NamedConstructionPlanes.Find(constructionPlane);
           // An existing plane with the same name is updated instead of added again.
           if (num2 < 0)
-            rDoc.NamedConstructionPlanes.Add(StringTable.qtp(8852) + structGridLine2.crm, Plane0);
+            rDoc.NamedConstructionPlanes.Add(StringTable.qtp(8852) + structGridLine2.Name, Plane0);
           else
             rDoc.NamedConstructionPlanes[num2].Plane = Plane0;
         }
@@ -2206,7 +2206,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       StructArea structArea2 = this.chb.Areas[index];
       if (structArea2 != null)
       {
-        structArea2.cct(rDoc);
+        structArea2.DrawElement(rDoc);
         if (StructureModel.cgz.optDraw3D && StructureModel.cgz.optExtrudeArea)
           structArea2.DrawElement(rDoc);
       }
@@ -2347,9 +2347,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     for (int index = 1; index < last; ++index)
     {
       StructElem structElem2 = this.chb.Bars[index];
-      if (structElem2 != null && structElem2.IsCurve() && structElem2.crk != eid)
+      if (structElem2 != null && structElem2.IsCurve() && structElem2.ID != eid)
       {
-        if (structElem2.dwc[0] == nid)
+        if (structElem2.NodeIndices[0] == nid)
         {
           Curve ec = structElem2.NodeCurve;
           ec.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
@@ -2373,7 +2373,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             }
           }
         }
-        if (structElem2.dwc[1] == nid)
+        if (structElem2.NodeIndices[1] == nid)
         {
           Curve c = structElem2.NodeCurve;
           c.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
@@ -2425,9 +2425,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         if (robotElement1 != null)
         {
           rDoc.Objects.Show(rhinoObject, true);
-          RobotElement robotElement2 = this.chb.Bars[robotElement1.crk];
+          RobotElement robotElement2 = this.chb.Bars[robotElement1.ID];
           if (robotElement2 != null)
-            rDoc.Objects.Show(robotElement2.crs, true);
+            rDoc.Objects.Show(robotElement2.Guid, true);
         }
         else
         {
@@ -2505,9 +2505,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               StructNode structNode = ROBOTNode.Parse(this, line);
               if (structNode != null)
               {
-                gdVar1 = giVar1.dsk(structNode.crk, new string[1]
+                gdVar1 = giVar1.dsk(structNode.ID, new string[1]
                 {
-                  $"{StringTable.qtp(8673)}{structNode.crk.ToString()}{StringTable.qtp(8673)}"
+                  $"{StringTable.qtp(8673)}{structNode.ID.ToString()}{StringTable.qtp(8673)}"
                 });
                 if (gdVar1 == (StructList.SectionFlag) 1)
                 {
@@ -2536,28 +2536,28 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               gdVar1 = (StructList.SectionFlag) 0;
               if (robotElement != null)
               {
-                RobotElement el = this.chb.Bars[robotElement.crk];
+                RobotElement el = this.chb.Bars[robotElement.ID];
                 if (el != null)
                   robotElement = el;
-                if (robotElement.dwc != null)
+                if (robotElement.NodeIndices != null)
                 {
-                  int upperBound1 = robotElement.dwc.GetUpperBound(0);
+                  int upperBound1 = robotElement.NodeIndices.GetUpperBound(0);
                   for (int index = 0; index <= upperBound1; ++index)
                   {
-                    int Node0 = robotElement.dwc[index];
+                    int Node0 = robotElement.NodeIndices[index];
                     if (giVar1.dsk(Node0, null) == (StructList.SectionFlag) 1)
                     {
                       gdVar1 = (StructList.SectionFlag) 1;
                       rDoc.Objects.Show(rhinoObject, true);
-                      if (robotElement.crs != Guid.Empty)
-                        rDoc.Objects.Show(robotElement.crs, true);
+                      if (robotElement.Guid != Guid.Empty)
+                        rDoc.Objects.Show(robotElement.Guid, true);
                       break;
                     }
                   }
                   if (gdVar1 != (StructList.SectionFlag) 1)
                   {
                     rDoc.Objects.Hide(rhinoObject, true);
-                    rDoc.Objects.Hide(robotElement.crs, true);
+                    rDoc.Objects.Hide(robotElement.Guid, true);
                   }
                 }
               }
@@ -2578,31 +2578,31 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             StructElem structElem = RobotElement.Parse(line, this);
             if (structElem != null)
             {
-              StructElem el = this.chb.Bars[structElem.crk];
+              StructElem el = this.chb.Bars[structElem.ID];
               if (el != null)
                 structElem = el;
-              gdVar1 = giVar2.dsk(structElem.crk, new string[1]
+              gdVar1 = giVar2.dsk(structElem.ID, new string[1]
               {
-                $"{StringTable.qtp(8673)}{structElem.crk.ToString()}{StringTable.qtp(8673)}"
+                $"{StringTable.qtp(8673)}{structElem.ID.ToString()}{StringTable.qtp(8673)}"
               });
               if (gdVar1 == (StructList.SectionFlag) 1)
               {
                 // Nodes of every matched element are marked, so the node pass below shows them.
-                int upperBound1 = structElem.dwc.GetUpperBound(0);
+                int upperBound1 = structElem.NodeIndices.GetUpperBound(0);
                 for (int index = 0; index <= upperBound1; ++index)
-                  giVar1.dsi(structElem.dwc[index]);
+                  giVar1.dsi(structElem.NodeIndices[index]);
                 if (dwSelect)
                   rhinoObject.Select(true);
                 else
                 {
                   rDoc.Objects.Show(rhinoObject, true);
-                  rDoc.Objects.Show(structElem.crs, true);
+                  rDoc.Objects.Show(structElem.Guid, true);
                 }
               }
               else if (!dwSelect)
               {
                 rDoc.Objects.Hide(rhinoObject, true);
-                rDoc.Objects.Hide(structElem.crs, true);
+                rDoc.Objects.Hide(structElem.Guid, true);
               }
             }
           }
@@ -2618,7 +2618,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               ROBOTNode robotNode = ROBOTNode.Parse(this, line);
               if (robotNode != null)
               {
-                if (giVar1.dsk(robotNode.crk, null) == (StructList.SectionFlag) 1)
+                if (giVar1.dsk(robotNode.ID, null) == (StructList.SectionFlag) 1)
                   rDoc.Objects.Show(rhinoObject.Id, true);
                 else
                   rDoc.Objects.Hide(rhinoObject.Id, true);
@@ -2655,19 +2655,19 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               if (robotNode != null)
               {
                 PointObject? pointObject = rhinoObject as PointObject;
-                if (robotNode.crk > 0 && robotNode.crk <= num1)
+                if (robotNode.ID > 0 && robotNode.ID <= num1)
                 {
                   if (pointObject == null)
                   {
-                    gdVar1 = giVar1.dsk(robotNode.crk, null);
+                    gdVar1 = giVar1.dsk(robotNode.ID, null);
                   }
                   else
                   {
                     Point3d location = pointObject.PointGeometry.Location;
                     // A point object counts only when it still lies within dNodeTol of its model
                     // node. Otherwise it is tested by name and position below.
-                    if (location.DistanceTo(((StructNode) this.chb.RobotNodes[robotNode.crk]).ModelPoint) < StructureModel.cgz.dNodeTol)
-                      gdVar1 = giVar1.dsk(robotNode.crk, null);
+                    if (location.DistanceTo(((StructNode) this.chb.RobotNodes[robotNode.ID]).ModelPoint) < StructureModel.cgz.dNodeTol)
+                      gdVar1 = giVar1.dsk(robotNode.ID, null);
                   }
                 }
                 if ((int) gdVar1 == 0)
@@ -2675,7 +2675,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                   Point3d pt = ((StructNode) robotNode).ModelPoint;
                   gdVar1 = item.dqs(new string[1]
                   {
-                    $"{StringTable.qtp(8673)}{robotNode.crk.ToString()}{StringTable.qtp(8673)}"
+                    $"{StringTable.qtp(8673)}{robotNode.ID.ToString()}{StringTable.qtp(8673)}"
                   }, new List<Point3d>() { pt }, StructureModel.cgz.dNodeTol);
                 }
                 if (gdVar1 == (StructList.SectionFlag) 1)
@@ -2702,18 +2702,18 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                 gdVar1 = (StructList.SectionFlag) 0;
                 if (robotElement != null)
                 {
-                  RobotElement el = this.chb.Bars[robotElement.crk];
+                  RobotElement el = this.chb.Bars[robotElement.ID];
                   if (el != null)
                     robotElement = el;
-                  int upperBound1 = robotElement.dwc.GetUpperBound(0);
+                  int upperBound1 = robotElement.NodeIndices.GetUpperBound(0);
                   for (int index = 0; index <= upperBound1; ++index)
                   {
-                    int Node0 = robotElement.dwc[index];
+                    int Node0 = robotElement.NodeIndices[index];
                     if (giVar1.dsk(Node0, null) == (StructList.SectionFlag) 1)
                     {
                       gdVar1 = (StructList.SectionFlag) 1;
                       rDoc.Objects.Show(rhinoObject.Id, true);
-                      RhinoObject rhinoObject1 = rDoc.Objects.Find(robotElement.crs);
+                      RhinoObject rhinoObject1 = rDoc.Objects.Find(robotElement.Guid);
                       if (rhinoObject1 == null)
                         break;
                       rDoc.Objects.Show(rhinoObject1.Id, true);
@@ -2723,7 +2723,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                   if (gdVar1 != (StructList.SectionFlag) 1)
                   {
                     rDoc.Objects.Hide(rhinoObject.Id, true);
-                    RhinoObject rhinoObject1 = rDoc.Objects.Find(robotElement.crs);
+                    RhinoObject rhinoObject1 = rDoc.Objects.Find(robotElement.Guid);
                     if (rhinoObject1 != null)
                       rDoc.Objects.Hide(rhinoObject1.Id, true);
                   }
@@ -2738,7 +2738,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           {
             RobotElement el = this.chb.Bars[Node0];
             if (el != null && item.dqs(el.GetAttributeNames(), el.GetNodePoints(), pointTol) == (StructList.SectionFlag) 1)
-              giVar2.dsi(el.crk);
+              giVar2.dsi(el.ID);
           }
           foreach (RhinoObject rhinoObject in rDoc.Objects.GetObjectList(objectEnumeratorSettings))
           {
@@ -2750,27 +2750,27 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               RobotElement structElem = RobotElement.Parse(line, this);
               if (structElem != null)
               {
-                RobotElement el = this.chb.Bars[structElem.crk];
+                RobotElement el = this.chb.Bars[structElem.ID];
                 if (el != null)
                   structElem = el;
-                gdVar1 = giVar2.dsk(structElem.crk, null);
+                gdVar1 = giVar2.dsk(structElem.ID, null);
                 if (gdVar1 == (StructList.SectionFlag) 1)
                 {
-                  int upperBound1 = structElem.dwc.GetUpperBound(0);
+                  int upperBound1 = structElem.NodeIndices.GetUpperBound(0);
                   for (int index = 0; index <= upperBound1; ++index)
-                    giVar1.dsi(structElem.dwc[index]);
+                    giVar1.dsi(structElem.NodeIndices[index]);
                   if (dwSelect)
                     rhinoObject.Select(true);
                   else
                   {
                     rDoc.Objects.Show(rhinoObject, true);
-                    rDoc.Objects.Show(structElem.crs, true);
+                    rDoc.Objects.Show(structElem.Guid, true);
                   }
                 }
                 else if (!dwSelect)
                 {
                   rDoc.Objects.Hide(rhinoObject, true);
-                  rDoc.Objects.Hide(structElem.crs, true);
+                  rDoc.Objects.Hide(structElem.Guid, true);
                 }
               }
             }
@@ -2786,7 +2786,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                 ROBOTNode robotNode = ROBOTNode.Parse(this, line);
                 if (robotNode != null)
                 {
-                  if (giVar1.dsk(robotNode.crk, null) == (StructList.SectionFlag) 1)
+                  if (giVar1.dsk(robotNode.ID, null) == (StructList.SectionFlag) 1)
                     rDoc.Objects.Show(rhinoObject.Id, true);
                   else
                     rDoc.Objects.Hide(rhinoObject.Id, true);
@@ -2817,9 +2817,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             ROBOTNode robotNode = ROBOTNode.Parse(this, line);
             if (robotNode != null)
             {
-              gdVar1 = giVar1.dsk(robotNode.crk, new string[1]
+              gdVar1 = giVar1.dsk(robotNode.ID, new string[1]
               {
-                $"{StringTable.qtp(8673)}{robotNode.crk.ToString()}{StringTable.qtp(8673)}"
+                $"{StringTable.qtp(8673)}{robotNode.ID.ToString()}{StringTable.qtp(8673)}"
               });
               if (gdVar1 == (StructList.SectionFlag) 1)
               {
@@ -2845,18 +2845,18 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               gdVar1 = (StructList.SectionFlag) 0;
               if (robotElement != null)
               {
-                RobotElement el = this.chb.Bars[robotElement.crk];
+                RobotElement el = this.chb.Bars[robotElement.ID];
                 if (el != null)
                   robotElement = el;
-                int upperBound1 = robotElement.dwc.GetUpperBound(0);
+                int upperBound1 = robotElement.NodeIndices.GetUpperBound(0);
                 for (int index = 0; index <= upperBound1; ++index)
                 {
-                  int Node0 = robotElement.dwc[index];
+                  int Node0 = robotElement.NodeIndices[index];
                   if (giVar1.dsk(Node0, null) == (StructList.SectionFlag) 1)
                   {
                     gdVar1 = (StructList.SectionFlag) 1;
                     rDoc.Objects.Show(rhinoObject.Id, true);
-                    RhinoObject rhinoObject1 = rDoc.Objects.Find(robotElement.crs);
+                    RhinoObject rhinoObject1 = rDoc.Objects.Find(robotElement.Guid);
                     if (rhinoObject1 == null)
                       break;
                     rDoc.Objects.Show(rhinoObject1.Id, true);
@@ -2866,7 +2866,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                 if (gdVar1 != (StructList.SectionFlag) 1)
                 {
                   rDoc.Objects.Hide(rhinoObject.Id, true);
-                  RhinoObject rhinoObject1 = rDoc.Objects.Find(robotElement.crs);
+                  RhinoObject rhinoObject1 = rDoc.Objects.Find(robotElement.Guid);
                   if (rhinoObject1 != null)
                     rDoc.Objects.Hide(rhinoObject1.Id, true);
                 }
@@ -2887,27 +2887,27 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             RobotElement structElem = RobotElement.Parse(line, this);
             if (structElem != null)
             {
-              RobotElement el = this.chb.Bars[structElem.crk];
+              RobotElement el = this.chb.Bars[structElem.ID];
               if (el != null)
                 structElem = el;
               gdVar1 = item.dqr(structElem.GetAttributeNames());
               if (gdVar1 == (StructList.SectionFlag) 1)
               {
-                int upperBound1 = structElem.dwc.GetUpperBound(0);
+                int upperBound1 = structElem.NodeIndices.GetUpperBound(0);
                 for (int index = 0; index <= upperBound1; ++index)
-                  giVar1.dsi(structElem.dwc[index]);
+                  giVar1.dsi(structElem.NodeIndices[index]);
                 if (dwSelect)
                   rhinoObject.Select(true);
                 else
                 {
                   rDoc.Objects.Show(rhinoObject, true);
-                  rDoc.Objects.Show(structElem.crs, true);
+                  rDoc.Objects.Show(structElem.Guid, true);
                 }
               }
               else if (!dwSelect)
               {
                 rDoc.Objects.Hide(rhinoObject, true);
-                rDoc.Objects.Hide(structElem.crs, true);
+                rDoc.Objects.Hide(structElem.Guid, true);
               }
             }
           }
@@ -2923,7 +2923,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               ROBOTNode robotNode = ROBOTNode.Parse(this, line);
               if (robotNode != null)
               {
-                if (giVar1.dsk(robotNode.crk, null) == (StructList.SectionFlag) 1)
+                if (giVar1.dsk(robotNode.ID, null) == (StructList.SectionFlag) 1)
                   rDoc.Objects.Show(rhinoObject.Id, true);
                 else
                   rDoc.Objects.Hide(rhinoObject.Id, true);
@@ -3476,14 +3476,14 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       ROBOTNode robotNode1 = this.chb.GetOrAddRobotNodeWithTolerance(pointAtStart, ref length1, num1, out bool _);
       pointAtStart = curve.PointAtEnd;
       ROBOTNode robotNode2 = this.chb.GetOrAddRobotNodeWithTolerance(pointAtStart, ref length1, num1, out bool _);
-      if (dwWasDonotReplicate && robotNode1.FindElement(robotNode2.crk) != null)
+      if (dwWasDonotReplicate && robotNode1.FindElement(robotNode2.ID) != null)
         continue;
       // Bar numbers passed to CreateBar start at 1 on every call.
       RobotBar robotBar = RobotElement.CreateBar(Node0++);
-      robotBar.dwc = new int[2]
+      robotBar.NodeIndices = new int[2]
       {
-        robotNode1.crk,
-        robotNode2.crk
+        robotNode1.ID,
+        robotNode2.ID
       };
       robotBar.mAxisCurve = curve;
       this.chb.AddBar(robotBar);

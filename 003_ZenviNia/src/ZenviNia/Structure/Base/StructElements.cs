@@ -29,7 +29,6 @@ namespace ZenviNia.Structure
         internal StructureAnalysisModel model { get => ModelContext; set => ModelContext = value; }
         public int PropID { get => mPropIndex; set => mPropIndex = value; }
         public int[] NodeIndices { get => mNodeIndicies; set => mNodeIndicies = value; }
-        internal int[] dwc { get => mNodeIndicies; set => mNodeIndicies = value; }
         internal StructElementRelease[] releases { get => mRelease; set => mRelease = value; }
         internal int nProperty { get => mPropIndex; set => mPropIndex = value; }
         internal double rFiOffset { get => mSectRotation; set => mSectRotation = value; }
@@ -38,18 +37,13 @@ namespace ZenviNia.Structure
         internal int[] cIndex { get => mNodeIndicies; set => mNodeIndicies = value; }
         public int NodeA { get => NodeAt(0); set => SetNode(0, value); }
         public int NodeB { get => NodeAt(1); set => SetNode(1, value); }
-        internal Vector3d[] dwf { get => mOffsets; set => mOffsets = value; }
         internal Vector3d[] offset { get => mOffsets; set => mOffsets = value; }
-        internal int dwa { get => mPropIndex; set => mPropIndex = value; }
         internal int ReferenceNodeIndex { get => mRefPointIndex; set => mRefPointIndex = value; }
-        internal int crl { get => mGroup; set => mGroup = value; }
         internal int nGroup { get => mGroup; set => mGroup = value; }
-        internal double qyx { get => mSectRotation; set => mSectRotation = value; }
         internal double gamma { get => mSectRotation; set => mSectRotation = value; }
         internal double RotationAngle { get => mSectRotation; set => mSectRotation = value; }
         internal bool mDummy { get => crp; set => crp = value; }
         internal Color mColour { get => mColor; set => mColor = value; }
-        internal Guid crs => Guid;
 
         public StructElementBase() { }
         public StructElementBase(int id) : base(id) { }
@@ -98,7 +92,6 @@ namespace ZenviNia.Structure
         public enum LINETYPE { LINE, ARC, POLYLINE }
         internal int[] Indices;
         internal LINETYPE LineType = LINETYPE.LINE;
-        internal int[] cdt { get => Indices; set => Indices = value; }
         public StructLine() { }
         public StructLine(int id) : base(id) { }
         public StructLine(IStructLine line) : base(line)
@@ -217,7 +210,6 @@ namespace ZenviNia.Structure
     {
         internal Polyline mPerimeter;
         internal int mPropIndex;
-        internal int ccl => mPropIndex;
         public StructArea() { }
         public StructArea(int id, int prop, Polyline perimeter, StructureAnalysisModel model) : base(id)
         {
@@ -238,7 +230,6 @@ namespace ZenviNia.Structure
             addCommonUserString(atts);
             Guid = doc.Objects.AddCurve(c, atts);
         }
-        internal void cct(RhinoDoc doc) => DrawElement(doc);
         public class StructAreaAtts : StructAtts
         {
             public StructAreaAtts() { }

@@ -71,15 +71,10 @@ namespace ZenviNia.Structure
         public int Index { get => mID; set => mID = value; }
         public int Number { get => mNumber != 0 ? mNumber : mID; set => mNumber = value; }
         public int Id { get => mID; set => mID = value; }
-        internal int crk { get => mID; set => mID = value; }
         internal int mId { get => mID; set => mID = value; }
         internal int mIndex { get => mID; set => mID = value; }
-        internal string cpk => mName;
-        internal int cpi => mID;
         public string Name { get => mName; set => mName = value; }
-        internal string crm { get => mName; set => mName = value; }
         internal string mTitle { get => mName; set => mName = value; }
-        internal Color crq { get => mColor; set => mColor = value; }
         public STATUS Status { get => mStatus; set => mStatus = value; }
 
         public StructObj() { }

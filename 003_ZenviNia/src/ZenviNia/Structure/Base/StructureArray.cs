@@ -91,9 +91,6 @@ namespace ZenviNia.Structure
         }
         internal int Available(int start) => NextIndex(start);
         internal int NextFreeIndex(int start) => NextIndex(start);
-        internal int byq(int start) => NextIndex(start);
-        internal int bzd(int start) => NextIndex(start);
-        internal void bys(int index, bool createNew) => Remove(index, createNew);
         /// <summary>Removes the item at 0-based position index, i.e. number index + 1.</summary>
         internal void RemoveAt(int index) => Remove(index + 1, false);
         internal T getByID(int id) => this[id];

@@ -57,7 +57,7 @@ namespace ZenviNia.Structure.ROBOT
     public override string ToString()
     {
       Point3d pt = ModelPoint;
-      return crk.ToString() + StringTable.qtp(9186) + pt.X.ToString() + StringTable.qtp(9186) + pt.Y.ToString() + StringTable.qtp(9186) + pt.Z.ToString();
+      return ID.ToString() + StringTable.qtp(9186) + pt.X.ToString() + StringTable.qtp(9186) + pt.Y.ToString() + StringTable.qtp(9186) + pt.Z.ToString();
     }
     /// <summary>
     /// Null when neither restraints nor stiffnesses are set. Only stiffness with no restraints

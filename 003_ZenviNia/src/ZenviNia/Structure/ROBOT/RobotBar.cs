@@ -36,7 +36,7 @@ namespace ZenviNia.Structure.ROBOT
         /// Argument order is number, section, start node, end node; the text parser passes its
         /// fields into these slots.
         /// </summary>
-        internal RobotBar(int number, int sectionInd, int nA, int nB) { Index = number; dwa = sectionInd; NodeA = nA; NodeB = nB; InitializeDefaults(); }
+        internal RobotBar(int number, int sectionInd, int nA, int nB) { Index = number; PropID = sectionInd; NodeA = nA; NodeB = nB; InitializeDefaults(); }
         internal RobotBar(RobotOM.RobotBar a, StructureAnalysisModel sm)
         {
             if (a != null)
@@ -101,13 +101,13 @@ namespace ZenviNia.Structure.ROBOT
                 if (sect1 == null && sect2 != null)
                 {
                     sect1 = new RobotSect(sect2);
-                    sect1.Index = sm.chb.sectionList.bzd(sect2.Index);
+                    sect1.Index = sm.chb.sectionList.NextIndex(sect2.Index);
                     sm.chb.sectionList.Add(sect1);
                     sect1.Material = strMaterialName;
                 }
 
                 if (sect1 != null)
-                    dwa = sect1.Index;
+                    PropID = sect1.Index;
                 else
                     valleBex.printMessage("Failed to find section for bar " + labSect.Name);
             }
@@ -128,7 +128,7 @@ namespace ZenviNia.Structure.ROBOT
         {
             string s = Index.ToString() + ", ";
             // Field order is number, start node, end node, dwb, gamma, dwa, dst.
-            s += NodeA.ToString() + ", " + NodeB.ToString() + ", " + dwb.ToString() + ", " + gamma.ToString() + ", " +  dwa.ToString() + ", " + dst.ToString();
+            s += NodeA.ToString() + ", " + NodeB.ToString() + ", " + dwb.ToString() + ", " + gamma.ToString() + ", " +  PropID.ToString() + ", " + dst.ToString();
             return s;
         }
 
@@ -139,10 +139,10 @@ namespace ZenviNia.Structure.ROBOT
                 Name = tagger,
                 StartNode = cIndex[0],
                 EndNode = cIndex[1],
-                SectionId = dwa,
+                SectionId = PropID,
                 Gamma = gamma
             };
-            ZenviNia.Structure.Props.StructPropSec sect = model.chb.sectionList[dwa];
+            ZenviNia.Structure.Props.StructPropSec sect = model.chb.sectionList[PropID];
             if (sect != null)
                 b.MaterialId = sect.mMatIndex;
             // A positive dst overrides the material taken from the section.
@@ -160,7 +160,7 @@ namespace ZenviNia.Structure.ROBOT
 
             if (!string.IsNullOrEmpty(tagger))
                 bar.NameTemplate = tagger;
-            ZenviNia.Structure.Props.StructPropSec section = model.chb.sectionList[dwa];
+            ZenviNia.Structure.Props.StructPropSec section = model.chb.sectionList[PropID];
             if (section != null)
             {
                 // A cable property is attached as a cable label instead of a section label.

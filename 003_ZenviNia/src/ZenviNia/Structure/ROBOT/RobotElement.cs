@@ -54,7 +54,7 @@ namespace ZenviNia.Structure.ROBOT
                     {
                         bar.dwb = int.Parse(words[4]);
                         bar.gamma = double.Parse(words[5], valleBex.ni);
-                        bar.dwa = int.Parse(words[6]);
+                        bar.PropID = int.Parse(words[6]);
                         bar.dst = int.Parse(words[7]);
                     }
                 }

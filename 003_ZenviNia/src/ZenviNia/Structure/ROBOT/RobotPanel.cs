@@ -67,7 +67,7 @@ namespace ZenviNia.Structure.ROBOT
         { Meshing = meshing; Label = label; PanelType = type; if (outlines != null && outlines.Count > 0) { for (int k = 0; k < outlines.Count; k++) { Outlines.Add(new Polyline(outlines[k])); if (!outlines[k].IsClosed) Outlines[k].Add(Outlines[k][0]); } } LocalXAxis = localXAxis; EdgeSupports = edgeSupports; if (releases != null && releases.Count > 0) ElementReleases = new List<StructElementRelease>(releases); if (support != null) SupportId = support.ID; }
         internal RobotPanel(int id, List<SurfaceElement> elements, string label, RobotPanel.Type type, StructureAnalysisModel model)
             : base(id, 0, (Polyline)null, model)
-        { ElementIds = elements.ConvertAll(o => o.crk); Label = label; PanelType = type; }
+        { ElementIds = elements.ConvertAll(o => o.ID); Label = label; PanelType = type; }
         /// <summary>
         /// Cladding panel; the perimeter and each outline are closed by repeating their first point
         /// if open.
@@ -103,8 +103,8 @@ namespace ZenviNia.Structure.ROBOT
             }
             if (panel != null)
             {
-                panel.PanelSectionId = this.ccl;
-                panel.Id = this.crk;
+                panel.PanelSectionId = this.mPropIndex;
+                panel.Id = this.ID;
             }
             return panel;
         }
@@ -187,7 +187,7 @@ namespace ZenviNia.Structure.ROBOT
                 {
                     if (support != null)
                     {
-                        string supportLabel = ModelContext.chb.Supports.getByID(support.mSupportID).crm;
+                        string supportLabel = ModelContext.chb.Supports.getByID(support.mSupportID).Name;
                         foreach (int index in support.mEdgeIndexs)
                         {
                             // Perimeter segment index runs from point index to index + 1 and wraps
@@ -267,7 +267,7 @@ namespace ZenviNia.Structure.ROBOT
                 }
             }
             if (this.SupportId > 0)
-                obj.SetLabel(IRobotLabelType.I_LT_SUPPORT, ModelContext.chb.Supports.getByID(this.SupportId).crm);
+                obj.SetLabel(IRobotLabelType.I_LT_SUPPORT, ModelContext.chb.Supports.getByID(this.SupportId).Name);
             if (this.Meshing != null)
             {
                 // Mesh settings are applied after all labels and need a second Update to take

@@ -80,7 +80,7 @@ namespace ZenviNia.Structure.ROBOT
     {
       if (restraint != null)
       {
-        crm = restraint.ToString();
+        Name = restraint.ToString();
         mUXSupportCondition.mDirectionFixed = restraint.X;
         mUYSupportCondition.mDirectionFixed = restraint.Y;
         mUZSupportCondition.mDirectionFixed = restraint.Z;
@@ -96,7 +96,7 @@ namespace ZenviNia.Structure.ROBOT
     /// </summary>
     public RobotSupport(int id, string name, StructNodeRestraint restraint, StructNodeSupport support) : this(id, restraint)
     {
-      crm = name;
+      Name = name;
       mUXSupportCondition.mElasticStiffness = support.X;
       mUYSupportCondition.mElasticStiffness = support.Y;
       mUZSupportCondition.mElasticStiffness = support.Z;

@@ -25,7 +25,7 @@ namespace ZenviNia.Structure.Results
             Vector3d empty = Vector3d.Zero;
             Vector3d empty2 = Vector3d.Zero;
             StructNode structNode = cth.cfd.RobotNodes[this.ctf[0]];
-            IRobotReactionData robotReactionData = resServer.Nodes.Reactions.Value(structNode.cpi, ctg);
+            IRobotReactionData robotReactionData = resServer.Nodes.Reactions.Value(structNode.ID, ctg);
             // Missing data on the first node makes the whole extraction return null, unlike later
             // nodes.
             if (robotReactionData == null)
@@ -38,7 +38,7 @@ namespace ZenviNia.Structure.Results
             for (int j = 1; j < this.ctf.Count; j++)
             {
                 structNode = cth.cfd.RobotNodes[this.ctf[j]];
-                robotReactionData = resServer.Nodes.Reactions.Value(structNode.cpi, ctg);
+                robotReactionData = resServer.Nodes.Reactions.Value(structNode.ID, ctg);
                 // Later nodes without reaction data are skipped, so values can hold fewer entries
                 // than there are ids.
                 if (robotReactionData != null)
@@ -56,7 +56,7 @@ namespace ZenviNia.Structure.Results
             }
             return new List<object>
             {
-                new ResultSetNode(list, pLoadCase.cpk, afy.qax(29744), afy.qax(29563), values, empty, empty2)
+                new ResultSetNode(list, pLoadCase.Name, afy.qax(29744), afy.qax(29563), values, empty, empty2)
             };
         }
     }

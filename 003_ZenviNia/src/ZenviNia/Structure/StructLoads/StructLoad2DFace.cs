@@ -19,7 +19,7 @@ namespace ZenviNia.Structure.StructLoads
         /// panel.ID, so PanelIds may hold different kinds of key depending on which constructor
         /// built it.
         /// </summary>
-        internal StructLoad2DFace(ROBOT.RobotPanel panel, int nCaseId, bool bProection, bool bLocalAxis, Vector3d vForceMagnitude) : base("", nCaseId, bProection, bLocalAxis, vForceMagnitude) {PanelIds.Add(panel.crk); }
+        internal StructLoad2DFace(ROBOT.RobotPanel panel, int nCaseId, bool bProection, bool bLocalAxis, Vector3d vForceMagnitude) : base("", nCaseId, bProection, bLocalAxis, vForceMagnitude) {PanelIds.Add(panel.ID); }
         internal StructLoad2DFace(List<ROBOT.RobotPanel> panels, int nCaseId, bool bProection, bool bLocalAxis, Vector3d vForceMagnitude) : base("", nCaseId, bProection, bLocalAxis, vForceMagnitude) { PanelIds = panels.ConvertAll(x => x.ID); }
         internal StructLoad2DFace(List<int> panels, int nCaseId, bool bProection, bool bLocalAxis, Vector3d vForceMagnitude) : base("", nCaseId, bProection, bLocalAxis, vForceMagnitude) { PanelIds.AddRange(panels); }
         internal static StructLoad2DFace ParseFields2(List<string> fields, ScaleFactors scale)
@@ -54,7 +54,7 @@ namespace ZenviNia.Structure.StructLoads
             Vector3d f = Direction;
             // IFC takes a "global" flag, which is the inverse of Robot's local flag, so the test
             // is against GLOBAL here.
-            loadCase.iwt(crm, GetSurfaceMembers(), new Ifc.IfcStructuralLoadPlanarForce(model.ehg) { Name = crm, PlanarForce = f }, mAxisRef == StructLoads.AxisReference.GLOBAL, mProjected, new List<int>());
+            loadCase.iwt(Name, GetSurfaceMembers(), new Ifc.IfcStructuralLoadPlanarForce(model.ehg) { Name = Name, PlanarForce = f }, mAxisRef == StructLoads.AxisReference.GLOBAL, mProjected, new List<int>());
         }
     }
 }

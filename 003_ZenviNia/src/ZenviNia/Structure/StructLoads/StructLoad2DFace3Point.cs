@@ -55,7 +55,7 @@ namespace ZenviNia.Structure.StructLoads
             // Only the force at the first point is exported to IFC, so the variation across the
             // three points is lost there.
             Vector3d f = Direction;
-            loadCase.iwt(crm, GetSurfaceMembers(), new Ifc.IfcStructuralLoadPlanarForce(model.ehg) {Name = crm, PlanarForce = f}, mAxisRef == StructLoads.AxisReference.GLOBAL, mProjected, new List<int>());
+            loadCase.iwt(Name, GetSurfaceMembers(), new Ifc.IfcStructuralLoadPlanarForce(model.ehg) {Name = Name, PlanarForce = f}, mAxisRef == StructLoads.AxisReference.GLOBAL, mProjected, new List<int>());
         }
     }
 }

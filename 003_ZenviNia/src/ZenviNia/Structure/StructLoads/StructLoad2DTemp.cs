@@ -39,8 +39,8 @@ namespace ZenviNia.Structure.StructLoads
         internal override void AssignToIfc(Ifc.IfcStructuralAnalysisModel model, Ifc.IfcStructuralLoadCase loadCase)
         {
             // Only the base value goes to IFC; the gradient and the extra pairs are dropped.
-            IfcStructuralLoadTemperature sl = new IfcStructuralLoadTemperature(model.ehg, LoadValue, 0, 0) { Name = crm };
-            loadCase.iws(crm, GetCurveMembers(), sl, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+            IfcStructuralLoadTemperature sl = new IfcStructuralLoadTemperature(model.ehg, LoadValue, 0, 0) { Name = Name };
+            loadCase.iws(Name, GetCurveMembers(), sl, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
         }
     }
 }

@@ -57,7 +57,7 @@ namespace ZenviNia.Structure.StructLoads
                 return;
             bool isglobal = true;
             Vector3d v1 = Direction, v2 = Vector3d.Zero;
-            IfcStructuralLoadSingleForce ls = new IfcStructuralLoadSingleForce(m.ehg) { Name = StringTable.qtp(22038) + LoadCaseId.ToString() + StringTable.qtp(22041) + crm, Force = v1, Moment = v2 };
+            IfcStructuralLoadSingleForce ls = new IfcStructuralLoadSingleForce(m.ehg) { Name = StringTable.qtp(22038) + LoadCaseId.ToString() + StringTable.qtp(22041) + Name, Force = v1, Moment = v2 };
             double pos = loadPosition;
             IfcStructuralLoadConfiguration config = null;
             // A shared configuration exists only for non-negative positions. For negative ones it

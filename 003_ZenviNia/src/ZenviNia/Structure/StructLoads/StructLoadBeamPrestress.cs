@@ -45,7 +45,7 @@ namespace ZenviNia.Structure.StructLoads
                 // Prestress is exported as an axial single force along X, with LoadValue keeping
                 // its sign.
                 IfcStructuralLoadSingleForce ls = new IfcStructuralLoadSingleForce(m.ehg) { Name = StringTable.qtp(22059), ForceX = LoadValue };
-                lc.iws(crm, GetCurveMembers(), ls, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+                lc.iws(Name, GetCurveMembers(), ls, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
             }
         }
     }

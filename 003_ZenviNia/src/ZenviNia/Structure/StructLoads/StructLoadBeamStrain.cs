@@ -28,7 +28,7 @@ namespace ZenviNia.Structure.StructLoads
             {
                 // Strain is exported as a displacement along X only.
                 IfcStructuralLoadSingleDisplacement ds = new IfcStructuralLoadSingleDisplacement(m.ehg) { Name = StringTable.qtp(22070), Displacement = new Vector3d(LoadValue, 0, 0) };
-                lc.iws(crm, GetCurveMembers(), ds, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+                lc.iws(Name, GetCurveMembers(), ds, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
             }
         }
     }

@@ -42,9 +42,9 @@ namespace ZenviNia.Structure.StructLoads
         }
         internal override void AssignToIfc(IfcStructuralAnalysisModel m, IfcStructuralLoadCase lc)
         {
-            IfcStructuralLoadTemperature ls = new IfcStructuralLoadTemperature(m.ehg, temperatureChange.X, temperatureChange.Y, temperatureChange.Z) { Name = crm };
+            IfcStructuralLoadTemperature ls = new IfcStructuralLoadTemperature(m.ehg, temperatureChange.X, temperatureChange.Y, temperatureChange.Z) { Name = Name };
             // Applied as a constant action in the global axis system, without projection.
-            lc.iws(crm, GetCurveMembers(), ls, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+            lc.iws(Name, GetCurveMembers(), ls, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
         }
     }
 }

@@ -31,12 +31,12 @@ namespace ZenviNia.Structure.StructLoads
             bool isglobal = !(mAxisRef == AxisReference.LOCAL);
             // The moment stays zero here, so this load only ever exports a force.
             Vector3d v1 = Direction, v2 = Vector3d.Zero;
-            IfcStructuralLoadLinearForce llf = new IfcStructuralLoadLinearForce(m.ehg) { Name = crm };
+            IfcStructuralLoadLinearForce llf = new IfcStructuralLoadLinearForce(m.ehg) { Name = Name };
             if (!v1.IsZero)
                 llf.LinearForce = v1;
             if (!v2.IsZero)
                 llf.LinearMoment = v2;
-            lc.iwr(crm, GetCurveMembers(), llf, isglobal, mProjected, new List<int>());
+            lc.iwr(Name, GetCurveMembers(), llf, isglobal, mProjected, new List<int>());
         }
         internal override int AddToSmxModel(SMXModel model)
         {
@@ -87,8 +87,8 @@ namespace ZenviNia.Structure.StructLoads
             bool isglobal = !(mAxisRef == AxisReference.LOCAL);
             // Force is zero and Direction is written as the linear moment.
             Vector3d v1 = Vector3d.Zero, v2 = Direction;
-            IfcStructuralLoadLinearForce llf = new IfcStructuralLoadLinearForce(m.ehg) { Name = crm, LinearForce = v1, LinearMoment = v2 };
-            lc.iwr(crm, GetCurveMembers(), llf, isglobal, mProjected, new List<int>());
+            IfcStructuralLoadLinearForce llf = new IfcStructuralLoadLinearForce(m.ehg) { Name = Name, LinearForce = v1, LinearMoment = v2 };
+            lc.iwr(Name, GetCurveMembers(), llf, isglobal, mProjected, new List<int>());
         }
         internal override int AddToSmxModel(SMXModel model)
         {
