@@ -42,26 +42,26 @@ internal class FrameTopologyBuilder
       BuildTopology();
   }
   internal FrameTopologyBuilder(List<IStructBeam> a, StructureAnalysisModel b, bool e, bool f, bool g, int h)
-  { Model = new StructureAnalysisModel(b.chb.PointTolerance);
+  { Model = new StructureAnalysisModel(b.Data.PointTolerance);
     IncludeAllBars = e;
     MaxLoopLength = h;
     EnableMerge = g;
     for(int i =0; i < a.Count; i++)
-    { RobotBar r = b.chb.Bars[a[i].ID];
+    { RobotBar r = b.Data.Bars[a[i].ID];
       r = new RobotBar(r);
       // Only nodes not already present in the copy are added, so nodes shared by several selected
       // bars appear once.
       int index = r.NodeIndices[0];
-      if (Model.chb.RobotNodes[index] == null)
-      { ROBOTNode bb = new ROBOTNode(b.chb.RobotNodes[index]);
-        Model.chb.RobotNodes.Add(bb);
+      if (Model.Data.RobotNodes[index] == null)
+      { ROBOTNode bb = new ROBOTNode(b.Data.RobotNodes[index]);
+        Model.Data.RobotNodes.Add(bb);
       }
       index = r.NodeIndices[1];
-      if (Model.chb.RobotNodes[index] == null)
-      { ROBOTNode bb = new ROBOTNode(b.chb.RobotNodes[index]);
-        Model.chb.RobotNodes.Add(bb);
+      if (Model.Data.RobotNodes[index] == null)
+      { ROBOTNode bb = new ROBOTNode(b.Data.RobotNodes[index]);
+        Model.Data.RobotNodes.Add(bb);
       }
-      Model.chb.Bars.Add(r);
+      Model.Data.Bars.Add(r);
     }
     if (f)
       BuildTopology();
@@ -119,18 +119,18 @@ internal class FrameTopologyBuilder
     BuildTopology();
   }
   private bool BuildTopology()
-  { int nVert = Model.chb.RobotNodes.Last;
+  { int nVert = Model.Data.RobotNodes.Last;
 
     TopologyNodes = new StructureArray<AnalysisNode>(null, nVert + 1);
     for(int i = 0; i <= nVert; i++)
-    { StructNode bb = Model.chb.RobotNodes[i];
+    { StructNode bb = Model.Data.RobotNodes[i];
       if (bb != null)
         TopologyNodes[i] = new AnalysisNode(bb.ID, bb.ModelPoint);
     }
 
-    int nBeam = Model.chb.Bars.Last;
+    int nBeam = Model.Data.Bars.Last;
     for(int i = 1; i <= nBeam; i++)
-    { StructElem bar = Model.chb.Bars[i];
+    { StructElem bar = Model.Data.Bars[i];
       if(bar != null)
       { if((!bar.crp) || (IncludeAllBars))
         { int j;
@@ -701,14 +701,14 @@ internal class FrameTopologyBuilder
           AnalysisEdge et = aNode.cqh[k];
           AnalysisNode next = et.cre;
           aNode.cqo[k] = NodeState.Found;
-          Curve crv = Model.chb.Bars[et.crg].NodeCurve;
+          Curve crv = Model.Data.Bars[et.crg].NodeCurve;
           int nNum = 1;
           crvs.Add(crv);
           while (next.crk != aNode.crk)
           {
             int it0 = next.cra(prev.crk);
             next.cqo[it0] = NodeState.Found;
-            crv = Model.chb.Bars[next.cqh[it0].crg].NodeCurve;
+            crv = Model.Data.Bars[next.cqh[it0].crg].NodeCurve;
             crvs.Add(crv);
             prev = next;
             next = next.cqh[it0].cre;
@@ -743,7 +743,7 @@ internal class FrameTopologyBuilder
           AnalysisEdge et = aNode.cqh[k];
           AnalysisNode next = et.cre;
           aNode.cqo[k] = NodeState.Found;
-          var c = Model.chb.Bars[et.crg].NodeCurve.DuplicateCurve();
+          var c = Model.Data.Bars[et.crg].NodeCurve.DuplicateCurve();
           int nNum = 1;
           // Each bar curve is reversed where needed so it starts at the node being left, keeping
           // the joined PolyCurve continuous.
@@ -754,7 +754,7 @@ internal class FrameTopologyBuilder
           {
             int it0 = next.cra(prev.crk);
             next.cqo[it0] = NodeState.Found;
-            c = Model.chb.Bars[next.cqh[it0].crg].NodeCurve.DuplicateCurve();
+            c = Model.Data.Bars[next.cqh[it0].crg].NodeCurve.DuplicateCurve();
             if (c.PointAtStart.DistanceTo(next.ModelPoint) > c.PointAtEnd.DistanceTo(next.ModelPoint))
               c.Reverse();
             crv.Append(c);
@@ -796,7 +796,7 @@ internal class FrameTopologyBuilder
     if (a)
     { int nNum = 1;
       List<Curve> crvs = new List<Curve>();
-      var c = Model.chb.Bars[et.crg].NodeCurve;
+      var c = Model.Data.Bars[et.crg].NodeCurve;
       crvs.Add(c);
       while (next.crk != aNode.crk)
       { int it0 = next.cra(prev.crk);
@@ -808,7 +808,7 @@ internal class FrameTopologyBuilder
         else
           membs.Add(it0 + 1);
         next.cqo[it0] = NodeState.Found;
-        c = Model.chb.Bars[next.cqh[it0].crg].NodeCurve;
+        c = Model.Data.Bars[next.cqh[it0].crg].NodeCurve;
         crvs.Add(c);
         prev = next;
         next = next.cqh[it0].cre;
@@ -910,12 +910,12 @@ internal class FrameTopologyBuilder
   }
 
   private void BuildNodePlanes(double tol)
-  { int num1 = Model.chb.RobotNodes.Last;
+  { int num1 = Model.Data.RobotNodes.Last;
     TopologyNodes = new StructureArray<AnalysisNode>(null, num1 + 1);
     int num2 = 0;
     ROBOTNode bb = null;
     for (; num2 <= num1; num2++)
-    { bb = Model.chb.RobotNodes[num2];
+    { bb = Model.Data.RobotNodes[num2];
       if (bb != null)
         break;
     }
@@ -923,7 +923,7 @@ internal class FrameTopologyBuilder
     Point3d origin = ((StructNode)bb).ModelPoint;
     double xmin = origin.X, xmax = origin.X, ymin = origin.Y, ymax = origin.Y, zmin = origin.Z, zmax = origin.Z;
     for (num2 = num2 + 1; num2 <= num1; num2++)
-    { bb = Model.chb.RobotNodes[num2];
+    { bb = Model.Data.RobotNodes[num2];
       if (bb != null)
       { origin = ((StructNode)bb).ModelPoint;
         if (origin.X < xmin)
@@ -944,13 +944,13 @@ internal class FrameTopologyBuilder
     List <int>[] connectedModels = new List<int>[num1 + 1];
     List<int>[] connectedBarIds = new List<int>[num1 + 1];
     for (num2 = 0; num2 <= num1; num2++)
-    { bb = Model.chb.RobotNodes[num2];
+    { bb = Model.Data.RobotNodes[num2];
       if (bb != null)
       { Point3d temp = ((StructNode)bb).ModelPoint;
         int temp2 = bb.BarIds.Count;
         List<int> conn = new List<int>(), conn2 = new List<int>();
         for (int j = 0; j < temp2; j++)
-        { RobotBar bar = Model.chb.Bars[bb.BarIds[j]];
+        { RobotBar bar = Model.Data.Bars[bb.BarIds[j]];
           if(bar != null)
           { List<int> res = bar.GetAdjacentNodes(num2);
             int numRes = res.Count;
@@ -968,7 +968,7 @@ internal class FrameTopologyBuilder
         List<Point3d> pts = new List<Point3d>();
         int num = conn.Count;
         for (int j = 0; j < num; j++)
-        { bb = Model.chb.RobotNodes[conn[j]];
+        { bb = Model.Data.RobotNodes[conn[j]];
           if (bb != null)
           { origin = ((StructNode)bb).ModelPoint;
             if (origin != Point3d.Unset)
@@ -989,7 +989,7 @@ internal class FrameTopologyBuilder
       }
     }
     for (num2 = 0; num2 <= num1; num2++)
-    { bb = Model.chb.RobotNodes[num2];
+    { bb = Model.Data.RobotNodes[num2];
       AnalysisNode aNode = TopologyNodes[num2];
       if (bb != null)
       { List<int> conn = connectedModels[num2];
@@ -1155,7 +1155,7 @@ internal class FrameTopologyBuilder
           AnalysisEdge et = aNode.cqh[k];
           AnalysisNode next = et.cre;
           aNode.cqo[k] = NodeState.Found;
-          var c = Model.chb.Bars[et.crg];
+          var c = Model.Data.Bars[et.crg];
           bool s = false;
           // IsReversed marks segments walked from the bar's second node to its first.
           if (c.NodeA != aNode.crk)
@@ -1166,7 +1166,7 @@ internal class FrameTopologyBuilder
           {
             int it0 = next.cra(prev.crk);
             next.cqo[it0] = NodeState.Found;
-            c = Model.chb.Bars[next.cqh[it0].crg];
+            c = Model.Data.Bars[next.cqh[it0].crg];
             s = false;
             if (c.NodeA != next.crk)
               s = true;

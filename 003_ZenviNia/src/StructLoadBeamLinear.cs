@@ -90,7 +90,7 @@ internal class StructLoadBeamLinear : StructLoadDist
         for (int i = 0; i < ids.Count; ++i)
         {
             IfcStructuralLoadConfiguration wconfig = config;
-            ZenviNia.Structure.Elements.StructElem se = ModelContext.chb.Bars[ids[i]];
+            ZenviNia.Structure.Elements.StructElem se = ModelContext.Data.Bars[ids[i]];
             // A negative position is taken as a fraction of the element's axis length; for example
             // -0.25 on a 4.0 long element gives 1.0.
             if (startValue < 0 || endValue < 0)

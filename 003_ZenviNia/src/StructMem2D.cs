@@ -81,17 +81,17 @@ internal class SurfaceElement : ZenviNia.Structure.ROBOT.RobotElement, ZenviNia.
     {
         List<int> void_list = new List<int>();
         string n = tagger;
-        List<IfcVertexPoint> vertices = new List<IfcVertexPoint>() { model.chb.nodes[NodeA].vertex.Vertex, model.chb.nodes[NodeB].vertex.Vertex, model.chb.nodes[NodeC].vertex.Vertex};
+        List<IfcVertexPoint> vertices = new List<IfcVertexPoint>() { model.Data.nodes[NodeA].vertex.Vertex, model.Data.nodes[NodeB].vertex.Vertex, model.Data.nodes[NodeC].vertex.Vertex};
         // Node numbers are assumed positive, so 0 marks a triangle and a quad adds the fourth
         // vertex.
         if (NodeD > 0)
-            vertices.Add(model.chb.nodes[NodeD].vertex.Vertex);
+            vertices.Add(model.Data.nodes[NodeD].vertex.Vertex);
         IfcFace loop = new IfcFace(vertices, void_list);
         // Looked up by section index; the result is not used, because thickness comes from
         // areaThickness.
-        ZenviNia.Structure.Props.Struct2DProp prop = model.chb.panelProps[PropID];
+        ZenviNia.Structure.Props.Struct2DProp prop = model.Data.panelProps[PropID];
         // dst is used as the material index with no range check.
-        IfcMaterial mat = model.chb.matList[dst].ConstructDB(owner.OwnerHistory, est);
+        IfcMaterial mat = model.Data.matList[dst].ConstructDB(owner.OwnerHistory, est);
         IfcStructuralSurfaceMember panel = new IfcStructuralSurfaceMember(sam, loop, IfcStructuralSurfaceMemberTypeEnum.SHELL, areaThickness, mat, Index, void_list) { Name = tagger };
         // The IFC member is kept on the element as well as returned.
         ifcMember = panel;

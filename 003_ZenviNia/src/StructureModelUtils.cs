@@ -30,7 +30,7 @@ internal static class StructureModelUtils
         List<RobotElement> elemList = new List<RobotElement>();
         List<SurfaceElement> relList = new List<SurfaceElement>();
 
-        int lastNode = sm.chb.RobotNodes.Last;
+        int lastNode = sm.Data.RobotNodes.Last;
         int i = 0;
         if (lastNode > 0)
         {
@@ -38,32 +38,32 @@ internal static class StructureModelUtils
             // collected when Last is 0.
             for (i = 0; i <= lastNode; i++)
             {
-                ROBOTNode nod = sm.chb.RobotNodes[i];
+                ROBOTNode nod = sm.Data.RobotNodes[i];
                 if (nod != null)
                     nodeList.Add(nod);
             }
         }
-        int lastElem = sm.chb.Bars.Last;
+        int lastElem = sm.Data.Bars.Last;
         if (lastElem > 0)
         {
             for (i = 1; i <= lastElem; i++)
             {
-                RobotElement elem = sm.chb.Bars[i];
+                RobotElement elem = sm.Data.Bars[i];
                 if (elem != null)
                     elemList.Add(elem);
             }
         }
-        int lastRelease = sm.chb.Surfaces.Last;
+        int lastRelease = sm.Data.Surfaces.Last;
         if (lastRelease > 0)
         {
             for (i = 1; i <= lastRelease; i++)
             {
-                SurfaceElement rel = sm.chb.Surfaces[i];
+                SurfaceElement rel = sm.Data.Surfaces[i];
                 if (rel != null)
                     relList.Add(rel);
             }
         }
-        int numSections = sm.chb.Sections.Last;
+        int numSections = sm.Data.Sections.Last;
         List<string>[] typesStr = new List<string>[numSections + 1];
         List<int>[] typesInt = new List<int>[numSections + 1];
         for (i = 1; i <= numSections; i++)
@@ -143,7 +143,7 @@ internal static class StructureModelUtils
             {
                 // Each group becomes one profile line. typesInt[j][k] is the dst value of that
                 // group, used as an index into Materials.
-                strData += str("BPRO LIBR CENT TPL NAME=") + sm.chb.Materials[typesInt[j][k]].Name + str(" AXIS=X,Y IDX=");
+                strData += str("BPRO LIBR CENT TPL NAME=") + sm.Data.Materials[typesInt[j][k]].Name + str(" AXIS=X,Y IDX=");
                 strData += l[k] + str("");
             }
         }
@@ -176,21 +176,21 @@ internal static class StructureModelUtils
     /// </summary>
     internal static AnalysisNode[] CountNodeUsage(StructureAnalysisModel sm)
     {
-        int lastNode = sm.chb.RobotNodes.Last;
+        int lastNode = sm.Data.RobotNodes.Last;
         AnalysisNode[] nodes = new AnalysisNode[lastNode + 1];
         for (int i = 0; i <= lastNode; i++)
         {
-            ROBOTNode nod = sm.chb.RobotNodes[i];
+            ROBOTNode nod = sm.Data.RobotNodes[i];
             if (nod != null)
             {
                 nodes[i] = new AnalysisNode(nod.ID, nod.ModelPoint);
                 nodes[i].Guid = nod.Guid;
             }
         }
-        int lastBar = sm.chb.Bars.Last;
+        int lastBar = sm.Data.Bars.Last;
         for (int i = 0; i <= lastBar; i++)
         {
-            StructElem bar = sm.chb.Bars[i];
+            StructElem bar = sm.Data.Bars[i];
             if (bar == null)
                 continue;
             // Every index in dwc is counted, so a node shared by three bar ends gets cqr 3.
@@ -221,32 +221,32 @@ internal static class StructureModelUtils
     internal static StructureAnalysisModel CloneConnectedModel(StructureAnalysisModel sm)
     {
         StructureAnalysisModel smNew = new StructureAnalysisModel();
-        int lastNode = sm.chb.RobotNodes.Last;
+        int lastNode = sm.Data.RobotNodes.Last;
         // The lists are sized to the source's Last so the node indexes in dwc can be looked up
         // directly in the new model.
-        smNew.chb.RobotNodes.resize(lastNode);
+        smNew.Data.RobotNodes.resize(lastNode);
         for (int i = 0; i <= lastNode; i++)
         {
-            ROBOTNode nod = sm.chb.RobotNodes[i];
+            ROBOTNode nod = sm.Data.RobotNodes[i];
             if ((nod != null) && (nod.crx()))
-                smNew.chb.AddRobotNode(nod);
+                smNew.Data.AddRobotNode(nod);
         }
-        int lastBar = sm.chb.Bars.Last;
-        smNew.chb.Bars.resize(lastBar);
+        int lastBar = sm.Data.Bars.Last;
+        smNew.Data.Bars.resize(lastBar);
         for (int i = 0; i <= lastBar; i++)
         {
-            RobotBar bar = sm.chb.Bars[i];
+            RobotBar bar = sm.Data.Bars[i];
             if ((bar != null) && (bar.crx()))
             {
-                smNew.chb.AddBar(bar);
+                smNew.Data.AddBar(bar);
                 int numNodes = bar.NodeIndices.GetUpperBound(0);
                 for (int j = 0; j <= numNodes; j++)
                 {
                     int ind = bar.NodeIndices[j];
                     // Only missing nodes are added, so a node shared by several bars is added
                     // once.
-                    if (smNew.chb.RobotNodes[ind] == null)
-                        smNew.chb.AddRobotNode(sm.chb.RobotNodes[ind]);
+                    if (smNew.Data.RobotNodes[ind] == null)
+                        smNew.Data.AddRobotNode(sm.Data.RobotNodes[ind]);
                 }
             }
         }
@@ -284,26 +284,26 @@ internal static class StructureModelUtils
                         {
                             RobotBar bElem = (RobotBar)elem;
                             bElem.Guid = ro.Id;
-                            newModel.chb.AddBar(bElem);
+                            newModel.Data.AddBar(bElem);
                             Curve c = ro.Geometry as Curve;
 
                             // A node taken from the first bar that mentions it keeps that bar's
                             // geometry. Later bars that share the index do not move it.
                             int nodeId = bElem.NodeIndices[0];
-                            if (newModel.chb.RobotNodes[nodeId] == null)
+                            if (newModel.Data.RobotNodes[nodeId] == null)
                             {
                                 // The start point is scaled by mScaleFromCAD, as in the other
                                 // branch, so both branches give nodes in the same units.
                                 Point3d pt = c.PointAtStart * mScaleFromCAD;
                                 ROBOTNode node = new ROBOTNode(nodeId, pt);
-                                newModel.chb.AddRobotNode(node);
+                                newModel.Data.AddRobotNode(node);
                             }
                             nodeId = bElem.NodeIndices[1];
-                            if (newModel.chb.RobotNodes[nodeId] == null)
+                            if (newModel.Data.RobotNodes[nodeId] == null)
                             {
                                 Point3d pt = c.PointAtEnd * mScaleFromCAD;
                                 ROBOTNode node = new ROBOTNode(nodeId, pt);
-                                newModel.chb.AddRobotNode(node);
+                                newModel.Data.AddRobotNode(node);
                             }
                         }
                     }
@@ -330,13 +330,13 @@ internal static class StructureModelUtils
                         {
                             if (rhObj.Geometry is Rhino.Geometry.Point point)
                                 node.ModelPoint = point.Location * mScaleFromCAD;
-                            newModel.chb.AddRobotNode(node);
+                            newModel.Data.AddRobotNode(node);
                         }
                         RobotBar bElem = RobotElement.Parse(str, sm);
                         if (bElem != null)
                         {
                             bElem.Guid = rhObj.Id;
-                            newModel.chb.AddBar(bElem);
+                            newModel.Data.AddBar(bElem);
                         }
                     }
                 }
@@ -412,13 +412,13 @@ internal static class StructureModelUtils
         }
         else
         {
-            maxNumId = sm.chb.RobotNodes.Last;
+            maxNumId = sm.Data.RobotNodes.Last;
             ggBasic.ni = NumberFormatInfo.CurrentInfo;
             // Walks node numbers 1..Last and writes only nodes whose drawing object still exists
             // and is visible. Positions come from the object, converted with mXformFromCAD.
             for (int i = 1; i <= maxNumId; i++)
             {
-                ROBOTNode nod = sm.chb.RobotNodes[i];
+                ROBOTNode nod = sm.Data.RobotNodes[i];
                 if (nod != null)
                 {
                     RhinoObject ro = rhinoDoc.Objects.Find(nod.Guid);
@@ -451,8 +451,8 @@ internal static class StructureModelUtils
     /// </summary>
     internal static Result ReportSectionUsage(StructureAnalysisModel sm)
     {
-        int nodeLast = sm.chb.RobotNodes.Last;
-        int barLast = sm.chb.Bars.Last;
+        int nodeLast = sm.Data.RobotNodes.Last;
+        int barLast = sm.Data.Bars.Last;
         StructList.SectionFlag[] nodeIds = new StructList.SectionFlag[nodeLast + 1];
         StructList.SectionFlag[] barIds = new StructList.SectionFlag[barLast + 1];
         string strResult = "";
@@ -605,11 +605,11 @@ internal static class StructureModelUtils
         Color vecCol = Color.FromArgb(0, 0, 255);
         double dFactor = GGRhino.mScaleToCAD;
         double dScale1 = 0;
-        int lastElem = sm.chb.Bars.Last;
+        int lastElem = sm.Data.Bars.Last;
         RhinoDoc doc = RhinoDoc.ActiveDoc;
         for (int i = 1; i <= lastElem; i++)
         {
-            RobotElement elm = sm.chb.Bars[i];
+            RobotElement elm = sm.Data.Bars[i];
             if (elm == null)
                 continue;
             RhinoObject ro = doc.Objects.Find(elm.Guid);

@@ -27,9 +27,9 @@ internal class AnalysisSettingsInput : GetObject
 		ScaleOption = new OptionDouble(massIn);
 		// Next free number is one past the last in use, but never below 1, so an empty model
 		// starts numbering at 1.
-		NodeNumberOption = new OptionInteger(Math.Max(analysis.chb.RobotNodes.Last + 1, 1));
-		BeamNumberOption = new OptionInteger(Math.Max(analysis.chb.Lines.Last + 1, 1));
-		PlateNumberOption = new OptionInteger(Math.Max(analysis.chb.Areas.Last + 1, 1));
+		NodeNumberOption = new OptionInteger(Math.Max(analysis.Data.RobotNodes.Last + 1, 1));
+		BeamNumberOption = new OptionInteger(Math.Max(analysis.Data.Lines.Last + 1, 1));
+		PlateNumberOption = new OptionInteger(Math.Max(analysis.Data.Areas.Last + 1, 1));
 		GroupNumberOption = new OptionInteger(1);
 		ColorOption = new OptionInteger(1);
 		PropertyNumberOption = new OptionInteger(1);

@@ -21,7 +21,7 @@ namespace ZenviNia.Tests
     /// </summary>
     public class GrasshopperJobTests
     {
-        static ModelData D => ggGHUtil.ActiveModel.chb;
+        static ModelData D => ggGHUtil.ActiveModel.Data;
         static GH_Component Node(double x, double y, double z) => Comp<ggCreateOrFindNode>(new Point3d(x, y, z));
         /// <summary>Wires several components' first outputs into one input (Licensed.Comp wires one).</summary>
         static T Wire<T>(T c, int input, params GH_Component[] ups) where T : GH_Component

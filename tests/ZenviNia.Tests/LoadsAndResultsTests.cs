@@ -76,7 +76,7 @@ namespace ZenviNia.Tests
                 Licensed.Solve(cs.ToArray());
                 var tree = (Grasshopper.Kernel.Data.GH_Structure<GH_String>)decompose.Params.Output[0].VolatileData;
                 var branches = Enumerable.Range(0, tree.Paths.Count).Select(i => tree.get_Branch(i).Select(s => s.Value).ToList()).ToList();
-                var m = ggGHUtil.ActiveModel.chb;
+                var m = ggGHUtil.ActiveModel.Data;
                 // nodes, sections, materials, thicknesses, bars, finite elements, lists, cases, combinations
                 Assert.Equal(9, branches.Count);
                 Assert.Equal(new[] { "S355" }, branches[2]);
@@ -100,9 +100,9 @@ namespace ZenviNia.Tests
                 var doc = Licensed.Solve(cs.ToArray());
                 for (int run = 0; run < 2; run++, doc.NewSolution(true))
                 {
-                    Assert.Equal(Enumerable.Range(1, 8), ggGHUtil.ActiveModel.chb.Surfaces.Select(s => s.ID));
+                    Assert.Equal(Enumerable.Range(1, 8), ggGHUtil.ActiveModel.Data.Surfaces.Select(s => s.ID));
                     Assert.Equal(2, app.Project.Structure.Storeys.Count);
-                    Assert.Equal(new[] { "Roof 1", "Ground 2" }, ggGHUtil.ActiveModel.chb.Stories.Where(s => s != null).Select(s => s.Name + " " + s.ID));
+                    Assert.Equal(new[] { "Roof 1", "Ground 2" }, ggGHUtil.ActiveModel.Data.Stories.Where(s => s != null).Select(s => s.Name + " " + s.ID));
                     Assert.Equal(Enumerable.Range(3, 8), app.Project.Structure.FiniteElems.Items.Keys);
                     Assert.Equal("2", Case(1).Records.Get(1).Objects.ToText()); // the model's panel 1 is Robot's 2
                     var stress = Result<ResultSet2dElementsPrincipalStress>(solve);

@@ -37,7 +37,7 @@ namespace ZenviNia.Tests
                 doc.AddObject(again, false);
                 doc.NewSolution(true);
                 Assert.Same(ggGHUtil.findSection("T300"), Licensed.One<GH_StructPropSec>(again).Value);
-                Assert.Equal(4, ggGHUtil.ActiveModel.chb.Sections.Count(s => s != null && !s.crp));
+                Assert.Equal(4, ggGHUtil.ActiveModel.Data.Sections.Count(s => s != null && !s.crp));
             }
         }
 
@@ -46,7 +46,7 @@ namespace ZenviNia.Tests
         {
             using (new Licensed())
             {
-                var d = ggGHUtil.ActiveModel.chb;
+                var d = ggGHUtil.ActiveModel.Data;
                 var material = Licensed.Comp<ggNominateMaterial>("C30/37", 1);
                 var numeric = Licensed.Comp<ggGenerateNumeric>("Explicit", "S355", 0.01, 1e-5, 2e-4, 1e-4);
                 var n1 = Licensed.Comp<ggCreateOrFindNode>(new Point3d(0, 0, 0));

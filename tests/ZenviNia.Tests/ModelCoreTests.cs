@@ -13,7 +13,7 @@ namespace ZenviNia.Tests
     public class ModelCoreTests : IDisposable
     {
         readonly Licensed licensed = new Licensed();
-        readonly ModelData data = ggGHUtil.ActiveModel.chb;
+        readonly ModelData data = ggGHUtil.ActiveModel.Data;
 
         public void Dispose() => licensed.Dispose();
 

@@ -148,7 +148,7 @@ namespace ZenviNia.Tests
                     ggGHUtil.createResultForces1d(new List<int> { 2 }, 2, new Results1DOption()),
                     ggGHUtil.createResult2dPanelPrincipalStress(1, 1, new Results2DOption()),
                     ggGHUtil.createResultPanelReduced(new List<int> { 1 }, 1, ResultPanelReduced.PanelResultReducedCutPosition.VERTICAL_MIDDLE),
-                    new ResultsExtractModalFreq((StructLoadCaseModal)ggGHUtil.ActiveModel.chb.LoadCases[3]),
+                    new ResultsExtractModalFreq((StructLoadCaseModal)ggGHUtil.ActiveModel.Data.LoadCases[3]),
                     ggGHUtil.createResultFootfall(new List<int> { 5 }, new List<int>(), 3),
                     ggGHUtil.createResultForce1d(new List<int> { 2 }, 2, true, false, false, false, false, false, new Results1DOption(true)),
                 };
@@ -224,8 +224,8 @@ namespace ZenviNia.Tests
                 Frame(true, Comp<ggSolve>(true, true));
                 var doc = Rhino.RhinoDoc.ActiveDoc = new Rhino.RhinoDoc();
                 Assert.True(Rhino.RhinoApp.RunScript("ggInterpretRobot _Enter", true));   // scripted: no file, default draw options
-                Assert.Equal(6, GGRhinoUtil.Instance.analysisModel.chb.RobotNodes.Last);
-                Assert.Equal(3, GGRhinoUtil.Instance.analysisModel.chb.Bars.Last);
+                Assert.Equal(6, GGRhinoUtil.Instance.analysisModel.Data.RobotNodes.Last);
+                Assert.Equal(3, GGRhinoUtil.Instance.analysisModel.Data.Bars.Last);
                 Assert.Equal(4, doc.Objects.Count(o => o.Geometry is Rhino.Geometry.Point));   // licensed: the bars' nodes only
                 Assert.Equal(3, doc.Objects.Count(o => o.Geometry is Curve));
             }

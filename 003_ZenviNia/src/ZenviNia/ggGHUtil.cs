@@ -134,7 +134,7 @@ namespace ZenviNia
             {
                 // An element ID that is not present yields Plane.Unset, so the result always has
                 // one plane per input ID, in the same order.
-                StructElem se = ActiveModel.chb.Bars[elements[i]];
+                StructElem se = ActiveModel.Data.Bars[elements[i]];
                 Plane tmp = Plane.Unset;
                 if (se != null) tmp = se.OrientationPlane();
                 pls.Add(tmp);
@@ -208,7 +208,7 @@ namespace ZenviNia
          public static List<StructObj> GetListElements(int id)
          {
              // An unknown list ID gives an empty list rather than null.
-             List<StructObj> objs = new List<StructObj>(); StructList li = ActiveModel.chb.Lists[id];
+             List<StructObj> objs = new List<StructObj>(); StructList li = ActiveModel.Data.Lists[id];
              if (li == null) return new List<StructObj>();
              return li.dqh();
          }
@@ -227,7 +227,7 @@ namespace ZenviNia
         /// <summary>
         /// Retrieve a Node from an index. Node will be extracted from active model if does not already exist.
         /// </summary>
-        public static StructNode RetrieveNode(int index) { return ActiveModel.chb.RobotNodes[index]; }
+        public static StructNode RetrieveNode(int index) { return ActiveModel.Data.RobotNodes[index]; }
 
         /// <summary>
         /// Converts the model within StructureAnalysisModel to a DatabaseIFC attaches it to the structureAnalysisModel and returns it.
@@ -291,7 +291,7 @@ namespace ZenviNia
                 return false;
             StructureAnalysisModel sam = append ? ActiveModel : new StructureAnalysisModel();
             // PointTolerance is set to 0.001 before the IFC data is extracted into the model.
-            sam.chb.PointTolerance = 0.001;
+            sam.Data.PointTolerance = 0.001;
             // Only a database whose context is an IfcProject can be converted. Anything else fails
             // with a log message.
             if (!(db.Context is ZenviNia.Ifc.IfcProject prj)) { log = "Source IFC not IfcProject"; return false; }
@@ -315,7 +315,7 @@ namespace ZenviNia
             string gs = "";
             // A non-independent bake works on a copy built from ActiveModel.
             StructureAnalysisModel sam = independent ? new StructureAnalysisModel() : new StructureAnalysisModel(ActiveModel);
-            sam.chb.PointTolerance = 0.001;
+            sam.Data.PointTolerance = 0.001;
             if (!(db.Context is ZenviNia.Ifc.IfcProject prj)) { log = "Source IFC not IfcProject"; return false; }
             bool imperial = false;
             ZenviNia.Ifc.IfcUnitAssignment units = db.Context.UnitsInContext;
@@ -373,7 +373,7 @@ namespace ZenviNia
         /// <param name="uuid">The unique identifier of the Rhino object to delete</param>
         public static void deleteRhinoStructureElement(Rhino.RhinoDoc doc, Guid uuid)
         {
-            ActiveModel.chb.DeleteRhinoObject(doc, uuid);
+            ActiveModel.Data.DeleteRhinoObject(doc, uuid);
         }
         #region Nodes
         /// <summary>
@@ -389,10 +389,10 @@ namespace ZenviNia
         {
             try
             {
-                ROBOTNode no = model.chb.RobotNodes[id];
+                ROBOTNode no = model.Data.RobotNodes[id];
                 if (no != null)
                 {
-                    model.chb.RemoveRobotNodeIfUnused(no);
+                    model.Data.RemoveRobotNodeIfUnused(no);
                 }
             }
             catch (Exception e)
@@ -408,7 +408,7 @@ namespace ZenviNia
         /// <returns>The duplicated Node</returns>
         public static IStructNode duplicateNode(IStructNode node)
         {
-            ROBOTNode rn = ActiveModel.chb.RobotNodes[node.ID];
+            ROBOTNode rn = ActiveModel.Data.RobotNodes[node.ID];
             if (rn == null)
                 return new ROBOTNode(node);
             return new ROBOTNode(rn);
@@ -429,13 +429,13 @@ namespace ZenviNia
             bool didb = ZenviNia.Structure.StructureModel.cha.cpv;
             if (!didb)
                 ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
-            ROBOTNode ret = ActiveModel.chb.RobotNodes[node.ID];
+            ROBOTNode ret = ActiveModel.Data.RobotNodes[node.ID];
             // A node not yet in the model is copied in first, so that the Guid returned belongs to
             // the model's instance.
             if (ret == null)
             {
                 ret = new ROBOTNode(node);
-                ActiveModel.chb.AddRobotNode(ret);
+                ActiveModel.Data.AddRobotNode(ret);
             }
             ret.Point = node.Point;
             ret.AddToDocument(rhinoDoc);
@@ -448,7 +448,7 @@ namespace ZenviNia
         /// </summary>
         public static IStructNode Node(int index)
         {
-            return ActiveModel.chb.RobotNodes[index];
+            return ActiveModel.Data.RobotNodes[index];
         }
 
         /// <summary>
@@ -464,7 +464,7 @@ namespace ZenviNia
                     int tmp = a;
                     // Each support is removed with false as the second argument. An exception
                     // stops the remaining IDs from being processed.
-                    ActiveModel.chb.Joints.Remove(tmp, false);
+                    ActiveModel.Data.Joints.Remove(tmp, false);
                 }
             }
             catch (Exception e)
@@ -480,7 +480,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Joints.Remove(id, false);
+                ActiveModel.Data.Joints.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -492,7 +492,7 @@ namespace ZenviNia
         /// </summary>
         public static IStructFiniteElement FE(int index)
         {
-            return ActiveModel.chb.Surfaces[index];
+            return ActiveModel.Data.Surfaces[index];
         }
         /// <summary>
         /// Allocate a Node in the active model  at point with properties specified in atts and location identifier loID
@@ -521,7 +521,7 @@ namespace ZenviNia
             if (tol < 0)
                 pointTol = -1;
             else if (Math.Abs(tol) > 1e-06) pointTol = tol * (scaleToSI ? ZenviNia.GGRhino.GGRhino.mScaleFromCAD : 1);
-            ROBOTNode no = SAM.chb.GetOrAddRobotNodeWithTolerance(pt2, ref lo, pointTol, out wasNew);
+            ROBOTNode no = SAM.Data.GetOrAddRobotNodeWithTolerance(pt2, ref lo, pointTol, out wasNew);
             // Reserved is incremented on every call, including when GetOrAddRobotNodeWithTolerance returns an existing node,
             // so each caller holds one reservation.
             no.Reserved++;
@@ -541,9 +541,9 @@ namespace ZenviNia
         {
             try
             {
-                StructNode node = ActiveModel.chb.StructNodes[id];
+                StructNode node = ActiveModel.Data.StructNodes[id];
                 if (node != null && node.BarIds.Count == 0 && node.ExtraIds.Count == 0)
-                    ActiveModel.chb.SetStructNodeEnabled(node, false);
+                    ActiveModel.Data.SetStructNodeEnabled(node, false);
             }
             catch (Exception e)
             {
@@ -559,7 +559,7 @@ namespace ZenviNia
             try
             {
                 if (node != null && node.BarIds.Count == 0 && node.ExtraIds.Count == 0)
-                    ActiveModel.chb.SetStructNodeEnabled(node, false);
+                    ActiveModel.Data.SetStructNodeEnabled(node, false);
             }
             catch (Exception e)
             {
@@ -573,7 +573,7 @@ namespace ZenviNia
         /// <returns>The duplicated Node</returns>
         public static IStructNode duplicatePoint(IStructNode node)
         {
-            StructNode point = ActiveModel.chb.StructNodes[node.ID];
+            StructNode point = ActiveModel.Data.StructNodes[node.ID];
             if (point == null)
                 return new StructNode(node);
             return new StructNode(point);
@@ -589,11 +589,11 @@ namespace ZenviNia
             // Unlike bakeNode, events are not suspended here; the saved state is only restored
             // afterwards.
             bool eventsNodesEnabled = GGRhinoUtil.Instance.eventWatcher.aoq();
-            StructNode ret = ActiveModel.chb.StructNodes[node.ID];
+            StructNode ret = ActiveModel.Data.StructNodes[node.ID];
             if (ret == null)
             {
                 ret = new StructNode(node);
-                ActiveModel.chb.AddStructNode(ret);
+                ActiveModel.Data.AddStructNode(ret);
             }
             ret.Point = node.Point;
             if (!ZenviNia.Structure.StructureModel.cha.cpv)
@@ -620,7 +620,7 @@ namespace ZenviNia
             pt2.Transform(GGRhino.GGRhino.mXformFromCAD);
             int lo = Math.Max(1, loID);
             bool wasNew = false;
-            StructNode no = ActiveModel.chb.GetOrAddStructNodeWithTolerance(pt2, ref lo, tol, out wasNew);
+            StructNode no = ActiveModel.Data.GetOrAddStructNodeWithTolerance(pt2, ref lo, tol, out wasNew);
             // atts is applied without a null check, unlike allocateNode.
             no.ApplyAttributes(atts);
             return no;
@@ -638,7 +638,7 @@ namespace ZenviNia
             double UL = GGRhino.GGRhino.alx();
             // The node IDs -1, -2 and -3 act as placeholders until the real end and orientation
             // nodes are set further down.
-            RobotBar sb = new RobotBar(ActiveModel.chb.Bars.NextIndex(Math.Max(1, atts.mLowID)), -1, -2, -3);
+            RobotBar sb = new RobotBar(ActiveModel.Data.Bars.NextIndex(Math.Max(1, atts.mLowID)), -1, -2, -3);
             sb.Guid = atts.mGlobalID;
             int i1 = nodeIDOne, id = nodeIDTwo, oi = nodeIDOrient;
             Point3d s = Point3d.Unset;
@@ -672,7 +672,7 @@ namespace ZenviNia
             {
                 // A given node ID is looked up directly and reserved. A missing node leaves node1
                 // null.
-                node1 = ActiveModel.chb.RobotNodes[i1];
+                node1 = ActiveModel.Data.RobotNodes[i1];
                 if (node1 != null)
                     node1.Reserved++;
             }
@@ -690,7 +690,7 @@ namespace ZenviNia
             }
             else
             {
-                node2 = ActiveModel.chb.RobotNodes[id];
+                node2 = ActiveModel.Data.RobotNodes[id];
                 if (node2 != null)
                     node2.Reserved++;
             }
@@ -719,7 +719,7 @@ namespace ZenviNia
             }
             // Both ends resolving to the same node is an error. Both reservations are undone
             // before throwing.
-            if (i1 == id) { StructNode sn = ActiveModel.chb.RobotNodes[i1]; string p = ""; if (sn != null) p = sn.ModelPoint.ToString(); node1.Reserved--;  node2.Reserved--;  throw new Exception("Duplicate Node IDs in allocateBeam --> " + i1.ToString() + " @ " + p); }
+            if (i1 == id) { StructNode sn = ActiveModel.Data.RobotNodes[i1]; string p = ""; if (sn != null) p = sn.ModelPoint.ToString(); node1.Reserved--;  node2.Reserved--;  throw new Exception("Duplicate Node IDs in allocateBeam --> " + i1.ToString() + " @ " + p); }
             sb.PropID = prop; sb.dwb = oi;
             // Offsets no longer than the model's cgu are ignored. When dwf already holds offsets,
             // new ones are added to the existing valid values.
@@ -749,7 +749,7 @@ namespace ZenviNia
                     sb.offset[1] = v2 + (sb.offset[1].IsValid ? sb.offset[1] : Vector3d.Zero);
             }
             sb.NodeIndices = new int[] { i1, id };
-            ActiveModel.chb.AddBar(sb);
+            ActiveModel.Data.AddBar(sb);
             // When an orientation point is given it is scaled to model units and sets the
             // orientation together with the angle. Otherwise only the roll angle is stored.
             if (ptOrient.IsValid)                    
@@ -766,7 +766,7 @@ namespace ZenviNia
         /// <returns>The duplicated Beam</returns>
         public static IStructBeam duplicateBeam(IStructBeam elem)
         {
-            RobotBar be = ActiveModel.chb.Bars[elem.ID];
+            RobotBar be = ActiveModel.Data.Bars[elem.ID];
             if (be == null)
                 return new RobotBar((IStructElement)elem);
             return new RobotBar(be);
@@ -779,7 +779,7 @@ namespace ZenviNia
             ValidateLicenseWithFallback();
             try
             {
-                ROBOTNode no = ActiveModel.chb.RobotNodes[node.ID];
+                ROBOTNode no = ActiveModel.Data.RobotNodes[node.ID];
                 Point3d pt = no.ModelPoint;
                 // The point is moved to CAD units, transformed there, and moved back, because
                 // xform is expressed in CAD units.
@@ -799,28 +799,28 @@ namespace ZenviNia
             ValidateLicenseWithFallback();
             try
             {
-                RobotBar be = ActiveModel.chb.Bars[id];
+                RobotBar be = ActiveModel.Data.Bars[id];
                 if (be == null) return null;
                 RobotBar newbe = new RobotBar(be);
                 // The copy takes a fresh ID at or above loId. A group of zero or less keeps the
                 // original group.
-                newbe.ID = ActiveModel.chb.Bars.NextIndex(loId);
+                newbe.ID = ActiveModel.Data.Bars.NextIndex(loId);
                 if (group > 0) newbe.nGroup = group;
                 ROBOTNode node;
-                node = ActiveModel.chb.RobotNodes[newbe.NodeIndices[0]];
+                node = ActiveModel.Data.RobotNodes[newbe.NodeIndices[0]];
                 if(node == null)
                     return null;
                 // Each end is replaced by a transformed copy of its node, so the original beam
                 // keeps its own nodes.
                 newbe.NodeIndices[0] = TransformNode(node, loNode, xform, tol).ID;
-                node = ActiveModel.chb.RobotNodes[newbe.NodeIndices[1]];
+                node = ActiveModel.Data.RobotNodes[newbe.NodeIndices[1]];
                 if (node == null)
                     return null;
                 newbe.NodeIndices[1] = TransformNode(node, loNode, xform, tol).ID;
-                ActiveModel.chb.AddBar(newbe);
+                ActiveModel.Data.AddBar(newbe);
                 if (newbe.dwb > 0)
                 {
-                    node = ActiveModel.chb.RobotNodes[newbe.dwb];
+                    node = ActiveModel.Data.RobotNodes[newbe.dwb];
                     newbe.dwb = TransformNode(node, loNode, xform, tol).ID;
                 }
                 else
@@ -848,29 +848,29 @@ namespace ZenviNia
         {
             bool eventsNodesEnabled = GGRhinoUtil.Instance.eventWatcher.aoq();
             GGRhinoUtil.Instance.eventWatcher.aoz();
-            RobotBar ret = ActiveModel.chb.Bars[elem.ID];
+            RobotBar ret = ActiveModel.Data.Bars[elem.ID];
             if (ret == null)
             {
                 ret = new RobotBar(elem);
-                ActiveModel.chb.AddBar(ret);
+                ActiveModel.Data.AddBar(ret);
             }
             if (!ZenviNia.Structure.StructureModel.cha.cpv)
                 ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
             // End nodes not yet synced with the document are baked first, so the element can be
             // drawn between them.
-            ROBOTNode n = ActiveModel.chb.RobotNodes[ret.NodeIndices[0]];
+            ROBOTNode n = ActiveModel.Data.RobotNodes[ret.NodeIndices[0]];
             if (n != null && !n.IsSynced)
                 bakeNode(rhinoDoc, n);
-            n = ActiveModel.chb.RobotNodes[ret.NodeIndices[1]];
+            n = ActiveModel.Data.RobotNodes[ret.NodeIndices[1]];
             if (n != null && !n.IsSynced)
                 bakeNode(rhinoDoc, n);
             ret.DrawObject(rhinoDoc, ZenviNia.Structure.StructureModel.cha.cpp.LayerIndex);
             if (ZenviNia.Structure.StructureModel.cgz.optDraw3D)
             {
-                if (ActiveModel.chb.Sections[ret.PropID] != null && !(ActiveModel.chb.Sections[ret.PropID] is RobotSect))
+                if (ActiveModel.Data.Sections[ret.PropID] != null && !(ActiveModel.Data.Sections[ret.PropID] is RobotSect))
                 {
-                    RobotSect sec = new RobotSect((StructPropSec)ActiveModel.chb.Sections[ret.PropID]);
-                    ActiveModel.chb.Sections.Add(sec);
+                    RobotSect sec = new RobotSect((StructPropSec)ActiveModel.Data.Sections[ret.PropID]);
+                    ActiveModel.Data.Sections.Add(sec);
                 }
                 ret.DrawElement(rhinoDoc);
             }
@@ -885,14 +885,14 @@ namespace ZenviNia
         {
             try
             {
-                RobotBar be = ActiveModel.chb.Bars[id];
+                RobotBar be = ActiveModel.Data.Bars[id];
                 List<int> nodes = new List<int>();
                 if (be != null)
                 {
                     // The node IDs are copied before the element is removed. Each node is then
                     // released as well.
                     nodes.AddRange(be.NodeIndices);
-                    ActiveModel.chb.RemoveBar(be, false);
+                    ActiveModel.Data.RemoveBar(be, false);
                 }
                 foreach (int i in nodes)
                     releaseNode(i);
@@ -916,7 +916,7 @@ namespace ZenviNia
                 int i1 = nodeIDOne, id = nodeIDTwo, oi = 0;
                 Point3d pt = Point3d.Unset;
                 // New nodes for the line start at the first free node ID at or above mLoNodeID.
-                int lo = ActiveModel.chb.RobotNodes.NextIndex(atts.mLoNodeID);
+                int lo = ActiveModel.Data.RobotNodes.NextIndex(atts.mLoNodeID);
                 double tol = ZenviNia.Structure.StructureModel.cgz.pointTol;
                 Vector3d v1 = Vector3d.Unset, v2 = Vector3d.Unset;
                 StructLine.LINETYPE type = StructLine.LINETYPE.LINE;
@@ -924,14 +924,14 @@ namespace ZenviNia
                 if (nodeIDOne <= 0 && nPt1 != Point3d.Unset)
                 {
                     Point3d pt2 = new Point3d(nPt1.X * UL, nPt1.Y * UL, nPt1.Z * UL);                    
-                    ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt2, ref lo, out b);
+                    ROBOTNode node = ActiveModel.Data.GetOrAddRobotNodeIndexed(pt2, ref lo, out b);
                     i1 = node.ID;                    
                     node.Reserved++;
                 }
                 if (nodeIDTwo <= 0 && nPt2 != Point3d.Unset)
                 {
                     Point3d pt2 = new Point3d(nPt2.X * UL, nPt2.Y * UL, nPt2.Z * UL);                    
-                    ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt2, ref lo, out b);
+                    ROBOTNode node = ActiveModel.Data.GetOrAddRobotNodeIndexed(pt2, ref lo, out b);
                     id = node.ID;                    
                     node.Reserved++;
                 }
@@ -942,26 +942,26 @@ namespace ZenviNia
                     Curve c = cl.DuplicateCurve();
                     c.Transform(GGRhino.GGRhino.mXformFromCAD);
                     PolylineCurve pc = c as PolylineCurve;
-                    ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(c.PointAtStart, ref lo, out b);
+                    ROBOTNode node = ActiveModel.Data.GetOrAddRobotNodeIndexed(c.PointAtStart, ref lo, out b);
                     i1 = node.ID;                    
                     node.Reserved++;
-                    node = ActiveModel.chb.GetOrAddRobotNodeIndexed(c.PointAtEnd, ref lo, out b);
+                    node = ActiveModel.Data.GetOrAddRobotNodeIndexed(c.PointAtEnd, ref lo, out b);
                     id = node.ID;                    
                     node.Reserved++;
                 }
                 // A line from a node to itself is not created.
                 if (i1 == id && oi == 0) return null;
                 if (oi == i1 || oi == id) return null;
-                StructNode s1 = ActiveModel.chb.RobotNodes[i1];
+                StructNode s1 = ActiveModel.Data.RobotNodes[i1];
                 // An existing line between the two nodes is returned instead of adding a
                 // duplicate.
                 StructLine st = s1.FindLine(id);
                 if (st != null)
                     return st;
-                lo = ActiveModel.chb.Lines.NextIndex(Math.Max(1, atts.mLoID));
+                lo = ActiveModel.Data.Lines.NextIndex(Math.Max(1, atts.mLoID));
                 st = new StructLine(lo);
                 st.Indices = new int[] { i1, id };
-                ActiveModel.chb.AddLine(st);
+                ActiveModel.Data.AddLine(st);
                 return st;
             }
             catch (Exception e)
@@ -978,7 +978,7 @@ namespace ZenviNia
         /// <returns>The duplicated Line</returns>
         public static IStructLine duplicateLine(IStructLine line)
         {
-            StructLine point = ActiveModel.chb.Lines[line.ID];
+            StructLine point = ActiveModel.Data.Lines[line.ID];
             if (point == null)
                 return new StructLine(line);
             return new StructLine(point);
@@ -992,20 +992,20 @@ namespace ZenviNia
         public static Guid bakeLine(RhinoDoc rhinoDoc, IStructLine elem)
         {
             bool eventsNodesEnabled = GGRhinoUtil.Instance.eventWatcher.aoq();
-            StructLine ret = ActiveModel.chb.Lines[elem.ID];
+            StructLine ret = ActiveModel.Data.Lines[elem.ID];
             if (ret == null)
             {
                 ret = new StructLine(elem);
-                ActiveModel.chb.AddLine(ret);
+                ActiveModel.Data.AddLine(ret);
             }
             if (!ZenviNia.Structure.StructureModel.cha.cpv)
                 ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
             ret.ceh(rhinoDoc);
             // Both end nodes are baked with the line, whether or not they are synced already.
-            ROBOTNode n = ActiveModel.chb.RobotNodes[ret.Indices[0]];
+            ROBOTNode n = ActiveModel.Data.RobotNodes[ret.Indices[0]];
             if (n != null)
                 bakeNode(rhinoDoc, n);            
-            n = ActiveModel.chb.RobotNodes[ret.Indices[1]];
+            n = ActiveModel.Data.RobotNodes[ret.Indices[1]];
             if (n != null)
                 bakeNode(rhinoDoc, n);
             GGRhinoUtil.Instance.eventWatcher.aol = eventsNodesEnabled;
@@ -1019,7 +1019,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.RemoveLine(id);
+                ActiveModel.Data.RemoveLine(id);
             }
             catch (Exception e)
             {
@@ -1040,9 +1040,9 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             // Storeys always take the first free ID from 1.
-            int z = ActiveModel.chb.Stories.NextIndex(1);
+            int z = ActiveModel.Data.Stories.NextIndex(1);
             BuildingStory bsty=new BuildingStory(z, name, elevation);
-            ActiveModel.chb.Stories.Add(bsty);
+            ActiveModel.Data.Stories.Add(bsty);
             return bsty;
         }
         /// <summary>
@@ -1053,7 +1053,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Stories.Remove(id, true);
+                ActiveModel.Data.Stories.Remove(id, true);
             }
             catch (Exception e)
             {
@@ -1071,18 +1071,18 @@ namespace ZenviNia
         public static Guid bakeFE(RhinoDoc rhinoDoc, IStructFiniteElement elem)
         {
             bool eventsNodesEnabled = GGRhinoUtil.Instance.eventWatcher.aoq();
-            SurfaceElement ret = ActiveModel.chb.Surfaces[elem.ID];
+            SurfaceElement ret = ActiveModel.Data.Surfaces[elem.ID];
             if (ret == null)
             {
                 ret = new SurfaceElement(elem);
-                ActiveModel.chb.AddSurface(ret);
+                ActiveModel.Data.AddSurface(ret);
             }
             if (!ZenviNia.Structure.StructureModel.cha.cpv)
                 ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
             ret.DrawObject(rhinoDoc, ZenviNia.Structure.StructureModel.cha.cpp.LayerIndex);
             for (int i = 0; i <= ret.NodeIndices.GetUpperBound(0); i++)
             {
-                ROBOTNode node = ActiveModel.chb.RobotNodes[ret.NodeIndices[i]];
+                ROBOTNode node = ActiveModel.Data.RobotNodes[ret.NodeIndices[i]];
                 if (node != null)
                     bakeNode(rhinoDoc, node);
             }
@@ -1094,7 +1094,7 @@ namespace ZenviNia
         public static List<IStructFiniteElement> MeshGenFE(string prop, Mesh mesh, double tol, out List<StructNode> nodes, bool triangulate)
         {
             Mesh reshapedFaces = new Mesh();
-            Struct2DProp prop2d = ActiveModel.chb.Profiles.establishByName(prop);
+            Struct2DProp prop2d = ActiveModel.Data.Profiles.establishByName(prop);
             StructElem.StructFiniteElemAtts atts = new StructElem.StructFiniteElemAtts(1, "", 1, Color.Empty, false, 1, (StructElementRelease[])null, (Vector3d[])null, tol, 0);
 
             return MeshGenFE(new List<int>() { prop2d.ID }, mesh, atts, out nodes, triangulate, null, null, null, out reshapedFaces);
@@ -1132,7 +1132,7 @@ namespace ZenviNia
             for (int i = 0; i < l; i++)
             {
                 Point3f p = mesh.Vertices[i];
-                ROBOTNode tmp = ActiveModel.chb.GetOrAddRobotNodeWithTolerance(new Point3d(p.X * scale, p.Y * scale, p.Z * scale), ref lowNode, coinctol, out wasNew);
+                ROBOTNode tmp = ActiveModel.Data.GetOrAddRobotNodeWithTolerance(new Point3d(p.X * scale, p.Y * scale, p.Z * scale), ref lowNode, coinctol, out wasNew);
                 tmp.Reserved++;
                 nodes.Add(tmp);
                 meshPts[i] = tmp.ID;
@@ -1245,14 +1245,14 @@ namespace ZenviNia
                     if (pt1 != Point3d.Unset)
                     {
                         Point3d pt = new Point3d(pt1.X * sf, pt1.Y * sf, pt1.Z * sf);
-                        ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
+                        ROBOTNode node = ActiveModel.Data.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
                         i1 = node.ID; node.Reserved++;
                         pt1 = node.ModelPoint;
                     }
                 }
                 else
                 {
-                    ROBOTNode node = ActiveModel.chb.RobotNodes[i1];
+                    ROBOTNode node = ActiveModel.Data.RobotNodes[i1];
                     if (node != null)
                         pt1 = node.ModelPoint;
                     else shared = false;
@@ -1262,14 +1262,14 @@ namespace ZenviNia
                     if (pt2 != Point3d.Unset)
                     {
                         Point3d pt = new Point3d(pt2.X * sf, pt2.Y * sf, pt2.Z * sf);
-                        ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
+                        ROBOTNode node = ActiveModel.Data.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
                         i2 = node.ID; node.Reserved++;
                         pt2 = node.ModelPoint;
                     }
                 }
                 else
                 {
-                    ROBOTNode node = ActiveModel.chb.RobotNodes[i2];
+                    ROBOTNode node = ActiveModel.Data.RobotNodes[i2];
                     if (node != null)
                         pt2 = node.ModelPoint;
                     else shared = false;
@@ -1279,14 +1279,14 @@ namespace ZenviNia
                     if (pt3 != Point3d.Unset)
                     {
                         Point3d pt = new Point3d(pt3.X * sf, pt3.Y * sf, pt3.Z * sf);
-                        ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
+                        ROBOTNode node = ActiveModel.Data.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
                         i3 = node.ID; node.Reserved++;
                         pt3 = node.ModelPoint;
                     }
                 }
                 else
                 {
-                    ROBOTNode node = ActiveModel.chb.RobotNodes[i3];
+                    ROBOTNode node = ActiveModel.Data.RobotNodes[i3];
                     if (node != null)
                         pt3 = node.ModelPoint;
                     else shared = false;
@@ -1296,14 +1296,14 @@ namespace ZenviNia
                     if (pt4 != Point3d.Unset)
                     {
                         Point3d pt = new Point3d(pt4.X * sf, pt4.Y * sf, pt4.Z * sf);
-                        ROBOTNode node = ActiveModel.chb.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
+                        ROBOTNode node = ActiveModel.Data.GetOrAddRobotNodeIndexed(pt, ref lowNode, out wasNew);
                         i4 = node.ID; node.Reserved++;
                         pt4 = node.ModelPoint;
                     }
                 }
                 else
                 {
-                    ROBOTNode node = ActiveModel.chb.RobotNodes[i4];
+                    ROBOTNode node = ActiveModel.Data.RobotNodes[i4];
                     if (node != null)
                         pt4 = node.ModelPoint;
                     else shared = false;
@@ -1317,7 +1317,7 @@ namespace ZenviNia
                     // A triangle with repeated nodes is rejected with null rather than stored as a
                     // degenerate element.
                     if (i1 == i2 || i1 == i3 || i2 == i3) return null;
-                    ActiveModel.chb.AddSurface(p2 = new SurfaceElement(ActiveModel.chb.Surfaces.NextIndex(lowElem), propID, new int[] { i1, i2, i3 }));
+                    ActiveModel.Data.AddSurface(p2 = new SurfaceElement(ActiveModel.Data.Surfaces.NextIndex(lowElem), propID, new int[] { i1, i2, i3 }));
                     if (orientNode != null)
                     {
                         p2.dwb = orientNode.ID;
@@ -1330,8 +1330,8 @@ namespace ZenviNia
                     p2.nGroup = atts.mGroup; p2.crp = atts.mDummy;
                 } else if (!triangulate)
                 {
-                    int i = ActiveModel.chb.Surfaces.NextIndex(lowElem);
-                    ActiveModel.chb.AddSurface(p2 = new SurfaceElement(i, propID, new int[] { i1, i2, i3, i4 }));
+                    int i = ActiveModel.Data.Surfaces.NextIndex(lowElem);
+                    ActiveModel.Data.AddSurface(p2 = new SurfaceElement(i, propID, new int[] { i1, i2, i3, i4 }));
                     if (orientNode != null)
                     {
                         p2.dwb = orientNode.ID;
@@ -1345,13 +1345,13 @@ namespace ZenviNia
                 }
                 else
                 {
-                    int iNew = ActiveModel.chb.Surfaces.NextIndex(lowElem);
+                    int iNew = ActiveModel.Data.Surfaces.NextIndex(lowElem);
                     // shared is false when a given node ID was not found in the model. Its
                     // coordinates are then unknown, so the quad is kept whole and no split is
                     // measured.
                     if (!shared)
                     {
-                        ActiveModel.chb.AddSurface(p2 = new SurfaceElement(iNew, propID, new int[] { i1, i2, i3, i4 }));
+                        ActiveModel.Data.AddSurface(p2 = new SurfaceElement(iNew, propID, new int[] { i1, i2, i3, i4 }));
                         if (orientNode != null)
                         {
                             p2.dwb = orientNode.ID;
@@ -1413,19 +1413,19 @@ namespace ZenviNia
                             // The search for the second triangle's ID starts at iNew + 1, because
                             // p2 has not yet been added under iNew and would otherwise be handed
                             // the same ID.
-                            int i = ActiveModel.chb.Surfaces.NextIndex(iNew + 1);
+                            int i = ActiveModel.Data.Surfaces.NextIndex(iNew + 1);
                             // The quad is split along its shorter diagonal. When 2-4 is shorter
                             // than 1-3 the triangles are (1,2,4) and (2,3,4); otherwise they are
                             // (1,2,3) and (3,4,1).
                             if (pt2.DistanceTo(pt4) < pt1.DistanceTo(pt3))
                             {
-                                ActiveModel.chb.AddSurface(p2 = new SurfaceElement(iNew, propID, new int[] { i1, i2, i4 }));
-                                ActiveModel.chb.AddSurface(pa = new SurfaceElement(i, propID, new int[] { i2, i3, i4 }));
+                                ActiveModel.Data.AddSurface(p2 = new SurfaceElement(iNew, propID, new int[] { i1, i2, i4 }));
+                                ActiveModel.Data.AddSurface(pa = new SurfaceElement(i, propID, new int[] { i2, i3, i4 }));
                             }
                             else
                             {
-                                ActiveModel.chb.AddSurface(p2 = new SurfaceElement(iNew, propID, new int[] { i1, i2, i3 }));
-                                ActiveModel.chb.AddSurface(pa = new SurfaceElement(i, propID, new int[] { i3, i4, i1 }));
+                                ActiveModel.Data.AddSurface(p2 = new SurfaceElement(iNew, propID, new int[] { i1, i2, i3 }));
+                                ActiveModel.Data.AddSurface(pa = new SurfaceElement(i, propID, new int[] { i3, i4, i1 }));
                             }
 
                             if (orientNode != null)
@@ -1444,7 +1444,7 @@ namespace ZenviNia
                         }
                         else
                         {
-                            ActiveModel.chb.AddSurface(p2 = new SurfaceElement(iNew, propID, new int[] { i1, i2, i3, i4 }));
+                            ActiveModel.Data.AddSurface(p2 = new SurfaceElement(iNew, propID, new int[] { i1, i2, i3, i4 }));
                         }
                     }
                     if (orientNode != null)
@@ -1470,7 +1470,7 @@ namespace ZenviNia
         /// <returns>The duplicated finite element</returns>
         public static IStructFiniteElement duplicateFE(IStructFiniteElement elem)
         {
-            SurfaceElement f = ActiveModel.chb.Surfaces[elem.ID];
+            SurfaceElement f = ActiveModel.Data.Surfaces[elem.ID];
             if (f == null)
                 return new SurfaceElement(elem);
             return new SurfaceElement(f);
@@ -1483,16 +1483,16 @@ namespace ZenviNia
         {
             try
             {
-                SurfaceElement fe = ActiveModel.chb.Surfaces[id];
+                SurfaceElement fe = ActiveModel.Data.Surfaces[id];
                 if (fe != null)
                 {
                     // The node IDs are copied before the element is removed. After the nodes are
                     // released, RemoveSurface is called again with true.
                     List<int> ids = fe.NodeIndices.ToList();
-                    ActiveModel.chb.RemoveSurface(fe, false);
+                    ActiveModel.Data.RemoveSurface(fe, false);
                     foreach (int i in ids)
                         releaseNode(i);
-                    ActiveModel.chb.RemoveSurface(fe, true);
+                    ActiveModel.Data.RemoveSurface(fe, true);
                 }
             }
             catch (Exception e)
@@ -1515,7 +1515,7 @@ namespace ZenviNia
             int nn = ids.Count;
             // An empty definition creates no list and returns null.
             if (nn == 0) return null;
-            int z = ActiveModel.chb.Lists.NextIndex(Math.Max(1, loiD));
+            int z = ActiveModel.Data.Lists.NextIndex(Math.Max(1, loiD));
             string n = name;
             // An empty name becomes "List" followed by the new ID.
             if (name == "")
@@ -1526,23 +1526,23 @@ namespace ZenviNia
             DelimitedStructList li = new DelimitedStructList(z, n, def, type);
             li.dqy();
             li.mColor = col;
-            ActiveModel.chb.Lists.Add(li);
+            ActiveModel.Data.Lists.Add(li);
             return li;
         }
 
         public static List<int> expandList(StructList list)
         {
             ValidateLicense();
-            return list.drf(ActiveModel.chb.Lists);
+            return list.drf(ActiveModel.Data.Lists);
         }
         public static void bakeList(int id)
         {
-            StructList li = ActiveModel.chb.Lists[id];
+            StructList li = ActiveModel.Data.Lists[id];
             if (li != null)
             {
                 // The list is stored again as a new StructList built from the same ID, name, type
                 // and definition, bound to the active model.
-                ActiveModel.chb.Lists.Add(new StructList(li.ID, li.Name, li.Type, li.dpy, ActiveModel));
+                ActiveModel.Data.Lists.Add(new StructList(li.ID, li.Name, li.Type, li.dpy, ActiveModel));
             }
         }
         /// <summary>
@@ -1553,7 +1553,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Lists.Remove(id, false);
+                ActiveModel.Data.Lists.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -1593,12 +1593,12 @@ namespace ZenviNia
             var loads = tal.CalculateTributaryLoads(loadings, cases, optLoadDir, projected, SIscale, tribAreaPerims, areas, tol);
             List<StructLoad> ret = new List<StructLoad>(loads.Count);
             // The new loads take consecutive IDs after the highest load ID now in use.
-            int iid = ActiveModel.chb.Loads.Last + 1;
+            int iid = ActiveModel.Data.Loads.Last + 1;
             for (int i = 0; i < loads.Count; i++)
             {
                 var oi = loads[i];
                 oi.ID = iid++;
-                ActiveModel.chb.Loads.Add(oi);
+                ActiveModel.Data.Loads.Add(oi);
                 ret.Add(oi);
             }
             // The perimeters come back in model units and are converted to CAD units in place,
@@ -1625,8 +1625,8 @@ namespace ZenviNia
             StructLoadCase lcNew = lc;
             // The case's own ID is used as the lower bound for the search, so a case with no ID
             // gets the first free one from 1.
-            lcNew.ID = ActiveModel.chb.LoadCases.NextIndex(Math.Max(lc.ID, 1));
-            ActiveModel.chb.LoadCases.Add(lc);
+            lcNew.ID = ActiveModel.Data.LoadCases.NextIndex(Math.Max(lc.ID, 1));
+            ActiveModel.Data.LoadCases.Add(lc);
 
             return lc.ID;
         }
@@ -1638,7 +1638,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.LoadCases.Remove(id, false);
+                ActiveModel.Data.LoadCases.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -1655,16 +1655,16 @@ namespace ZenviNia
         /// <returns>The Load Case Combination object</returns>
         public static StructLoadCaseCombination allocateCaseCombination(int loID, string name, StructLoadCaseCombination.Type type, List<int> cases, List<double> factors)
         {
-            int iid = ActiveModel.chb.LoadCaseCombinations.NextIndex(Math.Max(1, loID));
+            int iid = ActiveModel.Data.LoadCaseCombinations.NextIndex(Math.Max(1, loID));
             // A combination shares its ID with a load case. If that ID is already taken by a case,
             // the next free case ID is used instead.
-            if (ActiveModel.chb.LoadCases[iid] != null)
-                iid = ActiveModel.chb.LoadCases.NextIndex(iid);
+            if (ActiveModel.Data.LoadCases[iid] != null)
+                iid = ActiveModel.Data.LoadCases.NextIndex(iid);
             // A placeholder accidental case named "Auto" is stored under the combination's ID and
             // flagged with crp.
-            ActiveModel.chb.LoadCases[iid] = new StructLoadCase(iid, "Auto", StructLoadCase.TYPE.ACCIDENTAL, false); ActiveModel.chb.LoadCases[iid].crp = true;
+            ActiveModel.Data.LoadCases[iid] = new StructLoadCase(iid, "Auto", StructLoadCase.TYPE.ACCIDENTAL, false); ActiveModel.Data.LoadCases[iid].crp = true;
             StructLoadCaseCombination lc2 = new StructLoadCaseCombination(iid, name, type, cases, factors);
-            ActiveModel.chb.LoadCaseCombinations.Add(lc2);
+            ActiveModel.Data.LoadCaseCombinations.Add(lc2);
             return lc2;
         }
         /// <summary>
@@ -1677,8 +1677,8 @@ namespace ZenviNia
             {
                 // The combination and its placeholder case are removed together, because they
                 // share the ID.
-                ActiveModel.chb.LoadCaseCombinations.Remove(id, false);
-                ActiveModel.chb.LoadCases.Remove(id, false);
+                ActiveModel.Data.LoadCaseCombinations.Remove(id, false);
+                ActiveModel.Data.LoadCases.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -1687,7 +1687,7 @@ namespace ZenviNia
         }
         #region clear removeLists
         /// <summary>Resets the active model in this component</summary>
-        public static void resetDatabase() { ActiveModel.chb.ResetArrays(false); }
+        public static void resetDatabase() { ActiveModel.Data.ResetArrays(false); }
         /// <summary>
         /// Clears the given loads from the active model in this component
         /// </summary>
@@ -1700,7 +1700,7 @@ namespace ZenviNia
                 foreach (int i in existing)
                 {
                     int tmp = i;
-                    ActiveModel.chb.Loads.Remove(tmp, false);
+                    ActiveModel.Data.Loads.Remove(tmp, false);
                 }
             }
             catch (Exception e)
@@ -1717,11 +1717,11 @@ namespace ZenviNia
         /// <returns>The section object</returns>
         public static RobotSect findSection(string name)
         {
-            return ActiveModel.chb.Sections.getByName(name);
+            return ActiveModel.Data.Sections.getByName(name);
         }
         public static StructMaterial findMaterial(string name)
         {
-            return ActiveModel.chb.Materials.getByName(name);
+            return ActiveModel.Data.Materials.getByName(name);
         }
 
         public static RobotSect allocateSection(StructBaseProperties profile, string name, StructMaterial material, StructPropSec.Parameters prms)
@@ -1735,19 +1735,19 @@ namespace ZenviNia
                 StructBaseProperties p3 = StructBaseProperties.Parse(name);
                 if (p3 != null) name = p3.Title;
             }
-            int iid = ActiveModel.chb.Sections.NextIndex(prms.dfs);
+            int iid = ActiveModel.Data.Sections.NextIndex(prms.dfs);
             RobotSect rs = new RobotSect(iid, name, material);
             StructBaseProperties prof = profile;
             // A given profile is stored as it is. Only a null profile goes through dfl, which can
             // fail and return null.
             if (prof != null )
             { rs.dea = prof;
-                ActiveModel.chb.Sections.Add(rs);
+                ActiveModel.Data.Sections.Add(rs);
                 return rs;
             }
             if (rs.dfl(profile, name, 1.0))
             {
-                ActiveModel.chb.Sections.Add(rs);
+                ActiveModel.Data.Sections.Add(rs);
                 return rs;
             }
             return null;
@@ -1756,7 +1756,7 @@ namespace ZenviNia
         public static RobotSect allocateSection(string profile, string name, StructMaterial material, StructPropSec.Parameters prms)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Sections.NextIndex(prms.dfs);
+            int iid = ActiveModel.Data.Sections.NextIndex(prms.dfs);
             StructBaseProperties type = null;
             
                 // An empty profile string builds the properties from the name. Otherwise the
@@ -1785,14 +1785,14 @@ namespace ZenviNia
             var ps = new RobotSect(iid, name, material);
             ps.dea = type; ps.dei = false;
             ps.dej = name;
-            ActiveModel.chb.Sections.Add(ps);
+            ActiveModel.Data.Sections.Add(ps);
             return ps;
         }
 
         public static RobotSect allocateSection(GeometryBase profile, string name, StructMaterial material, StructPropSec.Parameters prms)
         {
             ValidateLicenseWithFallback();
-            int iid = ActiveModel.chb.Sections.NextIndex(prms.dfs);
+            int iid = ActiveModel.Data.Sections.NextIndex(prms.dfs);
             RobotSect ps = new RobotSect(iid, name, material);
             GeometryBase g = profile.Duplicate();
             double tol = prms.dfx;
@@ -1806,7 +1806,7 @@ namespace ZenviNia
             if (ps.dfm(g, tol, angTol))
             {
                 ps.dea.mIsCatalogue = true;
-                ActiveModel.chb.Sections.Add(ps);
+                ActiveModel.Data.Sections.Add(ps);
                 return ps;
             }
             return null;
@@ -1819,16 +1819,16 @@ namespace ZenviNia
         {
             try
             {
-                int iid = id, z = ActiveModel.chb.Sections.Last;
+                int iid = id, z = ActiveModel.Data.Sections.Last;
                 // Section IDs are 1-based. The section with the highest ID is removed outright.
                 // Any other ID is overwritten by a placeholder flagged with crp, so that the other
                 // IDs stay in place.
                 if (iid == z)
-                    ActiveModel.chb.Sections.RemoveAt(id - 1);
+                    ActiveModel.Data.Sections.RemoveAt(id - 1);
                 else
                 {
                     RobotSect ps = new RobotSect(id); ps.crp = true;
-                    ActiveModel.chb.Sections.Add(ps);
+                    ActiveModel.Data.Sections.Add(ps);
                 }
             }
             catch (Exception e)
@@ -1848,13 +1848,13 @@ namespace ZenviNia
                 for (int j = 0; j < ids.Count; j++)
                 {
                     int id = ids[j];
-                    int iid = id, z = ActiveModel.chb.Sections.Last;
+                    int iid = id, z = ActiveModel.Data.Sections.Last;
                     if (iid == z)
-                        ActiveModel.chb.Sections.RemoveAt(id - 1);
+                        ActiveModel.Data.Sections.RemoveAt(id - 1);
                     else
                     {
                         RobotSect ps = new RobotSect(id); ps.crp = true;
-                        ActiveModel.chb.Sections.Add(ps);
+                        ActiveModel.Data.Sections.Add(ps);
                     }
                 }
             }
@@ -1875,9 +1875,9 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, StructSpringMatrix matrix, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.NextIndex(loid);
+            int iid = ActiveModel.Data.Springs.NextIndex(loid);
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "SID" + iid.ToString() : name, col, axis, matrix, damping);
-            ActiveModel.chb.Springs.Add(sp);
+            ActiveModel.Data.Springs.Add(sp);
             return sp;
         }
         /// <summary>
@@ -1890,9 +1890,9 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, double posLockUP, double negLockUp, double stiffness, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.NextIndex(loid);
+            int iid = ActiveModel.Data.Springs.NextIndex(loid);
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "LID" + iid.ToString() : name, col, axis, StructPropSpring.TYPE.LOCKUP, posLockUP, negLockUp, stiffness, damping);
-            ActiveModel.chb.Springs.Add(sp);
+            ActiveModel.Data.Springs.Add(sp);
             return sp;
         }
         /// <summary>
@@ -1905,9 +1905,9 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, StructPropSpring.AXIALTYPE type, double stiffness, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.NextIndex(loid); StructPropSpring.TYPE t = type == StructPropSpring.AXIALTYPE.TENSION ? StructPropSpring.TYPE.AXIAL_GAP_TENSION : type == StructPropSpring.AXIALTYPE.COMPRESSION ? StructPropSpring.TYPE.AXIAL_GAP_COMPRESSION : StructPropSpring.TYPE.AXIAL;
+            int iid = ActiveModel.Data.Springs.NextIndex(loid); StructPropSpring.TYPE t = type == StructPropSpring.AXIALTYPE.TENSION ? StructPropSpring.TYPE.AXIAL_GAP_TENSION : type == StructPropSpring.AXIALTYPE.COMPRESSION ? StructPropSpring.TYPE.AXIAL_GAP_COMPRESSION : StructPropSpring.TYPE.AXIAL;
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "TCSID" + iid.ToString() : name, col, axis, t, stiffness, damping);
-            ActiveModel.chb.Springs.Add(sp);
+            ActiveModel.Data.Springs.Add(sp);
             return sp;
         }
         /// <summary>
@@ -1924,9 +1924,9 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, bool translational, double x, double y, double z, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.NextIndex(loid);
+            int iid = ActiveModel.Data.Springs.NextIndex(loid);
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "SPID" + iid.ToString() : name, col, axis, translational, 0, x, 0, y, 0, z, damping);
-            ActiveModel.chb.Springs.Add(sp);
+            ActiveModel.Data.Springs.Add(sp);
             return sp;
         }
 
@@ -1940,9 +1940,9 @@ namespace ZenviNia
         public static StructObj allocateSpringPropGeneral(int loid, string name, System.Drawing.Color col, int axis, double x, double y, double z, double xx, double yy, double zz, double damping)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Springs.NextIndex(loid);
+            int iid = ActiveModel.Data.Springs.NextIndex(loid);
             StructPropSpring sp = new StructPropSpring(iid, string.IsNullOrEmpty(name) ? "GSID" + iid.ToString() : name, col, axis, StructPropSpring.TYPE.GENERAL, x, 0, y, 0, z, 0, xx, 0, yy, 0, zz, 0, damping);
-            ActiveModel.chb.Springs.Add(sp);
+            ActiveModel.Data.Springs.Add(sp);
             return sp;
         }
 
@@ -1957,9 +1957,9 @@ namespace ZenviNia
             StructPropSpring sp = spring;
             // A spring with no ID gets the first free one from 1. The passed object itself is
             // stored and returned.
-            int iid = ActiveModel.chb.Springs.NextIndex(Math.Max(1, spring.ID));  
+            int iid = ActiveModel.Data.Springs.NextIndex(Math.Max(1, spring.ID));  
             sp.ID = iid;
-            ActiveModel.chb.Springs.Add(spring);
+            ActiveModel.Data.Springs.Add(spring);
             return spring;
         }
         
@@ -1969,7 +1969,7 @@ namespace ZenviNia
         public static void releaseSpringProperty(int id)
         {
             try {
-                ActiveModel.chb.Springs.Remove(id, false);
+                ActiveModel.Data.Springs.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -1989,9 +1989,9 @@ namespace ZenviNia
             StructMaterial sn = sm;
             int iid2 = sm.ID;
             // Only an ID of zero gets a new ID. Any other ID is kept as given.
-            if (iid2 == 0) sn.ID = ActiveModel.chb.Materials.NextIndex(1);
+            if (iid2 == 0) sn.ID = ActiveModel.Data.Materials.NextIndex(1);
             // A referenced material is marked EXTERNAL after it is added.
-            ActiveModel.chb.Materials.Add(sm); if (isReference) sm.Status = StructObj.STATUS.EXTERNAL;
+            ActiveModel.Data.Materials.Add(sm); if (isReference) sm.Status = StructObj.STATUS.EXTERNAL;
             return sm.ID;
         }
         /// <summary>
@@ -2002,7 +2002,7 @@ namespace ZenviNia
         {
 
             try {
-                ActiveModel.chb.Materials.Remove(id, false);}
+                ActiveModel.Data.Materials.Remove(id, false);}
             catch (Exception e){ ggBasic.printMessage("Failed releaseMaterial Point " + id.ToString() + ": " + e.Message + ": " + e.StackTrace);}
         }
         #endregion
@@ -2016,9 +2016,9 @@ namespace ZenviNia
         public static int allocate2dProp(Struct2DProp p, int loID)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Profiles.NextIndex(loID);
+            int iid = ActiveModel.Data.Profiles.NextIndex(loID);
             p.ID = iid;
-            ActiveModel.chb.Profiles.Add(p);
+            ActiveModel.Data.Profiles.Add(p);
             return iid;
         }
         /// <summary>
@@ -2031,8 +2031,8 @@ namespace ZenviNia
             int iid = p.ID;
             // A zero ID gets the first free ID; a non-zero ID is kept.
             if(iid == 0)
-                p.ID = ActiveModel.chb.Profiles.NextIndex(1);
-            ActiveModel.chb.Profiles.Add(p);
+                p.ID = ActiveModel.Data.Profiles.NextIndex(1);
+            ActiveModel.Data.Profiles.Add(p);
         }
         /// <summary>
         /// Allocate a 2D property.
@@ -2041,10 +2041,10 @@ namespace ZenviNia
         public static Struct2DProp allocate2dPropByRef(string name)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Profiles.NextIndex(1);
+            int iid = ActiveModel.Data.Profiles.NextIndex(1);
             // A property allocated by reference is marked EXTERNAL.
             var prop = new Struct2DProp(iid, name); prop.Status = StructObj.STATUS.EXTERNAL;
-            ActiveModel.chb.Profiles.Add(prop);
+            ActiveModel.Data.Profiles.Add(prop);
             return prop;
         }
         /// <summary>
@@ -2055,7 +2055,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Profiles.Remove(id, false);
+                ActiveModel.Data.Profiles.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -2067,35 +2067,35 @@ namespace ZenviNia
         public static StructLoad allocateLoadGravity(string elems, StructLoadCase lc, Vector3d grav)
         {
             StructLoad sload = new StructLoadGravity(elems, lc.ID, grav);
-            int z = ActiveModel.chb.Loads.NextIndex(1);
+            int z = ActiveModel.Data.Loads.NextIndex(1);
             sload.ID = z;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static List<StructLoadNode> allocateLoadNode(IStructNode node, StructLoadCase lc, Vector3d dir, Vector3d moment, string name = "")
         {
             ValidateLicense();
             List<StructLoadNode> ld = new List<StructLoadNode>();
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
 
             StructLoadNode sl = new StructLoadNode(node.ID, lc.ID, 0, dir, moment);
             sl.ID = iid;
             ld.Add(sl);
-            ActiveModel.chb.Loads.Add(sl);
+            ActiveModel.Data.Loads.Add(sl);
             return ld;
         }
         public static List<StructLoadNode> allocateLoadNode(StructList nodes, StructLoadCase lc, Vector3d dir, Vector3d moment, string name = "")
         {
             ValidateLicense();
             List<StructLoadNode> ld = new List<StructLoadNode>();
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
 
             StructLoadNode sl = new StructLoadNode(nodes.Def, lc.ID, 0, dir, moment);
             sl.ID = iid;
             ld.Add(sl);
-            ActiveModel.chb.Loads.Add(sl);
+            ActiveModel.Data.Loads.Add(sl);
             // This result is not stored anywhere.
-            iid = ActiveModel.chb.Loads.NextIndex(iid);
+            iid = ActiveModel.Data.Loads.NextIndex(iid);
 
             return ld;
         }
@@ -2104,9 +2104,9 @@ namespace ZenviNia
         {
             StructLoad sload = new StructLoad2DFace(panel, lc.ID, local, proj, val);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             sl.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         
@@ -2121,10 +2121,10 @@ namespace ZenviNia
             // The list is rebuilt from its ID, name, type and definition, then expanded against
             // the model's lists into panel IDs.
             StructList pan = new StructList(panels.ID, panels.Name, panels.Type, panels.Def);
-            List<int> pids = pan.drf(ActiveModel.chb.Lists);
+            List<int> pids = pan.drf(ActiveModel.Data.Lists);
             StructLoad sload = new StructLoad2DFace(pids, lc.ID, local, proj, val);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static List<StructLoad> allocateLoadNodeDisplacement(StructList nodes, StructLoadCase lc, Vector3d dir, Vector3d rot)
@@ -2133,10 +2133,10 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             List<StructLoad> load = new List<StructLoad>();
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             StructLoadNodeDisp sload = new StructLoadNodeDisp(nodes.Def, lc.ID, dir, rot);
             sload.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             load.Add(sload);
             return load;
         }
@@ -2148,8 +2148,8 @@ namespace ZenviNia
             List<StructLoad> load = new List<StructLoad>();
             int iid = node.ID;
             StructLoadNodeDisp sload = new StructLoadNodeDisp(iid.ToString(), lc.ID, dir, rot);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             load.Add(sload);
             return load;
         }
@@ -2159,8 +2159,8 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             StructLoad sload = new StructLoadFlagged(StringTable.qtp(21492) + elems.Name + StringTable.qtp(21492), lc.ID, load, absolute);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamDilation(IStructBeam beam, StructLoadCase lc, double load, bool absolute)
@@ -2169,8 +2169,8 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             StructLoad sload = new StructLoadFlagged(beam.ID.ToString(), lc.ID, load, absolute);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPrestress(StructList elems, StructLoadCase lc, double load)
@@ -2178,17 +2178,17 @@ namespace ZenviNia
             ValidateLicense();
             StructLoad sload = new StructLoadBeamPrestress(StringTable.qtp(21076) + elems.Name + StringTable.qtp(21076), lc.ID, load);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             sl.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPrestress(IStructBeam beam, StructLoadCase lc, double load)
         {
             ValidateLicense();
             int iid = beam.ID; StructLoad sload = new StructLoadBeamPrestress(iid.ToString(), lc.ID, load);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamStrain(StructList elems, StructLoadCase lc, double load)
@@ -2196,17 +2196,17 @@ namespace ZenviNia
             ValidateLicense();
             StructLoad sload = new StructLoadBeamStrain(StringTable.qtp(21085) + elems.Name + StringTable.qtp(21085), lc.ID, load);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             sl.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamStrain(IStructBeam beam, StructLoadCase lc, double load)
         {
             ValidateLicense();
             int iid = beam.ID; StructLoad sload = new StructLoadBeamStrain(iid.ToString(), lc.ID, load);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static string solve(bool bake, StructureAnalysisModel.BakeOptions options, List<ResultsExtract> extractResults, List<List<object>> results)
@@ -2260,7 +2260,7 @@ namespace ZenviNia
             
                 try
                 {
-                    int i0 = ActiveModel.chb.SurfaceLoads.NextIndex(1);
+                    int i0 = ActiveModel.Data.SurfaceLoads.NextIndex(1);
                     Polyline p = new Polyline(pl);
                     p.Transform(GGRhino.GGRhino.mXformFromCAD);
                     Line line = new Line(axis.From, axis.To);
@@ -2268,7 +2268,7 @@ namespace ZenviNia
                     StructLathe geo = new StructLathe(i0, p, ang, line, prop, divs);
                 // The stored revolve keeps model units. Only the surface handed back through srf
                 // is converted to CAD units.
-                ActiveModel.chb.SurfaceLoads.Add(geo);                
+                ActiveModel.Data.SurfaceLoads.Add(geo);                
                 if (geo.Surface != null)
                 {
                     srf = (Surface)(geo.Surface.Duplicate()); srf.Transform(GGRhino.GGRhino.mXformToCAD);
@@ -2289,7 +2289,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.SurfaceLoads.Remove(id,true);
+                ActiveModel.Data.SurfaceLoads.Remove(id,true);
             }
             catch (Exception e)
             {
@@ -2299,16 +2299,16 @@ namespace ZenviNia
         public static RobotLinearRelease createLinearRelease(string name)
         {
             // A name already in use returns null and keeps the existing release.
-            if (ActiveModel.chb.LinearReleases.ContainsKey(name))
+            if (ActiveModel.Data.LinearReleases.ContainsKey(name))
                 return null;
             RobotLinearRelease lr = new RobotLinearRelease(name);
-            ActiveModel.chb.LinearReleases[name] = lr;
+            ActiveModel.Data.LinearReleases[name] = lr;
             return lr;            
         }
         public static bool releaseLinearRelease(string name)
         {
             try{
-                return ActiveModel.chb.LinearReleases.Remove(name);}
+                return ActiveModel.Data.LinearReleases.Remove(name);}
             catch (Exception e){            ggBasic.printMessage("Failed release linear release " + name + ": " + e.Message + ": " + e.StackTrace);            }
             return false;
         }
@@ -2317,13 +2317,13 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Panels.NextIndex(1);
+            int iid = ActiveModel.Data.Panels.NextIndex(1);
             Polyline p = new Polyline(pl);
             // The outline is closed before the panel is built.
             if (!p.IsClosed) p.Add(p[0]);
             RobotPanel ret = new RobotPanel(iid, p, voids, ld, xAxis, ActiveModel);
 
-            ActiveModel.chb.Panels.Add(ret);
+            ActiveModel.Data.Panels.Add(ret);
 
             List<Point3d> pts = new List<Point3d>(p.Count);
             for (int i = 0; i < p.Count; i++)
@@ -2388,7 +2388,7 @@ namespace ZenviNia
             ValidateLicense();
             try
             {             
-            int iid=ActiveModel.chb.Panels.NextIndex(1);
+            int iid=ActiveModel.Data.Panels.NextIndex(1);
             double us = ZenviNia.GGRhino.GGRhino.mScaleFromCAD;
             double tol = 0.00001;
             Polyline p = new Polyline();
@@ -2410,7 +2410,7 @@ namespace ZenviNia
             }
 
                 RobotPanel pan = new RobotPanel(iid, p, lpt,prop, type, edgeRestraints, edgeReleases, panelSupport, ActiveModel, xAxis, mps);
-                ActiveModel.chb.Panels.Add(pan);
+                ActiveModel.Data.Panels.Add(pan);
                 if (lpt.Count == 0 && p.Count < 5)
                 {
 
@@ -2459,16 +2459,16 @@ namespace ZenviNia
         {
             Mesh reshapedFaces = new Mesh();
             List<StructNode> outNodes = new List<StructNode>();
-            Struct2DProp prop2d = ActiveModel.chb.Profiles.establishByName(prop);
+            Struct2DProp prop2d = ActiveModel.Data.Profiles.establishByName(prop);
             StructElem.StructFiniteElemAtts atts = new StructElem.StructFiniteElemAtts();
             atts.mCoincTol = tol;
             List<IStructFiniteElement> finElems = MeshGenFE(new List<int>() { prop2d.ID }, m, atts, out outNodes, triangulate, new List<Vector3d>(), new List<double>(), null, out reshapedFaces);
-            int iid = ActiveModel.chb.Panels.NextIndex(1);
+            int iid = ActiveModel.Data.Panels.NextIndex(1);
             // Rejected faces (null) are skipped; the cast assumes every other element is a SurfaceElement.
             List<SurfaceElement> pans = finElems.Where(p => p != null).ToList().ConvertAll(p => (SurfaceElement)p);
             for (int i = 0; i < pans.Count; i++) pans[i].LocalIndex = iid;
             RobotPanel pan = new RobotPanel(iid, pans, prop, type, ActiveModel);
-            ActiveModel.chb.Panels.Add(pan);
+            ActiveModel.Data.Panels.Add(pan);
             return pan;
         }
         /// <summary>
@@ -2479,12 +2479,12 @@ namespace ZenviNia
         {
             try
             {
-                RobotPanel p = ActiveModel.chb.Panels[id];
+                RobotPanel p = ActiveModel.Data.Panels[id];
                 {
                     // The panel's finite elements, and through them their nodes, are released
                     // before the panel itself.
                     if (p != null) for (int i = 0; i < p.ElementIds.Count; i++) releaseFE(p.ElementIds[i]);
-                    ActiveModel.chb.Panels.Remove(id, true);
+                    ActiveModel.Data.Panels.Remove(id, true);
                 }
             }
             catch (Exception e)
@@ -2505,9 +2505,9 @@ namespace ZenviNia
                 if (!br.Faces[q].IsPlanar(tol))  throw new Exception("Only planar faced solids supported");  
             for (int q = 0; q < br.Edges.Count; q++)
                 if (!br.Edges[q].IsLinear(tol)) linEdges = false;
-            int iid = ActiveModel.chb.ListItems.NextIndex(1);
+            int iid = ActiveModel.Data.ListItems.NextIndex(1);
             BrepSolidObject ret=new BrepSolidObject(iid, br, prop);
-            ActiveModel.chb.ListItems.Add(ret);
+            ActiveModel.Data.ListItems.Add(ret);
             return ret;
         }
         /// <summary>
@@ -2518,7 +2518,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.ListItems.Remove(id, true);
+                ActiveModel.Data.ListItems.Remove(id, true);
             }
             catch (Exception e)
             {
@@ -2531,9 +2531,9 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
           
-            int iid = ActiveModel.chb.Connections.NextIndex(1);
+            int iid = ActiveModel.Data.Connections.NextIndex(1);
             StructBeamGroup ret = new StructBeamGroup(iid,name,mat,elems,family,profiles);
-            ActiveModel.chb.Connections.Add(ret);
+            ActiveModel.Data.Connections.Add(ret);
             return ret;
         }
         /// <summary>
@@ -2544,7 +2544,7 @@ namespace ZenviNia
         {
             try
             {
-                ActiveModel.chb.Connections.Remove(id, true);
+                ActiveModel.Data.Connections.Remove(id, true);
             }
             catch (Exception e)
             {
@@ -2559,21 +2559,21 @@ namespace ZenviNia
             StructElem.StructFiniteElemAtts atts = new StructElem.StructFiniteElemAtts();
             atts.mCoincTol = tol; atts.mLowNodeID = lowNodeID; atts.mLowID = lowElemID;
             List<IStructFiniteElement> finElems = MeshGenFE(proplist, mesh, atts, out outNodes, triangulate, null, null, null, out reshapedFaces);
-            int iid = ActiveModel.chb.Panels.NextIndex(1);
+            int iid = ActiveModel.Data.Panels.NextIndex(1);
             List<SurfaceElement> pans = new List<SurfaceElement>(finElems.Count);
-            Struct2DProp prop = ActiveModel.chb.Profiles[propID];
+            Struct2DProp prop = ActiveModel.Data.Profiles[propID];
             for (int i=0;i<finElems.Count;i++)
             {
                 // The elements are fetched from the model by ID and tagged with the panel ID as
                 // their LocalIndex.
                 if (finElems[i] == null) continue;
-                SurfaceElement pan = ActiveModel.chb.Surfaces[finElems[i].ID];
+                SurfaceElement pan = ActiveModel.Data.Surfaces[finElems[i].ID];
                 if (pan == null) continue;
                 pans.Add(pan);
                 pan.LocalIndex = iid;
             }
             RobotPanel ret = new RobotPanel(iid, pans, prop.Name, type, ActiveModel);
-            ActiveModel.chb.Panels.Add(ret);
+            ActiveModel.Data.Panels.Add(ret);
             return ret;
         }
 
@@ -2590,8 +2590,8 @@ namespace ZenviNia
             try
             {
                 RigidLinkConstraint pConstraint = new RigidLinkConstraint(name, master, slaves, r);
-                pConstraint.ID = ActiveModel.chb.Joints.NextIndex(1);
-                ActiveModel.chb.Joints.Add(pConstraint);
+                pConstraint.ID = ActiveModel.Data.Joints.NextIndex(1);
+                ActiveModel.Data.Joints.Add(pConstraint);
                 return pConstraint;
             }
             catch (Exception)
@@ -2605,9 +2605,9 @@ namespace ZenviNia
             ValidateLicense();
             StructLoad sload = new LoadToMassConversion(lc.ID, coeficient, cart, massX, massY, massZ);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             sl.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dContourThreePoint(StructLoadCase lc, bool local, bool proj, Vector3d forceOne, Vector3d forceTwo, Vector3d forceThree, Polyline contour)
@@ -2615,17 +2615,17 @@ namespace ZenviNia
             ValidateLicense();
             StructLoad sload = new StructLoadInContour(lc.ID, local, proj, forceOne, forceTwo, forceThree, contour);
             StructLoad sl = sload;
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             sl.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dContour(StructLoadCase lc, bool local, bool proj, Vector3d val, Polyline contour)
         {
             var u = LicenseManager.Instance.ValidateAndLog(); if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning(); throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             StructLoad sload = new StructLoadInContour(lc.ID, local, proj, val, contour);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dFaceLine(StructList panels, StructLoadCase lc, Vector3d l1, Vector3d l2, Point3d p1, Point3d p2)
@@ -2637,18 +2637,18 @@ namespace ZenviNia
                 default: throw new Exception("Invalid List in Load definition, should be 2d Element List");
             }
             StructList pan = new StructList(panels.ID, panels.Name, panels.Type, panels.Def);
-            List<int> pids = pan.drf(ActiveModel.chb.Lists);
+            List<int> pids = pan.drf(ActiveModel.Data.Lists);
             StructLoad sload = new StructLoadLinear3D(pids, lc.ID, p1, p2, l1, l2);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dFaceLine(RobotPanel panel, StructLoadCase lc, Vector3d l1, Vector3d l2, Point3d p1, Point3d p2)
         {
             var u = LicenseManager.Instance.ValidateAndLog(); if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning(); throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             StructLoad sload = new StructLoadLinear3D(panel, lc.ID, p1, p2, l1, l2);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dFace3Point(StructList panels, StructLoadCase lc, bool local, Vector3d l1, Vector3d l2, Vector3d l3, Point3d p1, Point3d p2, Point3d p3)
@@ -2660,18 +2660,18 @@ namespace ZenviNia
                 default: throw new Exception("Invalid List in Load definition, should be 2d Element List");
             }
             StructList pan = new StructList(panels.ID, panels.Name, panels.Type, panels.Def);
-            List<int> pids = pan.drf(ActiveModel.chb.Lists);
+            List<int> pids = pan.drf(ActiveModel.Data.Lists);
             StructLoad sload = new StructLoad2DFace3Point(pids, lc.ID, local, p1, p2, p3, l1, l2, l3);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoad2dFace3Point(RobotPanel panel, StructLoadCase lc, bool local, Vector3d l1, Vector3d l2, Vector3d l3, Point3d p1, Point3d p2, Point3d p3)
         {
             var u = LicenseManager.Instance.ValidateAndLog(); if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning(); throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             StructLoad sload = new StructLoad2DFace3Point(panel, lc.ID, local, p1, p2, p3, l1, l2, l3);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamUDL(StructList elems, StructLoadCase lc, bool local, bool projected, Vector3d load)
@@ -2680,8 +2680,8 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             StructLoadBeamUDL sload = new StructLoadBeamUDL(elems.Def, lc.ID, local, projected, load);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamUDL(IStructBeam elem, StructLoadCase lc, bool local, bool projected, Vector3d load)
@@ -2689,11 +2689,11 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             int maxelem = elem.ID;
             StructLoadBeamUDL sload = new StructLoadBeamUDL(maxelem.ToString(), lc.ID, local, projected, load);
             sload.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamUniformMoment(StructList elems, StructLoadCase lc, bool local, bool projected, Vector3d load)
@@ -2702,8 +2702,8 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             StructLoadBeamUDL sload = new StructLoadBeamUniformMoment(elems.Def, lc.ID, local, projected, load);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamUniformMoment(IStructBeam elem, StructLoadCase lc, bool local, bool projected, Vector3d load)
@@ -2711,11 +2711,11 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             int maxelem = elem.ID;
             StructLoadBeamUDL sload = new StructLoadBeamUniformMoment(maxelem.ToString(), lc.ID, local, projected, load);
             sload.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPointForce(StructList elems, StructLoadCase lc, bool local, double pos, Vector3d load)
@@ -2724,8 +2724,8 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             StructLoadBeamPoint sload = new StructLoadBeamPoint(elems.Def, lc.ID, !local, pos, load);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPointForce(IStructBeam elem, StructLoadCase lc, bool local, double pos, Vector3d load)
@@ -2733,12 +2733,12 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             int maxelem = elem.ID;
 
             StructLoadBeamPoint sload = new StructLoadBeamPoint(maxelem.ToString(), lc.ID, !local, pos, load);
             sload.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPointMoment(StructList elems, StructLoadCase lc, bool local, double pos, Vector3d load)
@@ -2747,8 +2747,8 @@ namespace ZenviNia
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
             StructLoadBeamPoint sload = new StructLoadBeamPointMoment(elems.Def, lc.ID, local, pos, load);
-            sload.ID = ActiveModel.chb.Loads.NextIndex(1);
-            ActiveModel.chb.Loads.Add(sload);
+            sload.ID = ActiveModel.Data.Loads.NextIndex(1);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPointMoment(IStructBeam elem, StructLoadCase lc, bool local, double pos, Vector3d load)
@@ -2756,11 +2756,11 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             int maxelem = elem.ID;
             StructLoadBeamPoint sload = new StructLoadBeamPointMoment(maxelem.ToString(), lc.ID, local, pos, load);
             sload.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPatch(StructList elems, StructLoadCase lc, bool local, double pos1, Vector3d load1, double pos2, Vector3d load2, bool projected)
@@ -2768,10 +2768,10 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             StructLoadBeamLinear sload = new StructLoadBeamLinear(elems.Def, lc.ID, local, projected, pos1, load1, pos2, load2);
             sload.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static StructLoad allocateLoadBeamPatch(IStructBeam elem, StructLoadCase lc, bool local, double pos1, Vector3d load1, double pos2, Vector3d load2, bool projected)
@@ -2779,11 +2779,11 @@ namespace ZenviNia
             LicenseManager.VALIDATE u = LicenseManager.Instance.ValidateAndLog();
             if (u != LicenseManager.VALIDATE.VALID) { if (licenseWarningPending) ShowLicenseWarning();
                 throw new Exception("A ggRobot component failed to initialise" + PluginIds.ajo); }
-            int iid = ActiveModel.chb.Loads.NextIndex(1);
+            int iid = ActiveModel.Data.Loads.NextIndex(1);
             int maxelem = elem.ID;
             StructLoadBeamLinear sload = new StructLoadBeamLinear(maxelem.ToString(), lc.ID, local, projected, pos1, load1, pos2, load2);
             sload.ID = iid;
-            ActiveModel.chb.Loads.Add(sload);
+            ActiveModel.Data.Loads.Add(sload);
             return sload;
         }
         public static RobotSect allocateTaperedSection(string name, StructMaterial material, RobotSect start, RobotSect end, StructPropSec.Parameters prms)
@@ -2794,28 +2794,28 @@ namespace ZenviNia
                 throw new Exception(msg + ", A ggRobot component failed to initialise" + PluginIds.ajo); }
             // Tapered sections take their ID from prms.dfs, the same way as the other section
             // allocators.
-            int iid = ActiveModel.chb.Sections.NextIndex(prms.dfs);
+            int iid = ActiveModel.Data.Sections.NextIndex(prms.dfs);
             RobotSectTapered rs = new RobotSectTapered(iid, name, material, start, end);
-            ActiveModel.chb.Sections.Add(rs);
+            ActiveModel.Data.Sections.Add(rs);
             return rs;
         }
 
         public static RobotSupport allocateSupport(int loid, string name, RobotSupport.RobotSupportDirParams UX, RobotSupport.RobotSupportDirParams UY, RobotSupport.RobotSupportDirParams UZ, RobotSupport.RobotSupportDirParams RX, RobotSupport.RobotSupportDirParams RY,  RobotSupport.RobotSupportDirParams RZ, Plane supportAxis)
         {
             ValidateLicense();
-            int iid = ActiveModel.chb.Supports.NextIndex(loid);
+            int iid = ActiveModel.Data.Supports.NextIndex(loid);
             // A support with no name is called "J" followed by its ID.
             if(string.IsNullOrEmpty(name))
                 name = "J" + iid.ToString();
             RobotSupport js = new RobotSupport(iid, name, supportAxis, UX, UY, UZ, RX,RY,RZ);
-            ActiveModel.chb.Supports.Add(js);
+            ActiveModel.Data.Supports.Add(js);
             return js;
         }
         public static void releaseSupport(int id)
         {
             try
             {
-                ActiveModel.chb.Supports.Remove(id, false);
+                ActiveModel.Data.Supports.Remove(id, false);
             }
             catch (Exception e)
             {
@@ -2825,8 +2825,8 @@ namespace ZenviNia
 
         public static void addSection(RobotSect rs)
         {
-            rs.ID = ActiveModel.chb.Sections.NextIndex(1);
-            ActiveModel.chb.Sections.Add(rs);
+            rs.ID = ActiveModel.Data.Sections.NextIndex(1);
+            ActiveModel.Data.Sections.Add(rs);
         }
         #endregion
     }

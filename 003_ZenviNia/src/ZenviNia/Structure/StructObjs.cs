@@ -294,7 +294,7 @@ namespace ZenviNia.Structure
                 if (axisIndex == 0)
                     return new StructAxis(0,"CS1", STRUCTAXISTYPE.CART, new Plane(new Point3d(0, 0, elevation), Vector3d.ZAxis));
                 else
-                    return ModelContext.chb.Axes[axisIndex];
+                    return ModelContext.Data.Axes[axisIndex];
             }
         }
         public StructLists.StructList Elements

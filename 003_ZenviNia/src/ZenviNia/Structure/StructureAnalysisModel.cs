@@ -291,10 +291,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       int num = 0;
       // Collections here are 1-based. Last + 1 is the exclusive upper bound, and empty slots are
       // null.
-      int last = this.chb.Materials.Last + 1;
+      int last = this.Data.Materials.Last + 1;
       for (int index = 1; index < last; ++index)
       {
-        StructMaterial cms = this.chb.Materials[index];
+        StructMaterial cms = this.Data.Materials[index];
         if (cms != null)
         {
           string str = cms.ToString();
@@ -405,11 +405,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         lServer = a_options.robotStructure.Labels;
         a_options.robotStructure.Objects.BeginMultiOperation();
       }
-      int last1 = this.chb.Sections.Last + 1;
+      int last1 = this.Data.Sections.Last + 1;
       int num1 = 0;
       for (int index = 1; index < last1; ++index)
       {
-        RobotSect robotSect = this.chb.Sections[index];
+        RobotSect robotSect = this.Data.Sections[index];
         // Sections flagged crp or EXTERNAL are never baked, even with BakeAll. Inactive ones are
         // baked only with BakeAll.
         if (robotSect != null && (a_options.BakeAll || robotSect.Status == StructObj.STATUS.ACTIVE) && (!robotSect.crp && robotSect.Status != StructObj.STATUS.EXTERNAL))
@@ -436,10 +436,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       if (num1 > 0)
         a_options.summaryBuilder.Append(StringTable.qtp(17406) + num1.ToString());
       int num2 = 0;
-      int last3 = this.chb.Profiles.Last + 1;
+      int last3 = this.Data.Profiles.Last + 1;
       for (int index = 1; index < last3; ++index)
       {
-        Struct2DProp cmd = this.chb.Profiles[index];
+        Struct2DProp cmd = this.Data.Profiles[index];
         if (cmd != null && (a_options.BakeAll || cmd.Status == StructObj.STATUS.ACTIVE))
         {
           string str = cmd.ToString();
@@ -532,7 +532,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       if (num2 > 0)
         a_options.summaryBuilder.Append(StringTable.qtp(17304) + num2.ToString());
       // Runs for both targets. A null lServer is passed on when baking to SMX.
-      foreach (RobotLinearRelease robotLinearRelease in this.chb.LinearReleases.Values)
+      foreach (RobotLinearRelease robotLinearRelease in this.Data.LinearReleases.Values)
         robotLinearRelease?.StoreLinearReleaseLabel(lServer);
       // EndMultiOperation only pairs with the BeginMultiOperation made when a host structure
       // exists.
@@ -551,11 +551,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   /// </summary>
   private void BakeStoreys(StructureAnalysisModel.BakeOptions a_options, StructureAnalysisModel.BakeFactory a_factory)
   {
-    int last = this.chb.Stories.Last;
+    int last = this.Data.Stories.Last;
     List<BuildingStory> buildingStoryList = new List<BuildingStory>();
     for (int index1 = 1; index1 <= last; ++index1)
     {
-      BuildingStory buildingStory = this.chb.Stories[index1];
+      BuildingStory buildingStory = this.Data.Stories[index1];
       if (buildingStory != null)
       {
         int index2 = 0;
@@ -613,11 +613,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       robotStructureCache = a_options.robotStructure.CreateCache();
     }
     Model? targetModel = a_options.targetModel;
-    int last = this.chb.RobotNodes.Last + 1;
+    int last = this.Data.RobotNodes.Last + 1;
     int num1 = 0;
     for (int index = 1; index < last; ++index)
     {
-      ROBOTNode structNode = this.chb.RobotNodes[index];
+      ROBOTNode structNode = this.Data.RobotNodes[index];
       if (structNode != null && (structNode.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll))
       {
         ++num1;
@@ -660,7 +660,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         // support index is set.
         if (structNode.SupportPropertyIndex > 0)
         {
-          RobotSupport byId = this.chb.Supports.getByID(structNode.SupportPropertyIndex);
+          RobotSupport byId = this.Data.Supports.getByID(structNode.SupportPropertyIndex);
           if (byId != null)
             dictionary.Add(index, byId.Name);
         }
@@ -673,7 +673,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           if (cem != null || cel != null && (cel.X || cel.Y || cel.Z || cel.XX || cel.YY || cel.ZZ))
           {
             string str1 = StringTable.qtp(16715);
-            int supportIndex = this.chb.Supports.NextIndex(1);
+            int supportIndex = this.Data.Supports.NextIndex(1);
             // A node with a valid local plane always gets its own support, named with its ID,
             // because the rotation angles are per node.
             if (structNode.LocalPlane.IsValid)
@@ -681,14 +681,14 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               string str2 = str1 + StringTable.qtp(16747) + structNode.ID.ToString();
               RobotSupport robotSupport = new RobotSupport(supportIndex, str2, structNode.RestraintData, structNode.SupportData);
               robotSupport.ComputeRotationAngles(structNode.LocalPlane);
-              this.chb.Supports.Add(robotSupport);
+              this.Data.Supports.Add(robotSupport);
               dictionary.Add(index, robotSupport.Name);
             }
             else if (cem != null)
             {
               string str3 = str1 + StringTable.qtp(16749) + structNode.ID.ToString();
               RobotSupport robotSupport = new RobotSupport(supportIndex, str3, structNode.RestraintData, structNode.SupportData);
-              this.chb.Supports.Add(robotSupport);
+              this.Data.Supports.Add(robotSupport);
               dictionary.Add(index, robotSupport.Name);
             }
             else
@@ -696,9 +696,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               bool flag = false;
               // A plain restraint reuses any existing support whose name equals the restraint's
               // text. Without a match, a new support is built from the restraint.
-              for (int index1 = 0; index1 < this.chb.Supports.Count; ++index1)
+              for (int index1 = 0; index1 < this.Data.Supports.Count; ++index1)
               {
-                RobotSupport robotSupport = this.chb.Supports[index1];
+                RobotSupport robotSupport = this.Data.Supports[index1];
                 if (robotSupport != null && string.Compare(robotSupport.Name, cel.ToString()) == 0)
                 {
                   flag = true;
@@ -708,7 +708,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               if (!flag)
               {
                 RobotSupport robotSupport = new RobotSupport(supportIndex, structNode.RestraintData);
-                this.chb.Supports.Add(robotSupport);
+                this.Data.Supports.Add(robotSupport);
                 dictionary.Add(index, robotSupport.Name);
               }
             }
@@ -739,13 +739,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   {
     if (a_options.robotStructure == null)
       return;
-    int last = this.chb.Joints.Last + 1;
+    int last = this.Data.Joints.Last + 1;
     RobotLabelServer robotLabelServer1 = a_options.robotStructure.Labels;
     RobotNodeRigidLinkServer link = a_options.robotStructure.Nodes.RigidLinks;
     a_options.robotStructure.Objects.BeginMultiOperation();
     for (int index = 1; index < last; ++index)
     {
-      RigidLinkConstraint rigidLink = this.chb.Joints[index];
+      RigidLinkConstraint rigidLink = this.Data.Joints[index];
       if (rigidLink != null)
         rigidLink.WriteRigidLink(robotLabelServer1, link);
     }
@@ -767,11 +767,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       robotLabelServer = a_options.robotStructure.Labels;
       robotParamServer = a_options.robotStructure.ExtParams;
     }
-    int last1 = this.chb.Bars.Last + 1;
+    int last1 = this.Data.Bars.Last + 1;
     int num1 = 0;
     for (int index = 1; index < last1; ++index)
     {
-      StructElem structElem = this.chb.Bars[index];
+      StructElem structElem = this.Data.Bars[index];
       if (structElem != null && (structElem.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll))
       {
         ++num1;
@@ -813,7 +813,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   {
     // Profiles holds panel thicknesses. intListList has one list of finite element numbers per
     // thickness slot.
-    int last1 = this.chb.Profiles.Last + 1;
+    int last1 = this.Data.Profiles.Last + 1;
     List<List<int>> intListList = new List<List<int>>(last1);
     for (int index = 0; index < last1; ++index)
       intListList.Add(new List<int>());
@@ -839,7 +839,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       robotObjObjectServer.BeginMultiOperation();
       robotSelectionFactory = a_options.robotStructure.Selections;
     }
-    int last2 = this.chb.Surfaces.Last + 1;
+    int last2 = this.Data.Surfaces.Last + 1;
     if (last2 > 1)
     {
       if (clr == null)
@@ -847,7 +847,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         Model targetModel = a_options.targetModel;
         for (int index = 1; index < last2; ++index)
         {
-          SurfaceElement surface = this.chb.Surfaces[index];
+          SurfaceElement surface = this.Data.Surfaces[index];
           if (surface != null && (a_options.BakeAll || surface.Status == StructObj.STATUS.ACTIVE))
           {
             Schema.Panel panel = targetModel.Data.AddPanel((IEnumerable<int>) surface.NodeIndices);
@@ -859,11 +859,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       {
         // Finite element numbers start after the highest bar number so they do not collide with
         // bar numbers in the host.
-        int l = this.chb.Bars.Last + 1;
+        int l = this.Data.Bars.Last + 1;
         RobotFiniteElementServer finiteElems = clr.FiniteElems;
         for (int index = 1; index < last2; ++index)
         {
-          SurfaceElement surface = this.chb.Surfaces[index];
+          SurfaceElement surface = this.Data.Surfaces[index];
           if (surface != null && (a_options.BakeAll || surface.Status == StructObj.STATUS.ACTIVE))
           {
             surface.Number = l++;
@@ -901,7 +901,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               if (robotObjObject1 != null)
               {
                 ((IRobotObjMesh) robotObjObject1.Mesh).Freeze = true;
-                Struct2DProp cmd = this.chb.Profiles[1];
+                Struct2DProp cmd = this.Data.Profiles[1];
                 if (cmd != null)
                   robotObjObject1.SetLabel(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.Name);
                 robotObjObject1.Update();
@@ -933,7 +933,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                 {
                   iRobotObjObject1 = iRobotDataObject as IRobotObjObject;
                   ((IRobotObjMesh) iRobotObjObject1.Mesh).Freeze = true;
-                  Struct2DProp cmd = this.chb.Profiles[index];
+                  Struct2DProp cmd = this.Data.Profiles[index];
                   if (cmd != null)
                     iRobotObjObject1.SetLabel(IRobotLabelType.I_LT_PANEL_THICKNESS, cmd.Name);
                   iRobotObjObject1.Update();
@@ -946,13 +946,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     List<Polyline> polylineList = new List<Polyline>();
-    int last4 = this.chb.Panels.Last + 1;
+    int last4 = this.Data.Panels.Last + 1;
     if (clr == null)
     {
       Model targetModel = a_options.targetModel;
       for (int index = 1; index < last4; ++index)
       {
-        RobotPanel robotPanel = this.chb.Panels[index];
+        RobotPanel robotPanel = this.Data.Panels[index];
         if (robotPanel != null && (robotPanel.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll))
           robotPanel.CreateSchemaPanel(targetModel);
       }
@@ -961,7 +961,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     {
       for (int index = 1; index < last4; ++index)
       {
-        RobotPanel robotPanel = this.chb.Panels[index];
+        RobotPanel robotPanel = this.Data.Panels[index];
         if (robotPanel != null && (robotPanel.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll))
         {
           // Opening contours that a panel produces are added to polylineList and created after all
@@ -990,10 +990,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         robotObjObject2.Initialize();
       }
     }
-    int last5 = this.chb.SurfaceLoads.Last + 1;
+    int last5 = this.Data.SurfaceLoads.Last + 1;
     for (int index = 1; index < last5; ++index)
     {
-      StructLathe lathe = this.chb.SurfaceLoads[index];
+      StructLathe lathe = this.Data.SurfaceLoads[index];
       // Surface loads and solids are written to the host only. Nothing is written for SMX.
       if (lathe != null && (lathe.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll) && clr != null)
       {
@@ -1002,12 +1002,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           robotParamServer.SetParam(iRobotObjObject1.UniqueId, StringTable.qtp(18247), StringTable.qtp(18385));
       }
     }
-    int last7 = this.chb.ListItems.Last + 1;
+    int last7 = this.Data.ListItems.Last + 1;
     if (last7 > 1)
     {
       for (int index = 1; index < last7; ++index)
       {
-        BrepSolidObject solid = this.chb.ListItems[index];
+        BrepSolidObject solid = this.Data.ListItems[index];
         if (solid != null && (solid.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll) && clr != null)
         {
           iRobotObjObject1 = solid.CreateRobotSolid(robotObjObjectServer, cmpntFactory);
@@ -1029,10 +1029,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   private void BakeLinesAndAreas(StructureAnalysisModel.BakeOptions a_options)
   {
     int num1 = 0;
-    int last2 = this.chb.Lines.Last + 1;
+    int last2 = this.Data.Lines.Last + 1;
     for (int index2 = 1; index2 < last2; ++index2)
     {
-      StructLine structLine = this.chb.Lines[index2];
+      StructLine structLine = this.Data.Lines[index2];
       if (structLine != null && (structLine.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll))
       {
         ++num1;
@@ -1044,10 +1044,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     if (num1 > 0)
       a_options.summaryBuilder.Append(StringTable.qtp(17840) + num1.ToString());
     int num2 = 0;
-    int last3 = this.chb.Areas.Last + 1;
+    int last3 = this.Data.Areas.Last + 1;
     for (int index2 = 1; index2 < last3; ++index2)
     {
-      StructArea structArea = this.chb.Areas[index2];
+      StructArea structArea = this.Data.Areas[index2];
       if (structArea != null && (structArea.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll))
       {
         ++num2;
@@ -1066,11 +1066,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   /// </summary>
   private void BakeGroups(StructureAnalysisModel.BakeOptions a_options)
   {
-    int last3 = this.chb.Lists.Last;
+    int last3 = this.Data.Lists.Last;
     RobotGroupServer? robotGroupServer = a_options.robotStructure == null ? (RobotGroupServer?) null : a_options.robotStructure.Groups;
     for (int index = 1; index <= last3; ++index)
     {
-      StructList cnj = this.chb.Lists[index];
+      StructList cnj = this.Data.Lists[index];
       if (cnj != null && (cnj.Status == StructObj.STATUS.ACTIVE || a_options.BakeAll) && robotGroupServer != null)
       {
         if (cnj.Type == StructListType.NODE)
@@ -1079,12 +1079,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         }
         else if (cnj.Type == StructListType.ELEMENT)
         {
-          List<int> intList2 = cnj.drf(cnj.qyq.chb.Lists);
+          List<int> intList2 = cnj.drf(cnj.qyq.Data.Lists);
           intList2.Sort();
           string str = "";
           foreach (int index1 in intList2)
           {
-            StructElem structElem = cnj.qyq.chb.Bars[index1];
+            StructElem structElem = cnj.qyq.Data.Bars[index1];
             if (structElem != null)
               str = str + StringTable.qtp(17434) + structElem.ID.ToString();
           }
@@ -1095,12 +1095,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         }
         else if (cnj.Type == StructListType.REGION)
         {
-          List<int> intList3 = cnj.drf(cnj.qyq.chb.Lists);
+          List<int> intList3 = cnj.drf(cnj.qyq.Data.Lists);
           intList3.Sort();
           string str = "";
           foreach (int index2 in intList3)
           {
-            RobotPanel robotPanel = cnj.qyq.chb.Panels[index2];
+            RobotPanel robotPanel = cnj.qyq.Data.Panels[index2];
             if (robotPanel != null)
               str = str + StringTable.qtp(17434) + robotPanel.Number.ToString();
           }
@@ -1118,10 +1118,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   {
     RobotCaseServer? robotCaseServer = a_options.robotStructure == null ? (RobotCaseServer?) null : a_options.robotStructure.Cases;
     Model? targetModel = a_options.targetModel;
-    int last1 = this.chb.LoadCaseCombinations.Last + 1;
+    int last1 = this.Data.LoadCaseCombinations.Last + 1;
     for (int index = 1; index < last1; ++index)
     {
-      StructLoadCaseCombination cmy = this.chb.LoadCaseCombinations[index];
+      StructLoadCaseCombination cmy = this.Data.LoadCaseCombinations[index];
       if (cmy != null)
       {
         try
@@ -1153,13 +1153,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   {
     int num1 = 0;
     RobotCaseServer? robotCaseServer = a_options.robotStructure != null ? a_options.robotStructure.Cases : (RobotCaseServer?) null;
-    int last = this.chb.LoadCases.Last + 1;
+    int last = this.Data.LoadCases.Last + 1;
     if (robotCaseServer == null)
     {
       Model model = a_options.targetModel;
       for (int index1 = 1; index1 < last; ++index1)
       {
-        StructLoadCase cmw = this.chb.LoadCases[index1];
+        StructLoadCase cmw = this.Data.LoadCases[index1];
         // Cases flagged crp are not exported.
         if (cmw != null && !cmw.crp)
         {
@@ -1171,10 +1171,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
       a_options.summaryBuilder.Append(StringTable.qtp(19198) + num1.ToString());
       num1 = 0;
-      int last2 = this.chb.Loads.Last + 1;
+      int last2 = this.Data.Loads.Last + 1;
       for (int index = 1; index < last2; ++index)
       {
-        StructLoad cmx = this.chb.Loads[index];
+        StructLoad cmx = this.Data.Loads[index];
         // Loads are not null-checked here, so every slot up to Last must hold a load.
         if (a_options.BakeAll || cmx.Status == StructObj.STATUS.ACTIVE)
           num1 += cmx.AddToSmxModel(model.Data);
@@ -1190,7 +1190,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       if (all.Get(index1) is IRobotSimpleCase robotSimpleCase)
         irobotSimpleCaseList.Add(robotSimpleCase);
     }
-    foreach (StructLoadCase cmw in this.chb.LoadCases)
+    foreach (StructLoadCase cmw in this.Data.LoadCases)
     {
       if (cmw != null && !cmw.crp)
       {
@@ -1221,10 +1221,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     if (num1 > 0)
       a_options.summaryBuilder.Append(StringTable.qtp(19198) + num1.ToString());
     num1 = 0;
-    int last1 = this.chb.Loads.Last + 1;
+    int last1 = this.Data.Loads.Last + 1;
     for (int index = 1; index < last1; ++index)
     {
-      StructLoad cmx = this.chb.Loads[index];
+      StructLoad cmx = this.Data.Loads[index];
       if (a_options.BakeAll || cmx.Status == StructObj.STATUS.ACTIVE)
       {
         // Mass conversion loads always go to case -1. Other loads go to their own case, and loads
@@ -1282,7 +1282,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               break;
             ROBOTNode robotNode = ROBOTNode.ParseFromList(this, nodeFields);
             if (robotNode != null)
-              this.chb.RobotNodes.Add(robotNode);
+              this.Data.RobotNodes.Add(robotNode);
           }
         }
         // The outer loop increments index1, so this puts the next pass on the line that ended the
@@ -1303,7 +1303,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               break;
             RobotBar robotBar = RobotElement.ParseBarFields(list, this);
             if (robotBar != null)
-              this.chb.AddBar(robotBar);
+              this.Data.AddBar(robotBar);
           }
         }
         index1 = num4 - 1;
@@ -1316,8 +1316,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
       else if (line.StartsWith(StringTable.qtp(18875), true, CultureInfo.CurrentCulture))
       {
-        int next1 = this.chb.Sections.NextIndex(1);
-        int next2 = this.chb.Materials.NextIndex(1);
+        int next1 = this.Data.Sections.NextIndex(1);
+        int next2 = this.Data.Materials.NextIndex(1);
         int num5;
         for (num5 = index1 + 1; num5 < count1; ++num5)
         {
@@ -1337,7 +1337,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             {
               if (!int.TryParse(splitStringParsedCleaned[index2], out int result))
                 break;
-              RobotBar byId = this.chb.Bars.getByID(result);
+              RobotBar byId = this.Data.Bars.getByID(result);
               if (byId != null)
               {
                 byId.PropID = next1;
@@ -1347,15 +1347,15 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             RobotSect robotSect = new RobotSect();
             robotSect.ID = next1;
             robotSect.Def = RobotSect.FormatToken(splitStringParsedCleaned, index2);
-            next1 = this.chb.Sections.NextIndex(next1 + 1);
-            this.chb.Sections.Add(robotSect);
+            next1 = this.Data.Sections.NextIndex(next1 + 1);
+            this.Data.Sections.Add(robotSect);
           }
           else
           {
             // Any other row defines a material. Later section rows then use the new material slot.
-            next2 = this.chb.Materials.NextIndex(next2);
+            next2 = this.Data.Materials.NextIndex(next2);
             StructMaterial structMaterial = new StructMaterial(next2, splitStringParsedCleaned[0].Replace(StringTable.qtp(18879), ""));
-            this.chb.Materials.Add(structMaterial);
+            this.Data.Materials.Add(structMaterial);
           }
         }
         index1 = num5 - 1;
@@ -1371,8 +1371,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     IRobotProjectType enumType)
   {
     // Label caches are cleared on every bake, including SMX bakes.
-    this.chb.ReleaseLabels.Clear();
-    this.chb.LabelNames.Clear();
+    this.Data.ReleaseLabels.Clear();
+    this.Data.LabelNames.Clear();
     if (a_app == null)
       return;
     // Without a template a new project is made only when perform_bake is set. BakeCore passes its
@@ -1449,7 +1449,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           robotNode1.RestraintData = new StructNodeRestraint(Convert.ToBoolean(data.UX), Convert.ToBoolean(data.UY), Convert.ToBoolean(data.UZ), Convert.ToBoolean(data.RX), Convert.ToBoolean(data.RY), Convert.ToBoolean(data.RZ));
         }
       }
-      this.chb.RobotNodes.Add(robotNode1);
+      this.Data.RobotNodes.Add(robotNode1);
     }
     IRobotLabelServer labels = structure.Labels;
     IRobotCollection all2 = labels.GetAll();
@@ -1465,20 +1465,20 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         if (robotLabel.Type == IRobotLabelType.I_LT_BAR_SECTION)
         {
           IRobotBarSectionData data1 = (IRobotBarSectionData) robotLabel.Data;
-          RobotSect robotSect1 = this.chb.Sections.establishByName(robotLabel.Name);
+          RobotSect robotSect1 = this.Data.Sections.establishByName(robotLabel.Name);
           RobotSect robotSect = new RobotSect(robotLabel.UserId, robotLabel.Name, data1);
           // A section name already in the model keeps its ID. Otherwise the first free slot is
           // used.
-          robotSect.ID = robotSect1 == null ? this.chb.Sections.NextIndex(1) : robotSect1.ID;
-          this.chb.Sections.Add(robotSect);
+          robotSect.ID = robotSect1 == null ? this.Data.Sections.NextIndex(1) : robotSect1.ID;
+          this.Data.Sections.Add(robotSect);
           continue;
         }
         if (robotLabel.Type == IRobotLabelType.I_LT_MATERIAL)
         {
           IRobotMaterialData data2 = (IRobotMaterialData) robotLabel.Data;
           // RO / 9.806 turns unit weight back into density, which reverses BakeMaterials.
-          StructMaterial structMaterial = new StructMaterial(this.chb.Materials.NextIndex(1), data2.Name, data2.E, data2.NU, data2.GMean, data2.RO / 9.806, data2.LX, data2.DumpCoef, (StructMaterial.MaterialTypes) data2.Type);
-          this.chb.Materials.Add(structMaterial);
+          StructMaterial structMaterial = new StructMaterial(this.Data.Materials.NextIndex(1), data2.Name, data2.E, data2.NU, data2.GMean, data2.RO / 9.806, data2.LX, data2.DumpCoef, (StructMaterial.MaterialTypes) data2.Type);
+          this.Data.Materials.Add(structMaterial);
         }
         else if (robotLabel.Type == (IRobotLabelType) 21)
         {
@@ -1496,8 +1496,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           if (robotLabel.Type == IRobotLabelType.I_LT_BAR_CABLE)
           {
             IRobotBarCableData data6 = (IRobotBarCableData) robotLabel.Data;
-            RobotSect robotSect2 = new RobotSect(this.chb.Sections.NextIndex(1), robotLabel.Name, data6);
-            this.chb.Sections.Add(robotSect2);
+            RobotSect robotSect2 = new RobotSect(this.Data.Sections.NextIndex(1), robotLabel.Name, data6);
+            this.Data.Sections.Add(robotSect2);
           }
           else if (robotLabel.Type == IRobotLabelType.I_LT_BAR_RELEASE)
           {
@@ -1544,7 +1544,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         // Bars that fail to convert are skipped without a message.
         RobotOM.RobotBar elem = (RobotOM.RobotBar) all3.Get(index);
         RobotBar robotBar = new RobotBar(elem, this);
-        this.chb.AddBar(robotBar);
+        this.Data.AddBar(robotBar);
       }
       catch (Exception)
       {
@@ -1556,7 +1556,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     {
       RobotFiniteElement elem = (RobotFiniteElement) all4.Get(index);
       SurfaceElement surface = new SurfaceElement(elem);
-      this.chb.AddSurface(surface);
+      this.Data.AddSurface(surface);
     }
     RobotObjObjectServer objects = structure.Objects;
     IRobotCollection all5 = objects.GetAll();
@@ -1580,7 +1580,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           List<RobotPanel.RobotEdgeSupport> sp_support = new List<RobotPanel.RobotEdgeSupport>();
           List<StructElementRelease> edge_releases = new List<StructElementRelease>();
           RobotPanel robotPanel = new RobotPanel(index, new Polyline((IEnumerable<Point3d>) point3dList), (List<Polyline>) null, "", RobotPanel.Type.UNDEFINED, sp_support, edge_releases, (RobotSupport) null, this, Vector3d.Unset, new RobotMeshing());
-          this.chb.Panels.Add(robotPanel);
+          this.Data.Panels.Add(robotPanel);
         }
       }
     }
@@ -1606,12 +1606,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             }
           }
           StructLoadCaseCombination loadCaseCombination = new StructLoadCaseCombination(robotCaseCombination.Number, robotCaseCombination.Name, (StructLoadCaseCombination.Type) robotCaseCombination.CombinationType, intList, doubleList);
-          this.chb.LoadCaseCombinations.Add(loadCaseCombination);
+          this.Data.LoadCaseCombinations.Add(loadCaseCombination);
         }
       }
       else if (caseObject is IRobotSimpleCase irobotSimpleCase)
       {
-        this.chb.LoadCases.Add(new StructLoadCase(irobotSimpleCase.Number, irobotSimpleCase.Name, (StructLoadCase.TYPE) irobotSimpleCase.Nature, (StructLoadCase.NATURE) (irobotSimpleCase.AnalizeType - 1)));
+        this.Data.LoadCases.Add(new StructLoadCase(irobotSimpleCase.Number, irobotSimpleCase.Name, (StructLoadCase.TYPE) irobotSimpleCase.Nature, (StructLoadCase.NATURE) (irobotSimpleCase.AnalizeType - 1)));
         int count = irobotSimpleCase.Records.Count;
         for (int index4 = 1; index4 <= count; ++index4)
         {
@@ -1623,18 +1623,18 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             int num;
             // byq gives the next free load slot from index1Load, so load numbers grow across all
             // cases.
-            structLoadNode.ID = num = this.chb.Loads.NextIndex(index1Load);
+            structLoadNode.ID = num = this.Data.Loads.NextIndex(index1Load);
             index1Load = num;
-            this.chb.Loads.Add(structLoadNode);
+            this.Data.Loads.Add(structLoadNode);
           }
           else if (record.Type == IRobotLoadRecordType.I_LRT_BAR_UNIFORM)
           {
             Vector3d udlVec = new Vector3d(record.GetValue((short) 0), record.GetValue((short) 1), record.GetValue((short) 2));
             StructLoadBeamUDL loadBeamUdl = new StructLoadBeamUDL(record.Objects.ToText(), irobotSimpleCase.Number, Convert.ToBoolean(record.GetValue((short) 11)), Convert.ToBoolean(record.GetValue((short) 12)), udlVec);
             int num;
-            loadBeamUdl.ID = num = this.chb.Loads.NextIndex(index1Load);
+            loadBeamUdl.ID = num = this.Data.Loads.NextIndex(index1Load);
             index1Load = num;
-            this.chb.Loads.Add(loadBeamUdl);
+            this.Data.Loads.Add(loadBeamUdl);
           }
           else if (record.Type == IRobotLoadRecordType.I_LRT_BAR_DILATATION)
           {
@@ -1644,9 +1644,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             {
               StructLoadBeamStrain loadBeamStrain = new StructLoadBeamStrain(record.Objects.ToText(), irobotSimpleCase.Number, record.GetValue((short) 0));
               int num;
-              loadBeamStrain.ID = num = this.chb.Loads.NextIndex(index1Load);
+              loadBeamStrain.ID = num = this.Data.Loads.NextIndex(index1Load);
               index1Load = num;
-              this.chb.Loads.Add(loadBeamStrain);
+              this.Data.Loads.Add(loadBeamStrain);
             }
           }
           else if (record.Type == IRobotLoadRecordType.I_LRT_BAR_THERMAL)
@@ -1654,9 +1654,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             Vector3d strain1 = new Vector3d(record.GetValue((short) 0), record.GetValue((short) 1), record.GetValue((short) 2));
             StructLoadBeamTemp structLoadBeamTemp = new StructLoadBeamTemp(record.Objects.ToText(), irobotSimpleCase.Number, strain1);
             int num;
-            structLoadBeamTemp.ID = num = this.chb.Loads.NextIndex(index1Load);
+            structLoadBeamTemp.ID = num = this.Data.Loads.NextIndex(index1Load);
             index1Load = num;
-            this.chb.Loads.Add(structLoadBeamTemp);
+            this.Data.Loads.Add(structLoadBeamTemp);
           }
           else
             ggBasic.printMessage(StringTable.qtp(22983));
@@ -1731,11 +1731,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     if (clr == null)
       return;
     RobotLabelServer labels = clr.Labels;
-    int last = this.chb.Supports.Last + 1;
+    int last = this.Data.Supports.Last + 1;
     // Supports are read from index 0, unlike the 1-based collections elsewhere.
     for (int index = 0; index < last; ++index)
     {
-      RobotSupport robotSupport = this.chb.Supports[index];
+      RobotSupport robotSupport = this.Data.Supports[index];
       if (robotSupport != null)
       {
         try
@@ -1851,19 +1851,19 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   /// <summary>Constructor of Analysis and Geometry Model as a copy of another StructureAnalysisModel</summary>
   /// <param name="model">Model to be copied</param>
   internal StructureAnalysisModel(StructureAnalysisModel model)
-    : this(model.chb.PointTolerance)
+    : this(model.Data.PointTolerance)
   {
     // The base constructor uses the source tolerance, then the data is copied with this model as
     // owner.
-    this.chb = new ModelData(this, model.chb);
+    this.Data = new ModelData(this, model.Data);
   }
 
   internal int ClearLayerObjects(RhinoDoc rDoc, bool delete_first)
   {
     if (rDoc != null)
       StructureModel.cha.cpx(rDoc, LayerName, false);
-    if (this.chb != null)
-      this.chb.ResetArrays(delete_first);
+    if (this.Data != null)
+      this.Data.ResetArrays(delete_first);
     StructureModel.cha.cpv = false;
     return 0;
   }
@@ -1882,12 +1882,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       GGRhinoUtil.Instance.eventWatcher.aoq();
     }
     StructureModel.cha.cpw(rDoc, this, true, false);
-    if (StructureModel.cgz.optDrawNodes && this.chb.RobotNodes.Last + this.chb.StructNodes.Last > 0)
+    if (StructureModel.cgz.optDrawNodes && this.Data.RobotNodes.Last + this.Data.StructNodes.Last > 0)
     {
       this.DrawNodes(rDoc);
       rDoc?.Views.Redraw();
     }
-    if (this.chb.Bars.Last > 0 || this.chb.Surfaces.Last > 0)
+    if (this.Data.Bars.Last > 0 || this.Data.Surfaces.Last > 0)
     {
       if (StructureModel.cgz.optDrawCL)
       {
@@ -1908,13 +1908,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         rDoc?.Views.Redraw();
       }
     }
-    if (this.chb.Lines.Last > 0 && StructureModel.cgz.optDrawLines)
+    if (this.Data.Lines.Last > 0 && StructureModel.cgz.optDrawLines)
       this.DrawLines(rDoc);
-    if (this.chb.Areas.Last > 0 && StructureModel.cgz.optDrawArea)
+    if (this.Data.Areas.Last > 0 && StructureModel.cgz.optDrawArea)
       this.DrawAreas(rDoc);
-    if (this.chb.PolyLines.Last > 0)
+    if (this.Data.PolyLines.Last > 0)
       this.DrawPolyLines(rDoc);
-    if (this.chb.GridLines.Last > 0)
+    if (this.Data.GridLines.Last > 0)
       this.DrawGridLines(rDoc);
     if (flag)
       GGRhinoUtil.Instance.eventWatcher.aop(true);
@@ -1928,7 +1928,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   /// </summary>
   internal bool DrawNodes(RhinoDoc rDoc)
   {
-    int last2 = this.chb.RobotNodes.Last;
+    int last2 = this.Data.RobotNodes.Last;
     string print_string = "";
     if (LicenseManager.Instance.Validate(ref print_string) != LicenseManager.VALIDATE.VALID)
     {
@@ -1936,7 +1936,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       int num5 = 150;
       for (int index = 1; index <= last2; ++index)
       {
-        StructNode structNode = this.chb.RobotNodes[index];
+        StructNode structNode = this.Data.RobotNodes[index];
         if (structNode != null)
         {
           structNode.AddToDocument(rDoc);
@@ -1955,7 +1955,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     {
       for (int index = 1; index <= last2; ++index)
       {
-        StructNode structNode = this.chb.RobotNodes[index];
+        StructNode structNode = this.Data.RobotNodes[index];
         if (structNode != null)
           structNode.AddToDocument(rDoc);
       }
@@ -1963,12 +1963,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     }
     // flagArray1 marks nodes used by ordinary bars and deferred pairs. flagArray2 marks nodes used
     // only by crp bars when dummy nodes are hidden.
-    int last = this.chb.Bars.Last;
+    int last = this.Data.Bars.Last;
     bool[] flagArray1 = new bool[last2 + 1];
     bool[] flagArray2 = new bool[last2 + 1];
     for (int index = 1; index <= last; ++index)
     {
-      RobotElement robotElement = this.chb.Bars[index];
+      RobotElement robotElement = this.Data.Bars[index];
       if (robotElement != null)
       {
         if (robotElement.crp && !StructureModel.cgz.optDrawDummyNodes)
@@ -1993,10 +1993,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         }
       }
     }
-    int num10 = this.chb.DeferredItems.Count;
+    int num10 = this.Data.DeferredItems.Count;
     for (int index = 0; index < num10; ++index)
     {
-      NodePair efVar = this.chb.DeferredItems[index];
+      NodePair efVar = this.Data.DeferredItems[index];
       if (efVar != null)
       {
         int cdi = efVar.cdi;
@@ -2011,7 +2011,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     bool drawDummyNodes = StructureModel.cgz.optDrawDummyNodes;
     for (int index = 1; index <= last2; ++index)
     {
-      ROBOTNode structNode = this.chb.RobotNodes[index];
+      ROBOTNode structNode = this.Data.RobotNodes[index];
       // A node is drawn when used by an ordinary element, or when dummy nodes are shown and it is
       // used by a crp bar, or when unused nodes are shown and no crp bar uses it.
       if (structNode != null && (flagArray1[index] || drawDummyNodes && flagArray2[index] || !flagArray2[index] && dwWasWasContent))
@@ -2026,7 +2026,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   /// </summary>
   internal bool DrawElementCurves(RhinoDoc rDoc, bool elements_2D, bool dwLine)
   {
-    int last1 = this.chb.Bars.Last;
+    int last1 = this.Data.Bars.Last;
     int num1 = 150;
     bool num2 = LicenseManager.Instance.ValidateAndLog() == LicenseManager.VALIDATE.VALID;
     int num3 = 0;
@@ -2036,16 +2036,16 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       {
         for (int index = 1; index <= last1; ++index)
         {
-          StructElem structElem = this.chb.Bars[index];
+          StructElem structElem = this.Data.Bars[index];
           if (structElem != null)
             structElem.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
         }
         if (StructureModel.cgz.optDraw2DCL)
         {
-          int last3 = this.chb.Surfaces.Last;
+          int last3 = this.Data.Surfaces.Last;
           for (int index = 1; index <= last3; ++index)
           {
-            SurfaceElement surface = this.chb.Surfaces[index];
+            SurfaceElement surface = this.Data.Surfaces[index];
             surface?.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
           }
         }
@@ -2054,7 +2054,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       {
         for (int index = 1; index <= last1; ++index)
         {
-          StructElem structElem = this.chb.Bars[index];
+          StructElem structElem = this.Data.Bars[index];
           if (structElem != null)
           {
             structElem.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
@@ -2065,10 +2065,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         }
         if (StructureModel.cgz.optDraw2DCL)
         {
-          int last3 = this.chb.Surfaces.Last;
+          int last3 = this.Data.Surfaces.Last;
           for (int index = 1; index <= last3; ++index)
           {
-            SurfaceElement surface = this.chb.Surfaces[index];
+            SurfaceElement surface = this.Data.Surfaces[index];
             if (surface != null)
             {
               surface.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
@@ -2085,11 +2085,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     {
       for (int index = 1; index <= last1; ++index)
       {
-        StructElem structElem = this.chb.Bars[index];
+        StructElem structElem = this.Data.Bars[index];
         if (structElem != null)
         {
           // Bars without a section go to layer 0.
-          StructPropSec structPropSec = this.chb.Sections[structElem.PropID];
+          StructPropSec structPropSec = this.Data.Sections[structElem.PropID];
           int num4 = 0;
           if (structPropSec != null)
             num4 = structPropSec.get3DLayer(rDoc);
@@ -2098,10 +2098,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
       if (StructureModel.cgz.optDraw2DCL)
       {
-        int last2 = this.chb.Surfaces.Last;
+        int last2 = this.Data.Surfaces.Last;
         for (int index = 1; index <= last2; ++index)
         {
-          SurfaceElement surface = this.chb.Surfaces[index];
+          SurfaceElement surface = this.Data.Surfaces[index];
           surface?.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
         }
       }
@@ -2110,10 +2110,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     {
       for (int index = 1; index <= last1; ++index)
       {
-        StructElem structElem = this.chb.Bars[index];
+        StructElem structElem = this.Data.Bars[index];
         if (structElem != null)
         {
-          StructPropSec structPropSec = this.chb.Sections[structElem.PropID];
+          StructPropSec structPropSec = this.Data.Sections[structElem.PropID];
           int num5 = 0;
           if (structPropSec != null)
             num5 = structPropSec.get3DLayer(rDoc);
@@ -2125,10 +2125,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
       if (StructureModel.cgz.optDraw2DCL)
       {
-        int last4 = this.chb.Surfaces.Last;
+        int last4 = this.Data.Surfaces.Last;
         for (int index = 1; index <= last4; ++index)
         {
-          SurfaceElement surface = this.chb.Surfaces[index];
+          SurfaceElement surface = this.Data.Surfaces[index];
           if (surface != null)
           {
             surface.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
@@ -2144,10 +2144,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
 
   internal bool DrawLines(RhinoDoc rDoc)
   {
-    int last1 = this.chb.Lines.Last;
+    int last1 = this.Data.Lines.Last;
     for (int index = 1; index <= last1; ++index)
     {
-      StructLine structLine = this.chb.Lines[index];
+      StructLine structLine = this.Data.Lines[index];
       if (structLine != null)
         structLine.ceh(rDoc);
     }
@@ -2157,10 +2157,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
 
   internal bool DrawPolyLines(RhinoDoc rDoc)
   {
-    int last1 = this.chb.PolyLines.Last;
+    int last1 = this.Data.PolyLines.Last;
     for (int index = 1; index <= last1; ++index)
     {
-      StructPolyLine structPolyLine = this.chb.PolyLines[index];
+      StructPolyLine structPolyLine = this.Data.PolyLines[index];
       if (structPolyLine != null)
         structPolyLine.AddToDocument(rDoc, StructureModel.cha.cpr.LayerIndex);
     }
@@ -2170,10 +2170,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
 
   internal bool DrawGridLines(RhinoDoc rDoc)
   {
-    int last1 = this.chb.GridLines.Last;
+    int last1 = this.Data.GridLines.Last;
     for (int index = 1; index <= last1; ++index)
     {
-      StructGridLine structGridLine2 = this.chb.GridLines[index];
+      StructGridLine structGridLine2 = this.Data.GridLines[index];
       if (structGridLine2 != null)
       {
         structGridLine2.AddToDocument(rDoc);
@@ -2200,10 +2200,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
 
   internal bool DrawAreas(RhinoDoc rDoc)
   {
-    int last1 = this.chb.Areas.Last;
+    int last1 = this.Data.Areas.Last;
     for (int index = 1; index <= last1; ++index)
     {
-      StructArea structArea2 = this.chb.Areas[index];
+      StructArea structArea2 = this.Data.Areas[index];
       if (structArea2 != null)
       {
         structArea2.DrawElement(rDoc);
@@ -2224,10 +2224,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     LicenseManager.VALIDATE vr = LicenseManager.Instance.ValidateAndLog();
     if (vr == LicenseManager.VALIDATE.VALID)
     {
-      int last2 = this.chb.Bars.Last;
+      int last2 = this.Data.Bars.Last;
       for (int num2 = 1; num2 <= last2; ++num2)
       {
-        StructElem robotBar = this.chb.Bars[num2];
+        StructElem robotBar = this.Data.Bars[num2];
         if (robotBar != null)
         {
           if (robotBar.IsArea())
@@ -2241,10 +2241,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
       if (StructureModel.cgz.optExtrude2d)
       {
-        int last3 = this.chb.Surfaces.Last + 1;
+        int last3 = this.Data.Surfaces.Last + 1;
         for (int index = 1; index < last3; ++index)
         {
-          SurfaceElement surface = this.chb.Surfaces[index];
+          SurfaceElement surface = this.Data.Surfaces[index];
           if (surface != null)
             surface.DrawElement(rDoc);
         }
@@ -2258,10 +2258,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
 
   internal bool CreateLayers(RhinoDoc rDoc)
   {
-    int last1 = this.chb.Lists.Last;
+    int last1 = this.Data.Lists.Last;
     for (int index = 1; index <= last1; ++index)
     {
-      StructList structList2 = this.chb.Lists[index];
+      StructList structList2 = this.Data.Lists[index];
       if (structList2 != null)
       {
         string dql = this.StripLayerSuffix(structList2.dql());
@@ -2286,16 +2286,16 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
 
   internal bool AssignLayerParents(RhinoDoc rDoc)
   {
-    int last1 = this.chb.Lists.Last;
+    int last1 = this.Data.Lists.Last;
     for (int index = 1; index <= last1; ++index)
     {
-      StructList structList2 = this.chb.Lists[index];
+      StructList structList2 = this.Data.Lists[index];
       if (structList2 == null)
         continue;
       string dql = this.StripLayerSuffix(structList2.dql());
       if (string.IsNullOrEmpty(dql))
         continue;
-      string dqn = structList2.dqn(this.chb.Lists);
+      string dqn = structList2.dqn(this.Data.Lists);
       string[] strArray = StructList.drd(dqn);
       Layer layer1 = ZenviNia.GGRhino.GGRhino.findLayer(rDoc, dql, StructureModel.cha.cpo, true);
       for (int rec = 0; rec <= strArray.GetUpperBound(0); ++rec)
@@ -2306,9 +2306,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           // Tokens starting with the section marker carry a section index after it. That section's
           // 3D layer is moved under the list's layer.
           int int32 = int.Parse(key.Substring(1));
-          if (int32 <= this.chb.Sections.Last)
+          if (int32 <= this.Data.Sections.Last)
           {
-            StructPropSec structPropSec = this.chb.Sections[int32];
+            StructPropSec structPropSec = this.Data.Sections[int32];
             if (structPropSec != null)
             {
               int layerIndex = structPropSec.get3DLayer(rDoc);
@@ -2343,10 +2343,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     double num3 = ggBasic.DEGREES_TO_RADIANS * 45.0;
     double Tol = 1E-05;
     axis.Unitize();
-    int last = this.chb.Bars.Last;
+    int last = this.Data.Bars.Last;
     for (int index = 1; index < last; ++index)
     {
-      StructElem structElem2 = this.chb.Bars[index];
+      StructElem structElem2 = this.Data.Bars[index];
       if (structElem2 != null && structElem2.IsCurve() && structElem2.ID != eid)
       {
         if (structElem2.NodeIndices[0] == nid)
@@ -2425,7 +2425,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         if (robotElement1 != null)
         {
           rDoc.Objects.Show(rhinoObject, true);
-          RobotElement robotElement2 = this.chb.Bars[robotElement1.ID];
+          RobotElement robotElement2 = this.Data.Bars[robotElement1.ID];
           if (robotElement2 != null)
             rDoc.Objects.Show(robotElement2.Guid, true);
         }
@@ -2456,8 +2456,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     StructList.gi giVar2;
     int num1;
     double pointTol = StructureModel.cgz.pointTol;
-    int count1 = this.chb.RobotNodes.Last;
-    int count2 = this.chb.Bars.Last;
+    int count1 = this.Data.RobotNodes.Last;
+    int count2 = this.Data.Bars.Last;
     if (item.Type == StructListType.NODE)
     {
       giVar1 = new StructList.gi(item, count1);
@@ -2484,7 +2484,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     if (!dwIndividual)
       objectEnumeratorSettings.HiddenObjects = false;
     // Explicit lists hold plain ids. Other lists are matched by rule against names and points.
-    if (item.dqg(this.chb.Lists))
+    if (item.dqg(this.Data.Lists))
     {
       string[] strArray1 = StructList.drd(dqp);
       int upperBound = strArray1.GetUpperBound(0);
@@ -2536,7 +2536,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               gdVar1 = (StructList.SectionFlag) 0;
               if (robotElement != null)
               {
-                RobotElement el = this.chb.Bars[robotElement.ID];
+                RobotElement el = this.Data.Bars[robotElement.ID];
                 if (el != null)
                   robotElement = el;
                 if (robotElement.NodeIndices != null)
@@ -2578,7 +2578,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             StructElem structElem = RobotElement.Parse(line, this);
             if (structElem != null)
             {
-              StructElem el = this.chb.Bars[structElem.ID];
+              StructElem el = this.Data.Bars[structElem.ID];
               if (el != null)
                 structElem = el;
               gdVar1 = giVar2.dsk(structElem.ID, new string[1]
@@ -2632,13 +2632,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     {
       // dqt resets the list before matching.
       item.dqt();
-      if (item.dqi(this.chb.Lists))
+      if (item.dqi(this.Data.Lists))
       {
         if (type == StructListType.NODE)
         {
           for (int Node0 = 1; Node0 <= num1; ++Node0)
           {
-            StructNode node0 = this.chb.RobotNodes[Node0];
+            StructNode node0 = this.Data.RobotNodes[Node0];
             if (node0 != null && item.dqs(new string[1]
             {
               $"{StringTable.qtp(8673)}{Node0.ToString()}{StringTable.qtp(8673)}"
@@ -2666,7 +2666,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                     Point3d location = pointObject.PointGeometry.Location;
                     // A point object counts only when it still lies within dNodeTol of its model
                     // node. Otherwise it is tested by name and position below.
-                    if (location.DistanceTo(((StructNode) this.chb.RobotNodes[robotNode.ID]).ModelPoint) < StructureModel.cgz.dNodeTol)
+                    if (location.DistanceTo(((StructNode) this.Data.RobotNodes[robotNode.ID]).ModelPoint) < StructureModel.cgz.dNodeTol)
                       gdVar1 = giVar1.dsk(robotNode.ID, null);
                   }
                 }
@@ -2702,7 +2702,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                 gdVar1 = (StructList.SectionFlag) 0;
                 if (robotElement != null)
                 {
-                  RobotElement el = this.chb.Bars[robotElement.ID];
+                  RobotElement el = this.Data.Bars[robotElement.ID];
                   if (el != null)
                     robotElement = el;
                   int upperBound1 = robotElement.NodeIndices.GetUpperBound(0);
@@ -2736,7 +2736,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         {
           for (int Node0 = 1; Node0 <= num1; ++Node0)
           {
-            RobotElement el = this.chb.Bars[Node0];
+            RobotElement el = this.Data.Bars[Node0];
             if (el != null && item.dqs(el.GetAttributeNames(), el.GetNodePoints(), pointTol) == (StructList.SectionFlag) 1)
               giVar2.dsi(el.ID);
           }
@@ -2750,7 +2750,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               RobotElement structElem = RobotElement.Parse(line, this);
               if (structElem != null)
               {
-                RobotElement el = this.chb.Bars[structElem.ID];
+                RobotElement el = this.Data.Bars[structElem.ID];
                 if (el != null)
                   structElem = el;
                 gdVar1 = giVar2.dsk(structElem.ID, null);
@@ -2800,7 +2800,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       {
         for (int Node0 = 1; Node0 <= num1; ++Node0)
         {
-          StructNode node0 = this.chb.RobotNodes[Node0];
+          StructNode node0 = this.Data.RobotNodes[Node0];
           if (node0 != null && item.dqr(new string[1]
           {
             $"{StringTable.qtp(8673)}{Node0.ToString()}{StringTable.qtp(8673)}"
@@ -2845,7 +2845,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               gdVar1 = (StructList.SectionFlag) 0;
               if (robotElement != null)
               {
-                RobotElement el = this.chb.Bars[robotElement.ID];
+                RobotElement el = this.Data.Bars[robotElement.ID];
                 if (el != null)
                   robotElement = el;
                 int upperBound1 = robotElement.NodeIndices.GetUpperBound(0);
@@ -2887,7 +2887,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             RobotElement structElem = RobotElement.Parse(line, this);
             if (structElem != null)
             {
-              RobotElement el = this.chb.Bars[structElem.ID];
+              RobotElement el = this.Data.Bars[structElem.ID];
               if (el != null)
                 structElem = el;
               gdVar1 = item.dqr(structElem.GetAttributeNames());
@@ -2946,7 +2946,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     string A_5)
   {
     string a_line = A_5;
-    string[] strArray = this.chb.Lists.dsn(enumType);
+    string[] strArray = this.Data.Lists.dsn(enumType);
     if (a_line == "")
     {
       ListDlg listDlg = new ListDlg(strArray, dwSelect ? StringTable.qtp(10863) : StringTable.qtp(9279), StringTable.qtp(10878), dwSelect ? StringTable.qtp(10804) : StringTable.qtp(10756), true);
@@ -2963,9 +2963,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         break;
     }
     // A name that is not among the saved lists becomes a temporary list built from the typed text.
-    StructList structList = index > upperBound ? new StructList(0, StringTable.qtp(10956), enumType, a_line, (StructureAnalysisModel) null) : this.chb.Lists.getByName(a_line);
+    StructList structList = index > upperBound ? new StructList(0, StringTable.qtp(10956), enumType, a_line, (StructureAnalysisModel) null) : this.Data.Lists.getByName(a_line);
     structList.dqt();
-    if (this.ApplyListSelection(structList, rDoc, dwSelect, dwIndividual, this.chb.Lists))
+    if (this.ApplyListSelection(structList, rDoc, dwSelect, dwIndividual, this.Data.Lists))
       return DialogResult.OK;
     return DialogResult.Abort;
   }
@@ -2987,8 +2987,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         vals = FieldTextUtil.cby(StructureAnalysisModel.InputFilter, out fileName);
       else
         fileName = a_document_path;
-      this.chb.LabelSuffix = fileName;
-      this.chb.LabelPrefix = Path.GetFileNameWithoutExtension(fileName);
+      this.Data.LabelSuffix = fileName;
+      this.Data.LabelPrefix = Path.GetFileNameWithoutExtension(fileName);
       // Null means the file choice was cancelled.
       if (vals == null)
         return false;
@@ -3064,12 +3064,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     List<StructLoadCase> vLoadCases,
     List<StructLoadCaseCombination> vLoadCombinations)
   {
-    int last = this.chb.RobotNodes.Last;
+    int last = this.Data.RobotNodes.Last;
     List<List<string>> stringListList = new List<List<string>>();
     List<string> values1 = new List<string>(last + 1);
     for (int index = 1; index <= last; ++index)
     {
-      ROBOTNode robotNode = this.chb.RobotNodes[index];
+      ROBOTNode robotNode = this.Data.RobotNodes[index];
       if (robotNode != null)
       {
         vNodes.Add((StructNode) robotNode);
@@ -3077,11 +3077,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     stringListList.Add(values1);
-    int last2 = this.chb.Sections.Last;
+    int last2 = this.Data.Sections.Last;
     List<string> values2 = new List<string>(last2 + 1);
     for (int index = 1; index <= last2; ++index)
     {
-      RobotSect robotSect = this.chb.Sections[index];
+      RobotSect robotSect = this.Data.Sections[index];
       if (robotSect != null)
       {
         vSections.Add((StructPropSec) robotSect);
@@ -3090,10 +3090,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     }
     stringListList.Add(values2);
     List<string> values3 = new List<string>();
-    int last4 = this.chb.Materials.Last;
+    int last4 = this.Data.Materials.Last;
     for (int index = 1; index <= last4; ++index)
     {
-      StructMaterial cms = this.chb.Materials[index];
+      StructMaterial cms = this.Data.Materials[index];
       if (cms != null)
       {
         vMaterials.Add(cms);
@@ -3101,11 +3101,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     stringListList.Add(values3);
-    int last6 = this.chb.Profiles.Last;
+    int last6 = this.Data.Profiles.Last;
     List<string> values4 = new List<string>(last6 + 1);
     for (int index = 1; index <= last6; ++index)
     {
-      Struct2DProp struct2DProp = this.chb.Profiles[index];
+      Struct2DProp struct2DProp = this.Data.Profiles[index];
       if (struct2DProp != null)
       {
         v2DProperties.Add(struct2DProp);
@@ -3113,11 +3113,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     stringListList.Add(values4);
-    int last8 = this.chb.Bars.Last;
+    int last8 = this.Data.Bars.Last;
     List<string> values5 = new List<string>(last8 + 1);
     for (int num1 = 1; num1 <= last8; ++num1)
     {
-      RobotBar robotBar = this.chb.Bars[num1];
+      RobotBar robotBar = this.Data.Bars[num1];
       if (robotBar != null)
       {
         vStructBeams.Add((IStructBeam) robotBar);
@@ -3125,11 +3125,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     stringListList.Add(values5);
-    int last9 = this.chb.Surfaces.Last + 1;
+    int last9 = this.Data.Surfaces.Last + 1;
     List<string> values6 = new List<string>(last9);
     for (int num2 = 1; num2 < last9; ++num2)
     {
-      SurfaceElement surface = this.chb.Surfaces[num2];
+      SurfaceElement surface = this.Data.Surfaces[num2];
       if (surface != null)
       {
         vStructFiniteElements.Add((IStructFiniteElement) surface);
@@ -3137,11 +3137,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     stringListList.Add(values6);
-    int last10 = this.chb.Lists.Last;
+    int last10 = this.Data.Lists.Last;
     List<string> values7 = new List<string>(last10 + 1);
     for (int index = 1; index <= last10; ++index)
     {
-      StructList cnj = this.chb.Lists[index];
+      StructList cnj = this.Data.Lists[index];
       if (cnj != null)
       {
         vStructLists.Add(cnj);
@@ -3149,11 +3149,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     stringListList.Add(values7);
-    int last12 = this.chb.LoadCases.Last;
+    int last12 = this.Data.LoadCases.Last;
     List<string> values8 = new List<string>(last12 + 1);
     for (int index = 1; index <= last12; ++index)
     {
-      StructLoadCase cmw = this.chb.LoadCases[index];
+      StructLoadCase cmw = this.Data.LoadCases[index];
       if (cmw != null)
       {
         vLoadCases.Add(cmw);
@@ -3161,11 +3161,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
     }
     stringListList.Add(values8);
-    int last14 = this.chb.LoadCaseCombinations.Last;
+    int last14 = this.Data.LoadCaseCombinations.Last;
     List<string> values9 = new List<string>(last14 + 1);
     for (int index = 1; index <= last14; ++index)
     {
-      StructLoadCaseCombination cmy = this.chb.LoadCaseCombinations[index];
+      StructLoadCaseCombination cmy = this.Data.LoadCaseCombinations[index];
       if (cmy != null)
       {
         vLoadCombinations.Add(cmy);
@@ -3214,7 +3214,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     this.DrawModel(rDoc);
     if (flag1)
       GGRhinoUtil.Instance.eventWatcher.aop(true);
-    this.chb.RefreshListNames();
+    this.Data.RefreshListNames();
     if (!StructureModel.cgz.optDeleteExisting)
       ggBasic.printMessage(StringTable.qtp(12050));
     ggBasic.printMessage(StringTable.qtp(12176));
@@ -3257,12 +3257,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     IfcBuilding building = new IfcBuilding(databaseIfc, newValue1);
     building.Description = newValue3;
     new IfcProject(building, name, IfcUnitAssignment.Length.Metre).UnitsInContext.jnd();
-    int last1 = this.chb.GridLines.Last + 1;
+    int last1 = this.Data.GridLines.Last + 1;
     List<IfcGridAxis> cgAxes1 = new List<IfcGridAxis>();
     List<IfcGridAxis> cgAxes2 = new List<IfcGridAxis>();
     for (int index = 1; index < last1; ++index)
     {
-      StructGridLine structGridLine = this.chb.GridLines[index];
+      StructGridLine structGridLine = this.Data.GridLines[index];
       if (structGridLine != null)
       {
         IfcGridAxis ifcGridAxis = structGridLine.ToIfcGridAxis(databaseIfc);
@@ -3278,14 +3278,14 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     }
     if (cgAxes1.Count > 0 || cgAxes2.Count > 0)
       new IfcGrid((IfcSpatialElement) building, cgAxes1, cgAxes2, (List<IfcGridAxis>) null, new List<int>());
-    int last3 = this.chb.GridPlanes.Last + 1;
+    int last3 = this.Data.GridPlanes.Last + 1;
     List<IfcBuildingStorey> pxBuildingStoreys = new List<IfcBuildingStorey>();
     Dictionary<string, IfcBuildingStorey> dictionary = new Dictionary<string, IfcBuildingStorey>();
     // Storeys from storey grid planes and from building stories share one list, sorted by
     // elevation. A later duplicate name replaces the earlier one in the name map.
     for (int num = 1; num < last3; ++num)
     {
-      StructGridPlane structGridPlane = this.chb.GridPlanes[num];
+      StructGridPlane structGridPlane = this.Data.GridPlanes[num];
       if (structGridPlane != null && structGridPlane.isStorey)
       {
         int index = 0;
@@ -3297,10 +3297,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         dictionary[ifcBuildingStorey.Name] = ifcBuildingStorey;
       }
     }
-    int last4 = this.chb.Stories.Last + 1;
+    int last4 = this.Data.Stories.Last + 1;
     for (int num = 1; num < last4; ++num)
     {
-      BuildingStory buildingStory = this.chb.Stories[num];
+      BuildingStory buildingStory = this.Data.Stories[num];
       if (buildingStory != null)
       {
         int index = 0;
@@ -3312,20 +3312,20 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         dictionary[ifcBuildingStorey.Name] = ifcBuildingStorey;
       }
     }
-    int last5 = this.chb.Materials.Last + 1;
+    int last5 = this.Data.Materials.Last + 1;
     for (int num = 1; num < last5; ++num)
     {
-      StructMaterial cms = this.chb.Materials[num];
+      StructMaterial cms = this.Data.Materials[num];
       cms?.ToIfcMaterial(databaseIfc, construction);
     }
     IfcStructuralAnalysisModel? sourceStructuralAnalysisModel = (IfcStructuralAnalysisModel?) null;
     if (options.GenerateStructureAnalysis)
     {
       sourceStructuralAnalysisModel = new IfcStructuralAnalysisModel((IfcSpatialElement) building, "", IfcAnalysisModelTypeEnum.LOADING_3D);
-      int last6 = this.chb.RobotNodes.Last + 1;
+      int last6 = this.Data.RobotNodes.Last + 1;
       for (int num = 1; num < last6; ++num)
       {
-        StructNode cml = this.chb.RobotNodes[num];
+        StructNode cml = this.Data.RobotNodes[num];
         cml?.ToIfc(sourceStructuralAnalysisModel, options, new List<int>());
       }
     }
@@ -3333,11 +3333,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     // With no storey, elements go into a placeholder storey at elevation 0.
     if (pxBuildingStoreys.Count == 0)
       list1.Add(new IfcStructuralSurfaceMember.StructSurfaceEntities(new IfcBuildingStorey((IfcFacility) building, StringTable.qtp(11713), 0.0)));
-    int last7 = this.chb.Bars.Last + 1;
+    int last7 = this.Data.Bars.Last + 1;
     List<StructElem> structElemList = new List<StructElem>();
     for (int num = 1; num < last7; ++num)
     {
-      StructElem structElem = this.chb.Bars[num];
+      StructElem structElem = this.Data.Bars[num];
       if (structElem != null)
       {
         structElem.ifcElement = null;
@@ -3351,10 +3351,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     }
     for (int index = 0; index < structElemList.Count; ++index)
       structElemList[index].ConvertToIfc(building, options, construction, list1);
-    int last8 = this.chb.Surfaces.Last + 1;
+    int last8 = this.Data.Surfaces.Last + 1;
     for (int num = 1; num < last8; ++num)
     {
-      SurfaceElement surface = this.chb.Surfaces[num];
+      SurfaceElement surface = this.Data.Surfaces[num];
       if (surface != null)
       {
         surface.ifcElement = null;
@@ -3371,8 +3371,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         containerObject = (IfcSpatialElement) building;
       foreach (KeyValuePair<int, IfcConnectedFaceSet> keyValuePair in acx.iym)
       {
-        Struct2DProp cmd = this.chb.Profiles[keyValuePair.Key];
-        StructMaterial? structMaterial = cmd == null ? (StructMaterial?) null : this.chb.Materials[cmd.mMatIndex];
+        Struct2DProp cmd = this.Data.Profiles[keyValuePair.Key];
+        StructMaterial? structMaterial = cmd == null ? (StructMaterial?) null : this.Data.Materials[cmd.mMatIndex];
         if (structMaterial != null)
         {
           IfcMaterial ifcMaterial = structMaterial.ToIfcMaterial(databaseIfc, construction);
@@ -3385,11 +3385,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             construction.cia[cmd.ID] = ifcSlabType;
           }
           IfcMaterialLayerSet layerSet = ifcSlabType.grt();
-          NodeOctree nodeOctree = new NodeOctree(this.chb.PointTolerance, keyValuePair.Value.GetBoundingBox(false));
-          keyValuePair.Value.fmq(new IfcRepresentationItem.GeometryOptimizeOptions(this.chb.PointTolerance, databaseIfc.Tolerance, databaseIfc.ToleranceAngleRadians), nodeOctree);
+          NodeOctree nodeOctree = new NodeOctree(this.Data.PointTolerance, keyValuePair.Value.GetBoundingBox(false));
+          keyValuePair.Value.fmq(new IfcRepresentationItem.GeometryOptimizeOptions(this.Data.PointTolerance, databaseIfc.Tolerance, databaseIfc.ToleranceAngleRadians), nodeOctree);
           foreach (IfcFace cfsFace in keyValuePair.Value.CfsFaces)
           {
-            Brep brep = cfsFace.GetBrep(new IfcRepresentationItem.GeometryGenerateOptions(this.chb.PointTolerance, databaseIfc.Tolerance, databaseIfc.ToleranceAngleRadians)
+            Brep brep = cfsFace.GetBrep(new IfcRepresentationItem.GeometryGenerateOptions(this.Data.PointTolerance, databaseIfc.Tolerance, databaseIfc.ToleranceAngleRadians)
             {
               Precise = true
             });
@@ -3413,22 +3413,22 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     }
     if (options.GenerateStructureAnalysis)
     {
-      int last9 = this.chb.LoadCases.Last + 1;
+      int last9 = this.Data.LoadCases.Last + 1;
       for (int num = 1; num < last9; ++num)
       {
-        StructLoadCase cmw = this.chb.LoadCases[num];
+        StructLoadCase cmw = this.Data.LoadCases[num];
         cmw?.CreateIfcLoadCase(sourceStructuralAnalysisModel);
       }
-      int last10 = this.chb.Loads.Last + 1;
+      int last10 = this.Data.Loads.Last + 1;
       for (int num = 1; num < last10; ++num)
       {
-        StructLoad cmx = this.chb.Loads[num];
+        StructLoad cmx = this.Data.Loads[num];
         if (cmx != null)
         {
           try
           {
             // Loads whose case has no IFC case are skipped without a message.
-            StructLoadCase cmw = this.chb.LoadCases[cmx.LoadCaseId];
+            StructLoadCase cmw = this.Data.LoadCases[cmx.LoadCaseId];
             if (cmw != null && cmw.IfcLoadCase != null)
               cmx.AssignToIfc(sourceStructuralAnalysisModel, cmw.IfcLoadCase);
           }
@@ -3437,16 +3437,16 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           }
         }
       }
-      int last11 = this.chb.LoadCaseCombinations.Last + 1;
+      int last11 = this.Data.LoadCaseCombinations.Last + 1;
       for (int num = 1; num < last11; ++num)
       {
-        StructLoadCaseCombination cmy = this.chb.LoadCaseCombinations[num];
+        StructLoadCaseCombination cmy = this.Data.LoadCaseCombinations[num];
         cmy?.CreateIfcLoadGroup(sourceStructuralAnalysisModel, new List<int>());
       }
-      int last12 = this.chb.Lists.Last + 1;
+      int last12 = this.Data.Lists.Last + 1;
       for (int num = 1; num < last12; ++num)
       {
-        StructList cnj = this.chb.Lists[num];
+        StructList cnj = this.Data.Lists[num];
         cnj?.drc(sourceStructuralAnalysisModel);
       }
     }
@@ -3473,9 +3473,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       if (curve.GetLength() < tolerance)
         continue;
       Point3d pointAtStart = curve.PointAtStart;
-      ROBOTNode robotNode1 = this.chb.GetOrAddRobotNodeWithTolerance(pointAtStart, ref length1, num1, out bool _);
+      ROBOTNode robotNode1 = this.Data.GetOrAddRobotNodeWithTolerance(pointAtStart, ref length1, num1, out bool _);
       pointAtStart = curve.PointAtEnd;
-      ROBOTNode robotNode2 = this.chb.GetOrAddRobotNodeWithTolerance(pointAtStart, ref length1, num1, out bool _);
+      ROBOTNode robotNode2 = this.Data.GetOrAddRobotNodeWithTolerance(pointAtStart, ref length1, num1, out bool _);
       if (dwWasDonotReplicate && robotNode1.FindElement(robotNode2.ID) != null)
         continue;
       // Bar numbers passed to CreateBar start at 1 on every call.
@@ -3486,7 +3486,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         robotNode2.ID
       };
       robotBar.mAxisCurve = curve;
-      this.chb.AddBar(robotBar);
+      this.Data.AddBar(robotBar);
     }
     return true;
   }
@@ -3534,36 +3534,36 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             ROBOTNode robotNode = ROBOTNode.ParseFromList(this, A_0_1);
             if (robotNode != null)
             {
-              this.chb.AddRobotNode(robotNode);
+              this.Data.AddRobotNode(robotNode);
               continue;
             }
             RobotBar robotBar = RobotElement.ParseBarFields(A_0_1, this);
             if (robotBar != null)
             {
-              this.chb.AddBar(robotBar);
+              this.Data.AddBar(robotBar);
               continue;
             }
             SurfaceElement surface = SurfaceElement.ParseSurfaceFields(A_0_1, this, 1.0);
             if (surface != null)
             {
-              this.chb.Surfaces.Add(surface);
+              this.Data.Surfaces.Add(surface);
               continue;
             }
             RobotSect robotSect = RobotSect.Parse(A_0);
             if (robotSect != null)
             {
-              this.chb.Sections.Add(robotSect);
+              this.Data.Sections.Add(robotSect);
               continue;
             }
             Struct2DProp struct2DProp = Struct2DProp.Parse(this, A_0);
             if (struct2DProp != null)
             {
-              this.chb.Profiles.Add(struct2DProp);
+              this.Data.Profiles.Add(struct2DProp);
               continue;
             }
             StructMaterial structMaterial = StructMaterial.parseFields(A_0_1);
             if (structMaterial != null)
-              this.chb.Materials.Add(structMaterial);
+              this.Data.Materials.Add(structMaterial);
             else
               stringListList.Add(A_0_1);
           }

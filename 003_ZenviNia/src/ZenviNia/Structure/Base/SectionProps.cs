@@ -122,7 +122,7 @@ namespace ZenviNia.Structure.Props
                 return null;
             // Without an element material the section's own material goes with its profile: by index, else by its name (as read from Robot).
             if (material == null)
-                material = (mMatIndex > 0 ? model?.chb.Materials[mMatIndex] : model?.chb.Materials.getByName(mStrMaterial))?.ToIfcMaterial(db, objs);
+                material = (mMatIndex > 0 ? model?.Data.Materials[mMatIndex] : model?.Data.Materials.getByName(mStrMaterial))?.ToIfcMaterial(db, objs);
             pd.Name = mName;
             return new IfcMaterialProfile(mName, material, pd);
         }
@@ -214,7 +214,7 @@ namespace ZenviNia.Structure.Props
         internal int get3DLayer(RhinoDoc doc) => StructureModel.cha.ItemLayer(doc, this, StructureModel.cha.surfaces, Color.LightGray);
         internal IfcMaterialLayer getMaterialLayer(DatabaseIfc db, StructureModel.IFCObejcts objs)
         {
-            StructMaterial m = mMaterial ?? ModelContext?.chb.Materials[mMatIndex];
+            StructMaterial m = mMaterial ?? ModelContext?.Data.Materials[mMatIndex];
             IfcMaterial im = m?.ToIfcMaterial(db, objs);
             return im == null ? new IfcMaterialLayer(db, mThickness, mName) : new IfcMaterialLayer(im, mThickness, mName);
         }
@@ -248,7 +248,7 @@ namespace ZenviNia.Structure.Props
             if (f.Count > 5)
                 Enum.TryParse(f[5], true, out p.mntype);
             p.ModelContext = model;
-            StructMaterial m = model?.chb.Materials.getByName(p.mMaterialName);
+            StructMaterial m = model?.Data.Materials.getByName(p.mMaterialName);
             if (m != null)
                 p.mMatIndex = m.mId;
             return p;

@@ -108,7 +108,7 @@ namespace ZenviNia.Structure
         {
             get
             {
-                StructNode a = Indices == null || Indices.Length < 2 ? null : ModelContext?.chb.RobotNodes[Indices[0]], b = a == null ? null : ModelContext.chb.RobotNodes[Indices[1]];
+                StructNode a = Indices == null || Indices.Length < 2 ? null : ModelContext?.Data.RobotNodes[Indices[0]], b = a == null ? null : ModelContext.Data.RobotNodes[Indices[1]];
                 return a == null || b == null ? null : new LineCurve(a.Point, b.Point);
             }
         }
@@ -119,7 +119,7 @@ namespace ZenviNia.Structure
         {
             if (doc == null || Indices == null || Indices.Length < 2 || ModelContext == null)
                 return;
-            StructNode a = ModelContext.chb.RobotNodes[Indices[0]], b = ModelContext.chb.RobotNodes[Indices[1]];
+            StructNode a = ModelContext.Data.RobotNodes[Indices[0]], b = ModelContext.Data.RobotNodes[Indices[1]];
             if (a == null || b == null)
                 return;
             deleteObj(doc);

@@ -129,15 +129,15 @@ namespace ZenviNia.Structure.StructLists
             }
             return sb.ToString().Trim();
         }
-        internal string dpy => Compress(ExpandIds(qyq?.chb?.Lists));
+        internal string dpy => Compress(ExpandIds(qyq?.Data?.Lists));
         internal string mRobotString => dpy;
         internal string Expression => name;
-        internal List<int> GetMembers(StructListCollection lists) => ExpandIds(lists ?? qyq?.chb?.Lists);
+        internal List<int> GetMembers(StructListCollection lists) => ExpandIds(lists ?? qyq?.Data?.Lists);
         /// <summary>Writes an explicit list in Robot's compact form.</summary>
         internal void Retract()
         {
-            if (dqg(qyq?.chb?.Lists))
-                name = Compress(ExpandIds(qyq?.chb?.Lists));
+            if (dqg(qyq?.Data?.Lists))
+                name = Compress(ExpandIds(qyq?.Data?.Lists));
         }
         internal SectionFlag dqr(string[] names) => dqs(names, null, 0);
         /// <summary>Writes the list as an IFC group of the IFC items made for its members.</summary>
@@ -160,7 +160,7 @@ namespace ZenviNia.Structure.StructLists
         internal List<StructObj> dqh()
         {
             List<StructObj> ret = new List<StructObj>();
-            ModelData d = qyq?.chb;
+            ModelData d = qyq?.Data;
             if (d == null)
                 return ret;
             foreach (int i in ExpandIds(d.Lists))
@@ -237,8 +237,8 @@ namespace ZenviNia.Structure.StructLists
             if (names == null)
                 return SectionFlag.None;
             if (mPatterns == null)
-                dqi(qyq?.chb?.Lists);
-            List<int> ids = ExpandIds(qyq?.chb?.Lists);
+                dqi(qyq?.Data?.Lists);
+            List<int> ids = ExpandIds(qyq?.Data?.Lists);
             foreach (string n in names)
             {
                 if (n == null)

@@ -12,7 +12,7 @@ using ZenviNia.SectionCatalogue;
 namespace ZenviNia.Structure
 {
     /// <summary>
-    /// Base of the analysis model: the model store (chb) and the shared settings, layers and
+    /// Base of the analysis model: the model store (Data) and the shared settings, layers and
     /// section catalogue.
     /// </summary>
     public class StructureModel
@@ -30,17 +30,15 @@ namespace ZenviNia.Structure
         internal static StructureDisplay Defaults => cha;
         internal static StructCatalogueCollection mCatalogue = new StructCatalogueCollection();
 
-        internal ModelData chb;
-        internal ModelData Data => chb;
-        internal ModelData mData => chb;
-        internal ModelData Model => chb;
-        internal ModelData robotModel => chb;
-        internal ModelData RobotModel => chb;
-        internal ModelData robM => chb;
+        internal ModelData Data;
+        internal ModelData mData => Data;
+        internal ModelData Model => Data;
+        internal ModelData robotModel => Data;
+        internal ModelData RobotModel => Data;
+        internal ModelData robM => Data;
         internal double mTol => cgt;
-        internal ModelData cfd => chb;
-        internal StructureArrayAdvanced<ZenviNia.Structure.ROBOT.ROBOTNode> mNodes => chb.RobotNodes;
-        internal StructureArray<ZenviNia.Structure.ROBOT.RobotPanel> mPanels => chb.Panels;
+        internal StructureArrayAdvanced<ZenviNia.Structure.ROBOT.ROBOTNode> mNodes => Data.RobotNodes;
+        internal StructureArray<ZenviNia.Structure.ROBOT.RobotPanel> mPanels => Data.Panels;
         internal IDMapping mIDmapping = new IDMapping();
         /// <summary>Names given to exported items in place of their own (none: the name is kept).</summary>
         internal class IDMapping
@@ -55,9 +53,9 @@ namespace ZenviNia.Structure
 
         internal StructureModel(double abstol)
         {
-            chb = new ModelData((StructureAnalysisModel)this);
-            chb.PointTolerance = abstol;
-            chb.ResetArrays(true);
+            Data = new ModelData((StructureAnalysisModel)this);
+            Data.PointTolerance = abstol;
+            Data.ResetArrays(true);
         }
         /// <summary>Opens a reference IFC file; null for an empty path or a file that is missing.</summary>
         internal DatabaseIfc cjz(string path, bool required)

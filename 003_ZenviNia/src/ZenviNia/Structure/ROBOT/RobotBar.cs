@@ -49,11 +49,11 @@ namespace ZenviNia.Structure.ROBOT
                 string strMaterialName = a.GetLabelName(RobotOM.IRobotLabelType.I_LT_MATERIAL);
                 RobotSect sect1 = null, sect2 = null, sect = null;
                 // Section list is walked from 1 to Last inclusive, so it is indexed from 1.
-                int count = model.chb.sectionList.Last;
+                int count = model.Data.sectionList.Last;
                 RobotOM.IRobotLabel labSect = a.GetLabel(RobotOM.IRobotLabelType.I_LT_BAR_SECTION);
                 for (int i = 1; i <= count; i++)
                 {
-                    sect = model.chb.sectionList[i];
+                    sect = model.Data.sectionList[i];
                     // Sections match on label name ignoring case; the first match with no
                     // material, or with the bar's material, wins and ends the search.
                     if (sect != null && string.Compare(labSect.Name,sect.tagger,true)== 0)
@@ -101,8 +101,8 @@ namespace ZenviNia.Structure.ROBOT
                 if (sect1 == null && sect2 != null)
                 {
                     sect1 = new RobotSect(sect2);
-                    sect1.Index = sm.chb.sectionList.NextIndex(sect2.Index);
-                    sm.chb.sectionList.Add(sect1);
+                    sect1.Index = sm.Data.sectionList.NextIndex(sect2.Index);
+                    sm.Data.sectionList.Add(sect1);
                     sect1.Material = strMaterialName;
                 }
 
@@ -142,7 +142,7 @@ namespace ZenviNia.Structure.ROBOT
                 SectionId = PropID,
                 Gamma = gamma
             };
-            ZenviNia.Structure.Props.StructPropSec sect = model.chb.sectionList[PropID];
+            ZenviNia.Structure.Props.StructPropSec sect = model.Data.sectionList[PropID];
             if (sect != null)
                 b.MaterialId = sect.mMatIndex;
             // A positive dst overrides the material taken from the section.
@@ -160,7 +160,7 @@ namespace ZenviNia.Structure.ROBOT
 
             if (!string.IsNullOrEmpty(tagger))
                 bar.NameTemplate = tagger;
-            ZenviNia.Structure.Props.StructPropSec section = model.chb.sectionList[PropID];
+            ZenviNia.Structure.Props.StructPropSec section = model.Data.sectionList[PropID];
             if (section != null)
             {
                 // A cable property is attached as a cable label instead of a section label.
@@ -191,7 +191,7 @@ namespace ZenviNia.Structure.ROBOT
                     || relEnd.x || relEnd.y || relEnd.z
                     || relEnd.xx || relEnd.yy || relEnd.zz)
                 {
-                    string strLabel = model.chb.GetOrAddElementRelease(relStart, relEnd, ls);
+                    string strLabel = model.Data.GetOrAddElementRelease(relStart, relEnd, ls);
                     bar.SetLabel(RobotOM.IRobotLabelType.I_LT_BAR_RELEASE, strLabel);
                 }
             }
@@ -206,7 +206,7 @@ namespace ZenviNia.Structure.ROBOT
                         x = offset[0];
                     if (offset[1].IsValid)
                         y = offset[1];
-                    string strLabel = model.chb.CreateOffsetLabel(x, y, ls);
+                    string strLabel = model.Data.CreateOffsetLabel(x, y, ls);
                     bar.SetOffset(strLabel, false);
                 }
             }

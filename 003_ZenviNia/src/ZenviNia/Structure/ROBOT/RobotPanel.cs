@@ -128,7 +128,7 @@ namespace ZenviNia.Structure.ROBOT
             {
                 IRobotSelection selection = selections.Create(IRobotObjectType.I_OT_FINITE_ELEMENT);
                 for (int m = 0; m < this.ElementIds.Count; m++)
-                    selection.AddOne(ModelContext.chb.Surfaces[this.ElementIds[m]].Number);
+                    selection.AddOne(ModelContext.Data.Surfaces[this.ElementIds[m]].Number);
                 string text = selection.ToText();
                 RobotNumbersCollection numbers = server.CreateOnFiniteElems(text, this.Number);
                 IRobotDataObject dataObject = server.Get(this.Number);
@@ -187,7 +187,7 @@ namespace ZenviNia.Structure.ROBOT
                 {
                     if (support != null)
                     {
-                        string supportLabel = ModelContext.chb.Supports.getByID(support.mSupportID).Name;
+                        string supportLabel = ModelContext.Data.Supports.getByID(support.mSupportID).Name;
                         foreach (int index in support.mEdgeIndexs)
                         {
                             // Perimeter segment index runs from point index to index + 1 and wraps
@@ -244,7 +244,7 @@ namespace ZenviNia.Structure.ROBOT
                     // degree of freedom is released.
                     if (linearRelease != null || release.x || release.y || release.z || release.xx || release.yy || release.zz)
                     {
-                        string releaseLabel = linearRelease != null ? linearRelease.LinearReleaseLabel : ModelContext.chb.GetOrAddLinearRelease(release, labels);
+                        string releaseLabel = linearRelease != null ? linearRelease.LinearReleaseLabel : ModelContext.Data.GetOrAddLinearRelease(release, labels);
                         // Release ai belongs to perimeter segment ai; the end point wraps to 0
                         // when ai is the last release, so the release count is expected to equal
                         // the segment count.
@@ -267,7 +267,7 @@ namespace ZenviNia.Structure.ROBOT
                 }
             }
             if (this.SupportId > 0)
-                obj.SetLabel(IRobotLabelType.I_LT_SUPPORT, ModelContext.chb.Supports.getByID(this.SupportId).Name);
+                obj.SetLabel(IRobotLabelType.I_LT_SUPPORT, ModelContext.Data.Supports.getByID(this.SupportId).Name);
             if (this.Meshing != null)
             {
                 // Mesh settings are applied after all labels and need a second Update to take

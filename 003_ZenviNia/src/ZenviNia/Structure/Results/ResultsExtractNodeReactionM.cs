@@ -21,10 +21,10 @@ namespace ZenviNia.Structure.Results
         {
             List<int> list = new List<int>();
             List<Vector3d> values = new List<Vector3d>();
-            StructLoads.StructLoadCase pLoadCase = cth.cfd.LoadCases[ctg];
+            StructLoads.StructLoadCase pLoadCase = cth.Data.LoadCases[ctg];
             Vector3d empty = Vector3d.Zero;
             Vector3d empty2 = Vector3d.Zero;
-            StructNode structNode = cth.cfd.RobotNodes[this.ctf[0]];
+            StructNode structNode = cth.Data.RobotNodes[this.ctf[0]];
             IRobotReactionData robotReactionData = resServer.Nodes.Reactions.Value(structNode.ID, ctg);
             // Missing data on the first node makes the whole extraction return null, unlike later
             // nodes.
@@ -37,7 +37,7 @@ namespace ZenviNia.Structure.Results
             list.Add(this.ctf[0]);
             for (int j = 1; j < this.ctf.Count; j++)
             {
-                structNode = cth.cfd.RobotNodes[this.ctf[j]];
+                structNode = cth.Data.RobotNodes[this.ctf[j]];
                 robotReactionData = resServer.Nodes.Reactions.Value(structNode.ID, ctg);
                 // Later nodes without reaction data are skipped, so values can hold fewer entries
                 // than there are ids.

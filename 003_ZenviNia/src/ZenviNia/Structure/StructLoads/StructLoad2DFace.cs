@@ -28,9 +28,9 @@ namespace ZenviNia.Structure.StructLoads
         }
         protected string panelsList()
         {
-            // Each stored id is looked up in ModelContext.chb.Panels and replaced by that entry's Robot number,
+            // Each stored id is looked up in ModelContext.Data.Panels and replaced by that entry's Robot number,
             // so a missing key throws instead of being skipped.
-            List<int> pp = PanelIds.ConvertAll(x => ModelContext.chb.Panels[x].Number);
+            List<int> pp = PanelIds.ConvertAll(x => ModelContext.Data.Panels[x].Number);
             return string.Join(",", pp);
         }
 

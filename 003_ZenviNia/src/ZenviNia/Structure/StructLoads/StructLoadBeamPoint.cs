@@ -68,7 +68,7 @@ namespace ZenviNia.Structure.StructLoads
             for (int i = 0; i < ids.Count; ++i)
             {
                 IfcStructuralLoadConfiguration wconfig = config;
-                Structure.Elements.StructElem se = ModelContext.chb.Bars[ids[i]];
+                Structure.Elements.StructElem se = ModelContext.Data.Bars[ids[i]];
                 IfcStructuralCurveMember scm = se.ifcMember as IfcStructuralCurveMember;
                 // Elements without an IFC curve member are skipped, and no action is created for
                 // them.
