@@ -109,17 +109,17 @@ internal class ModelDefaultsInput : GetObject
 			NodeTolerance = toleranceOption.CurrentValue;
 			// The model tolerance is kept in analysis units, so the CAD value is multiplied by
 			// mScaleFromCAD; with a scale of 1000, 0.01 becomes 10.
-			StructureModel.cgz.dNodeTol = NodeTolerance * ZenviNia.GGRhino.GGRhino.mScaleFromCAD;
+			StructureModel.Settings.dNodeTol = NodeTolerance * ZenviNia.GGRhino.GGRhino.mScaleFromCAD;
 		}
 		else if (idx == propertyIndex)
 		{
 			DefaultProperty = propertyOption.CurrentValue;
-			StructureModel.cgz.defaultProperty = DefaultProperty;
+			StructureModel.Settings.defaultProperty = DefaultProperty;
 		}
 		else if (idx == groupIndex)
 		{
 			DefaultGroup = groupOption.CurrentValue;
-			StructureModel.cgz.defaultGroup = DefaultGroup;
+			StructureModel.Settings.defaultGroup = DefaultGroup;
 		}
 		else if (idx == colorIndex)
 			DefaultColor = colorOption.CurrentValue;

@@ -426,9 +426,9 @@ namespace ZenviNia
             bool eventsNodesEnabled = GGRhinoUtil.Instance.eventWatcher.aoq();
             GGRhinoUtil.Instance.eventWatcher.aoz();
             // The document layers are set up once, before the first object is drawn.
-            bool didb = ZenviNia.Structure.StructureModel.cha.cpv;
+            bool didb = ZenviNia.Structure.StructureModel.mStructureDisplay.cpv;
             if (!didb)
-                ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
+                ZenviNia.Structure.StructureModel.mStructureDisplay.cpw(rhinoDoc, ActiveModel, true, false);
             ROBOTNode ret = ActiveModel.Data.RobotNodes[node.ID];
             // A node not yet in the model is copied in first, so that the Guid returned belongs to
             // the model's instance.
@@ -596,8 +596,8 @@ namespace ZenviNia
                 ActiveModel.Data.AddStructNode(ret);
             }
             ret.Point = node.Point;
-            if (!ZenviNia.Structure.StructureModel.cha.cpv)
-                ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
+            if (!ZenviNia.Structure.StructureModel.mStructureDisplay.cpv)
+                ZenviNia.Structure.StructureModel.mStructureDisplay.cpw(rhinoDoc, ActiveModel, true, false);
             ret.AddToDocument(rhinoDoc);
 
             GGRhinoUtil.Instance.eventWatcher.aop(eventsNodesEnabled);
@@ -854,8 +854,8 @@ namespace ZenviNia
                 ret = new RobotBar(elem);
                 ActiveModel.Data.AddBar(ret);
             }
-            if (!ZenviNia.Structure.StructureModel.cha.cpv)
-                ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
+            if (!ZenviNia.Structure.StructureModel.mStructureDisplay.cpv)
+                ZenviNia.Structure.StructureModel.mStructureDisplay.cpw(rhinoDoc, ActiveModel, true, false);
             // End nodes not yet synced with the document are baked first, so the element can be
             // drawn between them.
             ROBOTNode n = ActiveModel.Data.RobotNodes[ret.NodeIndices[0]];
@@ -864,8 +864,8 @@ namespace ZenviNia
             n = ActiveModel.Data.RobotNodes[ret.NodeIndices[1]];
             if (n != null && !n.IsSynced)
                 bakeNode(rhinoDoc, n);
-            ret.DrawObject(rhinoDoc, ZenviNia.Structure.StructureModel.cha.cpp.LayerIndex);
-            if (ZenviNia.Structure.StructureModel.cgz.optDraw3D)
+            ret.DrawObject(rhinoDoc, ZenviNia.Structure.StructureModel.mStructureDisplay.cpp.LayerIndex);
+            if (ZenviNia.Structure.StructureModel.Settings.optDraw3D)
             {
                 if (ActiveModel.Data.Sections[ret.PropID] != null && !(ActiveModel.Data.Sections[ret.PropID] is RobotSect))
                 {
@@ -917,7 +917,7 @@ namespace ZenviNia
                 Point3d pt = Point3d.Unset;
                 // New nodes for the line start at the first free node ID at or above mLoNodeID.
                 int lo = ActiveModel.Data.RobotNodes.NextIndex(atts.mLoNodeID);
-                double tol = ZenviNia.Structure.StructureModel.cgz.pointTol;
+                double tol = ZenviNia.Structure.StructureModel.Settings.pointTol;
                 Vector3d v1 = Vector3d.Unset, v2 = Vector3d.Unset;
                 StructLine.LINETYPE type = StructLine.LINETYPE.LINE;
                 bool b = false;
@@ -998,8 +998,8 @@ namespace ZenviNia
                 ret = new StructLine(elem);
                 ActiveModel.Data.AddLine(ret);
             }
-            if (!ZenviNia.Structure.StructureModel.cha.cpv)
-                ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
+            if (!ZenviNia.Structure.StructureModel.mStructureDisplay.cpv)
+                ZenviNia.Structure.StructureModel.mStructureDisplay.cpw(rhinoDoc, ActiveModel, true, false);
             ret.ceh(rhinoDoc);
             // Both end nodes are baked with the line, whether or not they are synced already.
             ROBOTNode n = ActiveModel.Data.RobotNodes[ret.Indices[0]];
@@ -1077,16 +1077,16 @@ namespace ZenviNia
                 ret = new SurfaceElement(elem);
                 ActiveModel.Data.AddSurface(ret);
             }
-            if (!ZenviNia.Structure.StructureModel.cha.cpv)
-                ZenviNia.Structure.StructureModel.cha.cpw(rhinoDoc, ActiveModel, true, false);
-            ret.DrawObject(rhinoDoc, ZenviNia.Structure.StructureModel.cha.cpp.LayerIndex);
+            if (!ZenviNia.Structure.StructureModel.mStructureDisplay.cpv)
+                ZenviNia.Structure.StructureModel.mStructureDisplay.cpw(rhinoDoc, ActiveModel, true, false);
+            ret.DrawObject(rhinoDoc, ZenviNia.Structure.StructureModel.mStructureDisplay.cpp.LayerIndex);
             for (int i = 0; i <= ret.NodeIndices.GetUpperBound(0); i++)
             {
                 ROBOTNode node = ActiveModel.Data.RobotNodes[ret.NodeIndices[i]];
                 if (node != null)
                     bakeNode(rhinoDoc, node);
             }
-            if (ZenviNia.Structure.StructureModel.cgz.optExtrude2d)
+            if (ZenviNia.Structure.StructureModel.Settings.optExtrude2d)
                 ret.DrawElement(rhinoDoc);
             GGRhinoUtil.Instance.eventWatcher.aol = eventsNodesEnabled;
             return ret.Guid;
@@ -1234,7 +1234,7 @@ namespace ZenviNia
                 int i1 = nodeIDOne, i2 = nodeIDTwo, i3 = nodeIDThree;
                 double sf = ZenviNia.GGRhino.GGRhino.mScaleFromCAD;
                 int i4 = nodeIDFour; int lowNode = atts.mLowNodeID;
-                int lowElem = atts.mLowID; double tol = StructureModel.cgz.pointTol;
+                int lowElem = atts.mLowID; double tol = StructureModel.Settings.pointTol;
                 bool shared = true;
                 bool wasNew = false;
                 SurfaceElement p2 = null;

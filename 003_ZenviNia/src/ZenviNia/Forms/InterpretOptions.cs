@@ -13,17 +13,17 @@ namespace ZenviNia
 		internal InterpretOptions(bool newFile)
 		{
 			Title = StringTable.qtp(10499);
-			CheckBox nodes = Switch(10548, StructureModel.cgz.optDrawNodes), lines = Switch(10688, StructureModel.cgz.optDrawCL),
-				linesOn3d = Switch(10668, StructureModel.cgz.optDrawCLon3dLayer), solids = Switch(10325, StructureModel.cgz.optDraw3D),
-				solidsByLayer = Switch(10425, StructureModel.cgz.optDraw3DbyLayer);
+			CheckBox nodes = Switch(10548, StructureModel.Settings.optDrawNodes), lines = Switch(10688, StructureModel.Settings.optDrawCL),
+				linesOn3d = Switch(10668, StructureModel.Settings.optDrawCLon3dLayer), solids = Switch(10325, StructureModel.Settings.optDraw3D),
+				solidsByLayer = Switch(10425, StructureModel.Settings.optDraw3DbyLayer);
 			Button ok = new Button { Text = "OK" }, cancel = new Button { Text = "Cancel" };
 			ok.Click += (s, e) =>
 			{
-				StructureModel.cgz.optDrawNodes = nodes.Checked == true;
-				StructureModel.cgz.optDrawCL = lines.Checked == true;
-				StructureModel.cgz.optDrawCLon3dLayer = linesOn3d.Checked == true;
-				StructureModel.cgz.optDraw3D = solids.Checked == true;
-				StructureModel.cgz.optDraw3DbyLayer = solidsByLayer.Checked == true;
+				StructureModel.Settings.optDrawNodes = nodes.Checked == true;
+				StructureModel.Settings.optDrawCL = lines.Checked == true;
+				StructureModel.Settings.optDrawCLon3dLayer = linesOn3d.Checked == true;
+				StructureModel.Settings.optDraw3D = solids.Checked == true;
+				StructureModel.Settings.optDraw3DbyLayer = solidsByLayer.Checked == true;
 				Close(true);
 			};
 			cancel.Click += (s, e) => Close(false);

@@ -108,7 +108,7 @@ namespace ZenviNia.Structure
             // The CAD transform is applied to the copy, so the stored curve stays in model units.
             c.Transform(GGRhino.GGRhino.mXformToCAD);
             ObjectAttributes attributes = doc.CreateDefaultAttributes();
-            attributes.LayerIndex = StructureModel.cha.cpu.LayerIndex;
+            attributes.LayerIndex = StructureModel.mStructureDisplay.cpu.LayerIndex;
             attributes.Name = Name;
             attributes.SetUserString(StructureAnalysisModel.ElementKey, ToString());
             // The curve's id is kept in Guid and the label dot's id in TextDotId, so both can be

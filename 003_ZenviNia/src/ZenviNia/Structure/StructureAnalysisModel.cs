@@ -44,7 +44,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   internal static string ElementKey = StringTable.qtp(13582);
   internal static string NodeKey = StringTable.qtp(13582);
   /// <summary>
-  /// Built once per load of the type. Its constructor replaces the shared StructureModel.cgz
+  /// Built once per load of the type. Its constructor replaces the shared StructureModel.Settings
   /// options, as every other instance does.
   /// </summary>
   internal static StructureAnalysisModel DefaultInstance = new StructureAnalysisModel();
@@ -1839,13 +1839,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   internal StructureAnalysisModel(double abstol)
     : base(abstol)
   {
-    // The point tolerance of the replaced options is kept in cgu before cgz is reset to defaults.
-    if (StructureModel.cgz != null)
-      this.cgu = StructureModel.cgz.pointTol;
+    // The point tolerance of the replaced options is kept in cgu before Settings is reset to defaults.
+    if (StructureModel.Settings != null)
+      this.cgu = StructureModel.Settings.pointTol;
     // The angle 0.0010471975511965976 rad is 0.06 degrees, so cgt ≈ 0.99999945. It is a cosine
     // threshold for near-parallel tests.
     StructureModel.cgt = Math.Cos(0.0010471975511965976);
-    StructureModel.cgz = new StructDocOptions();
+    StructureModel.Settings = new StructDocOptions();
   }
 
   /// <summary>Constructor of Analysis and Geometry Model as a copy of another StructureAnalysisModel</summary>
@@ -1861,10 +1861,10 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   internal int ClearLayerObjects(RhinoDoc rDoc, bool delete_first)
   {
     if (rDoc != null)
-      StructureModel.cha.cpx(rDoc, LayerName, false);
+      StructureModel.mStructureDisplay.cpx(rDoc, LayerName, false);
     if (this.Data != null)
       this.Data.ResetArrays(delete_first);
-    StructureModel.cha.cpv = false;
+    StructureModel.mStructureDisplay.cpv = false;
     return 0;
   }
 
@@ -1881,26 +1881,26 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       flag = true;
       GGRhinoUtil.Instance.eventWatcher.aoq();
     }
-    StructureModel.cha.cpw(rDoc, this, true, false);
-    if (StructureModel.cgz.optDrawNodes && this.Data.RobotNodes.Last + this.Data.StructNodes.Last > 0)
+    StructureModel.mStructureDisplay.cpw(rDoc, this, true, false);
+    if (StructureModel.Settings.optDrawNodes && this.Data.RobotNodes.Last + this.Data.StructNodes.Last > 0)
     {
       this.DrawNodes(rDoc);
       rDoc?.Views.Redraw();
     }
     if (this.Data.Bars.Last > 0 || this.Data.Surfaces.Last > 0)
     {
-      if (StructureModel.cgz.optDrawCL)
+      if (StructureModel.Settings.optDrawCL)
       {
         // Element layers are created before drawing and parented afterwards, because
         // AssignLayerParents needs the section layers that drawing creates.
-        if (StructureModel.cgz.optDrawCLon3dLayer)
+        if (StructureModel.Settings.optDrawCLon3dLayer)
           this.CreateLayers(rDoc);
-        this.DrawElementCurves(rDoc, StructureModel.cgz.optDraw2DCL, StructureModel.cgz.optDrawCLon3dLayer);
-        if (StructureModel.cgz.optDrawCLon3dLayer)
+        this.DrawElementCurves(rDoc, StructureModel.Settings.optDraw2DCL, StructureModel.Settings.optDrawCLon3dLayer);
+        if (StructureModel.Settings.optDrawCLon3dLayer)
           this.AssignLayerParents(rDoc);
         rDoc?.Views.Redraw();
       }
-      if (StructureModel.cgz.optDraw3D)
+      if (StructureModel.Settings.optDraw3D)
       {
         this.CreateLayers(rDoc);
         this.ExtrudeElements(rDoc);
@@ -1908,9 +1908,9 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         rDoc?.Views.Redraw();
       }
     }
-    if (this.Data.Lines.Last > 0 && StructureModel.cgz.optDrawLines)
+    if (this.Data.Lines.Last > 0 && StructureModel.Settings.optDrawLines)
       this.DrawLines(rDoc);
-    if (this.Data.Areas.Last > 0 && StructureModel.cgz.optDrawArea)
+    if (this.Data.Areas.Last > 0 && StructureModel.Settings.optDrawArea)
       this.DrawAreas(rDoc);
     if (this.Data.PolyLines.Last > 0)
       this.DrawPolyLines(rDoc);
@@ -1951,7 +1951,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
       return true;
     }
-    if (StructureModel.cgz.optDrawDummyNodes && StructureModel.cgz.optDrawUnused)
+    if (StructureModel.Settings.optDrawDummyNodes && StructureModel.Settings.optDrawUnused)
     {
       for (int index = 1; index <= last2; ++index)
       {
@@ -1971,7 +1971,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       RobotElement robotElement = this.Data.Bars[index];
       if (robotElement != null)
       {
-        if (robotElement.crp && !StructureModel.cgz.optDrawDummyNodes)
+        if (robotElement.crp && !StructureModel.Settings.optDrawDummyNodes)
         {
           int upperBound = robotElement.NodeIndices.GetUpperBound(0);
           for (int num7 = 0; num7 <= upperBound; ++num7)
@@ -2007,8 +2007,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           flagArray1[cdh] = true;
       }
     }
-    bool dwWasWasContent = StructureModel.cgz.optDrawUnused;
-    bool drawDummyNodes = StructureModel.cgz.optDrawDummyNodes;
+    bool dwWasWasContent = StructureModel.Settings.optDrawUnused;
+    bool drawDummyNodes = StructureModel.Settings.optDrawDummyNodes;
     for (int index = 1; index <= last2; ++index)
     {
       ROBOTNode structNode = this.Data.RobotNodes[index];
@@ -2038,15 +2038,15 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         {
           StructElem structElem = this.Data.Bars[index];
           if (structElem != null)
-            structElem.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
+            structElem.DrawObject(rDoc, StructureModel.mStructureDisplay.cpp.LayerIndex);
         }
-        if (StructureModel.cgz.optDraw2DCL)
+        if (StructureModel.Settings.optDraw2DCL)
         {
           int last3 = this.Data.Surfaces.Last;
           for (int index = 1; index <= last3; ++index)
           {
             SurfaceElement surface = this.Data.Surfaces[index];
-            surface?.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
+            surface?.DrawObject(rDoc, StructureModel.mStructureDisplay.cpp.LayerIndex);
           }
         }
       }
@@ -2057,13 +2057,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           StructElem structElem = this.Data.Bars[index];
           if (structElem != null)
           {
-            structElem.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
+            structElem.DrawObject(rDoc, StructureModel.mStructureDisplay.cpp.LayerIndex);
             ++num3;
             if (num3 > num1)
               return false;
           }
         }
-        if (StructureModel.cgz.optDraw2DCL)
+        if (StructureModel.Settings.optDraw2DCL)
         {
           int last3 = this.Data.Surfaces.Last;
           for (int index = 1; index <= last3; ++index)
@@ -2071,7 +2071,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             SurfaceElement surface = this.Data.Surfaces[index];
             if (surface != null)
             {
-              surface.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
+              surface.DrawObject(rDoc, StructureModel.mStructureDisplay.cpp.LayerIndex);
               // Surfaces do not add to the count, so this only stops surfaces once the bar limit
               // was already passed.
               if (num3 > num1)
@@ -2096,13 +2096,13 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           structElem.DrawObject(rDoc, num4);
         }
       }
-      if (StructureModel.cgz.optDraw2DCL)
+      if (StructureModel.Settings.optDraw2DCL)
       {
         int last2 = this.Data.Surfaces.Last;
         for (int index = 1; index <= last2; ++index)
         {
           SurfaceElement surface = this.Data.Surfaces[index];
-          surface?.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
+          surface?.DrawObject(rDoc, StructureModel.mStructureDisplay.cpp.LayerIndex);
         }
       }
     }
@@ -2123,7 +2123,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             return false;
         }
       }
-      if (StructureModel.cgz.optDraw2DCL)
+      if (StructureModel.Settings.optDraw2DCL)
       {
         int last4 = this.Data.Surfaces.Last;
         for (int index = 1; index <= last4; ++index)
@@ -2131,7 +2131,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           SurfaceElement surface = this.Data.Surfaces[index];
           if (surface != null)
           {
-            surface.DrawObject(rDoc, StructureModel.cha.cpp.LayerIndex);
+            surface.DrawObject(rDoc, StructureModel.mStructureDisplay.cpp.LayerIndex);
             if (num3 > num1)
               return false;
           }
@@ -2162,7 +2162,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     {
       StructPolyLine structPolyLine = this.Data.PolyLines[index];
       if (structPolyLine != null)
-        structPolyLine.AddToDocument(rDoc, StructureModel.cha.cpr.LayerIndex);
+        structPolyLine.AddToDocument(rDoc, StructureModel.mStructureDisplay.cpr.LayerIndex);
     }
     rDoc.Views.Redraw();
     return true;
@@ -2207,7 +2207,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       if (structArea2 != null)
       {
         structArea2.DrawElement(rDoc);
-        if (StructureModel.cgz.optDraw3D && StructureModel.cgz.optExtrudeArea)
+        if (StructureModel.Settings.optDraw3D && StructureModel.Settings.optExtrudeArea)
           structArea2.DrawElement(rDoc);
       }
     }
@@ -2232,14 +2232,14 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         {
           if (robotBar.IsArea())
           {
-            if (StructureModel.cgz.optExtrude2d)
+            if (StructureModel.Settings.optExtrude2d)
               robotBar.DrawElement(rDoc);
           }
           else
             robotBar.DrawElement(rDoc);
         }
       }
-      if (StructureModel.cgz.optExtrude2d)
+      if (StructureModel.Settings.optExtrude2d)
       {
         int last3 = this.Data.Surfaces.Last + 1;
         for (int index = 1; index < last3; ++index)
@@ -2250,8 +2250,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         }
       }
     }
-    if (StructureModel.cgz.optContourLayers)
-      ZenviNia.GGRhino.GGRhino.contourSubLayers(rDoc, StructureModel.cha.cpo, true, 0.0, 1.0);
+    if (StructureModel.Settings.optContourLayers)
+      ZenviNia.GGRhino.GGRhino.contourSubLayers(rDoc, StructureModel.mStructureDisplay.cpo, true, 0.0, 1.0);
     rDoc.Views.Redraw();
     return true;
   }
@@ -2266,7 +2266,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       {
         string dql = this.StripLayerSuffix(structList2.dql());
         if (!string.IsNullOrEmpty(dql))
-          ZenviNia.GGRhino.GGRhino.findLayer(rDoc, dql, StructureModel.cha.cpo, true);
+          ZenviNia.GGRhino.GGRhino.findLayer(rDoc, dql, StructureModel.mStructureDisplay.cpo, true);
       }
     }
     return true;
@@ -2297,7 +2297,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         continue;
       string dqn = structList2.dqn(this.Data.Lists);
       string[] strArray = StructList.drd(dqn);
-      Layer layer1 = ZenviNia.GGRhino.GGRhino.findLayer(rDoc, dql, StructureModel.cha.cpo, true);
+      Layer layer1 = ZenviNia.GGRhino.GGRhino.findLayer(rDoc, dql, StructureModel.mStructureDisplay.cpo, true);
       for (int rec = 0; rec <= strArray.GetUpperBound(0); ++rec)
       {
         string key = strArray[rec];
@@ -2353,7 +2353,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         {
           Curve ec = structElem2.NodeCurve;
           ec.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
-          if (ec.PointAtEnd.DistanceTo(pt) < StructureModel.cgz.dNodeTol)
+          if (ec.PointAtEnd.DistanceTo(pt) < StructureModel.Settings.dNodeTol)
           {
             Vector3d tangentAtEnd = ec.TangentAtEnd;
             tangentAtEnd.Unitize();
@@ -2377,7 +2377,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         {
           Curve c = structElem2.NodeCurve;
           c.Transform(ZenviNia.GGRhino.GGRhino.mXformToCAD);
-          if (c.PointAtEnd.DistanceTo(pt) < StructureModel.cgz.dNodeTol)
+          if (c.PointAtEnd.DistanceTo(pt) < StructureModel.Settings.dNodeTol)
           {
             Vector3d v = c.PointAtEnd - c.PointAtStart;
             v.Unitize();
@@ -2455,7 +2455,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     StructList.gi giVar1;
     StructList.gi giVar2;
     int num1;
-    double pointTol = StructureModel.cgz.pointTol;
+    double pointTol = StructureModel.Settings.pointTol;
     int count1 = this.Data.RobotNodes.Last;
     int count2 = this.Data.Bars.Last;
     if (item.Type == StructListType.NODE)
@@ -2666,7 +2666,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                     Point3d location = pointObject.PointGeometry.Location;
                     // A point object counts only when it still lies within dNodeTol of its model
                     // node. Otherwise it is tested by name and position below.
-                    if (location.DistanceTo(((StructNode) this.Data.RobotNodes[robotNode.ID]).ModelPoint) < StructureModel.cgz.dNodeTol)
+                    if (location.DistanceTo(((StructNode) this.Data.RobotNodes[robotNode.ID]).ModelPoint) < StructureModel.Settings.dNodeTol)
                       gdVar1 = giVar1.dsk(robotNode.ID, null);
                   }
                 }
@@ -2676,7 +2676,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
                   gdVar1 = item.dqs(new string[1]
                   {
                     $"{StringTable.qtp(8673)}{robotNode.ID.ToString()}{StringTable.qtp(8673)}"
-                  }, new List<Point3d>() { pt }, StructureModel.cgz.dNodeTol);
+                  }, new List<Point3d>() { pt }, StructureModel.Settings.dNodeTol);
                 }
                 if (gdVar1 == (StructList.SectionFlag) 1)
                 {
@@ -3015,11 +3015,11 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     GetOption a_msg = new GetOption();
     a_msg.SetCommandPrompt(StringTable.qtp(10499));
     a_msg.AcceptNothing(true);
-    OptionToggle a_toggle1 = new OptionToggle(StructureModel.cgz.optDrawNodes, StringTable.qtp(10518), StringTable.qtp(10542));
-    OptionToggle a_toggle2 = new OptionToggle(StructureModel.cgz.optDrawCL, StringTable.qtp(10518), StringTable.qtp(10542));
-    OptionToggle a_toggle3 = new OptionToggle(StructureModel.cgz.optDrawCLon3dLayer, StringTable.qtp(10518), StringTable.qtp(10542));
-    OptionToggle a_toggle4 = new OptionToggle(StructureModel.cgz.optDraw3D, StringTable.qtp(10518), StringTable.qtp(10542));
-    OptionToggle a_toggle5 = new OptionToggle(StructureModel.cgz.optDraw3DbyLayer, StringTable.qtp(10518), StringTable.qtp(10542));
+    OptionToggle a_toggle1 = new OptionToggle(StructureModel.Settings.optDrawNodes, StringTable.qtp(10518), StringTable.qtp(10542));
+    OptionToggle a_toggle2 = new OptionToggle(StructureModel.Settings.optDrawCL, StringTable.qtp(10518), StringTable.qtp(10542));
+    OptionToggle a_toggle3 = new OptionToggle(StructureModel.Settings.optDrawCLon3dLayer, StringTable.qtp(10518), StringTable.qtp(10542));
+    OptionToggle a_toggle4 = new OptionToggle(StructureModel.Settings.optDraw3D, StringTable.qtp(10518), StringTable.qtp(10542));
+    OptionToggle a_toggle5 = new OptionToggle(StructureModel.Settings.optDraw3DbyLayer, StringTable.qtp(10518), StringTable.qtp(10542));
     while (true)
     {
       a_msg.ClearCommandOptions();
@@ -3038,15 +3038,15 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       CommandLineOption commandLineOption = a_msg.Option();
       int index = commandLineOption.Index;
       if (index == option1)
-        StructureModel.cgz.optDrawNodes = a_toggle1.CurrentValue;
+        StructureModel.Settings.optDrawNodes = a_toggle1.CurrentValue;
       if (index == option2)
-        StructureModel.cgz.optDrawCL = a_toggle2.CurrentValue;
+        StructureModel.Settings.optDrawCL = a_toggle2.CurrentValue;
       if (index == option3)
-        StructureModel.cgz.optDrawCLon3dLayer = a_toggle3.CurrentValue;
+        StructureModel.Settings.optDrawCLon3dLayer = a_toggle3.CurrentValue;
       if (index == option4)
-        StructureModel.cgz.optDraw3D = a_toggle4.CurrentValue;
+        StructureModel.Settings.optDraw3D = a_toggle4.CurrentValue;
       if (index == option5)
-        StructureModel.cgz.optDraw3DbyLayer = a_toggle5.CurrentValue;
+        StructureModel.Settings.optDraw3DbyLayer = a_toggle5.CurrentValue;
     }
   }
 
@@ -3182,14 +3182,14 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
   /// </summary>
   internal bool PrepareDocumentObjects(RhinoDoc rDoc)
   {
-    if (StructureModel.cgz.optMultipleModel)
+    if (StructureModel.Settings.optMultipleModel)
     {
       this.ClearLayerObjects(rDoc, false);
-      if (StructureModel.cgz.optDeleteExisting && StructureModel.cha.cpn != (Layer) null)
-        StructureModelUtils.DeleteLayerObjects(this, StructureModel.cha.cpn, rDoc);
+      if (StructureModel.Settings.optDeleteExisting && StructureModel.mStructureDisplay.cpn != (Layer) null)
+        StructureModelUtils.DeleteLayerObjects(this, StructureModel.mStructureDisplay.cpn, rDoc);
       return true;
     }
-    if (StructureModel.cgz.optDeleteExisting)
+    if (StructureModel.Settings.optDeleteExisting)
     {
       this.ClearLayerObjects(rDoc, true);
       return true;
@@ -3215,7 +3215,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     if (flag1)
       GGRhinoUtil.Instance.eventWatcher.aop(true);
     this.Data.RefreshListNames();
-    if (!StructureModel.cgz.optDeleteExisting)
+    if (!StructureModel.Settings.optDeleteExisting)
       ggBasic.printMessage(StringTable.qtp(12050));
     ggBasic.printMessage(StringTable.qtp(12176));
     return true;

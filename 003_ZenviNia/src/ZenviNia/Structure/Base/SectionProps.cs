@@ -175,7 +175,7 @@ namespace ZenviNia.Structure.Props
             return pl;
         }
         /// <summary>Layer of the section under the model's element layer.</summary>
-        internal int get3DLayer(RhinoDoc doc) => StructureModel.cha.ItemLayer(doc, this, StructureModel.cha.cpp, Color.SteelBlue);
+        internal int get3DLayer(RhinoDoc doc) => StructureModel.mStructureDisplay.ItemLayer(doc, this, StructureModel.mStructureDisplay.cpp, Color.SteelBlue);
         /// <summary>The solid of the section along an axis (see Sweep); simple leaves out the fillets.</summary>
         internal GeometryBase getIfcProfile(Curve axis, Point3d refPoint, double rotation, double tol, bool simple, IfcCardinalPointReference cp)
         {
@@ -211,7 +211,7 @@ namespace ZenviNia.Structure.Props
         internal bool orientX;
         internal double mDepth { get => mThickness; set => mThickness = value; }
         internal string Material { get => mMaterialName; set => mMaterialName = value; }
-        internal int get3DLayer(RhinoDoc doc) => StructureModel.cha.ItemLayer(doc, this, StructureModel.cha.surfaces, Color.LightGray);
+        internal int get3DLayer(RhinoDoc doc) => StructureModel.mStructureDisplay.ItemLayer(doc, this, StructureModel.mStructureDisplay.surfaces, Color.LightGray);
         internal IfcMaterialLayer getMaterialLayer(DatabaseIfc db, StructureModel.IFCObejcts objs)
         {
             StructMaterial m = mMaterial ?? ModelContext?.Data.Materials[mMatIndex];

@@ -126,7 +126,7 @@ namespace ZenviNia.Structure
             Line l = new Line(a.ModelPoint, b.ModelPoint);
             l.Transform(GGRhino.GGRhino.mXformToCAD);
             ObjectAttributes atts = doc.CreateDefaultAttributes();
-            atts.LayerIndex = StructureModel.cha.lines.LayerIndex;
+            atts.LayerIndex = StructureModel.mStructureDisplay.lines.LayerIndex;
             addCommonUserString(atts);
             Guid = doc.Objects.AddLine(l, atts);
         }
@@ -226,7 +226,7 @@ namespace ZenviNia.Structure
             PolylineCurve c = new PolylineCurve(mPerimeter);
             c.Transform(GGRhino.GGRhino.mXformToCAD);
             ObjectAttributes atts = doc.CreateDefaultAttributes();
-            atts.LayerIndex = StructureModel.cha.surfaces.LayerIndex;
+            atts.LayerIndex = StructureModel.mStructureDisplay.surfaces.LayerIndex;
             addCommonUserString(atts);
             Guid = doc.Objects.AddCurve(c, atts);
         }

@@ -17,17 +17,15 @@ namespace ZenviNia.Structure
     /// </summary>
     public class StructureModel
     {
-        internal static StructDocOptions cgz = new StructDocOptions();
+        internal static StructDocOptions Settings = new StructDocOptions();
         internal static StructDocOptions commandLineOpts = new StructDocOptions();
-        internal static StructDocOptions mConfig => cgz;
-        internal static StructDocOptions Settings => cgz;
+        internal static StructDocOptions mConfig => Settings;
         /// <summary>Cosine threshold for near-parallel tests.</summary>
         internal static double cgt = Math.Cos(0.0010471975511965976);
-        internal static StructureDisplay cha = new StructureDisplay();
-        internal static StructureDisplay mStructureDisplay => cha;
-        internal static StructureDisplay Current => cha;
-        internal static StructureDisplay Layers => cha;
-        internal static StructureDisplay Defaults => cha;
+        internal static StructureDisplay mStructureDisplay = new StructureDisplay();
+        internal static StructureDisplay Current => mStructureDisplay;
+        internal static StructureDisplay Layers => mStructureDisplay;
+        internal static StructureDisplay Defaults => mStructureDisplay;
         internal static StructCatalogueCollection mCatalogue = new StructCatalogueCollection();
 
         internal ModelData Data;

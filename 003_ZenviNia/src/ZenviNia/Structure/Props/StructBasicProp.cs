@@ -253,7 +253,7 @@ namespace ZenviNia.Structure.Props
 			ArcCurve crv = new ArcCurve(c);
 			// A hollow ring is built only for a positive thickness when simple profiles are off;
 			// otherwise the full disc is used.
-			if (WallThickness > 0 && !StructureModel.cgz.optSimpleProfiles)
+			if (WallThickness > 0 && !StructureModel.Settings.optSimpleProfiles)
 			{
 				c = new Circle(new Point3d(0, -BackingDiameter / 2 + WallThickness, 0), new Point3d(0, BackingDiameter / 2 - WallThickness, 0), new Point3d(0, 0, BackingDiameter / 2 - WallThickness));
 				Curve c2 = new ArcCurve(c);
