@@ -836,7 +836,7 @@ static class BrepExtrusionTools
 										sop2.Transform(op4);
 										if (sop2 is PolyCurve)
 										{
-											PolyCurve sop3 = CurveApproximation.bfa(sop2 as PolyCurve, false, false, options.Tolerance, options.AngleTolerance);
+											PolyCurve sop3 = CurveApproximation.SimplifyPolyCurve(sop2 as PolyCurve, false, false, options.Tolerance, options.AngleTolerance);
 											if (sop3 != null)
 												pro[j] = sop3;
 										}
@@ -848,7 +848,7 @@ static class BrepExtrusionTools
 										sop1.Transform(op4);
 										if (sop1 is PolyCurve)
 										{
-											PolyCurve sop2 = CurveApproximation.bfa(sop1 as PolyCurve, false, false, options.Tolerance, options.AngleTolerance);
+											PolyCurve sop2 = CurveApproximation.SimplifyPolyCurve(sop1 as PolyCurve, false, false, options.Tolerance, options.AngleTolerance);
 											if (sop2 != null)
 												sop1 = sop2;
 										}

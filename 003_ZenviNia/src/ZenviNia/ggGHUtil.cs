@@ -1533,7 +1533,7 @@ namespace ZenviNia
         public static List<int> expandList(StructList list)
         {
             ValidateLicense();
-            return list.drf(ActiveModel.Data.Lists);
+            return list.ExpandIds(ActiveModel.Data.Lists);
         }
         public static void bakeList(int id)
         {
@@ -1741,7 +1741,7 @@ namespace ZenviNia
             // A given profile is stored as it is. Only a null profile goes through dfl, which can
             // fail and return null.
             if (prof != null )
-            { rs.dea = prof;
+            { rs.mProperties = prof;
                 ActiveModel.Data.Sections.Add(rs);
                 return rs;
             }
@@ -1783,7 +1783,7 @@ namespace ZenviNia
                 return null;
             type.mIsCatalogue = true;
             var ps = new RobotSect(iid, name, material);
-            ps.dea = type; ps.dei = false;
+            ps.mProperties = type; ps.dei = false;
             ps.dej = name;
             ActiveModel.Data.Sections.Add(ps);
             return ps;
@@ -1805,7 +1805,7 @@ namespace ZenviNia
             // returns null.
             if (ps.dfm(g, tol, angTol))
             {
-                ps.dea.mIsCatalogue = true;
+                ps.mProperties.mIsCatalogue = true;
                 ActiveModel.Data.Sections.Add(ps);
                 return ps;
             }
@@ -2121,7 +2121,7 @@ namespace ZenviNia
             // The list is rebuilt from its ID, name, type and definition, then expanded against
             // the model's lists into panel IDs.
             StructList pan = new StructList(panels.ID, panels.Name, panels.Type, panels.Def);
-            List<int> pids = pan.drf(ActiveModel.Data.Lists);
+            List<int> pids = pan.ExpandIds(ActiveModel.Data.Lists);
             StructLoad sload = new StructLoad2DFace(pids, lc.ID, local, proj, val);
             sload.ID = ActiveModel.Data.Loads.NextIndex(1);
             ActiveModel.Data.Loads.Add(sload);
@@ -2637,7 +2637,7 @@ namespace ZenviNia
                 default: throw new Exception("Invalid List in Load definition, should be 2d Element List");
             }
             StructList pan = new StructList(panels.ID, panels.Name, panels.Type, panels.Def);
-            List<int> pids = pan.drf(ActiveModel.Data.Lists);
+            List<int> pids = pan.ExpandIds(ActiveModel.Data.Lists);
             StructLoad sload = new StructLoadLinear3D(pids, lc.ID, p1, p2, l1, l2);
             sload.ID = ActiveModel.Data.Loads.NextIndex(1);
             ActiveModel.Data.Loads.Add(sload);
@@ -2660,7 +2660,7 @@ namespace ZenviNia
                 default: throw new Exception("Invalid List in Load definition, should be 2d Element List");
             }
             StructList pan = new StructList(panels.ID, panels.Name, panels.Type, panels.Def);
-            List<int> pids = pan.drf(ActiveModel.Data.Lists);
+            List<int> pids = pan.ExpandIds(ActiveModel.Data.Lists);
             StructLoad sload = new StructLoad2DFace3Point(pids, lc.ID, local, p1, p2, p3, l1, l2, l3);
             sload.ID = ActiveModel.Data.Loads.NextIndex(1);
             ActiveModel.Data.Loads.Add(sload);

@@ -200,7 +200,7 @@ internal static partial class CurveApproximation
 	/// three or more segments that turn by less than maxTurn at each vertex, change length by at
 	/// most the ratio and lie within deviation of one arc become that arc.
 	/// </summary>
-	static PolyCurve FitLinesAndArcs(Polyline pl, double maxTurn, double deviation, double ratio)
+	internal static PolyCurve FitLinesAndArcs(Polyline pl, double maxTurn, double deviation, double ratio)
 	{
 		if (pl == null || pl.Count < 2)
 			return null;
@@ -239,7 +239,6 @@ internal static partial class CurveApproximation
 		}
 		return pc;
 	}
-	internal static PolyCurve bdn(Polyline pl, double maxTurn, double deviation, double ratio) => FitLinesAndArcs(pl, maxTurn, deviation, ratio);
 	/// <summary>Profile as lines and arcs: vertices turning more than splitTolerance (radians) or maxAngle (degrees) are corners.</summary>
 	internal static PolyCurve GetProfileCurve(Polyline pl, double splitTolerance, double deviation, double maxAngle) => FitLinesAndArcs(pl, Math.Min(splitTolerance, RhinoMath.ToRadians(maxAngle)), deviation, 1.5);
 	/// <summary>Lines and arcs for a curve (bez with the angle tolerance, bfe with 1 degree).</summary>
@@ -298,7 +297,6 @@ internal static partial class CurveApproximation
 			result.Append(s);
 		return result;
 	}
-	internal static PolyCurve bfa(PolyCurve pc, bool a, bool b, double tolerance, double angleTolerance) => SimplifyPolyCurve(pc, a, b, tolerance, angleTolerance);
 	#endregion
 
 	#region extension

@@ -294,8 +294,8 @@ namespace ZenviNia.Ifc
 						// moved onto the first cap's plane.
 						if (first.SegmentCount != second.SegmentCount)
 						{
-							PolyCurve plc1 = CurveApproximation.bdn(first, Math.PI / 6, tol, 1.5);
-							PolyCurve plc2 = CurveApproximation.bdn(second, Math.PI / 6, tol, 1.5);
+							PolyCurve plc1 = CurveApproximation.FitLinesAndArcs(first, Math.PI / 6, tol, 1.5);
+							PolyCurve plc2 = CurveApproximation.FitLinesAndArcs(second, Math.PI / 6, tol, 1.5);
 							if (plc1 != null && plc2!=null && plc1.SegmentCount == plc2.SegmentCount)
 							{
 								Point3d pt2 = Point3d.Unset;
@@ -336,7 +336,7 @@ namespace ZenviNia.Ifc
 									first = new Polyline(first.Select(x => new Point3d(x.X, x.Y, 0)));
 
 									Extrusion ext = new Extrusion();
-									PolyCurve dd = CurveApproximation.bdn(first, Math.PI / 6, tol, 1.3);
+									PolyCurve dd = CurveApproximation.FitLinesAndArcs(first, Math.PI / 6, tol, 1.3);
 									if (dd != null)
 										ext.SetOuterProfile(dd, true);
 									else
@@ -661,8 +661,8 @@ namespace ZenviNia.Ifc
 
 			double angle = Math.PI / 6;
 			double stepSize = 5;
-			PolyCurve plc1 = CurveApproximation.bdn(A, angle, options.DeviationTolerance, stepSize);
-			PolyCurve plc2 = CurveApproximation.bdn(AABF, angle, options.DeviationTolerance, stepSize);
+			PolyCurve plc1 = CurveApproximation.FitLinesAndArcs(A, angle, options.DeviationTolerance, stepSize);
+			PolyCurve plc2 = CurveApproximation.FitLinesAndArcs(AABF, angle, options.DeviationTolerance, stepSize);
 			// A fitted-curve comparison is tried first. The raw polylines are compared only when
 			// fitting fails or the curves differ.
 			if (plc1 == null || plc2 == null || !(CurveApproximation.bes(plc1, plc2, options.DeviationTolerance) < options.DeviationTolerance))
@@ -682,7 +682,7 @@ namespace ZenviNia.Ifc
 					return null;
 				if (loopbs[i] == null)
 					return null;
-				loopPCss.Add(CurveApproximation.bdn(loopas[i], angle, options.DeviationTolerance, stepSize));
+				loopPCss.Add(CurveApproximation.FitLinesAndArcs(loopas[i], angle, options.DeviationTolerance, stepSize));
 			}
 			loopPCsw.AddRange(loopPCss);
 			for (int i = 1; i < loopbs.Count; i++)
@@ -696,7 +696,7 @@ namespace ZenviNia.Ifc
 				{
 					Polyline loopa = loopss[j];
 					PolyCurve plca = loopPCsw[j - 1];
-					PolyCurve plcb = CurveApproximation.bdn(loopb, angle, options.DeviationTolerance, stepSize);
+					PolyCurve plcb = CurveApproximation.FitLinesAndArcs(loopb, angle, options.DeviationTolerance, stepSize);
 					if (plca != null && plcb != null && CurveApproximation.bes(plca, plcb, options.DeviationTolerance) < options.DeviationTolerance)
 						rem = true;
 					else

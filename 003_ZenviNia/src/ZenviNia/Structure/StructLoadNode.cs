@@ -59,7 +59,7 @@ namespace ZenviNia.Structure
                 int loadsWritten = 0;
                 // One SMX point load is written per node resolved from the list expression, so the
                 // return value counts nodes, not load objects.
-                foreach (int i in new StructList(0, "", StructListType.NODE, ListExpression).drf(ModelContext.Data.Lists))
+                foreach (int i in new StructList(0, "", StructListType.NODE, ListExpression).ExpandIds(ModelContext.Data.Lists))
                 {
                     Autodesk.SMX.Core.Schema.PointLoad loadCase = new Autodesk.SMX.Core.Schema.PointLoad();
                     loadCase.LoadCaseId = LoadCaseId;

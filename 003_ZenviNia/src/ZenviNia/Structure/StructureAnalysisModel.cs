@@ -1079,12 +1079,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         }
         else if (cnj.Type == StructListType.ELEMENT)
         {
-          List<int> intList2 = cnj.drf(cnj.qyq.Data.Lists);
+          List<int> intList2 = cnj.ExpandIds(cnj.ModelContext.Data.Lists);
           intList2.Sort();
           string str = "";
           foreach (int index1 in intList2)
           {
-            StructElem structElem = cnj.qyq.Data.Bars[index1];
+            StructElem structElem = cnj.ModelContext.Data.Bars[index1];
             if (structElem != null)
               str = str + StringTable.qtp(17434) + structElem.ID.ToString();
           }
@@ -1095,12 +1095,12 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
         }
         else if (cnj.Type == StructListType.REGION)
         {
-          List<int> intList3 = cnj.drf(cnj.qyq.Data.Lists);
+          List<int> intList3 = cnj.ExpandIds(cnj.ModelContext.Data.Lists);
           intList3.Sort();
           string str = "";
           foreach (int index2 in intList3)
           {
-            RobotPanel robotPanel = cnj.qyq.Data.Panels[index2];
+            RobotPanel robotPanel = cnj.ModelContext.Data.Panels[index2];
             if (robotPanel != null)
               str = str + StringTable.qtp(17434) + robotPanel.Number.ToString();
           }
@@ -2946,7 +2946,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     string A_5)
   {
     string a_line = A_5;
-    string[] strArray = this.Data.Lists.dsn(enumType);
+    string[] strArray = this.Data.Lists.GetNames(enumType);
     if (a_line == "")
     {
       ListDlg listDlg = new ListDlg(strArray, dwSelect ? StringTable.qtp(10863) : StringTable.qtp(9279), StringTable.qtp(10878), dwSelect ? StringTable.qtp(10804) : StringTable.qtp(10756), true);

@@ -32,7 +32,6 @@ namespace ZenviNia.Structure.Props
         internal IfcCardinalPointReference IP;
 
         internal StructBaseProperties prop { get => mProperties; set => mProperties = value; }
-        internal StructBaseProperties dea { get => mProperties; set => mProperties = value; }
         internal string Material { get => mStrMaterial; set => mStrMaterial = value; }
         internal string name { get => mName; set => mName = value; }
         internal Color mColour { get => mColor; set => mColor = value; }

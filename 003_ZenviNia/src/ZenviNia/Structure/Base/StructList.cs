@@ -19,7 +19,6 @@ namespace ZenviNia.Structure.StructLists
         public enum SectionFlag { None = 0, Selected = 1 }
         internal string name = "";
         internal StructListType mType;
-        internal StructureAnalysisModel qyq { get => ModelContext; set => ModelContext = value; }
         List<Regex> mPatterns;
 
         public StructListType Type { get => mType; set => mType = value; }
@@ -34,7 +33,7 @@ namespace ZenviNia.Structure.StructLists
         }
         public StructList(int ind, string n, StructListType type, string def, StructureAnalysisModel model) : this(ind, n, type, def)
         {
-            qyq = model;
+            ModelContext = model;
         }
         protected StructList(SerializationInfo info, StreamingContext context)
         {
@@ -83,7 +82,6 @@ namespace ZenviNia.Structure.StructLists
         }
         /// <summary>The numbers the list names, with referenced lists expanded; sorted, no repeats.</summary>
         internal List<int> ExpandIds(StructListCollection lists) => Expand(lists, new HashSet<StructList>());
-        internal List<int> drf(StructListCollection lists) => ExpandIds(lists);
         List<int> Expand(StructListCollection lists, HashSet<StructList> visited)
         {
             List<int> ids = new List<int>();
@@ -129,15 +127,15 @@ namespace ZenviNia.Structure.StructLists
             }
             return sb.ToString().Trim();
         }
-        internal string dpy => Compress(ExpandIds(qyq?.Data?.Lists));
+        internal string dpy => Compress(ExpandIds(ModelContext?.Data?.Lists));
         internal string mRobotString => dpy;
         internal string Expression => name;
-        internal List<int> GetMembers(StructListCollection lists) => ExpandIds(lists ?? qyq?.Data?.Lists);
+        internal List<int> GetMembers(StructListCollection lists) => ExpandIds(lists ?? ModelContext?.Data?.Lists);
         /// <summary>Writes an explicit list in Robot's compact form.</summary>
         internal void Retract()
         {
-            if (dqg(qyq?.Data?.Lists))
-                name = Compress(ExpandIds(qyq?.Data?.Lists));
+            if (dqg(ModelContext?.Data?.Lists))
+                name = Compress(ExpandIds(ModelContext?.Data?.Lists));
         }
         internal SectionFlag dqr(string[] names) => dqs(names, null, 0);
         /// <summary>Writes the list as an IFC group of the IFC items made for its members.</summary>
@@ -160,7 +158,7 @@ namespace ZenviNia.Structure.StructLists
         internal List<StructObj> dqh()
         {
             List<StructObj> ret = new List<StructObj>();
-            ModelData d = qyq?.Data;
+            ModelData d = ModelContext?.Data;
             if (d == null)
                 return ret;
             foreach (int i in ExpandIds(d.Lists))
@@ -237,8 +235,8 @@ namespace ZenviNia.Structure.StructLists
             if (names == null)
                 return SectionFlag.None;
             if (mPatterns == null)
-                dqi(qyq?.Data?.Lists);
-            List<int> ids = ExpandIds(qyq?.Data?.Lists);
+                dqi(ModelContext?.Data?.Lists);
+            List<int> ids = ExpandIds(ModelContext?.Data?.Lists);
             foreach (string n in names)
             {
                 if (n == null)
@@ -286,7 +284,6 @@ namespace ZenviNia.Structure.StructLists
         {
             internal StructListCollection(StructureAnalysisModel model) : base(model, 0) { }
             internal string[] GetNames(StructListType type) => this.Where(x => x.mType == type).Select(x => x.mName).ToArray();
-            internal string[] dsn(StructListType type) => GetNames(type);
         }
     }
 }

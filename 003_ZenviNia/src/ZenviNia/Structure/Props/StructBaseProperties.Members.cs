@@ -17,7 +17,6 @@ namespace ZenviNia.Structure.Props
 		public double ipz { get => PolarRadiusZ; set => PolarRadiusZ = value; }
 		internal static StructBaseProperties create(IfcProfileDef pd) => Create(pd);
 		internal static StructBaseProperties FromIfcProfile(IfcProfileDef pd) => Create(pd);
-		internal IfcProfileDef dax(IfcProfileDef pd, double scale, List<int> properties) => structDetails(pd, scale, properties);
 		internal void setSectionData(RobotOM.RobotBarSection section, double scale) => ApplyToRobotSection(section, scale);
 		/// <summary>Outline measures about the centroid; the base has none.</summary>
 		internal virtual SectionOutline computeSecCentroidW() => null;

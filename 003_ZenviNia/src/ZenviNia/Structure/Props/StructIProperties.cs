@@ -305,7 +305,7 @@ namespace ZenviNia.Structure.Props
         override internal IfcProfileDef CreateIfcProfile(DatabaseIfc m, string nm, double scale, List<int> stps)
         {
             IfcIShapeProfileDef ret = new IfcIShapeProfileDef(m, nm, mWidth * scale, mHeight * scale, BackingWebThickness * scale, BackingFlangeThickness * scale);
-            // The step id is recorded before dax, so stps holds this profile ahead of anything dax
+            // The step id is recorded before structDetails, so stps holds this profile ahead of anything structDetails
             // adds.
             stps.Add(ret.StepId);
             // Radii at or below 1e-6 are left unset on the IFC profile. FlangeEdgeRadius is always
@@ -314,7 +314,7 @@ namespace ZenviNia.Structure.Props
                 ret.FilletRadius = RootRadius * scale;
             if (FlangeEdgeRadius > 0.000001)
                 ret.FlangeEdgeRadius = FlangeEdgeRadius * scale;
-            return dax(ret, scale, stps);
+            return structDetails(ret, scale, stps);
         }
         override internal void ApplyToSectionParam(SectionParam sp, double inchScale)
         {

@@ -44,7 +44,7 @@ namespace ZenviNia.Structure.StructLoads
             StructLists.StructList list = new StructLists.StructList(0, "", StructLists.StructListType.ELEMENT, ListExpression);
             // Resolves the element list expression into element ids; one line load is added per
             // id, and the count returned equals the number of ids.
-            List<int> lids = list.drf(ModelContext.Data.Lists);
+            List<int> lids = list.ExpandIds(ModelContext.Data.Lists);
             foreach (int id in lids)
             {
                 LineLoad rl = new LineLoad() { LoadCaseId = LoadCaseId, HostId = id, IsUniform = true };
@@ -94,7 +94,7 @@ namespace ZenviNia.Structure.StructLoads
         {
             int cnt = 0;
             StructLists.StructList list = new StructLists.StructList(0, "", StructLists.StructListType.ELEMENT, ListExpression);
-            List<int> lids = list.drf(ModelContext.Data.Lists);
+            List<int> lids = list.ExpandIds(ModelContext.Data.Lists);
             foreach (int id in lids)
             {
                 LineLoad rl = new LineLoad() { LoadCaseId = LoadCaseId, HostId = id, IsUniform = true };
