@@ -30,7 +30,7 @@ internal class StructLoadLinear3D : StructLoadDist
         StartPoint = ptStart;
         EndPoint = ptEnd;
         Direction2 = vEndForce;
-        // As with faces, the single-panel constructor stores crk and the others store ID.
+        // As with faces, every constructor stores the panels' ID.
         PanelIds.Add(panel.ID);
     }
     internal StructLoadLinear3D(List<RobotPanel> panels, int nCaseId, Point3d ptStart, Point3d ptEnd, Vector3d vStartForce, Vector3d vEndForce) : base("", nCaseId, false, false, vStartForce)

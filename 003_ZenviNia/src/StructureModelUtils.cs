@@ -95,7 +95,7 @@ internal static class StructureModelUtils
             {
                 RobotElement elem = elemList[j];
 
-                // elem.dwa indexes typesInt and typesStr directly, so it must lie in 1..Sections.Last
+                // elem.PropID indexes typesInt and typesStr directly, so it must lie in 1..Sections.Last
                 // or the lookup fails or hits the unfilled slot 0.
                 List<int> el = typesInt[elem.PropID];
                 bool bFound = false;
@@ -193,7 +193,7 @@ internal static class StructureModelUtils
             StructElem bar = sm.Data.Bars[i];
             if (bar == null)
                 continue;
-            // Every index in dwc is counted, so a node shared by three bar ends gets cqr 3.
+            // Every index in NodeIndices is counted, so a node shared by three bar ends gets cqr 3.
             for (int j = 0; j <= bar.NodeIndices.GetUpperBound(0); j++)
             {
                 int ind = bar.NodeIndices[j];
@@ -222,7 +222,7 @@ internal static class StructureModelUtils
     {
         StructureAnalysisModel smNew = new StructureAnalysisModel();
         int lastNode = sm.Data.RobotNodes.Last;
-        // The lists are sized to the source's Last so the node indexes in dwc can be looked up
+        // The lists are sized to the source's Last so the node indexes in NodeIndices can be looked up
         // directly in the new model.
         smNew.Data.RobotNodes.resize(lastNode);
         for (int i = 0; i <= lastNode; i++)

@@ -454,7 +454,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
               model.Name = cmd.Name;
               model.MaterialId = cmd.mMatIndex;
               model.Thickness = cmd.mThickness;
-              // The SMX panel section keeps the local id (crk), which SMX panels reference through
+              // The SMX panel section keeps the local id (ID), which SMX panels reference through
               // PanelSectionId.
               model.Id = cmd.ID;
               a_options.targetModel.Data.PanelSections.Add(model);
@@ -869,7 +869,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             surface.Number = l++;
             RobotNumbersArray robotNumbersArray = new RobotNumbersArrayClass();
             int upperBound = surface.NodeIndices.Length;
-            // Host number arrays are 1-based, so index2 - 1 maps to the 0-based dwc.
+            // Host number arrays are 1-based, so index2 - 1 maps to the 0-based NodeIndices.
             robotNumbersArray.SetSize(upperBound);
             for (int index2 = 1; index2 <= upperBound; ++index2)
               robotNumbersArray.Set(index2, surface.NodeIndices[index2 - 1]);
@@ -1062,7 +1062,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
 
   /// <summary>
   /// Host only. Node lists use their own text. Element and region lists are rebuilt from the
-  /// current numbers (crk, Number) of the referenced bars or panels, sorted by index.
+  /// current numbers (ID, Number) of the referenced bars or panels, sorted by index.
   /// </summary>
   private void BakeGroups(StructureAnalysisModel.BakeOptions a_options)
   {
@@ -1181,7 +1181,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       }
       return;
     }
-    // Indexed by case number (crk), so every case number must be below LoadCases.Last + 1.
+    // Indexed by case number (ID), so every case number must be below LoadCases.Last + 1.
     IRobotSimpleCase[] irobotSimpleCaseArray = new IRobotSimpleCase[last];
     List<IRobotSimpleCase> irobotSimpleCaseList = new List<IRobotSimpleCase>();
     RobotCaseCollection all = robotCaseServer.GetAll();

@@ -127,7 +127,7 @@ namespace ZenviNia.Structure.ROBOT
         public override string ToString()
         {
             string s = Index.ToString() + ", ";
-            // Field order is number, start node, end node, dwb, gamma, dwa, dst.
+            // Field order is number, start node, end node, dwb, gamma, PropID, dst.
             s += NodeA.ToString() + ", " + NodeB.ToString() + ", " + dwb.ToString() + ", " + gamma.ToString() + ", " +  PropID.ToString() + ", " + dst.ToString();
             return s;
         }

@@ -15,9 +15,7 @@ namespace ZenviNia.Structure.StructLoads
         internal List<int> PanelIds = new List<int>();
         internal StructLoad2DFace() : base() { }
         /// <summary>
-        /// The single-panel constructor stores panel.crk while the list constructor stores
-        /// panel.ID, so PanelIds may hold different kinds of key depending on which constructor
-        /// built it.
+        /// Both panel constructors store each panel's ID.
         /// </summary>
         internal StructLoad2DFace(ROBOT.RobotPanel panel, int nCaseId, bool bProection, bool bLocalAxis, Vector3d vForceMagnitude) : base("", nCaseId, bProection, bLocalAxis, vForceMagnitude) {PanelIds.Add(panel.ID); }
         internal StructLoad2DFace(List<ROBOT.RobotPanel> panels, int nCaseId, bool bProection, bool bLocalAxis, Vector3d vForceMagnitude) : base("", nCaseId, bProection, bLocalAxis, vForceMagnitude) { PanelIds = panels.ConvertAll(x => x.ID); }
