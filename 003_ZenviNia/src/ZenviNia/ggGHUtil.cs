@@ -721,7 +721,7 @@ namespace ZenviNia
             // before throwing.
             if (i1 == id) { StructNode sn = ActiveModel.Data.RobotNodes[i1]; string p = ""; if (sn != null) p = sn.ModelPoint.ToString(); node1.Reserved--;  node2.Reserved--;  throw new Exception("Duplicate Node IDs in allocateBeam --> " + i1.ToString() + " @ " + p); }
             sb.PropID = prop; sb.dwb = oi;
-            // Offsets no longer than the model's cgu are ignored. When dwf already holds offsets,
+            // Offsets no longer than the model's cgu are ignored. When offset already holds offsets,
             // new ones are added to the existing valid values.
             if (v1.IsValid && v1.Length > ActiveModel.cgu)
                 if (v2.IsValid && v2.Length > ActiveModel.cgu)

@@ -1621,7 +1621,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             Vector3d udlDir = new Vector3d(record.GetValue((short) 0), record.GetValue((short) 1), record.GetValue((short) 2));
             StructLoadNode structLoadNode = new StructLoadNode(record.Objects.ToText(), irobotSimpleCase.Number, 0, udlDir, Vector3d.Zero);
             int num;
-            // byq gives the next free load slot from index1Load, so load numbers grow across all
+            // NextIndex gives the next free load slot from index1Load, so load numbers grow across all
             // cases.
             structLoadNode.ID = num = this.Data.Loads.NextIndex(index1Load);
             index1Load = num;
