@@ -162,10 +162,10 @@ namespace ZenviNia.Structure.Props
             // Separators such as "EA" and "ROR" turn into 'x', and spaces, quotes and "^o" are
             // removed, so "100 x 50" and "100x50" are read the same way.
             string def2 = def.Replace("EA", "x").Replace("ROR", "x").Replace(" ", "").Replace("'", "").Replace("\"", "").Replace("^o", "");
-            string[] words = def2.Split("x".ToCharArray());
+            string[] words = def.Trim().Split(" ".ToCharArray());
 			double scale = 0.001;
-			// A single word after the split means the text has no 'x' left, so the dimension-pair
-			// branches inside this block only see strings without an 'x'.
+			// A single word is a section code, read from def2 with its dimension pairs; several
+			// words are a description such as "Generic Box-mm 100 200 10 10".
 			if (words.Length == 1)
 			{
 				StructBaseProperties bp2 = StructureModel.mCatalogue.FindProperties(def2);
@@ -530,12 +530,12 @@ namespace ZenviNia.Structure.Props
 					return Parse(def3);
 				return null;
 			}
-			// Unit checks on the second word, later ones taking precedence: mm gives 1, in gives
-			// 0.0254, imperial gives 0.3048. "ft" sets 0.001, the same as the default.
+			// Unit checks on the second word, later ones taking precedence: mm gives 0.001, ft
+			// 0.3048, in 0.0254, imperial 0.3048.
 			if (words[1].IndexOf("mm", StringComparison.CurrentCultureIgnoreCase) >= 0)
-				scale = 1;
-			if (words[1].IndexOf("ft", StringComparison.CurrentCultureIgnoreCase) >= 0)
 				scale = 0.001;
+			if (words[1].IndexOf("ft", StringComparison.CurrentCultureIgnoreCase) >= 0)
+				scale = 0.3048;
 			if (words[1].IndexOf("in", StringComparison.CurrentCultureIgnoreCase) >= 0)
 				scale = 0.0254;
 			if (words[1].IndexOf("imperial", StringComparison.CurrentCultureIgnoreCase) >= 0)
