@@ -223,9 +223,9 @@ namespace ZenviNia.Structure
                 // alternating x and y values.
                 if (str.Count == 4)
                 {
-                    // '-' and 'e' are split characters here as well as ','. The comma is a
-                    // separator only when it is not the decimal separator of ggBasic.ni.
-                    string tempStr = "-,e";
+                    // Values are split at spaces, and at commas when the comma is not the
+                    // decimal separator of ggBasic.ni.
+                    string tempStr = " ";
                     if (ggBasic.ni.NumberDecimalSeparator != ",")
                         tempStr += ",";
                     string[] points = str[3].Split(tempStr.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
