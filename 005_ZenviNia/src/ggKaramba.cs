@@ -286,6 +286,7 @@ namespace ZenviNia
                     cs.AddElemId(id);
             }
             Karamba.Elements.BuilderShell shell = new Karamba.Elements.BuilderShell(mesh);
+            shell.id = id;
             elements.Add(member.StepId, shell);
             return shell;
         }
@@ -1064,7 +1065,7 @@ namespace ZenviNia
                                     ifcType = IfcStructuralCurveMemberTypeEnum.PIN_JOINED_MEMBER;
                                     // Truss ends are written as pinned, with translations fixed
                                     // and rotations free.
-                                    ec1.BoundaryCondition = ec2.BoundaryCondition = dBase.Factory.FindOrCreateBoundaryNodeCondition(false, true, false, false, false, false, false);
+                                    ec1.BoundaryCondition = ec2.BoundaryCondition = dBase.Factory.FindOrCreateBoundaryNodeCondition(false, true, true, true, false, false, false);
                                 }
                                 else
                                 {
