@@ -104,11 +104,13 @@ namespace ZenviNia.GH.Structure
                                     else return;
                                 }
                             }
-                            // The midpoint is computed only when both ends are raw points, e.g.
-                            // (0,0,0) and (4,2,0) give (2,1,0); with node ids it stays at the
-                            // origin, so surface orientation then projects from the origin.
-                            if (pt0 != Point3d.Unset && pt1 != Point3d.Unset)
-                                midpt = new Point3d((pt0.X + pt1.X) / 2, (pt0.Y + pt1.Y) / 2, (pt0.Z + pt1.Z) / 2);
+                            // The midpoint of the two ends, e.g. (0,0,0) and (4,2,0) give
+                            // (2,1,0); an end given by id takes its model node's position. If an
+                            // end can't be resolved, the midpoint stays at the origin.
+                            Point3d e0 = pt0 == Point3d.Unset && n1 > 0 ? ggGHUtil.Node(n1)?.Point ?? pt0 : pt0;
+                            Point3d e1 = pt1 == Point3d.Unset && n2 > 0 ? ggGHUtil.Node(n2)?.Point ?? pt1 : pt1;
+                            if (e0 != Point3d.Unset && e1 != Point3d.Unset)
+                                midpt = new Point3d((e0.X + e1.X) / 2, (e0.Y + e1.Y) / 2, (e0.Z + e1.Z) / 2);
                         }
                         else return;
                     }
