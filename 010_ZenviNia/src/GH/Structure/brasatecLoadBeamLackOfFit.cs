@@ -69,10 +69,10 @@ namespace ZenviNia.GH.Structure
                                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "List must comprise of elements");
                                     return;
                                 }
-                                // The dilation is multiplied by mScaleFromCAD even when A is
-                                // false. For example, with a scale of 0.001, a dilation of 5
-                                // becomes 0.005.
-                                StructLoad ssp = ggGHUtil.allocateLoadBeamDilation(sl, gk.Value as StructLoadCase, GGRhino.GGRhino.mScaleFromCAD * gdil.Value, ga.Value);
+                                // An absolute dilation is a length, multiplied by mScaleFromCAD:
+                                // with a scale of 0.001, a dilation of 5 becomes 0.005. A relative
+                                // one is a strain and is passed as given.
+                                StructLoad ssp = ggGHUtil.allocateLoadBeamDilation(sl, gk.Value as StructLoadCase, (ga.Value ? GGRhino.GGRhino.mScaleFromCAD : 1) * gdil.Value, ga.Value);
                                 GH_StructLoad s = new GH_StructLoad(ssp);
                                 mExistData.Add(ssp.ID);
                                 DA.SetData(0, s);
@@ -86,7 +86,7 @@ namespace ZenviNia.GH.Structure
                         {
                             if (gbm.IsValid)
                             {
-                                StructLoad ssp = ggGHUtil.allocateLoadBeamDilation(gbm.Value, gk.Value as StructLoadCase, GGRhino.GGRhino.mScaleFromCAD * gdil.Value, ga.Value);
+                                StructLoad ssp = ggGHUtil.allocateLoadBeamDilation(gbm.Value, gk.Value as StructLoadCase, (ga.Value ? GGRhino.GGRhino.mScaleFromCAD : 1) * gdil.Value, ga.Value);
                                 GH_StructLoad gSsp = new GH_StructLoad(ssp);
                                 // The ID is recorded so that ClearData can remove this load before
                                 // the next solution creates a new one.
