@@ -23,7 +23,7 @@ public class IfcCompositeCurve : IfcBoundedCurve
 			mSelfIntersect = cc.mSelfIntersect;
 			// A linear element found as an inverse is duplicated with its host. Otherwise the
 			// source curve's positioning element is.
-			IfcLinearElement le = GetInverse<IfcLinearElement>();
+			IfcLinearElement le = cc.GetInverse<IfcLinearElement>();
 			if (le != null)
 				db.Factory.Duplicate(le, new DuplicateOptions(options) { DuplicateHost = true });
 			else
@@ -242,8 +242,8 @@ public class IfcCompositeCurve : IfcBoundedCurve
 		{
 			LIST<IfcSegment> segs = Segments;
 			IfcSegment lastsegment = segs[segs.Count - 1];
-			// Expects at least one segment and a geometry for the first one.
-			Rhino.Geometry.Curve first = segs[0].Geometry(options, cache);
+			// Expects at least one segment with geometry; the first such one gives the start.
+			Rhino.Geometry.Curve first = segs.Select(x => x.Geometry(options, cache)).FirstOrDefault(x => x != null);
 			Rhino.Geometry.Point3d end_ = lastsegment.EndPoint(options, cache);
 			Rhino.Geometry.PolyCurve pc = new Rhino.Geometry.PolyCurve();
 			// With a tolerance of 0.01, segments shorter than 0.005 are dropped, and start gaps up
@@ -404,6 +404,7 @@ public class IfcCompositeCurve : IfcBoundedCurve
 				if (polycurve != null && polycurve.SegmentCount < CountNestedSegments())
 				{
 					ZenviNia.Geometry.NodeOctree octree = new ZenviNia.Geometry.NodeOctree(radiusAccuracyLimit);
+					mSegments.Clear();
 					BuildSegments(polycurve, new ConvertCurveOptions(radiusAccuracyLimit, radiusAccuracyLimit, angleAccuracyLimit) { ConvertLines = IsCurve() }, octree, new List<int>());
 					return true;
 				}
