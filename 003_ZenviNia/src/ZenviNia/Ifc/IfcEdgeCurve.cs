@@ -409,7 +409,7 @@ namespace ZenviNia.Ifc
                 return line.Line();
             }
             Curve c = EdgeGeometry.Curve3d(new IfcRepresentationItem.GeometryGenerateOptions(tol, Database.Tolerance, Database.ToleranceAngleRadians), null);
-            if (c.IsLinear(tol))
+            if (c != null && c.IsLinear(tol))
             {
                 if (edgeLine.IsValid)
                     return edgeLine;
