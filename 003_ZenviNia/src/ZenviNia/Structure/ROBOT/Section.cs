@@ -124,7 +124,7 @@ namespace ZenviNia.Structure.ROBOT
                         // non-standard record rather than in the standard values, so they are read
                         // from GetNonstd(1).
                         RobotBarSectionNonstdData nonstdData = (RobotBarSectionNonstdData)sectionData.GetNonstd(1);
-                        prop = new StructRectProperties("", nonstdData.GetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_B), nonstdData.GetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_H));
+                        prop = new StructRectProperties("", nonstdData.GetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_H), nonstdData.GetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_B));
                     }
                     break;
                 case IRobotBarSectionShapeType.I_BSST_STD_TUBE:
@@ -432,10 +432,10 @@ namespace ZenviNia.Structure.ROBOT
             sectionData.ShapeType = IRobotBarSectionShapeType.I_BSST_WOOD_RECT;
             StructRectProperties rp = prop as StructRectProperties;
             RobotBarSectionNonstdData nonstdData = (RobotBarSectionNonstdData)sectionData.CreateNonstd(0);
-            // Width is written to the height field and depth to the breadth field, the reverse of
-            // the concrete rectangle mapping.
-            nonstdData.SetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_H, rp.Width * dimScale);
-            nonstdData.SetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_B, rp.Depth * dimScale);
+            // Depth is written to the height field and width to the breadth field, as in the
+            // concrete rectangle mapping.
+            nonstdData.SetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_H, rp.Depth * dimScale);
+            nonstdData.SetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_B, rp.Width * dimScale);
             sectionData.MaterialName = Material;
             sectionData.CalcNonstdGeometry();
             labelServer.Store(section);
