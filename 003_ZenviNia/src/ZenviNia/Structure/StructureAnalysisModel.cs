@@ -1329,7 +1329,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
           // A row whose second field is an integer starts with bar ids. They run up to the first
           // non-integer token, get the new section and the current material, and the rest of the
           // row is the section definition.
-          if (int.TryParse(splitStringParsedCleaned[1], out int _))
+          if (splitStringParsedCleaned.Count > 1 && int.TryParse(splitStringParsedCleaned[1], out int _))
           {
             int count2 = splitStringParsedCleaned.Count;
             int index2;
