@@ -262,11 +262,10 @@ namespace Autodesk.SMX.RSA.ElementUtils
         eHoleState baseFaceState = eHoleState.NotFound;
         foreach (var incFace in baseFacesAsBoxes)
         {
-          // Two boxes count as identical only when each contains the other within 1e-06.
+          // Two boxes count as identical only when each contains the other within 1e-06. Each
+          // incoming face is compared with every base face until one is identical.
           var a = baseFace.Value.Contains(incFace.Value, 1e-06);
           var b = incFace.Value.Contains(baseFace.Value, 1e-06);
-          // The inner loop always exits on its first entry, so each incoming face is compared only
-          // with the first base face.
           if (a && b)
           {
             baseFaceState = eHoleState.Identical;
@@ -275,7 +274,6 @@ namespace Autodesk.SMX.RSA.ElementUtils
           else 
           {
             baseFaceState = eHoleState.Modified;
-            break;
           }
         }
 
