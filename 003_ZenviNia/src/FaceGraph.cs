@@ -628,7 +628,7 @@ internal class FaceGraph
 				{
 					BoundingBox bbTest = CurveApproximation.GetBoundingBox(face.Contours[0].Points, plane1);
 					// With no simple prism, the face lowest along plane1 is taken as the bottom.
-					if(bbTest.Min.Z > encompass.Min.Z)
+					if(bbTest.Min.Z < encompass.Min.Z)
 					{
 						encompass = bbTest;
 						secondFace = face;
