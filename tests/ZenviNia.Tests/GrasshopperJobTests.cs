@@ -172,6 +172,17 @@ namespace ZenviNia.Tests
                 Assert.Equal(0.3 * GGRhino.GGRhino.mScaleFromCAD, t.Depth);
                 Assert.Equal(new[] { "B", "C", "T", "K", "Taper", "Explicit" }, Enumerable.Range(1, 6).Select(i => D.Sections[i].Name));
                 Assert.IsType<RobotRCBeamRect>(D.Sections[1]);
+                // the timber rectangle goes to Robot with its depth as height and its width as breadth
+                var robot = new RobotOM.RobotApplicationClass();
+                try
+                {
+                    D.Sections[3].ApplyToLabel(robot.Project.Structure.Labels, 1);
+                    var rect = ((RobotOM.RobotBarSectionData)robot.Project.Structure.Labels.Get(RobotOM.IRobotLabelType.I_LT_BAR_SECTION, "T").Data).Nonstd[0];
+                    var wood = (StructRectProperties)D.Sections[3].mProperties;
+                    Assert.Equal((wood.Depth, wood.Width), (rect.GetValue(RobotOM.IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_H), rect.GetValue(RobotOM.IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_B)));
+                    Assert.NotEqual(wood.Depth, wood.Width);
+                }
+                finally { robot.Project.Close(); }
                 Assert.Empty(Out(concreteCable));
                 Assert.Contains("Material must be Steel!", Errors(concreteCable));
             }
@@ -316,9 +327,16 @@ namespace ZenviNia.Tests
                 GH_Component live = Comp<ggLoadCase>("Live"), bar = Comp<ggCreateBeam>(1, Node(0, 0, 0), Node(4, 0, 0));
                 var udl = Comp<ggLoadBeamUDL>(live, bar, new Vector3d(0, 0, -5));
                 var point = Comp<ggLoadBeamConcentratedForce>(live, bar, new Vector3d(0, 0, -20), 0.5);
-                Solve(live, bar, udl, point);
+                // dilations in a millimetre document: an absolute one is a length, a relative one a strain
+                var absolute = Comp<brasatecLoadBeamLackOfFit>(live, bar, 5.0);
+                var relative = Comp<brasatecLoadBeamLackOfFit>(live, bar, 0.002, false);
+                double scale = GGRhino.GGRhino.mScaleFromCAD;
+                GGRhino.GGRhino.mScaleFromCAD = 0.001;
+                try { Solve(live, bar, udl, point, absolute, relative); }
+                finally { GGRhino.GGRhino.mScaleFromCAD = scale; }
                 Assert.IsType<StructLoadBeamUDL>(D.Loads[1]);
                 Assert.IsType<StructLoadBeamPoint>(D.Loads[2]);
+                Assert.Equal(new[] { 0.005, 0.002 }, new[] { D.Loads[3].LoadValue, D.Loads[4].LoadValue });
                 Assert.All(new GH_Component[] { udl, point }, c => Assert.Equal(("1", 1), (One<GH_StructLoad>(c).Value.ListExpression, One<GH_StructLoad>(c).Value.CaseId)));
             }
         }

@@ -259,8 +259,13 @@ namespace ZenviNia.Tests
                     data.SetValue(IRobotBarSectionDataValue.I_BSDV_D, d); data.SetValue(IRobotBarSectionDataValue.I_BSDV_BF, b); data.SetValue(IRobotBarSectionDataValue.I_BSDV_TW, t); data.SetValue(IRobotBarSectionDataValue.I_BSDV_TF, 0.01);
                     s.Labels.Store(label);
                 }
+                // a welded box, 400 high and 200 wide, read as a rectangle
+                var welded = s.Labels.Create(IRobotLabelType.I_LT_BAR_SECTION, "BOX"); var wd = (RobotBarSectionData)welded.Data;
+                wd.ShapeType = IRobotBarSectionShapeType.I_BSST_STD_RECT_WELDED; wd.MaterialName = "S355";
+                var hb = wd.CreateNonstd(0); hb.SetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_H, 0.4); hb.SetValue(IRobotBarSectionNonstdDataValue.I_BSNDV_RECT_B, 0.2);
+                s.Labels.Store(welded);
                 foreach (var (n, x, z) in new[] { (1, 0.0, 0.0), (2, 6.0, 0.0), (3, 0.0, 3.5), (4, 6.0, 3.5) }) s.Nodes.Create(n, x, 0, z);
-                foreach (var (n, a, e, name) in new[] { (1, 1, 3, "HEA 200"), (2, 2, 4, "HEA 200"), (3, 3, 4, "RHS 200x100x8") })
+                foreach (var (n, a, e, name) in new[] { (1, 1, 3, "HEA 200"), (2, 2, 4, "HEA 200"), (3, 3, 4, "RHS 200x100x8"), (4, 1, 4, "BOX") })
                 {
                     var bar = s.Bars.Create(n, a, e); bar.SetLabel(IRobotLabelType.I_LT_BAR_SECTION, name); bar.SetLabel(IRobotLabelType.I_LT_MATERIAL, "S355");
                 }
@@ -272,6 +277,8 @@ namespace ZenviNia.Tests
                 Assert.All(db.Objects.OfType<IfcMaterialProfile>(), p => Assert.Equal("S355", p.Material?.Name));
                 var rhs = Assert.IsType<IfcRectangleHollowProfileDef>(db.Objects.OfType<IfcMaterialProfile>().First(p => p.Name.StartsWith("RHS")).Profile);
                 Assert.Equal(new[] { 0.1, 0.2, 0.008 }, new[] { rhs.XDim, rhs.YDim, rhs.WallThickness });
+                var box = Assert.IsType<IfcRectangleProfileDef>(db.Objects.OfType<IfcMaterialProfile>().First(p => p.Name == "BOX").Profile);
+                Assert.Equal(new[] { 0.2, 0.4 }, new[] { box.XDim, box.YDim });
                 IfcStructuralLoadCase live = db.Objects.OfType<IfcStructuralLoadCase>().Single();
                 Assert.Equal(new[] { "VARIABLE_Q", "LIVE_LOAD_Q" }, new[] { live.ActionType.ToString(), live.ActionSource.ToString() });
             }

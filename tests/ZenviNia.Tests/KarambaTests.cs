@@ -208,6 +208,10 @@ namespace ZenviNia.Tests
             }
             // Back: the same IFC structural model (the component's IFC export) to Karamba as the import component converts it.
             DatabaseIfc db = ggKaramba.exportKaramba(karamba, new ExportOptions { Compliant = false, IncludeFiniteElements = true });
+            // the diagonals are trusses: both ends pinned, all translations fixed and the rotations free
+            var trussEnds = db.Objects.OfType<IfcRelConnectsStructuralMember>().Where(r => (r.mRelatingStructuralMember as IfcStructuralCurveMember)?.PredefinedType == IfcStructuralCurveMemberTypeEnum.PIN_JOINED_MEMBER).Select(r => (IfcBoundaryNodeCondition)r.AppliedCondition).ToList();
+            Assert.Equal(8, trussEnds.Count);
+            Assert.All(trussEnds, c => Assert.Equal(new[] { true, true, true, false, false, false }, new IfcStiffnessSelect[] { c.TranslationalStiffnessX, c.TranslationalStiffnessY, c.TranslationalStiffnessZ, c.RotationalStiffnessX, c.RotationalStiffnessY, c.RotationalStiffnessZ }.Select(x => x.Rigid)));
             ggKarambaModel k = ggKaramba.importKarambaIFC(db.Objects.OfType<IfcStructuralAnalysisModel>().Single());
             Assert.Equal(km.elems.Select(e => e.id), k.mElements.Select(x => ((GH_Element)x).Value.id));
             var secs = k.mSections.Select(x => (CroSec_Beam)((GH_CrossSection)x).Value).ToList();

@@ -42,6 +42,37 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void TextSectionsReadTheirDimensionPairAndTheirUnitWord()
+        {
+            using (new Licensed())
+            {
+                // a code with a dimension pair, and descriptions in millimetres and in feet, as depth times width in metres
+                var texts = new[] { "300x200", "Generic Generic-mm 300 200", "Generic Generic-ft 1 2" };
+                var sections = texts.Select(t => Licensed.Comp<ggCreateSectionProperty>(t, null, "S355")).ToArray();
+                Licensed.Solve(sections);
+                var rects = sections.Select(c => Assert.IsType<StructRectProperties>(((StructPropSec)Licensed.One<GH_StructPropSec>(c).Value).mProperties));
+                Assert.Equal(new[] { 0.06, 0.06, 0.3048 * 0.6096 }, rects.Select(r => Math.Round(r.Depth * r.Width, 9)));
+            }
+        }
+
+        [Fact]
+        public void HiddenBeamFromNodeIdsTakesTheSurfaceNormalAtItsMiddle()
+        {
+            using (new Licensed())
+            {
+                // a bar along x at z = 3 oriented by a floor below it: local z is the floor's normal, not the direction from the bar to the origin
+                var floor = Brep.CreateFromCornerPoints(new Point3d(0, -1, 0), new Point3d(4, -1, 0), new Point3d(4, 1, 0), new Point3d(0, 1, 0), 0.001);
+                var n1 = Licensed.Comp<ggCreateOrFindNode>(new Point3d(0, 0, 3));
+                var n2 = Licensed.Comp<ggCreateOrFindNode>(new Point3d(4, 0, 3));
+                var bar = Licensed.Comp<ggCreateBeamSS3_OBSOLETE>(1, n1, n2, new GH_Surface(floor));
+                Licensed.Solve(n1, n2, bar);
+                Vector3d normal = floor.Faces[0].NormalAt(0, 0);
+                var z = Licensed.One<GH_Beam>(bar).Value.OrientationPlane().ZAxis;
+                Assert.True((z - normal).Length < 1e-9, z.ToString());
+            }
+        }
+
+        [Fact]
         public void RecomputesReleaseWhatTheLastSolutionAllocated()
         {
             using (new Licensed())
