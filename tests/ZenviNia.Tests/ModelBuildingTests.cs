@@ -52,6 +52,12 @@ namespace ZenviNia.Tests
                 Licensed.Solve(sections);
                 var rects = sections.Select(c => Assert.IsType<StructRectProperties>(((StructPropSec)Licensed.One<GH_StructPropSec>(c).Value).mProperties));
                 Assert.Equal(new[] { 0.06, 0.06, 0.3048 * 0.6096 }, rects.Select(r => Math.Round(r.Depth * r.Width, 9)));
+                // I codes with grade and mu separators as depth, width, web and flange; diameter codes after their prefix letter
+                var codes = new[] { "UBP300x310grd10mu20", "PFC300x9grd15mu100", "Ø100", "D100" }.Select(t => Licensed.Comp<ggCreateSectionProperty>(t, null, "S355")).ToArray();
+                Licensed.Solve(codes);
+                var props = codes.Select(c => ((StructPropSec)Licensed.One<GH_StructPropSec>(c).Value).mProperties).ToArray();
+                Assert.Equal(new[] { "0.3 0.31 0.01 0.02", "0.3 0.1 0.009 0.015" }, props.Take(2).Cast<StructIProperties>().Select(p => $"{p.mHeight} {p.mWidth} {p.BackingWebThickness} {p.BackingFlangeThickness}"));
+                Assert.All(props.Skip(2), p => Assert.Equal(0.1, Assert.IsType<StructCircProperties>(p).Diameter));
             }
         }
 

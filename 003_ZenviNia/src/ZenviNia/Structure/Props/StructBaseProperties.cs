@@ -201,13 +201,13 @@ namespace ZenviNia.Structure.Props
 				double rf = 0;
 				if (def2.ToUpper().StartsWith("Ø"))
 				{
-					if (double.TryParse(def2.Substring(4), out rf))
+					if (double.TryParse(def2.Substring(1), out rf))
 						return new StructCircProperties("", rf * 0.001);
 				}
 				double od = 0;
 				if (def2.ToUpper().StartsWith("D"))
 				{
-					if (double.TryParse(def2.Substring(5).Trim(), out od))
+					if (double.TryParse(def2.Substring(1).Trim(), out od))
 						return new StructCircProperties("", od * 0.001);
 				}
 				double fi;
@@ -418,12 +418,12 @@ namespace ZenviNia.Structure.Props
 						{
 							double h = double.Parse(words[0], ggBasic.ni) * 0.001, w = double.Parse(words[1], ggBasic.ni) * 0.001;
 							double th = double.Parse(words[3], ggBasic.ni) * 0.001, tw = double.Parse(words[2], ggBasic.ni) * 0.001;
-							return new StructIProperties("", h, th, w, tw, 0);
+							return new StructIProperties("", h, w, tw, th, 0);
 						}
 					}
 					if (def2.StartsWith("PFC"))
 					{
-						words = def2.Substring(2).Replace("grd", "x").Replace("mu", "x").Split("x".ToCharArray());
+						words = def2.Substring(3).Replace("grd", "x").Replace("mu", "x").Split("x".ToCharArray());
 						if (words.Length == 4)
 						{
 							double h = double.Parse(words[0], ggBasic.ni) * 0.001, w = double.Parse(words[3], ggBasic.ni) * 0.001;
