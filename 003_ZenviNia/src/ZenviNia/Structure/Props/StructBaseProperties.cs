@@ -945,7 +945,7 @@ namespace ZenviNia.Structure.Props
 				// so a one-sided definition becomes a symmetric one.
 				StructAsymmetricIProperties bp = new StructAsymmetricIProperties(title, i.mOverallDepth * scale, (double.IsNaN(i.mTopFlangeWidth) ? i.mBottomFlangeWidth : i.mTopFlangeWidth) * scale, i.mBottomFlangeWidth * scale, i.mWebThickness * scale, (double.IsNaN(i.mTopFlangeThickness) ? i.mBottomFlangeThickness : i.mTopFlangeThickness) * scale, i.mBottomFlangeThickness * scale);
 				if (!double.IsNaN(i.BottomFlangeEdgeRadius))
-					bp.dco = i.BottomFlangeEdgeRadius;
+					bp.dco = i.BottomFlangeEdgeRadius * scale;
 				return bp;
 			}
 			if (pd is IfcIShapeProfileDef)
@@ -1098,7 +1098,7 @@ namespace ZenviNia.Structure.Props
 								if (myA != null)
 									Iyy = myA.Measure;
 							}
-							else if (string.Compare(psv.Name, "StrongWeakAxisRotationAngle") == 0)
+							else if (string.Compare(psv.Name, "Weak@Y-YAxis") == 0)
 							{
 								IfcMomentOfInertiaMeasure myA = psv.NominalValue as IfcMomentOfInertiaMeasure;
 								if (myA != null)
