@@ -1017,7 +1017,7 @@ namespace ZenviNia
                             {
                                 if (!elem.ecce_glo.IsTiny(1.0E-12))
                                 {
-                                    ecc = new Vector3d(elem.ecce_glo.X, elem.ecce_glo.Y, elem.ecce_glo.Z);
+                                    ecc = new Vector3d(elem.ecce_glo.X, elem.ecce_glo.Y, elem.ecce_glo.Z) * conv;
                                     ec1.Eccentricity = ec2.Eccentricity = new Tuple<double, double, double>(ecc.X, ecc.Y, ecc.Z);
                                 }
                             }
@@ -1025,7 +1025,7 @@ namespace ZenviNia
                             Karamba.Geometry.Point3 pp2 = elem.referencePointOnZAxis(tModel);
                             // The reference point minus the start point gives the orientation
                             // vector of the member's local z axis.
-                            Vector3d normal = new Point3d(pp2.X, pp2.Y, pp2.Z) - axis.From;
+                            Vector3d normal = new Point3d(pp2.X, pp2.Y, pp2.Z) * conv - axis.From;
                             ModelBeam mbeam = elem as ModelBeam;
                             if (mbeam != null)
                             {
