@@ -207,6 +207,7 @@ namespace ZenviNia.Tests
                 Assert.Equal(new[] { 0.114, 0.006 }, chs.Nonstd[0].Values.Values.Select(x => Math.Round(x, 9)));
             }
             // Back: the same IFC structural model (the component's IFC export) to Karamba as the import component converts it.
+            km.elems[1].Elem_loads.Add(new ConcentratedForce(new List<string> { "B2" }, "LC1", 0.25, new K.Vector3(0, 0, -10)));
             DatabaseIfc db = ggKaramba.exportKaramba(karamba, new ExportOptions { Compliant = false, IncludeFiniteElements = true });
             // the diagonals are trusses: both ends pinned, all translations fixed and the rotations free
             var trussEnds = db.Objects.OfType<IfcRelConnectsStructuralMember>().Where(r => (r.mRelatingStructuralMember as IfcStructuralCurveMember)?.PredefinedType == IfcStructuralCurveMemberTypeEnum.PIN_JOINED_MEMBER).Select(r => (IfcBoundaryNodeCondition)r.AppliedCondition).ToList();
@@ -227,6 +228,14 @@ namespace ZenviNia.Tests
             // a line load is its values times its direction, on the same element in the same case
             var lines = k.mLoads.Select(x => ((GH_Load)x).Value).OfType<DistributedForce>().ToList();
             Assert.Equal(new[] { "LC0 B3 -5 -5", "LC1 B1 -2 -2" }, lines.Select(d => $"{d.LcName} {d.ElementIds.Single()} {d.Direction.Z * d.Values[0]} {d.Direction.Z * d.Values[1]}"));
+            var point = k.mLoads.Select(x => ((GH_Load)x).Value).OfType<ConcentratedForce>().Single();
+            Assert.Equal("LC1 B2 0.25 -10", $"{point.LcName} {point.ElementIds.Single()} {point.Position} {point.Values.Z}");
+            // a model in centimetres goes to the file in metres, each member's z axis across it
+            var units = Karamba.Utilities.UnitsConversionFactory.Conv(); var length = units.base_length;
+            units.base_length = new Karamba.Utilities.UnitConversion("cm", 0.01);
+            try { db = ggKaramba.exportKaramba(karamba, new ExportOptions { Compliant = false }); }
+            finally { units.base_length = length; }
+            Assert.Equal(7, db.Objects.OfType<IfcStructuralCurveMember>().Count(m => Math.Abs(m.AxisLine().Direction * m.Axis.Vector) < 1e-12));
         }
     }
 }
