@@ -390,7 +390,7 @@ namespace ZenviNia.Ifc
             return actions(name, members, m => new IfcStructuralCurveAction(this, m, load, global, projected, type), ids);
         }
         /// <summary>Uniform planar actions with load on each surface member.</summary>
-        internal List<IfcStructuralSurfaceAction> iwt(string name, IEnumerable<IfcStructuralSurfaceMember> members, IfcStructuralLoadPlanarForce load, bool global, bool projected, List<int> ids)
+        internal List<IfcStructuralSurfaceAction> iwt(string name, IEnumerable<IfcStructuralSurfaceMember> members, IfcStructuralLoad load, bool global, bool projected, List<int> ids)
         {
             return actions(name, members, m => new IfcStructuralSurfaceAction(this, m, load, global, projected, IfcStructuralSurfaceActivityTypeEnum.CONST), ids);
         }

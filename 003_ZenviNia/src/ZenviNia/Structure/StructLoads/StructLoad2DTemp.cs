@@ -40,7 +40,7 @@ namespace ZenviNia.Structure.StructLoads
         {
             // Only the base value goes to IFC; the gradient and the extra pairs are dropped.
             IfcStructuralLoadTemperature sl = new IfcStructuralLoadTemperature(model.ehg, LoadValue, 0, 0) { Name = Name };
-            loadCase.iws(Name, GetCurveMembers(), sl, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+            loadCase.iwt(Name, GetSurfaceMembers(), sl, true, false, new List<int>());
         }
     }
 }
