@@ -1088,9 +1088,8 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             if (structElem != null)
               str = str + StringTable.qtp(17434) + structElem.ID.ToString();
           }
-          // Substring(1) drops the delimiter in front of the first number. An empty list throws
-          // here.
-          DelimitedStructList list = new DelimitedStructList(0, "", str.Substring(1), StructListType.ELEMENT);
+          // Substring(1) drops the delimiter in front of the first number; an empty list stays empty.
+          DelimitedStructList list = new DelimitedStructList(0, "", str.Length > 0 ? str.Substring(1) : str, StructListType.ELEMENT);
           robotGroupServer.Create(IRobotObjectType.I_OT_BAR, cnj.Name, list.dpy, ggBasic.ToRGB(cnj.mColor));
         }
         else if (cnj.Type == StructListType.REGION)
@@ -1104,7 +1103,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
             if (robotPanel != null)
               str = str + StringTable.qtp(17434) + robotPanel.Number.ToString();
           }
-          DelimitedStructList list = new DelimitedStructList(0, "", str.Substring(1), StructListType.REGION);
+          DelimitedStructList list = new DelimitedStructList(0, "", str.Length > 0 ? str.Substring(1) : str, StructListType.REGION);
           robotGroupServer.Create((IRobotObjectType) 4, cnj.Name, list.dpy, ggBasic.ToRGB(cnj.mColor));
         }
       }
@@ -1175,8 +1174,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
       for (int index = 1; index < last2; ++index)
       {
         StructLoad cmx = this.Data.Loads[index];
-        // Loads are not null-checked here, so every slot up to Last must hold a load.
-        if (a_options.BakeAll || cmx.Status == StructObj.STATUS.ACTIVE)
+        if (cmx != null && (a_options.BakeAll || cmx.Status == StructObj.STATUS.ACTIVE))
           num1 += cmx.AddToSmxModel(model.Data);
       }
       return;
@@ -1225,7 +1223,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     for (int index = 1; index < last1; ++index)
     {
       StructLoad cmx = this.Data.Loads[index];
-      if (a_options.BakeAll || cmx.Status == StructObj.STATUS.ACTIVE)
+      if (cmx != null && (a_options.BakeAll || cmx.Status == StructObj.STATUS.ACTIVE))
       {
         // Mass conversion loads always go to case -1. Other loads go to their own case, and loads
         // whose case is missing are skipped.
