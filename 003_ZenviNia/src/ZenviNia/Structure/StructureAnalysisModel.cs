@@ -2342,7 +2342,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     double Tol = 1E-05;
     axis.Unitize();
     int last = this.Data.Bars.Last;
-    for (int index = 1; index < last; ++index)
+    for (int index = 1; index <= last; ++index)
     {
       StructElem structElem2 = this.Data.Bars[index];
       if (structElem2 != null && structElem2.IsCurve() && structElem2.ID != eid)
