@@ -2994,7 +2994,7 @@ public partial class StructureAnalysisModel : StructureModel, IObserver
     this.PrepareDocumentObjects(rDoc);
     if (!this.ShowDrawOptions(importReplaceExisting, importNew))
       return false;
-    if (!this.LoadRobotProject(a_document_path))
+    if (!this.LoadRobotProject(fileName == "" ? a_document_path : fileName))
       return false;
     return this.DrawModel(rDoc) == Rhino.Commands.Result.Success;
   }
