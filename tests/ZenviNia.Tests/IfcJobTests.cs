@@ -17,6 +17,7 @@ using ZenviNia.Ifc;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Props;
 using ZenviNia.Structure.ROBOT;
+using ZenviNia.Structure.StructLists;
 using ZenviNia.Structure.StructLoads;
 using RobotBar = ZenviNia.Structure.ROBOT.RobotBar;
 using K = Karamba.Geometry;
@@ -194,8 +195,12 @@ namespace ZenviNia.Tests
                 string analysis = Path.Combine(dir, "analysis.ifc"), physical = Path.Combine(dir, "physical.ifc");
                 comps.Add(Licensed.Comp<ggStreamBakeIfc>(true, true, physical, false));   // IFC4, physical members only
                 Licensed.Solve(comps.ToArray());
+                ModelData d = ggGHUtil.ActiveModel.Data;
+                d.Loads.Add(new StructLoad2DTemp("1", 1, 20) { ID = d.Loads.NextIndex(1) });   // a temperature load on wall element 1
                 // what ggStreamBakeIfc runs, with a view no component offers: IFC2x3 not assigned, with the analysis model
                 Assert.True(ggGHUtil.ExportToIFC(ModelView.Ifc2x3NotAssigned, analysis, new StructureAnalysisModel.ConvertToIfcOptions()));
+                var temperature = Assert.Single(new DatabaseIfc(analysis).Objects.OfType<IfcStructuralAction>(), a => a.AppliedLoad is IfcStructuralLoadTemperature);
+                Assert.IsAssignableFrom<IfcStructuralSurfaceMember>(temperature.AssignedToStructuralItem.RelatingElement);
                 var bars = ggGHUtil.ActiveModel.Data.Bars.Select(b => Ends(ggGHUtil.ActiveModel, b)).ToList();
                 Assert.Equal(ReleaseVersion.IFC2x3, new DatabaseIfc(analysis).Release);
                 foreach (string path in new[] { analysis, physical })
@@ -283,6 +288,39 @@ namespace ZenviNia.Tests
                 Assert.Equal(new[] { "VARIABLE_Q", "LIVE_LOAD_Q" }, new[] { live.ActionType.ToString(), live.ActionSource.ToString() });
             }
             finally { app.Project.Close(); }
+        }
+
+        [Fact]
+        public void BakeToRobotPassesOverADeletedLoadAndKeepsAGroupWhoseBarsAreGone()
+        {
+            StructureAnalysisModel m = Portal();
+            m.Data.Loads.Remove(1, false);
+            m.Data.Lists.Add(new StructList(1, "Gone", StructListType.ELEMENT, "9"));
+            var app = ggGHUtil.RobotApplication; var robot = ggGHUtil.RobotApplication = new RobotApplicationClass();
+            try
+            {
+                using (new Licensed())
+                {
+                    ggGHUtil.ActiveModel = m;
+                    Assert.True(ggGHUtil.bakeVirtual(new StructureAnalysisModel.BakeOptions()));
+                }
+                Assert.Equal(IRobotLoadRecordType.I_LRT_BAR_UNIFORM, ((RobotSimpleCase)robot.Project.Structure.Cases.Get(1)).Records.Get(1).Type);
+                Assert.Equal("", Assert.Single(robot.Project.Structure.Groups.Items, g => g.Name == "Gone").List);
+            }
+            finally { robot.Project.Close(); ggGHUtil.RobotApplication = app; }
+        }
+
+        [Fact]
+        public void IfcProfilesReadInMetresFromAMillimetreFileWithThePropertySetsWeakAxisInertia()
+        {
+            // the sections an IFC import makes (ModelData.GetOrAddSection) from a file in millimetres
+            var db = new DatabaseIfc(ModelView.Ifc4NotAssigned);
+            new IfcProject(new IfcBuilding(db, "B"), "P", IfcUnitAssignment.Length.Millimetre);
+            var asym = (StructAsymmetricIProperties)StructBaseProperties.FromIfcProfile(new IfcAsymmetricIShapeProfileDef(db, "AI", 200, 400, 10, 15, 150) { BottomFlangeEdgeRadius = 5 });
+            Assert.Equal(new[] { 0.4, 0.005 }, new[] { asym.mHeight, asym.dco }.Select(x => Math.Round(x, 9)));
+            var bare = new IfcProfileDef(db, "X");
+            new IfcProfileProperties("Structural Section Properties", new IfcProperty[] { new IfcPropertySingleValue(db, "Weak@Y-YAxis", new IfcMomentOfInertiaMeasure(2e-5)) }, bare);
+            Assert.Equal(2e-5, StructBaseProperties.FromIfcProfile(bare).Izz);
         }
     }
 }
