@@ -477,12 +477,13 @@ namespace ZenviNia
                     }
                 }
                 IfcStructuralLoadConfiguration config = load as IfcStructuralLoadConfiguration;
-                IfcStructuralLoadSingleForce sf = (config != null && config.Values.Count == 1 ? config.Values[0] : load) as IfcStructuralLoadSingleForce;
+                IfcStructuralCurveMember curveMember = activityAssignment as IfcStructuralCurveMember;
+                IfcStructuralLoadSingleForce sf = (config != null && curveMember != null && config.Values.Count == 1 ? config.Values[0] : load) as IfcStructuralLoadSingleForce;
                 if (sf != null)
                 {
                     // A single force on a curve member is a concentrated force at its distance
                     // along the member (the start when none is given), as a fraction of its length.
-                    double position = config == null ? 0 : config.mLocations[0] / ((IfcStructuralCurveMember)activityAssignment).AxisLine().Length;
+                    double position = config == null ? 0 : config.mLocations[0] / curveMember.AxisLine().Length;
                     ConcentratedForce cf = new ConcentratedForce(new List<string> { elem.id }, loadCase, position, new Vector3(sf.ForceX / 1000, sf.ForceY / 1000, sf.ForceZ / 1000));
                     loads.Add(cf);
                     return cf;
